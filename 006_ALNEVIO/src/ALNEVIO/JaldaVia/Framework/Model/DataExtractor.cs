@@ -1,0 +1,8 @@
+using ALNEVIO.JaldaVia.Framework.Data.Model;
+
+namespace ALNEVIO.JaldaVia.Framework.Model
+{
+    public partial class DataExtractor : IDataExtractor
+    {
+    }
+}

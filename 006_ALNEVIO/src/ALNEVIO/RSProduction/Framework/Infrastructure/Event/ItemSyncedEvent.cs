@@ -1,0 +1,17 @@
+using Library.DataProxy.Collections;
+using DataRepositoryShared.Data;
+using DataRepositoryShared.RSException;
+using DataRepositoryShared.Syncronization;
+using Helpers.Collections;
+using System.Collections.Concurrent;
+
+namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
+{
+    /// <summary>
+    /// Adds nothing to ModelEvent; the type alone marks that an item was synced.
+    /// </summary>
+    public class ItemSyncedEvent : ModelEvent
+    {
+
+    }
+}

@@ -1,0 +1,63 @@
+namespace ALNEVIO.RSProduction.Framework
+{
+   using Data.Client.Model;
+   using Data.Client.Navigation;
+   using Data.Model;
+   using DataRepositoryShared;
+   using System;
+   using System.Collections.Generic;
+   using System.Dynamic;
+   using System.Linq;
+   using ModuleData;
+   using UI.Model;
+    using Constants;
+
+    /// <summary>
+    /// Usage figures read from the shared model; each method returns zero rather than throwing.
+    /// </summary>
+    public class UserIndex
+   {
+      private IEnvironment environment;
+        private HashSet<Guid> excludedUsers;
+     
+      public int OfficeToolsActivity()
+      {
+         try
+         {
+            int Results = 0;
+
+            // Dynamic dispatch means a missing History, Menu or TimeStamp member fails at runtime;
+            // the catch then returns zero and discards the partial count.
+            foreach (dynamic U in environment.Model.GetItems(RSEntityTypes.RSUser, true).Where(x => !excludedUsers.Contains(x.ID)))
+               foreach (dynamic I in U.History)
+                    if ((I.TimeStamp > RSDateTime.Now.AddDays(-7)) && I.Menu != null && I.Menu.Page != null && I.Menu.OperatorToolsEnabled == false)
+                    Results++;
+
+            return Results;
+         }
+         catch (Exception)
+         {
+            return 0;
+         }
+      }
+      
+      public double OperatorToolsActivity()
+      {
+         try
+         {
+            double Results = 0;
+
+            // Sums clicks across every page diagnostic; any failure, including a non-numeric
+            // OperatorToolsClicks, yields zero.
+            foreach (dynamic D in environment.Model.GetItems(RSEntityTypes.PageDiagnostic, true)) 
+               Results += D.OperatorToolsClicks;
+
+            return Results;
+         }
+         catch (Exception)
+         {
+            return 0;
+         }
+      }
+   }
+}

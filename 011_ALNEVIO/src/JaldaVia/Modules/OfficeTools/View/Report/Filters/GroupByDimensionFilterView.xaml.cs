@@ -1,0 +1,26 @@
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using ALNEVIO.JaldaVia.Framework.UI.View;
+
+namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+{
+    public partial class GroupByDimensionFilterView : UserControl, IGroupByDimensionFilterView
+    {
+        public GroupByDimensionFilterView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Always false for this view; the getter has no other path.
+        /// </summary>
+        public bool ShowDebug
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using ALNEVIO.JaldaVia.Framework.UI.View;
+
+namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+{
+    public partial class ImageFilterView : UserControl, IImageFilterView
+    {
+        public ImageFilterView()
+        {
+            // Loads the XAML, which declares no child content.
+            InitializeComponent();
+        }
+    }
+}

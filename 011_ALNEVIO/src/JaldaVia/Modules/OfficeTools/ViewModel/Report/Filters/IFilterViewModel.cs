@@ -1,0 +1,18 @@
+using System.Windows;
+using ALNEVIO.JaldaVia.Framework.Data.Model;
+using System.Collections.Generic;
+
+namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+{
+    /// <summary>
+    /// Filter placed on a report canvas; FilteredSource is the part of Source that remains after
+    /// filtering.
+    /// </summary>
+    public interface IFilterViewModel
+    {
+        Point Position { get; set; }
+        string Name { get; }
+        IEnumerable<ReportDataItem> Source { get; set; }
+        IEnumerable<ReportDataItem> FilteredSource { get; }
+    }
+}

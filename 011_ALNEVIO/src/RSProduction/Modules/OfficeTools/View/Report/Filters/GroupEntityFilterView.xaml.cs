@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using ALNEVIO.RSProduction.Framework.UI.View;
+
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
+{
+    /// <summary>
+    /// Marker interface with no members, so the host can resolve this view by type.
+    /// </summary>
+    public interface IGroupEntityFilterView : IView { }
+
+    public partial class GroupEntityFilterView : UserControl, IGroupEntityFilterView
+    {
+        public GroupEntityFilterView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Forwards to the WPF DataContext, so a host assignment reaches every binding.
+        /// </summary>
+        object IView.DataContext
+        {
+            get { return DataContext; }
+            set { DataContext = value; }
+        }
+    }
+}

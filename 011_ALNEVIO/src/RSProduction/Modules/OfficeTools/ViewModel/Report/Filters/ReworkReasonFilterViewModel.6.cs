@@ -1,0 +1,20 @@
+using Common.Interface;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Command;
+
+
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
+{
+    public partial class ReworkReasonFilterViewModel : FilterViewModelBase
+    {
+        /// <summary>
+        /// Selects whether the rework report is narrowed by schedule rework reasons or by rework
+        /// categories.
+        /// </summary>
+        public enum ReworkFilterType
+        {
+            ReworkReasonSchedule,
+            ReworkCategories
+        }
+    }
+}

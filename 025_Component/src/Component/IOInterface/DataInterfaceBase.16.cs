@@ -1,0 +1,17 @@
+using Component.DataInterfaceCommunication;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using Library.DataProxy;
+using Library.DataRepositoryShared.Syncronization;
+using Library.Module;
+using Module.ClientFramework;
+using Module.IOInterface.Code;
+using System.Collections.Concurrent;
+using System.Windows;
+
+namespace Component.IOInterface
+{
+    public abstract partial class DataInterfaceBase : IIOUnit
+    {
+    }
+}

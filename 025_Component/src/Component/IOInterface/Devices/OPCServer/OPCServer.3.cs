@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
+using Common.Interfaces;
+using Component.IOInterface.Code;
+using Component.IOInterface.Code.Input;
+using ALNEVIO.RSProduction.Framework.Data.DTO.IO;
+using ALNEVIO.RSProduction.Framework.Data.IO;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Data.Services.IO;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.LocalizationAPI.Markup;
+using ALNEVIO.RSProduction.Framework.Services.Station;
+using ALNEVIO.RSProduction.Framework.Unity.UnityHelper;
+using ALNEVIO.RSProduction.Framework.UI.Dialogs;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.Shapes;
+using ALNEVIO.RSProduction.Framework.UI.Utilities;
+using ALNEVIO.RSProduction.Framework.UI.Utilities.Messages;
+using IOLibrary;
+using Library.DataRepositoryShared.Syncronization;
+using LibUsbDotNet;
+
+
+
+
+using Module.IOInterface.Code;
+using OpcLabs.EasyOpc.DataAccess;
+using OpcRcw.Comn;
+using UnitMonitoring.Dialogs;
+using static Component.IOInterface.Devices.OlympusEvidSemi.OlympusEvidSemi;
+using static Common.Interfaces.InterfacePLCTester;
+using ALNEVIO.RSProduction.Framework.UI.Utilities.Templates;
+
+using ALNEVIO.RSProduction.Framework.Data.Services;
+
+
+using OpenOpcMatrikon;
+using System.Windows.Threading;
+using System.ComponentModel;
+using static IOLibrary.Library;
+using ALNEVIO.RSProduction.Framework.Application.Utilities;
+using ALNEVIO.RSProduction.Framework.Services.IO;
+
+using OpcLabs.EasyOpc.DataAccess.OperationModel;
+using static ALNEVIO.RSProduction.Framework.GlobalDefines.Enumerations;
+using System.Windows;
+
+using System.Runtime.CompilerServices;
+
+using UnifiedAutomation.UaClient;
+using UnifiedAutomation.UaBase;
+
+using Common.Interfaces.Dialogs.Service;
+using TemplateEditor.Models;
+using MQTTMessages;
+
+namespace Component.IOInterface.Devices.OPCServer
+{
+    public abstract partial class OPCServer : Module.IOInterface.Code.IIOUnit
+    {
+        /// <summary>
+        /// Brings the worker pool and the per-input readers in line with the inputs that are
+        /// currently enabled. Readers for inputs that are now disabled are left untouched.
+        /// </summary>
+        private void UpdateWorkerThreads()
+        {
+            // Update InputThreadWorkers
+            var x = ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where((IRSProxyItem input) => ((dynamic)input).Enabled).ToList<dynamic>();
+            // Target is one worker per ten enabled inputs plus five, capped at 50 (e.g. 120 inputs
+            // gives 17, 600 inputs gives 50). The pool only grows here and is never shrunk when
+            // inputs are disabled.
+            if (ActionListWorkers.Count < x.Count / 10 + 5 && ActionListWorkers.Count < 50)
+            {
+                // The logged total repeats the same cap as the loop condition, so both must change
+                // together.
+                _environment.Log.Information("Adding actionlistworkers. Total workers will be" + (x.Count / 10 + 5 < 50 ? x.Count / 10 + 5 : 50), LogSection);
+                while (ActionListWorkers.Count < x.Count / 10 + 5 && ActionListWorkers.Count < 50)
+                {
+                    ActionListWorkers.Add(new ActionListWorker(ActionList));
+                }
+
+                _environment.Log.Information("Adding actionlistworkers done", LogSection);
+            }
+
+            foreach (dynamic item in x)
+            {
+                //For regular readers
+                if (InputThreadList.ContainsKey(item.ID))
+                {
+                    InputReader foo = InputThreadList[item.ID];
+                    // A cancelled reader is reused rather than replaced, which keeps one entry per
+                    // input ID in InputThreadList.
+                    if (foo.CancelExecution == true)
+                    {
+                        _environment.Log.Information("Reactivating InputThreadWorker for " + item.Caption, LogSection);
+                        foo.CancelExecution = false;
+                        // Clearing the flag alone is not enough; the reader is handed the action
+                        // list again after it was cancelled.
+                        foo.AddNewAction(ActionList);
+                    }
+                }
+                else
+                {
+                    this._environment.Log.Information("Adding InputThreadWorker for " + item.Caption, LogSection);
+                    // Readers are keyed by input ID, so a new input gets exactly one reader. Later
+                    // calls find it through ContainsKey instead of adding a second one.
+                    InputThreadList.Add(item.ID, new InputReader(this, item, ActionList));
+                }
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using ALNEVIO.RSProduction.Framework.Client;
+using Library.Data;
+using Library.DataRepositoryShared;
+using Library.DataRepositoryShared.Syncronization;
+using Microsoft.Win32;
+using Module.ClientFramework.Framework.Client;
+using Module.ClientFramework.Framework.Client.Config;
+using Module.ClientFramework.Framework.Client.LocalStorage;
+using Module.ClientFramework.Framework.Client.Processing;
+using Module.IOInterface.Code.Communication.Siemens.Command.Drive;
+using Module.IOInterface.Code.Communication.Siemens.Command.Plc;
+using Module.IOInterface.Code.MQTT;
+using Module.IOInterface.Code.ModbusWrapper;
+using Module.IOInterface.Code.Mqtt;
+using Module.IOInterface.Code.Mqtt.Interface;
+using Module.IOInterface.Code.OPCClient;
+using Module.IOInterface.Code.PLC;
+using Module.IOInterface.Code.SPC;
+using OpcLabs.EasyOpc.DataAccess;
+using UAClientHelperAPI;
+
+namespace Module.IOInterface.Code
+{
+    public partial class IOInterfaceClientRunner
+    {
+        /// <summary>
+        /// Records one cycle entry for the action's producing unit and keeps it as that unit's
+        /// latest cycle, so the next call can derive a per-piece cycle time.
+        /// </summary>
+        private void CreateNewProducingUnitCycle(IOInterfaceInputTriggerEventArgs EventArgs, dynamic Action)
+        {
+            UpdateOngoingProductionValues(Action);
+            dynamic thisProducingUnitCycle = _model.CreateNew(RSEntityTypes.RSProducingUnitCycle);
+            //Sätter timestampprop
+            thisProducingUnitCycle.TimeStamp = EventArgs.timeStamp;
+            thisProducingUnitCycle.LastTimeStamp = EventArgs.LastTimeStamp;
+            thisProducingUnitCycle.ProducingUnit = Action.ProducingUnit;
+            thisProducingUnitCycle.Quantity = EventArgs.NumberOfEvents;
+
+            if (currentCycleItem.ContainsKey(Action.ProducingUnit.ID))
+            {
+                // Time between the previous cycle's LastTimeStamp and this timestamp, split over
+                // the pieces, e.g. 30 s over 3 events gives 10 s per piece.
+                var cycleTime = (currentCycleItem.GetItem(Action.ProducingUnit.ID).LastTimeStamp - EventArgs.timeStamp).TotalSeconds / EventArgs.NumberOfEvents;
+                // Min and max are set only for a positive time below the unit's longest cycle
+                // time.
+                if (cycleTime < currentLongestCycleTime.GetItem(Action.ProducingUnit.ID) && cycleTime > 0)
+                {
+                    thisProducingUnitCycle.MinCycleTime = cycleTime;
+                    thisProducingUnitCycle.MaxCycleTime = cycleTime;
+                }
+                // Removing first leaves only the newest cycle stored for each unit.
+                currentCycleItem.RemoveItem(Action.ProducingUnit.ID);
+            }
+            currentCycleItem.AddItem(Action.ProducingUnit.ID, thisProducingUnitCycle);
+
+            _model.Save(thisProducingUnitCycle);
+        }
+    }
+}

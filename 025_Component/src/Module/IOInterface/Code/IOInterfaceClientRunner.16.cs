@@ -1,0 +1,5 @@
+namespace Module.IOInterface.Code {
+    public partial class IOInterfaceClientRunner {
+
+    }//end of class
+}//end of namespace

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Windows;
+using System.Windows.Media;
+
+using ALNEVIO.JaldaVia.Framework;
+using ALNEVIO.JaldaVia.Framework.Data;
+using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.JaldaVia.Framework.Scripting;
+using ALNEVIO.JaldaVia.Framework.UI.MVVM;
+using ALNEVIO.JaldaVia.Framework.UI.MVVM.ViewModel;
+using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.JaldaVia.Framework.UI.MVVM.View;
+using ALNEVIO.JaldaVia.Framework.UI;
+using ALNEVIO.JaldaVia.Data.Client.Model;
+using ALNEVIO.JaldaVia.Framework.Data.Model.CollapsibleTreeItems;
+using Environment = ALNEVIO.JaldaVia.Framework.UI.Model.Environment;
+
+namespace ALNEVIO.JaldaVia.Data.Client.Model
+{
+    /// <summary>
+    /// Represents a stop that occurred.
+    /// </summary>
+    public partial class RSStopItem : IRSProxyItem, INotifyPropertyChanged, IComparable<RSStopItem>
+    {
+        private DateTime intervalEnd;
+
+        private List<Object> shiftInstances;
+
+        [Display(AutoGenerateField = false)]
+        private Object categorizedStop;
+
+        private static Boolean noScheduleStopReasonExistsFieldIsCached;
+
+        private static Boolean noScheduleStopReasonFieldExistsCache;
+
+        /// <summary>
+        /// Micro stop needs a cycle time above the stop threshold and a stop no longer than that
+        /// cycle time. Example: cycle 5000 ms, threshold 2000, a 4000 ms stop counts as micro; a
+        /// 6000 ms stop does not.
+        /// </summary>
+        public Boolean IsMicroStop => LongestCycleTime > ProductionStopThreshold && (IntervalEnd - IntervalStart).TotalMilliseconds <= LongestCycleTime;
+
+        [Display(AutoGenerateField=false)]
+        public Guid CreateScript { get => Guid.Empty; set {} }
+
+        [Display(AutoGenerateField=false)]
+        public IDataModel Model { get; set; }
+
+        [Display(AutoGenerateField=false)]
+        public IPythonHost Python { get; set; }
+
+        [Display(AutoGenerateField=false)]
+        public DateTime IntervalStart { get; set; }
+
+        /// <summary>
+        /// The category caption wins; without one the caption says micro stop or reason code
+        /// needed, falling back to the inline Swedish and English texts.
+        /// </summary>
+        public String StopReasonCaption => Category != null ? Category.Caption : (IsMicroStop ? Environment.Current.GetLanguageString("GENERAL_MICROSTOP:sv-SE|Mikrostopp|en-EN|Micro stop", true)
+                                                                                               : Environment.Current.GetLanguageString("GENERAL_UNCATEGORIZED:sv-SE|Kod saknas|en-EN|Reason code needed", true));
+
+        /// <summary>
+        /// First match wins: a category colour overrides every flag, so setup and no-work-time
+        /// stops only get their fixed colours while uncategorized. The final White branch is never
+        /// reached, because a null category is already caught by the red case.
+        /// </summary>
+        public Color StopReasonColor => Category != null ? Category.Color 
+                                                          : IsSetupStop ? Color.FromRgb(0xfd, 0xfd, 0x16) 
+                                                          : IsNoWorkTimeStop ? Color.FromRgb(0xf3, 0x8f, 0x00) 
+                                                          : IsMicroStop ? Color.FromRgb(0xf9, 0xf9, 0xf9) 
+                                                          : Category == null ? Color.FromRgb(0xbb, 0x10, 0x10) : Colors.White;
+
+        [Display(AutoGenerateField=false)]
+        public DateTime IntervalEnd { get => IsOngoing ? RSDateTime.Now : intervalEnd; set => intervalEnd = value; }
+
+        [Display(AutoGenerateField=false)]
+        public Boolean HasSchedule { get; set; }
+
+        [Display(AutoGenerateField=false)]
+        public Boolean HasScheduleRaw { get; set;  }
+
+        [Display(AutoGenerateField=false)]
+        public Boolean HasBreak { get; set; }
+
+        /// <summary>
+        /// A missing category leaves a scheduled stop counted as scheduled.
+        /// </summary>
+        public Boolean IsScheduled => HasSchedule && !(Category?.ExcludeFromSchedule ?? false);
+
+        [Display(AutoGenerateField=false)]
+        public Double LongestCycleTime {  get; set; }
+
+        [Display(AutoGenerateField=false)]
+        public Double ProductionStopThreshold { get; set;  }
+
+        [Display(AutoGenerateField=false)]
+        public Double ShortestStopToDisplay { get; set;  }
+
+        public Object ProducingUnit { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.JaldaVia.Framework.Extensions;
+using DataRepositoryShared.SystemDomain;
+
+namespace ALNEVIO.JaldaVia.Framework.Services
+{
+    /// <summary>
+    /// Resolves the rights a user has on a data item.
+    /// </summary>
+    public interface ISecurityService
+    {
+        SecurityToken GetUserRights(object user, IRSProxyItem item);
+
+        /// <summary>
+        /// This overload has no user argument, unlike the one taking a user.
+        /// </summary>
+        SecurityToken GetUserRights(IRSProxyItem item);
+    }
+}

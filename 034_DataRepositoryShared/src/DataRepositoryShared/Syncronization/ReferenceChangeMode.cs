@@ -1,0 +1,12 @@
+namespace DataRepositoryShared.Syncronization
+{
+	/// <summary>
+	/// The whole-number values are fixed, so they must stay stable wherever they are stored.
+	/// </summary>
+	public enum ReferenceChangeMode
+	{
+		NoReference = 0x0, 
+		ReferenceAdded = 0x1, 
+		ReferenceDeleted = 0x2
+	}
+}
