@@ -3,7 +3,6 @@ using Library.DataRepositoryShared.Syncronization;
 using Library.DataRepositoryShared.Syncronization.Changes;
 using System;
 using System.Linq;
-using WPFUtils.Windows.Utils;
 
 namespace DataRepositoryShared.Syncronization
 {
