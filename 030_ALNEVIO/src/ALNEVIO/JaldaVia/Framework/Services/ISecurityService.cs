@@ -1,8 +1,8 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Extensions;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Extensions;
 using DataRepositoryShared.SystemDomain;
 
-namespace ALNEVIO.JaldaVia.Framework.Services
+namespace ALNEVIO.RSProduction.Framework.Services
 {
     /// <summary>
     /// Resolves the rights a user has on a data item.

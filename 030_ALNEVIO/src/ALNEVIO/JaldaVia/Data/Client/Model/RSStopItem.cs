@@ -5,20 +5,20 @@ using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using System.Windows.Media;
 
-using ALNEVIO.JaldaVia.Framework;
-using ALNEVIO.JaldaVia.Framework.Data;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Scripting;
-using ALNEVIO.JaldaVia.Framework.UI.MVVM;
-using ALNEVIO.JaldaVia.Framework.UI.MVVM.ViewModel;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Framework.UI.MVVM.View;
-using ALNEVIO.JaldaVia.Framework.UI;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework.Data.Model.CollapsibleTreeItems;
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.UI.MVVM;
+using ALNEVIO.RSProduction.Framework.UI.MVVM.ViewModel;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.MVVM.View;
+using ALNEVIO.RSProduction.Framework.UI;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model.CollapsibleTreeItems;
 using Environment = ALNEVIO.JaldaVia.Framework.UI.Model.Environment;
 
-namespace ALNEVIO.JaldaVia.Data.Client.Model
+namespace ALNEVIO.RSProduction.Data.Client.Model
 {
     /// <summary>
     /// Represents a stop that occurred.

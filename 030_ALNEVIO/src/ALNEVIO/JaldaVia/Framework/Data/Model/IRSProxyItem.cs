@@ -4,14 +4,14 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
-using ALNEVIO.JaldaVia.Framework.Extensions;
+using ALNEVIO.RSProduction.Framework.Extensions;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.JaldaVia.Framework.Scripting;
-using ALNEVIO.JaldaVia.Framework.Utils;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.Utils;
 using Library.DataProxy;
-using ALNEVIO.JaldaVia.Framework.Collections;
+using ALNEVIO.RSProduction.Framework.Collections;
 
-namespace ALNEVIO.JaldaVia.Framework.Data.Model
+namespace ALNEVIO.RSProduction.Framework.Data.Model
 {
     /// <summary>
     /// Contract for a data item in the data model. It raises PropertyChanged, so bindings and

@@ -1,11 +1,11 @@
 using System.Runtime.CompilerServices;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Extensions;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Extensions;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 
 
-namespace ALNEVIO.JaldaVia.Framework.Data.Model
+namespace ALNEVIO.RSProduction.Framework.Data.Model
 {
     public delegate void InternalCollectionChanged(object sender, CollectionChangedEventArgs e);
 

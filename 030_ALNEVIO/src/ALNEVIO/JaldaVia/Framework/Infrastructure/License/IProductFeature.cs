@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 
-namespace ALNEVIO.JaldaVia.Framework.Infrastructure.License
+namespace ALNEVIO.RSProduction.Framework.Infrastructure.License
 {
     /// <summary>
     /// Common shape of every licence. CreateDate and ExpireDate are nullable, so a licence may lack

@@ -1,31 +1,31 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Extensions;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Extensions;
 using Common.Interfaces.Messages;
 using Library.DataProxy.Helpers;
 using DataRepositoryShared.Syncronization;
 using System;
 using System.Collections.Generic;
 using System.Net;
-using ALNEVIO.JaldaVia.Framework.Communication;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.License;
+using ALNEVIO.RSProduction.Framework.Communication;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.License;
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.FilterProvider;
 using Library.DataProxy.Model;
 using Library.Data.Syncronization;
-using ALNEVIO.JaldaVia.Framework.Scripting;
-using ALNEVIO.JaldaVia.Framework.UI.Data;
-using ALNEVIO.JaldaVia.Framework.Collections;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.Collections;
 using Library.DataProxy.Statistics;
 using Microsoft.Practices.Unity;
-using ALNEVIO.JaldaVia.Framework.Templates.Data;
-using ALNEVIO.JaldaVia.Framework.Services;
+using ALNEVIO.RSProduction.Framework.Templates.Data;
+using ALNEVIO.RSProduction.Framework.Services;
 using Library.Data;
 using Library.Utils;
 using Library.Utils.UI;
 
-namespace ALNEVIO.JaldaVia.Framework.UI.Model
+namespace ALNEVIO.RSProduction.Framework.UI.Model
 {
     /// <summary>
     /// Client-wide environment: user, language, licensing, settings, proxy and shutdown state,

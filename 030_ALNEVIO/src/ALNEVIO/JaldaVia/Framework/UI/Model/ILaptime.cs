@@ -1,7 +1,7 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Threading.Tasks;
 
-namespace ALNEVIO.JaldaVia.Framework.UI.Model
+namespace ALNEVIO.RSProduction.Framework.UI.Model
 {
     /// <summary>
     /// Measures page timing. Start is asynchronous, while Stop and OpenPage are synchronous.
