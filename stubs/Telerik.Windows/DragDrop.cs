@@ -1,0 +1,100 @@
+// Stand-in for Telerik UI for WPF's drag and drop (Telerik.Windows.DragDrop, .Behaviors,
+// Telerik.Windows.Controls.DragDrop): handler registration kept per element, payload look-up and the
+// data converter base. No drag is started here; the handlers are kept for whoever raises them.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows;
+
+namespace Telerik.Windows.DragDrop
+{
+    public class DragInitializeEventArgs : RoutedEventArgs
+    {
+        public object Data { get; set; }
+        public object DragVisual { get; set; }
+        public DragDropEffects AllowedEffects { get; set; }
+        public bool Cancel { get; set; }
+    }
+
+    public class DragEventArgs : RoutedEventArgs
+    {
+        public IDataObject Data { get; set; }
+        public DragDropEffects Effects { get; set; }
+    }
+
+    public static class DragDropManager
+    {
+        private static readonly ConditionalWeakTable<DependencyObject, List<Delegate>> handlers = new ConditionalWeakTable<DependencyObject, List<Delegate>>();
+
+        public static void AddDragInitializeHandler(DependencyObject element, EventHandler<DragInitializeEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+        public static void AddDropHandler(DependencyObject element, EventHandler<DragEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+    }
+
+    public static class DragDropPayloadManager
+    {
+        /// <summary>The data stored under the format, or null.</summary>
+        public static object GetDataFromObject(object draggedData, string format)
+        {
+            var data = draggedData as IDataObject;
+            return data != null && data.GetDataPresent(format) ? data.GetData(format) : null;
+        }
+    }
+}
+
+namespace Telerik.Windows.DragDrop.Behaviors
+{
+    public class DataConverter
+    {
+        public virtual string[] GetConvertToFormats() { return new string[0]; }
+        public virtual bool CanConvertTo(string format) { return Array.IndexOf(GetConvertToFormats(), format) >= 0; }
+        public virtual object ConvertTo(object data, string format) { return null; }
+    }
+
+    public class DragDropState
+    {
+        public IEnumerable<object> DraggedItems { get; set; }
+        public object SourceItemsSource { get; set; }
+        public object TargetItemsSource { get; set; }
+        public int InsertIndex { get; set; }
+    }
+
+    public class ListBoxDragDropBehavior
+    {
+        public virtual void DragDropCompleted(DragDropState state) { }
+        protected virtual IEnumerable<object> CopyDraggedItems(DragDropState state) { return state.DraggedItems; }
+    }
+}
+
+namespace Telerik.Windows.Controls.DragDrop
+{
+    public enum DragStatus { None, DragQuery, DragInProgress, DragComplete, DragCancel, DropDestinationQuery, DropSourceQuery, DropPossible, DropImpossible, DropComplete, DropCancel }
+
+    public class DragDropOptions
+    {
+        public object Source { get; set; }
+        public object Destination { get; set; }
+        public object Payload { get; set; }
+        public object DragCue { get; set; }
+        public DragStatus Status { get; set; }
+    }
+
+    public class DragDropEventArgs : RoutedEventArgs
+    {
+        public DragDropOptions Options { get; set; } = new DragDropOptions();
+    }
+
+    public class DragDropQueryEventArgs : DragDropEventArgs
+    {
+        public bool? QueryResult { get; set; }
+    }
+
+    public static class RadDragAndDropManager
+    {
+        private static readonly ConditionalWeakTable<DependencyObject, List<Delegate>> handlers = new ConditionalWeakTable<DependencyObject, List<Delegate>>();
+
+        public static void AddDragQueryHandler(DependencyObject element, EventHandler<DragDropQueryEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+        public static void AddDragInfoHandler(DependencyObject element, EventHandler<DragDropEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+        public static void AddDropQueryHandler(DependencyObject element, EventHandler<DragDropQueryEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+        public static void AddDropInfoHandler(DependencyObject element, EventHandler<DragDropEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+    }
+}
