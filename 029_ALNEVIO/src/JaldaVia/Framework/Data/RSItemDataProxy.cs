@@ -8,17 +8,17 @@ using System.Reflection.Emit;
 using System.Runtime.Serialization;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Workflow;
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
-using ALNEVIO.JaldaVia.Runtime;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Workflow;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using ALNEVIO.RSProduction.Runtime;
 using Library.DataProxy.Helpers;
 using DataRepositoryShared.Data;
-using ALNEVIO.JaldaVia.Framework.Scripting;
-using ALNEVIO.JaldaVia.Utils;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Utils;
 
-namespace ALNEVIO.JaldaVia.Framework.Data
+namespace ALNEVIO.RSProduction.Framework.Data
 {
     public class RSItemDataProxy : IRSItemDataProxy
     {

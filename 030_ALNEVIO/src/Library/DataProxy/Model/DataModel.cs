@@ -1,8 +1,8 @@
 using Library.DataProxy.Model;
 using Library.Utils;
-using ALNEVIO.JaldaVia.Framework.Collections;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.Collections;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using DataRepositoryShared.Syncronization;
 using System;
 using System.Collections.Generic;
@@ -10,8 +10,8 @@ using System.ServiceModel;
 using DataRepositoryShared.Messages.Helpers;
 using Library.DataProxy.Vault;
 using Library.Data.Syncronization.Base;
-using ALNEVIO.JaldaVia.Framework.Templates.Data;
-using ALNEVIO.JaldaVia.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Templates.Data;
+using ALNEVIO.RSProduction.Framework.Data;
 using Library.Communication;
 using DataRepositoryShared;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using ALNEVIO.JaldaVia.Framework.Data;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework.Modules;
+using ALNEVIO.RSProduction.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework.Modules;
 using IInformationMessage = Common.Interfaces.Messages.IInformationMessage;
 
 namespace Library.DataProxy.Model
