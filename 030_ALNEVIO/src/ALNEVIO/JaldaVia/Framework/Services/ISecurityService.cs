@@ -1,6 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Extensions;
-using DataRepositoryShared.SystemDomain;
 
 namespace ALNEVIO.RSProduction.Framework.Services
 {

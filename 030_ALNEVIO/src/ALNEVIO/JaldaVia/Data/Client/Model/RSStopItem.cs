@@ -16,7 +16,7 @@ using ALNEVIO.RSProduction.Framework.UI.MVVM.View;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model.CollapsibleTreeItems;
-using Environment = ALNEVIO.JaldaVia.Framework.UI.Model.Environment;
+using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -4,10 +4,8 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
-using ALNEVIO.RSProduction.Framework.Extensions;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Scripting;
-using ALNEVIO.RSProduction.Framework.Utils;
 using Library.DataProxy;
 using ALNEVIO.RSProduction.Framework.Collections;
 

@@ -133,7 +133,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
 
         void AddLocalString(string key, string code, string value, string description);
 
-        ALNEVIO.JaldaVia.Framework.Infrastructure.IClientStatisticService Statistics { get; }
+        ALNEVIO.RSProduction.Framework.Infrastructure.IClientStatisticService Statistics { get; }
 
         /// <summary>
         /// Set once shutdown starts, so other code can check it. RebootMachineWhenShuttingDown
