@@ -20,6 +20,7 @@ namespace Component.RSSystemComponent
         public RSProductionSystem(string ApplicationDirectory, bool readConsolMessages = false)
         {
             readConsolMessages = true;
+            ReadConsolMessages = readConsolMessages;
             // Set before any loading, because the loaders log through this static instance. On the
             // first GetAssembly call SystemManager is still null, so that logging uses
             // null-conditional access.

@@ -1,17 +1,9 @@
-using DataProxy;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Data.ClientServer.MessageHandler;
-using ALNEVIO.RSProduction.Data.ClientServer.Messages;
-using ALNEVIO.RSProduction.Data.ClientServer.Messages.Data;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
-using ALNEVIO.RSProduction.Framework.Interfaces;
-using Library.Common.Module;
 using Library.Data.Definition;
-using Library.Data.Server;
-using Library.Datastore;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
@@ -19,13 +11,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Extensions;
-using ALNEVIO.RSProduction.Framework.Module;
-using ALNEVIO.RSProduction.Framework.Infrastructure.ModuleEvents.Injection;
 using System.Windows.Forms;
-using ALNEVIO.RSProduction.Framework.Infrastructure.ModuleEvents;
-using ALNEVIO.RSProduction.Framework.Infrastructure.ModuleEvents.WorkflowFramework;
-using ALNEVIO.RSProduction.Framework.Infrastructure.ModuleEvents.LoggingFramework;
 
 namespace Library.Data
 {

@@ -5,7 +5,6 @@ using DataRepositoryShared;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using Library.Data.Definition;
-using Library.DataProxy.Service;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 
 namespace Library.Data

@@ -1,10 +1,6 @@
 using DataRepositoryShared;
-using DataRepositoryShared.Communication;
 using DataRepositoryShared.Data;
-using DataRepositoryShared.Linq;
 using DataRepositoryShared.Syncronization;
-using Library.Common.Server;
-using Library.Data.DataBase;
 using Library.Data.Definition;
 using System;
 using System.Collections.Generic;

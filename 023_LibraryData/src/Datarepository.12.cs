@@ -6,7 +6,6 @@ using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using Library.Common.Server.Infrastructure;
 using Library.Data.Classes.System;
 using Library.Data.Definition;
 

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Text;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.Independent.Control;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Library.DataProxy;
 

@@ -1,17 +1,9 @@
 #region Usings
-using Common.Base.EventArguments;
 #endregion
 
 #region Usings
-using Library.Common;
-using Library.Data.EventArguments;
-using Library.Data.Helpers;
 using Library.Data.Interfaces;
-using Library.DataProxy.SystemData;
-using Library.DataRepositoryShared.Queuing;
-using Library.DataRepositoryShared.Resources;
 using Library.DataRepositoryShared.Syncronization;
-using Library.ServerProxy.Interfaces;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -20,7 +12,6 @@ using System.Linq;
 using System.Windows.Forms;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using Library.DataRepositoryShared.Helpers;
 #endregion
 
 namespace Library.Data

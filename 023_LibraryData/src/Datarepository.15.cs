@@ -10,12 +10,10 @@ using System.IO;
 
 using Microsoft.Practices.Unity;
 
-using ALNEVIO.Efika.ClientFramework;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 
 using DataRepositoryShared.Syncronization;
 using DataRepositoryShared.Data;
-using Common.Module;
 using Library.DataRepositoryShared.Syncronization;
 
 #endregion
@@ -29,19 +27,15 @@ using System.Collections;
 using System.Collections.Concurrent;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.Efika.ClientFramework;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using Library.DataRepositoryShared.Syncronization;
 using System.Collections.Generic.Extensions;
-using Linq.Extensions;
 using System.Timers;
 using System.Windows.Forms;
 using Library.Data.Classes.Data;
 using Library.Data.Classes.System;
 using Library.Data.Interfaces;
-using ALNEVIO.Efika.ClientFramework.Job;
-using Library.Common.Server;
 
 #region Main namespace
 namespace Library.Data {

@@ -1,11 +1,9 @@
-using Library.Common.Server;
 using Library.DataProxy;
 using Library.Data.Definition;
 using DataRepositoryShared.Syncronization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Module.ClientFramework;
 
 namespace Library.Data
 {

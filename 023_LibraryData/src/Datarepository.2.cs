@@ -4,17 +4,12 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq.Expressions;
 using System.Windows.Forms;
-using Library.Common.Documents;
 using Library.Data;
 using Library.Data.Definition;
 using Library.DataProxy;
-using Library.DataRepository.Filters;
-using Library.DataRepository.Movement;
 using Microsoft.Practices.Unity;
-using Module.ClientFramework;
 using System.Linq;
 using DataRepositoryShared;
-using ALNEVIO.PluginBase;
 using ALNEVIO.RSProduction.Framework;
 using Resource = Library.Data.Definition.Resource;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Library.Common;
 using Library.Data.Definition;
-using Library.Tracing;
 
 
 namespace Library.Data

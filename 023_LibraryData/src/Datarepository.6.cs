@@ -3,20 +3,12 @@ using System.Linq;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using log4net;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 
 using Microsoft.Practices.Unity;
 
-using Library.Data.DataException;
-using Library.Common.Server;
-using Common.Interfaces;
-using ClientFramework;
 
-using RSCommon;
-using RSCommon.Server;
-using RSCommon.Utils;
 using DataRepositoryShared;
 
 namespace Library.Data

@@ -2,11 +2,8 @@ namespace Library.Data
 {
     using ALNEVIO.RSProduction.Data.Client.Model;
     using ALNEVIO.RSProduction.Framework;
-    using ALNEVIO.RSProduction.Framework.Component;
     using ALNEVIO.RSProduction.Framework.Data;
     using ALNEVIO.RSProduction.Framework.Data.Model;
-    using ALNEVIO.RSProduction.Framework.Delegates;
-    using ALNEVIO.RSProduction.Framework.Module;
     using ALNEVIO.RSProduction.Framework.UI;
     using ALNEVIO.RSProduction.Utils;
     using global::DataRepositoryShared;
@@ -15,10 +12,8 @@ namespace Library.Data
     using global::DataRepositoryShared.Syncronization.Snapshots;
     using global::DataRepositoryShared.Utils;
     using Library.Data.Classes.System;
-    using Library.Data.Providers;
     using Library.DataProxy;
     using Library.DataProxy.Helpers;
-    using Library.Querys;
     using Microsoft.Practices.Unity;
     using System;
     using System.Collections.Generic;

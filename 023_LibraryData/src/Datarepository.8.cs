@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Framework.Core;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;

@@ -1,5 +1,4 @@
 using DataRepositoryShared.Syncronization;
-using MB.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -10,24 +9,9 @@ using System.IO;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Dataelements;
-using ALNEVIO.RSProduction.Common.Server;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Communication;
-using ALNEVIO.RSProduction.Framework.Data.Model.Data;
-using ALNEVIO.RSProduction.Framework.Data.Model.Data.InfoObjectTypes;
-using ALNEVIO.RSProduction.Framework.Data.Model.Data.Integration;
-using ALNEVIO.RSProduction.Framework.Data.Model.Definition;
-using ALNEVIO.RSProduction.Framework.Data.Model.Definition.BaseClasses;
-using ALNEVIO.RSProduction.Framework.Data.Model.Definition.InfoObjectTypes;
-using ALNEVIO.RSProduction.Framework.Data.Model.Definition.Integration;
-using ALNEVIO.RSProduction.Framework.Data.Model.Misc;
-using ALNEVIO.RSProduction.Framework.Data.Model.Misc.InfoObjectTypes;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Data.Model.Misc.GUIRuleEngine;
-using ALNEVIO.RSProduction.Framework.Logging.PersistentQue;
-using Library.ModelDataRepository;
 using Library.DataProxy;
 
 namespace Library.Data

@@ -1,16 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.RSProduction.Entities.ServerInstance;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Entities.DataBase;
-using ALNEVIO.RSProduction.Framework.Data.Base_Classes;
-using DataRepositoryShared.Satellites;
-using DataRepositoryShared.Shared;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using ALNEVIO.RSProduction.Module.Common;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Data.Client.Model;
 

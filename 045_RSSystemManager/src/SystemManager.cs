@@ -183,7 +183,7 @@ namespace RSSystemManager
             foreach (string fileID in fileIDs)
             {
                 id = 0;
-                if (long.TryParse(fileID.Replace(baseDirectory + @"..\..\InstallationConfiguration\", ""), out id))
+                if (long.TryParse(Path.GetFileName(fileID), out id))
                 {
                     availableInstallations.Add(id);
                 }
