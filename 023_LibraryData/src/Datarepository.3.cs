@@ -7,6 +7,8 @@ using Library.Data.Definition;
 
 namespace Library.Data
 {
+    using DataRepositoryShared = global::DataRepositoryShared;
+
     public partial class Datarepository : IDataRepository
     {
         /// <summary>

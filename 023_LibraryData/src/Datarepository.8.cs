@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace Library.Data
 {
-    public partial class Datarepository : global::DataRepositoryShared.IDataRepository
+    public partial class Datarepository : IDataRepository
     {
         /// <summary>
         /// Syncs edited user and role entities into _userManager in a fixed order: users are added,
