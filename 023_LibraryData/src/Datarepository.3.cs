@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Library.Common;
 using Library.Data.Definition;
-using Library.Tracing;
 
 
 namespace Library.Data
 {
+    using DataRepositoryShared = global::DataRepositoryShared;
+
     public partial class Datarepository : IDataRepository
     {
         /// <summary>
