@@ -134,7 +134,7 @@ namespace Component.ButlerService
             }
             else // Post control scenario with online machines reporting to a cloud service or another URL
             {
-                string enteredUrl = settings.Where(x => x.Id == new Guid("ecb76143-7035-4f59-9947-e1dd507c49f8")).Select(x => x.Value).FirstOrDefault();
+                string enteredUrl = settings.Where(x => x.Id == SERVICE_ADDRESS_GUID).Select(x => x.Value).FirstOrDefault();
 
                 PriroRia.Data.IButlerSettings newSettings = SetButlerSettings(settings, InstallationID, enteredUrl, InstallationID.ToString(), System.Environment.MachineName, "RSIntegrationServer");
                 return newSettings;
