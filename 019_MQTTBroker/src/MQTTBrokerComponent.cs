@@ -330,7 +330,7 @@ namespace MQTTBroker
 
             if (!topicsTags.TryGetValue(message.Topic, out dynamic tag))
             { // Not in the local cache, look the topic tag up in the model
-                tag = Environment.Model.GetItems(RSEntityTypes.MQTTDataTag, true).FirstOrDefault(x => x.Topic == message.Topic);
+                tag = ((IEnumerable<dynamic>)Environment.Model.GetItems(RSEntityTypes.MQTTDataTag, true)).FirstOrDefault(x => x.Topic == message.Topic);
 
                 if (tag == null)
                 { // If the topic dont exist, create a new topic.
