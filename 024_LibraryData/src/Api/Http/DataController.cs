@@ -12,7 +12,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Scripting;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Helpers;
 using Microsoft.Practices.Unity;

@@ -8,9 +8,9 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using AdysTech.InfluxDB.Client.Net;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.Utils;
 using Microsoft.Practices.Unity;
 using System.Web.Http.Filters;
@@ -27,7 +27,7 @@ namespace Library.Data.Api.Http
         private readonly Guid HTTP_API_USER_GROUP_GUID = new Guid(AUTHORIZED_ROLES);                               //Id of user group that needs to be included in the array given to the Gemini Library
         private readonly Guid USER_GROUPS_ENTITY = new Guid("273fb9ec-3f94-464b-b78d-85088f251286");
         private readonly Guid PUSH_TO_INFLUX_GUID = new Guid("ce9bc9c3-eeb6-4dec-9e67-101eb7f77fa3");
-        private readonly IEnvironment environment = ALNEVIO.JaldaVia.Framework.UI.Model.Environment.Current;
+        private readonly IEnvironment environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current;
         private ILog log;
         private bool isInitialized = false;
         private InfluxDBClient influxClient;

@@ -15,7 +15,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 
 using System.Net; //for http status code
 
-using Library.WPF.Utils;
 
 using System.Web.Http.Cors;  //for EnableCors attribute
 using System.Net.Http;
@@ -27,7 +26,7 @@ namespace Library.Data.Api.Http
     ///<summary>
     /// Derive REST controllers from this class
     ///</summary>
-    [RSAuthenticationAttribute]
+    [RSAuthentication]
     [Authorize(Roles="49b81aac-ae51-4073-83d3-0ef2304c6d6b")]
     public class RSProductionControllerBase : ApiController
     {

@@ -1,10 +1,8 @@
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Simple;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using DataRepositoryShared;
-using Library.Data.Api.Json.Data;
 using Library.DataProxy.Helpers;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
