@@ -255,6 +255,8 @@ namespace Component.HTTPJsonAPI
             }
             
         }
+
+        WebProxyService.StartProxyServer(proxyPort, maintenanceInterval);
     }
 
         public IComponent Clone()
