@@ -108,7 +108,7 @@ namespace Library.Data.Api.Http
         [ApiProtector(ApiProtectionType.Concurrent, 5, 10, 10, null)]
         public Task<IEnumerable<IRSProxyItem>> Get(Guid entityTypeId)
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<IRSProxyItem>>(() =>
             {
                 EnsureServerIsAlive();
 
