@@ -12,7 +12,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Scripting;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Helpers;
 using Microsoft.Practices.Unity;
@@ -109,7 +108,7 @@ namespace Library.Data.Api.Http
         [ApiProtector(ApiProtectionType.Concurrent, 5, 10, 10, null)]
         public Task<IEnumerable<IRSProxyItem>> Get(Guid entityTypeId)
         {
-            return Task.Run(() =>
+            return Task.Run<IEnumerable<IRSProxyItem>>(() =>
             {
                 EnsureServerIsAlive();
 
