@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Common.Interfaces.Module;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Component.IOInterface

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Utils.Time;
 
 namespace Component.IOInterface
 {

@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.RSDataCapture.DataObjects;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Module.IOInterface.Code;
 using System;

@@ -2,24 +2,10 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
-using FrameworkUABinding;
-using ALNEVIO.RSProduction.Framework.Communication.MQTT.LightView;
-using ALNEVIO.RSProduction.Framework.Configuration;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Repositories;
-using ALNEVIO.RSProduction.Framework.Extensions;
 using Library.DataRepositoryShared.Syncronization;
-using Library.DataRepositoryShared.Syncronization.Collections;
-using Library.DataRepositoryShared.Syncronization.Data;
-using Module.ClientFramework.Services;
-using Module.ClientFramework.Services.LoggingService;
-using Module.ClientFramework.Services.LogingService;
-using Module.ClientFramework.ViewModel.Service;
-using Module.ClientFramework.Views.Service;
 using Module.IOInterface.Code;
-using Module.IOInterface.Core;
-using Module.IOInterface.ViewModel;
 
 namespace Component.IOInterface
 {

@@ -1,7 +1,5 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Data.Mappings;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using LibUsbDotNet.Main;
 using Microsoft.Practices.Unity;
 using Module.IOInterface.Code;
 using System;

@@ -1,10 +1,7 @@
-using Component.DataInterfaceCommunication;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Library.DataProxy;
 using Library.DataRepositoryShared.Syncronization;
-using Library.Module;
-using Module.ClientFramework;
 using Module.IOInterface.Code;
 using System.Collections.Concurrent;
 using System.Windows;

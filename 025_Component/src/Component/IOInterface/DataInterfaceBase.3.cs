@@ -1,5 +1,4 @@
 using Module.IOInterface.Code;
-using OpcLabs.EasyOpc.DataAccess.Generic;
 using System;
 using System.IO.Ports;
 using System.Net.NetworkInformation;
@@ -7,34 +6,15 @@ using System.Linq;
 using System.Windows;
 using Library.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Data.Client.Service;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared.Mes.Product;
-using ALNEVIO.RSProduction.Client.Library.ModuleFramework;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using Library.MQTT.Client;
 using Library.MQTT;
 using System.Collections.Concurrent;
-using log4net;
 using UnifiedAutomation.UaBase;
 using UnifiedAutomation.UaClient;
 using System.Security.Cryptography.X509Certificates;
-using ALNEVIO.RSProduction.Framework.Data.Model.XmlReferenceStream;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared.Modulepattern;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared.Message;
 using System.Data;
-using ALNEVIO.RSProduction.Client.Library.WPF.Utils.DataGrid;
-using ALNEVIO.RSProduction.Framework.Controls.CommonVisual.Toolbar;
-using ALNEVIO.RSProduction.Framework.Interfaces.Gui;
-using ALNEVIO.RSProduction.Library.Common.Interfaces;
-using ALNEVIO.RSProduction.Library.WPF.Helper.Controls.MValueText;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared.Product.Lot;
-using ALNEVIO.RSProduction.Framework.Data.Repository;
-using ALNEVIO.RSProduction.Framework.Data.Type.Lang.Resources;
-using ALNEVIO.RSProduction.Library.Data.Client.View;
-using ALNEVIO.RSProduction.Client.Library.WPF.Utils;
-using OpcLabs.BaseLib.Collections;
 
 
 namespace Component.IOInterface

@@ -6,19 +6,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Entities;
-using ALNEVIO.RSProduction.Logging;
 using Module.IOInterface.Code;
-using Module.ClientFramework.Code;
-using Module.IOInterface.CustomArgs;
-using Module.IOInterface.Events.Arguments;
-using Module.IOInterface.Factories;
-using Module.IOInterface.Helpers;
-using Module.IOInterface.PropertyDefinition;
-using Module.IOInterface.BasicTypes;
-using Module.IOInterface.Exceptions;
-using Module.IOInterface.Manager;
-using Module.IOInterface.Structs;
 
 namespace Component.IOInterface
 {

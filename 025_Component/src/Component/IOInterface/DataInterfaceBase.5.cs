@@ -5,14 +5,8 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 
 namespace Component.IOInterface
 {
-    public abstract class DataInterfaceBase:IIOUnit
+    public abstract partial class DataInterfaceBase:IIOUnit
     {
-        public IEnvironment _environment;
-        public abstract Guid ServerTypeGuid
-        {
-            get;
-        }
-        public object CurrentDataInterfaceEntity;
         /// <summary>
         /// Returns this unit bound to the first matching link, or null when none qualifies. A link
         /// is taken when takenPorts holds its Name followed directly by its ServerAdress, with no

@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Utils;
-using Library.DataProxyShared;
 using Module.IOInterface.Code;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Module.IOInterface.Code;
 using Module.IOInterface.Code;
 
 namespace Component.IOInterface

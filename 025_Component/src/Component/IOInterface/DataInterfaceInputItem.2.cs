@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ALNEVIO.JaldaVia.Data.Client.Model;
+using ALNEVIO.RSProduction.Data.Client.Model;
 
 namespace Component.IOInterface
 {

@@ -1,8 +1,6 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Framework.Services.Threading;
-using ALNEVIO.RSProduction.Framework.WPF.Utils;
 using System;
 using System.ComponentModel;
 using System.Globalization;

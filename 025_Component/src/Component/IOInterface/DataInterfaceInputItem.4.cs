@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using System;
 

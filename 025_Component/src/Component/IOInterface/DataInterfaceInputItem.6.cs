@@ -1,4 +1,3 @@
-using Common.Interfaces;
 using System;
 
 namespace Component.IOInterface

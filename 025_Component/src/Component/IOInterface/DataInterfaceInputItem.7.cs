@@ -1,15 +1,8 @@
 using System;
 using System.Linq;
-using Module.IOInterface.BaseUI;
-using Module.IOInterface.BasicServices.Enum;
-using Module.IOInterface.BasicServices;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Services;
-using ALNEVIO.RSProduction.Framework.Data.Providers;
-using Library.WPF.Utils;
-using ALNEVIO.RSProduction.Framework.Session.Services;
 using Module.IOInterface.Code;
 
 namespace Component.IOInterface

@@ -1,4 +1,3 @@
-using Module.ClientFramework.BaseProxyClasses;
 using System;
 using System.Net.NetworkInformation;
 

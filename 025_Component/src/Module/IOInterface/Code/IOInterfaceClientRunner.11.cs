@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Lib.DataModel.Log;
-using ALNEVIO.RSProduction.Lib.DataModel.TwoLevels;
-using ALNEVIO.RSProduction.Lib.DataModel.ThreeLevels;
-using ALNEVIO.RSProduction.Lib.DataModel.Shared;
-using ALNEVIO.RSProduction.Lib.DataModel.Validation;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 
 namespace Module.IOInterface.Code

@@ -1,24 +1,9 @@
 using System;
-using ALNEVIO.RSProduction.Framework.Client;
 using Library.Data;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using Microsoft.Win32;
-using Module.ClientFramework.Framework.Client;
-using Module.ClientFramework.Framework.Client.Config;
-using Module.ClientFramework.Framework.Client.LocalStorage;
-using Module.ClientFramework.Framework.Client.Processing;
-using Module.IOInterface.Code.Communication.Siemens.Command.Drive;
-using Module.IOInterface.Code.Communication.Siemens.Command.Plc;
-using Module.IOInterface.Code.MQTT;
-using Module.IOInterface.Code.ModbusWrapper;
-using Module.IOInterface.Code.Mqtt;
-using Module.IOInterface.Code.Mqtt.Interface;
-using Module.IOInterface.Code.OPCClient;
-using Module.IOInterface.Code.PLC;
-using Module.IOInterface.Code.SPC;
 using OpcLabs.EasyOpc.DataAccess;
-using UAClientHelperAPI;
 
 namespace Module.IOInterface.Code
 {

@@ -1,22 +1,13 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using LibUsbDotNet;
-using ALNEVIO.RSProduction.Framework.Data.Classes;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Proxy;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using System;
-using ALNEVIO.RSProduction.Integration.Common;
 using ALNEVIO.RSProduction.Integration.IOInterface;
-using ALNEVIO.RSProduction.Library.Data.Proxy;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared;
-using Module.IOInterface.Code.RequestManagement;
 using Component.IOInterface.Devices.OPCServer;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Framework.Services.Classes;
-using IIOUnit = ALNEVIO.RSProduction.Integration.IOInterface.IIOUnit;
 
 namespace Module.IOInterface.Code
 {

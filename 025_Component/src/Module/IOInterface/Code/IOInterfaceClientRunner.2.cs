@@ -1,4 +1,3 @@
-using Common.Interfaces.DataRepository;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;

@@ -1,16 +1,8 @@
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Component;
-using ALNEVIO.RSProduction.Framework.Infrastructure.State;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Module;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Controller;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Command;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Action;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Constant;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Library.MQTT;
 
 namespace Module.IOInterface.Code
 {

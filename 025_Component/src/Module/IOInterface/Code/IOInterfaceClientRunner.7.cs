@@ -1,7 +1,5 @@
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Framework.Installations;
 using Library.Data;
-using Library.DataAccessor.Model;
 using Library.DataProxy;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Data.Client.Model;

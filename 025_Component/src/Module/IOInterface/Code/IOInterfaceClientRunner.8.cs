@@ -1,13 +1,8 @@
-using ALNEVIO.RSProduction.Framework.Data.Interface;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Presenter;
-using ALNEVIO.RSProduction.Framework.UI.ScreenMgmt;
-using ALNEVIO.RSProduction.UI.Shared.MainMenu.Presenter;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using Library.MQTT;
-using Module.ClientFramework;
 
 namespace Module.IOInterface.Code
 {

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Event;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-using ALNEVIO.JaldaVia.Framework.Services;
-using ALNEVIO.JaldaVia.Framework.ServiceRepository.API.DTO;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
+using ALNEVIO.RSProduction.Framework.Services;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;

@@ -1,4 +1,3 @@
-using Common.Interfaces;
 using System.Collections.Generic;
 namespace Module.IOInterface.Code {
 

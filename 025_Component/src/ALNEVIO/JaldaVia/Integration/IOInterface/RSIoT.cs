@@ -1,11 +1,9 @@
 using System;
 using System.Linq.Expressions;
 using System.Net.Sockets;
-using ALNEVIO.JaldaVia.Framework.Data.Extensions;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Utils.JSON;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.MQTT;
 using DataRepositoryShared;
 using Module.IOInterface.Code;
@@ -13,7 +11,7 @@ using System.IO.Ports;
 using System.Linq;
 
 
-using ALNEVIO.JaldaVia.Data.Client.Model;
+using ALNEVIO.RSProduction.Data.Client.Model;
 
 namespace ALNEVIO.JaldaVia.Integration.IOInterface
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using HMS.AnybusNetGateway;
 using Module.IOInterface.Code;
 
 namespace ALNEVIO.RSProduction.Integration.IOInterface

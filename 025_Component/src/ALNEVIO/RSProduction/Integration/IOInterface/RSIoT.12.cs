@@ -1,16 +1,5 @@
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.DataRepository.Model.Entities;
-using ALNEVIO.RSProduction.DataRepository.Model.Queries;
-using ALNEVIO.RSProduction.DataRepository.Services.MySqlDataRepository;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Exceptions;
-using ALNEVIO.RSProduction.Framework.Miscellaneous;
-using ALNEVIO.RSProduction.Framework.Miscellaneous.Patterns.Proxy;
-using ALNEVIO.RSProduction.Framework.Miscellaneous.Patterns.Result;
-using ALNEVIO.RSProduction.Framework.Security;
-using ALNEVIO.RSProduction.Integration.Communications.MqttCliHelper;
-using LibUsbDotNet;
-using LibUsbDotNet.Main;
 using Module.IOInterface.Code;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using DataRepositoryShared;
     using System.Windows;
-    using ALNEVIO.RSProduction.Integration.Data.Services;
     using System.Linq;
     using System.Security.Cryptography;
 

@@ -1,9 +1,6 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Shared.BaseClasses;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Integration.IOInterface.MQTTPayloads;
 using Library.MQTT;
-using Library.WPF.Utils;
 using Module.IOInterface.Code;
 using System;
 using System.Linq;

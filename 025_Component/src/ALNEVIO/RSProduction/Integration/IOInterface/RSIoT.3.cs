@@ -2,7 +2,6 @@ using Library.MQTT;
 using System;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Resource;
 using Module.IOInterface.Code;
 
 namespace ALNEVIO.RSProduction.Integration.IOInterface

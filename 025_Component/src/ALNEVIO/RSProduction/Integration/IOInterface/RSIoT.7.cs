@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using ALNEVIO.RSProduction.Framework.Data.Service;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Data.Timeseries;
 using Module.IOInterface.Code;
-using ALNEVIO.RSProduction.Integration.IOProtocol;
 
 namespace ALNEVIO.RSProduction.Integration.IOInterface
 {

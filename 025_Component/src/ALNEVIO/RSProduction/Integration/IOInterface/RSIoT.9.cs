@@ -1,21 +1,9 @@
 using System;
 using System.Linq;
-using ALNEVIO.RSProduction.Data.Model;
 using Module.IOInterface.Code;
-using ALNEVIO.RSProduction.Framework.Data.Interface;
-using ALNEVIO.RSProduction.Framework.DataProvice.Interface;
-using ALNEVIO.RSProduction.Framework.DataProvice.Proxies;
-using ALNEVIO.RSProduction.Framework.Models.Interface;
-using ALNEVIO.RSProduction.Integration.Data.Interface;
-using Module.IoT.Data;
-using AckwnowledgementData = Module.IoT.Data.AckwnowledgementData;
 using System.Diagnostics;
-using ALNEVIO.RSProduction.Common.Data;
-using TimeoutException = ALNEVIO.RSProduction.Framework.Data.Model.TimeoutException;
 using System.Dynamic;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.MSIS;
-using Symtia.SFC.Framework.Data.Interfaces.Exceptions;
 
 namespace ALNEVIO.RSProduction.Integration.IOInterface
 {

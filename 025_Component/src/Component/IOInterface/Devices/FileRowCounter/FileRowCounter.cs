@@ -1,14 +1,7 @@
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Data.Client.Entities.Data;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Def;
-using ALNEVIO.RSProduction.Framework.Data.Model.Def.IOInterface;
-using ALNEVIO.RSProduction.Framework.Data.ViewModel;
-using ALNEVIO.RSProduction.Framework.Library;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.UIK.IOInterface;
-using ALNEVIO.RSProduction.WCF.Client.Client.Channels;
 using Microsoft.Practices.Unity;
 using Module.IOInterface.Code;
 using System;

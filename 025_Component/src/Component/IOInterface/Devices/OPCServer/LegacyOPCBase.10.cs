@@ -1,7 +1,5 @@
 using System;
-using ALNEVIO.RSProduction.Framework.Data.Extensions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Services;
 using System.Linq;
 using Module.IOInterface.Code;
 

@@ -1,9 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.DataProxy;
-using ALNEVIO.RSProduction.Framework.Extensions.Common.DataProxyExtensions;
-using ALNEVIO.RSProduction.Framework.State;
 using Library.Data;
-using Library.Data.Services;
 using Module.IOInterface.Code;
 using System;
 using System.Linq;

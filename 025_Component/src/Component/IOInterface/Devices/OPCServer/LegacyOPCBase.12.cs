@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Util;
 using Module.IOInterface.Code;
 using System.Collections.Generic;
 using System.Linq;

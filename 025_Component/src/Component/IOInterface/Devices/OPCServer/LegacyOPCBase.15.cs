@@ -1,18 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Component.IOInterface.Code;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using Module.IOInterface.Code;
-using Module.IOInterface.Code.Singleton;
-using OpcRcw.Comn;
-using OpcRcw.Da;
 using OpcLabs.EasyOpc.DataAccess.OperationModel;
-using OpcLabs.BaseLib.SdkModel;
-using OpcLabs.BaseLib.Operation.OperationResult.ArgumentValidation;
 using OpcLabs.EasyOpc.DataAccess;
-using OpcLabs.BaseLib.Operation.OperationResult;
 
 namespace Component.IOInterface.Devices.OPCServer
 {

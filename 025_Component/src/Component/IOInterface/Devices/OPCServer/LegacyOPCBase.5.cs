@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Library.DataProxy.Collections;
-using Library.IOInterface.OPCServer;
-using Library.IOInterface.OPCServer.COM;
 using Module.IOInterface.Code;
-using ALNEVIO.RSProduction.IOInterface.Ioi.Helpers;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Clients.Service;
 
 namespace Component.IOInterface.Devices.OPCServer
 {

@@ -3,18 +3,11 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using System;
 using System.Linq;
 
-using Component.IOInterface.Shared.CoreDataInterface;
 
 namespace Component.IOInterface.Devices.OPCServer
 {
-    public abstract class LegacyOPCBase : IIOUnit
+    public abstract partial class LegacyOPCBase : IIOUnit
     {
-        /// <summary>
-        /// Each subclass picks only interfaces of this type.
-        /// </summary>
-        public abstract Guid DataInterfaceTypeGuid { get; }
-        public IEnvironment _environment;
-        public object CurrentOPCServer;
 
         /// <summary>
         /// Returns this unit for the first match, else null. The match goes into CurrentOPCServer.

@@ -1,10 +1,7 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Event;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Model.Legacy;
 using Library.MQTT;
 using Module.IOInterface.Code;
-using Module.Mqtt.Code;
 using System;
 using System.Linq;
 using System.Collections.Concurrent;

@@ -1,18 +1,13 @@
 namespace Component.IOInterface.Devices.OPCServer
 {
-    using Framework.Data;
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Utils;
-    using Module.ClientFramework.Framework.Environment;
-    using Module.ClientFramework.Framework.Threading;
     using Module.IOInterface.Code;
-    using Module.OPCServerInterface.Code.Exceptions;
     using System;
     using System.Collections;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
-    using Utility.RSTimer;
 
     public abstract partial class LegacyOPCBase : IIOUnit
     {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.EasyOpcClassicInterface;
-using MESDataExchangeControl;
 using Module.IOInterface.Code;
 using OpcLabs.EasyOpc.DataAccess;
 using UnifiedAutomation.UaBase;

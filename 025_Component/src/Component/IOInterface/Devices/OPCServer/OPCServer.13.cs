@@ -1,19 +1,13 @@
 using System;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Variable;
 using Module.IOInterface.Code;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Utils;
 using System.Threading;
-using ALNEVIO.RSProduction.Framework.Common.Logging;
-using ALNEVIO.RSProduction.OPCUA.Client;
 using ALNEVIO.RSProduction.Utils.JSON;
 using Opc;
-using OpcLabs.EasyOpc.OperationModel.Throttling;
 using Library.DataRepositoryShared.Syncronization;
 using System.Collections.Generic;
-using ALNEVIO.RSProduction.Framework.Communication.Messages;
 using System.Threading.Tasks;
 
 namespace Component.IOInterface.Devices.OPCServer
@@ -22,14 +16,6 @@ namespace Component.IOInterface.Devices.OPCServer
     {
 		#region Variable Definitions
 
-		public ALNEVIO.RSProduction.Framework.UI.Model.IEnvironment _environment;
-        public abstract List<OPCTagFolder> GetOPCTagFolders();
-        /// <summary>
-        /// Typed dynamic, so OPCTags and the Save call are resolved at run time; a null value fails
-        /// on first access.
-        /// </summary>
-        public dynamic CurrentOPCServer = null;
-        private bool tagsGenerated = false;  
 
 
         public void GenerateOPCTagData()
@@ -87,7 +73,7 @@ namespace Component.IOInterface.Devices.OPCServer
             }
 		}
 
-		private class InputReader
+		private partial class InputReader
 		{
 			public object OPCInput { get; set; }
 			OPCServer _instance;

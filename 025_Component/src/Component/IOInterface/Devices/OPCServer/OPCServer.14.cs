@@ -1,13 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Repository;
-using ALNEVIO.RSProduction.Framework.SmartDevices.UserComponents.Code;
-using ALNEVIO.RSProduction.Framework.SmartDevices.UserComponents.Attribute;
-using ALNEVIO.RSProduction.Framework.SmartDevices.UserComponents.Event.EventArgs;
-using ALNEVIO.RSProduction.Framework.SmartDevices.UserComponents;
-using ALNEVIO.RSProduction.Framework.SmartDevices.UserComponents.Code.EquipmentService;
-using ALNEVIO.RSProduction.Extend.Framework.Primitives;
-using ALNEVIO.RSProduction.Framework.Communication.OPC;
 using System;
 using Library.DataRepositoryShared.Syncronization;
 using Module.IOInterface.Code;

@@ -3,49 +3,23 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using Common.Interfaces;
-using Component.IOInterface.Code;
-using Component.IOInterface.Code.Input;
-using ALNEVIO.RSProduction.Framework.Data.DTO.IO;
-using ALNEVIO.RSProduction.Framework.Data.IO;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Services.IO;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.LocalizationAPI.Markup;
-using ALNEVIO.RSProduction.Framework.Services.Station;
-using ALNEVIO.RSProduction.Framework.Unity.UnityHelper;
-using ALNEVIO.RSProduction.Framework.UI.Dialogs;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Shapes;
-using ALNEVIO.RSProduction.Framework.UI.Utilities;
-using ALNEVIO.RSProduction.Framework.UI.Utilities.Messages;
-using IOLibrary;
 using Library.DataRepositoryShared.Syncronization;
-using LibUsbDotNet;
 
 
 
 
 using Module.IOInterface.Code;
 using OpcLabs.EasyOpc.DataAccess;
-using OpcRcw.Comn;
-using UnitMonitoring.Dialogs;
-using static Component.IOInterface.Devices.OlympusEvidSemi.OlympusEvidSemi;
-using static Common.Interfaces.InterfacePLCTester;
-using ALNEVIO.RSProduction.Framework.UI.Utilities.Templates;
-
-using ALNEVIO.RSProduction.Framework.Data.Services;
 
 
-using OpenOpcMatrikon;
+
 using System.Windows.Threading;
 using System.ComponentModel;
-using static IOLibrary.Library;
-using ALNEVIO.RSProduction.Framework.Application.Utilities;
-using ALNEVIO.RSProduction.Framework.Services.IO;
 
 using OpcLabs.EasyOpc.DataAccess.OperationModel;
-using static ALNEVIO.RSProduction.Framework.GlobalDefines.Enumerations;
 using System.Windows;
 
 using System.Runtime.CompilerServices;
@@ -53,9 +27,6 @@ using System.Runtime.CompilerServices;
 using UnifiedAutomation.UaClient;
 using UnifiedAutomation.UaBase;
 
-using Common.Interfaces.Dialogs.Service;
-using TemplateEditor.Models;
-using MQTTMessages;
 
 namespace Component.IOInterface.Devices.OPCServer
 {

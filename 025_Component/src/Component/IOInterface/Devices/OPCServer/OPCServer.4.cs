@@ -6,8 +6,6 @@ using Module.IOInterface.Code;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using ALNEVIO.RSProduction.Framework.Data.Store;
-using ALNEVIO.RSProduction.Framework.Data.Communications;
 namespace Component.IOInterface.Devices.OPCServer
 {
     public abstract partial class OPCServer : IIOUnit

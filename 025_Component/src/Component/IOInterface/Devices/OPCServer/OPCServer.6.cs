@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.RSProduction.Framework.Data.Helpers;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Module.IOInterface.Code;
 
 namespace Component.IOInterface.Devices.OPCServer
 {
-    public abstract class OPCServer : IIOUnit
+    public abstract partial class OPCServer : IIOUnit
     {
-
-        public IEnvironment _environment;
-        public abstract Guid OPCServerTypeGuid {get;}
-        public object CurrentOPCServer;
 
         public IIOUnit testConnection(string[] TakenPorts)
         {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Library;
 using Module.IOInterface.Code;
 using ALNEVIO.RSProduction.Utils;
 #endregion ==============================================

@@ -1,7 +1,6 @@
 using Module.IOInterface.Code;
 using System.Collections.Generic;
 using System.Linq;
-using Module.IOInterface.Enum;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Component.IOInterface.Devices.OPCServer

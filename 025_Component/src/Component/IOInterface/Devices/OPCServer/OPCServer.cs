@@ -10,7 +10,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using Module.IOInterface.Code;
-using OPCLib;
 
 
 namespace Component.IOInterface.Devices.OPCServer

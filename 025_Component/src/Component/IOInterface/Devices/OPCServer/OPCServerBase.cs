@@ -1,17 +1,7 @@
 using System.Reflection.Emit;
 using System.Xml.Serialization;
-using Common.Enumerations.PCD;
-using Common.Interfaces.Device;
-using Common.Interfaces.FieldInterface;
-using Common.Utilities;
-using Component.IOInterface.CommunicationChannels.UsbInterface;
-using Component.IOInterface.Components.Speedometer;
-using Microsoft.Practices.ObjectBuilder2;
 using Module.IOInterface.Code;
 using System.Runtime.Remoting.Messaging;
-using Common.Interfaces.IOInterface;
-using Common.Interfaces.TCx;
-using Component.IOInterface.Code.Annex;
 using Component.IOInterface.Devices;
 
 

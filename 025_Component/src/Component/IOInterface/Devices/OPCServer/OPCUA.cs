@@ -1,11 +1,6 @@
-using ALNEVIO.RSProduction.Code;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Model.Client;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Kernel.Data.Model;
 using ALNEVIO.RSProduction.Utils;
-using Library.Helpers;
-using Library.WPF.Utils;
 using Microsoft.Win32;
 using Module.IOInterface.Code;
 using System;
@@ -22,7 +17,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using UnifiedAutomation.UaBase;
 using UnifiedAutomation.UaClient;
-using static ALNEVIO.RSProduction.Framework.Data.Client.Calls.PackAndUnloadCalls;
 
 namespace Component.IOInterface.Devices.OPCServer
 {

@@ -1,4 +1,3 @@
-using Library.DataRepository.OPCServer.DataBags;
 using System;
 using System.Linq;
 

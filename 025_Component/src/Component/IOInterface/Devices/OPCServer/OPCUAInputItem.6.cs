@@ -1,4 +1,3 @@
-using Component.IOInterface.Events;
 using System;
 
 namespace Component.IOInterface.Devices.OPCServer

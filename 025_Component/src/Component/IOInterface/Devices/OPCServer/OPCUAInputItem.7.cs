@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Data.Configuration;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using Module.IOInterface.Code;
 using Opc.Da;
 using Opc;
-using OpcRcw.Da;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Component.IOInterface.Devices.OPCServer

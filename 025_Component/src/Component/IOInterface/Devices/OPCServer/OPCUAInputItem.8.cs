@@ -1,10 +1,5 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.Common.Utils;
-using OpcLabs.EasyOpc.UA;
-using OpcLabs.EasyOpc.UA.DataMonitor;
-using OpcLabs.EasyOpc.UA.DataMonitor.Processing;
-using OpcLabs.EasyOpc.UA.OperationModel;
 using System.Linq;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using System;
 using UnifiedAutomation.UaClient;
 using UnifiedAutomation.UaBase;
-using Instances;
 
 namespace Component.IOInterface.Devices.OPCServer
 {
@@ -10,11 +9,6 @@ namespace Component.IOInterface.Devices.OPCServer
         OPCUA opcInstance;
         DateTime lastChecked,lastUpdated,lastStatusChange;
         bool firstRead = true;
-
-        /// <summary>
-        /// ID of the Input to get States from OPCItem
-        /// </summary>
-        public Guid ID { get; }
 
         /// <summary>
         /// OPCInput and NodeID are not set here, so callers must assign them before reading

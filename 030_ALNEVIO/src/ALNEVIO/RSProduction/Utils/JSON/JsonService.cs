@@ -1,0 +1,31 @@
+using System.Dynamic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace ALNEVIO.RSProduction.Utils.JSON
+{
+    /// <summary>
+    /// JSON text to and from objects: tag lists stored on OPC server records and the payloads of
+    /// MQTT messages.
+    /// </summary>
+    public static class JsonService
+    {
+        public static string SerializeToJSON(object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
+
+        public static T ParseTo<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        /// <summary>
+        /// Reads a JSON object into an ExpandoObject, so its fields can be read through dynamic.
+        /// </summary>
+        public static dynamic ParseToExpando(string json)
+        {
+            return JsonConvert.DeserializeObject<ExpandoObject>(json, new ExpandoObjectConverter());
+        }
+    }
+}
