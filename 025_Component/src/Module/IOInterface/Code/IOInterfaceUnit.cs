@@ -2,6 +2,7 @@ using DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Integration.IOInterface;
 using ALNEVIO.RSProduction.Utils;

@@ -13,7 +13,7 @@ using System.Linq;
 
 using ALNEVIO.RSProduction.Data.Client.Model;
 
-namespace ALNEVIO.JaldaVia.Integration.IOInterface
+namespace ALNEVIO.RSProduction.Integration.IOInterface
 {
     public partial class RSIoT : IIOUnit
     {
