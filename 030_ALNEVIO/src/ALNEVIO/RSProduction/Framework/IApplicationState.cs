@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UIServices.Model;
 using System;
 
 namespace ALNEVIO.RSProduction.Framework

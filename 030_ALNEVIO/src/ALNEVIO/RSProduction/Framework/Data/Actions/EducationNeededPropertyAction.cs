@@ -1,7 +1,6 @@
 using System.Linq;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.PropertyActions;
 
 namespace ALNEVIO.RSProduction.Framework.Data.Actions
 {

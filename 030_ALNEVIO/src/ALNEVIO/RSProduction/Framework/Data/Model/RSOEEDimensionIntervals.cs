@@ -459,7 +459,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
                             var item = this.Model.ReportModel.GetItem(entityType, id);
                             if (item != null)
                             {
-                                retList.Add(item);
+                                retList.Add((IRSProxyItem)item);
                             }
                         }
                     }

@@ -1,5 +1,4 @@
 using System;
-using ALNEVIO.RSProduction.Framework.Data.PropertyActions;
 using ALNEVIO.RSProduction.Utils;
 using DataRepositoryShared.Syncronization;
 

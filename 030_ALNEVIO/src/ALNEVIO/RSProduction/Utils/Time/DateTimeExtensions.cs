@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+
+namespace ALNEVIO.RSProduction.Utils.Time
+{
+    /// <summary>
+    /// Calendar groups of a date: its quarter and its ISO-8601 week.
+    /// </summary>
+    public static class DateTimeExtensions
+    {
+        /// <summary>
+        /// 1 for January to March, up to 4 for October to December.
+        /// </summary>
+        public static int Quarter(this DateTime date)
+        {
+            return (date.Month - 1) / 3 + 1;
+        }
+
+        /// <summary>
+        /// ISO-8601 week: weeks start on Monday and week 1 holds the year's first Thursday, so the
+        /// first days of January can belong to week 52 or 53.
+        /// </summary>
+        public static int GetIso8601WeekOfYear(this DateTime date)
+        {
+            // The week's Thursday decides its year; move Monday to Wednesday up to it.
+            DayOfWeek day = CultureInfo.InvariantCulture.Calendar.GetDayOfWeek(date);
+            if (day >= DayOfWeek.Monday && day <= DayOfWeek.Wednesday)
+                date = date.AddDays(3);
+            return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+        }
+    }
+}

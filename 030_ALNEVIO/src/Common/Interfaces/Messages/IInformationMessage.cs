@@ -1,0 +1,21 @@
+using System;
+
+namespace Common.Interfaces.Messages
+{
+    /// <summary>
+    /// A notice sent through the messenger; it carries a text.
+    /// </summary>
+    public interface IInformationMessage
+    {
+        string Message { get; set; }
+    }
+
+    /// <summary>
+    /// A notice of progress: how far a job has come and how long the step takes.
+    /// </summary>
+    public interface IProgressMessage : IInformationMessage
+    {
+        double Progress { get; }
+        TimeSpan Duration { get; }
+    }
+}
