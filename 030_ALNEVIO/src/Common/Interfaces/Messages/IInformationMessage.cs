@@ -18,4 +18,11 @@ namespace Common.Interfaces.Messages
         double Progress { get; }
         TimeSpan Duration { get; }
     }
+
+    /// <summary>
+    /// A request to show a destination, sent through the messenger (NavigateMessage).
+    /// </summary>
+    public interface INavigateMessage
+    {
+    }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
-using ALNEVIO.RSProduction.Framework.Data.Model.Proxy;
 
 namespace ALNEVIO.RSProduction.Framework.Data.Model
 {
