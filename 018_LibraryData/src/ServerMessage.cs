@@ -9,7 +9,7 @@ namespace Library.Data
         /// Writes one line to the console with the local time, for example "time : 7 : Sync :
         /// done".
         /// </summary>
-        public static void SendMessage(string Source, string message, long InstallationID)
+        public static void SendMessage(string Source, string message, long InstallationID = 0)
         {
            Console.WriteLine(DateTime.Now.ToString() + " : " + InstallationID.ToString() + " : " + Source + " : " + message);
         }

@@ -9,7 +9,6 @@ using System.IO.Compression;
 using System.IO;
 using System.Collections.Concurrent;
 using System.Xml.Serialization;
-using ALNEVIO.RSProduction.Plugins.Framework.Common;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using Library.DataProxy.Helpers;

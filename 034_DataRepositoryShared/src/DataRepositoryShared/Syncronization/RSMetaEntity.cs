@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Linq;
+using Library.DataRepositoryShared.Xml;
 
 namespace DataRepositoryShared.Syncronization
 {
@@ -7,8 +13,40 @@ namespace DataRepositoryShared.Syncronization
     /// The definition of one entity type as the model uses it: its base type and its columns keyed
     /// by field id.
     /// </summary>
-    public class RSMetaEntity
+    public class RSMetaEntity : IXmlSerializable
     {
+        public RSMetaEntity() { }
+
+        /// <summary>
+        /// Reads one RSMetaEntity element as written by ToXml.
+        /// </summary>
+        public RSMetaEntity(string xml) : this(XElement.Load(new StringReader(xml))) { }
+
+        internal RSMetaEntity(XElement node)
+        {
+            MetaXml.Read(node, this);
+            foreach (var column in node.Elements("RSMetaField"))
+            {
+                var field = new RSMetaField();
+                MetaXml.Read(column, field);
+                Columns[field.ID] = field;
+            }
+        }
+
+        /// <summary>
+        /// One RSMetaEntity element (always with an end tag) holding its columns as RSMetaField
+        /// elements; the same form for every version.
+        /// </summary>
+        public string ToXml(long version = 1)
+        {
+            var node = MetaXml.Write("RSMetaEntity", this);
+            foreach (var column in Columns.Values)
+                node.Add(MetaXml.Write("RSMetaField", column));
+            if (!node.HasElements)
+                node.Add("");
+            return node.ToString(SaveOptions.DisableFormatting);
+        }
+
         public Guid ID { get; set; }
         public Guid BaseTypeID { get; set; }
         public string Caption { get; set; }
@@ -64,5 +102,53 @@ namespace DataRepositoryShared.Syncronization
         public bool Disabled { get; set; }
         public Guid Source { get; set; }
         public List<Guid> PluginDependencies { get; set; } = new List<Guid>();
+    }
+
+    /// <summary>
+    /// Writes the simple properties of a definition as attributes and reads them back.
+    /// </summary>
+    static class MetaXml
+    {
+        static IEnumerable<PropertyInfo> Properties(object item)
+        {
+            return item.GetType().GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0);
+        }
+
+        public static XElement Write(string name, object item)
+        {
+            var node = new XElement(name);
+            foreach (var p in Properties(item))
+            {
+                var value = p.GetValue(item, null);
+                if (value == null)
+                    continue;
+                if (value is List<Guid>)
+                    node.SetAttributeValue(p.Name, string.Join(",", (List<Guid>)value));
+                else if (value is DateTime)
+                    node.SetAttributeValue(p.Name, XmlConvert.ToString((DateTime)value, XmlDateTimeSerializationMode.RoundtripKind));
+                else if (!(value is System.Collections.IEnumerable) || value is string)
+                    node.SetAttributeValue(p.Name, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            return node;
+        }
+
+        public static void Read(XElement node, object item)
+        {
+            foreach (var p in Properties(item))
+            {
+                var a = node.Attribute(p.Name);
+                if (a == null)
+                    continue;
+                var t = p.PropertyType;
+                if (t == typeof(List<Guid>))
+                    p.SetValue(item, a.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Guid.Parse).ToList(), null);
+                else if (t == typeof(Guid))
+                    p.SetValue(item, Guid.Parse(a.Value), null);
+                else if (t == typeof(DateTime))
+                    p.SetValue(item, XmlConvert.ToDateTime(a.Value, XmlDateTimeSerializationMode.RoundtripKind), null);
+                else if (t == typeof(string) || t.IsPrimitive)
+                    p.SetValue(item, Convert.ChangeType(a.Value, t, System.Globalization.CultureInfo.InvariantCulture), null);
+            }
+        }
     }
 }

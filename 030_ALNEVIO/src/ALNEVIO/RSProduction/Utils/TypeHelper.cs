@@ -8,7 +8,7 @@ using System.IO;
 
 namespace ALNEVIO.RSProduction.Utils
 {
-    public class TypeHelper
+    public static class TypeHelper
     {
         private static string fullversion = "";
         /// <summary>
@@ -235,7 +235,7 @@ namespace ALNEVIO.RSProduction.Utils
         }
 
 
-        public static object CopyProperties(object source, object destination) {
+        public static object CopyProperties(this object source, object destination) {
             var props = GetPropertyInfos(source);
             var destProps = GetPropertyInfos(destination);
 

@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Threading;
+
+namespace ALNEVIO.RSProduction.Framework.Infrastructure.Threading
+{
+    /// <summary>
+    /// Runs work on the UI thread; implemented by the DispatcherHelper classes.
+    /// </summary>
+    public interface IDispatcherHelper
+    {
+        void Invoke(Action action);
+        void Invoke(Action action, DispatcherPriority priority);
+        void InvokeSynchronized(Action action, int timeout = 60000);
+        void InvokeSynchronized(Action action, DispatcherPriority priority, int timeout = 60000);
+        bool RunningInGuiThread();
+        void InvokeLocked(Action action, string lockString, int timeout = 0, Action timedOut = null);
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using DataRepositoryShared.Data;
+using DataRepositoryShared.Syncronization;
+using Library.Data.Storage.Local;
+using Library.DataProxy.Helpers;
+using Library.SLLocalStorage;
+using Unity;
+using Xunit;
+
+namespace Tests
+{
+    public class LocalStorageTests : IDisposable
+    {
+        static readonly Guid NameField = new Guid("0b6f1c9e-2d43-4a1b-9c55-3e1f7a2d8c01");
+        static readonly Guid PartsField = new Guid("5d2a8e47-91c3-4f6b-a0d8-7c4e2b9f1a02");
+        static readonly Guid Part = new Guid("e3c71b05-6a9d-48f2-b1e4-0f8d5c3a7b03");
+
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "LocalStorageTests-" + Guid.NewGuid());
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_dir))
+                Directory.Delete(_dir, true);
+        }
+
+        static List<ChangeBase> NewEntityChange()
+        {
+            var entity = new RSEntity { Id = Guid.NewGuid(), BaseTypeId = Guid.NewGuid(), EntityTypeId = Guid.NewGuid() };
+            entity.FieldData.Add(NameField, new RSField { FieldDefinitionId = NameField, DataValue = "Press 4" });
+            entity.FieldData.Add(PartsField, new RSField { FieldDefinitionId = PartsField, DataValue = new List<Guid> { Part } });
+            return new List<ChangeBase> { new ChangeBase { Id = Guid.NewGuid(), EntityInstanceID = entity.Id, EntityTypeID = entity.EntityTypeId, NewEntity = entity, Value = "Press 4" } };
+        }
+
+        static void AssertSameEntity(List<ChangeBase> saved, List<ChangeBase> loaded)
+        {
+            Assert.Single(loaded);
+            Assert.Equal(saved[0].Id, loaded[0].Id);
+            Assert.Equal("Press 4", loaded[0].Value);
+            var entity = loaded[0].NewEntity;
+            Assert.Equal(saved[0].NewEntity.Id, entity.Id);
+            Assert.Equal(saved[0].NewEntity.EntityTypeId, entity.EntityTypeId);
+            Assert.Equal("Press 4", entity.FieldData[NameField].DataValue);
+            Assert.Equal(new List<Guid> { Part }, entity.FieldData[PartsField].DataValue);
+        }
+
+        [Fact]
+        public void JsonStorageKeepsChangeWithNewEntityAcrossInstances()
+        {
+            var changes = NewEntityChange();
+            new JSONLocalStorage(new Log(), _dir, false).SaveNotSentChanges(changes);
+
+            AssertSameEntity(changes, new JSONLocalStorage(new Log(), _dir, false).LoadNotSaveChanges());
+        }
+
+        [Fact]
+        public void JsonStorageSavingOnlySavedChangesWritesNothing()
+        {
+            new JSONLocalStorage(new Log(), _dir).SaveNotSentChanges(NewEntityChange());
+
+            Assert.Empty(new JSONLocalStorage(new Log(), _dir, false).LoadNotSaveChanges());
+        }
+
+        [Fact]
+        public void ProtoBufStorageKeepsChangeWithNewEntityAcrossInstances()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IDispatcherHelper>(new NoDispatcher());
+            container.RegisterInstance<ISerializeHelper>(new NoSerializer());
+            var changes = NewEntityChange();
+            new ProtoBufLocalStorage(new Log(), container, _dir, "Office", 7).SaveNotSentChanges(changes);
+
+            Assert.True(File.Exists(Path.Combine(_dir, "Current-Changes-7-Office.protobuf")));
+            AssertSameEntity(changes, new ProtoBufLocalStorage(new Log(), container, _dir, "Office", 7).LoadNotSaveChanges());
+        }
+
+        [Fact]
+        public void XmlStorageKeepsChangeWithNewEntityInProgramFolder()
+        {
+            // The XML storage writes beside the program, so it runs in a domain whose program folder is the temp dir.
+            Directory.CreateDirectory(_dir);
+            foreach (var dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(dll, Path.Combine(_dir, Path.GetFileName(dll)));
+            var domain = AppDomain.CreateDomain("XmlStorage", null, new AppDomainSetup { ApplicationBase = _dir });
+            try
+            {
+                var runner = (XmlStorageRunner)domain.CreateInstanceAndUnwrap(typeof(XmlStorageRunner).Assembly.FullName, typeof(XmlStorageRunner).FullName);
+                Assert.Equal("Press 4|Press 4|" + Part, runner.SaveAndLoad());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            Assert.Contains(Directory.GetFiles(_dir), f => f.EndsWith("CurrentChanges.xml"));
+        }
+
+        public class XmlStorageRunner : MarshalByRefObject
+        {
+            public string SaveAndLoad()
+            {
+                var changes = NewEntityChange();
+                new XMLLocalStorage().SaveNotSentChanges(changes);
+                var loaded = new XMLLocalStorage().LoadNotSaveChanges().Single();
+                Assert.Equal(changes[0].NewEntity.Id, loaded.NewEntity.Id);
+                return string.Join("|", loaded.Value, loaded.NewEntity.FieldData[NameField].DataValue, ((List<Guid>)loaded.NewEntity.FieldData[PartsField].DataValue).Single());
+            }
+        }
+
+        class NoDispatcher : IDispatcherHelper
+        {
+            public void Invoke(Action action) => action();
+            public void Invoke(Action action, System.Windows.Threading.DispatcherPriority priority) => action();
+            public void InvokeSynchronized(Action action, int timeout = 60000) => action();
+            public void InvokeSynchronized(Action action, System.Windows.Threading.DispatcherPriority priority, int timeout = 60000) => action();
+            public bool RunningInGuiThread() => true;
+            public void InvokeLocked(Action action, string lockString, int timeout = 0, Action timedOut = null) => action();
+        }
+
+        class NoSerializer : ISerializeHelper
+        {
+            public object DeserializeObject(Guid rsType, string value) => value;
+            public string SerializeObject(object value) => value?.ToString();
+            public string SerializeNonRSPObject(object obj) => obj?.ToString();
+            public T DeserializeNonRSPObject<T>(string serialized) => default(T);
+        }
+    }
+}
