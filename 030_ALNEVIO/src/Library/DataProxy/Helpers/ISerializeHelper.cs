@@ -3,8 +3,7 @@ using System;
 namespace Library.DataProxy.Helpers
 {
     /// <summary>
-    /// Turns field values into stored strings and back, keyed by RS type id; implemented by the
-    /// SerializeHelper classes.
+    /// Turns field values into their stored string form and back.
     /// </summary>
     public interface ISerializeHelper
     {

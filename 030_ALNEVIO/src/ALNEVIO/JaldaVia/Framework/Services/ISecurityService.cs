@@ -1,8 +1,6 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Extensions;
-using DataRepositoryShared.SystemDomain;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 
-namespace ALNEVIO.JaldaVia.Framework.Services
+namespace ALNEVIO.RSProduction.Framework.Services
 {
     /// <summary>
     /// Resolves the rights a user has on a data item.

@@ -4,7 +4,7 @@ using System.Windows.Threading;
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Threading
 {
     /// <summary>
-    /// Runs work on the UI thread; implemented by the DispatcherHelper classes.
+    /// Runs work on the GUI thread.
     /// </summary>
     public interface IDispatcherHelper
     {
