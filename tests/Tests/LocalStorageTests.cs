@@ -98,6 +98,46 @@ namespace Tests
             Assert.Contains(Directory.GetFiles(_dir), f => f.EndsWith("CurrentChanges.xml"));
         }
 
+        [Fact]
+        public void ReadonlyModelStorageReadsExportedZip()
+        {
+            var userName = new Guid("5f11ee8e-d89e-4f11-a774-8a1347e05f87");
+            var password = new Guid("9f919bd5-c54d-409d-84fb-bce1b290d723");
+            var user = new RSEntity { Id = Guid.NewGuid(), EntityTypeId = Guid.NewGuid() };
+            user.FieldData.Add(userName, new RSField { FieldDefinitionId = userName, DataValue = "anna" });
+            user.FieldData.Add(password, new RSField { FieldDefinitionId = password, DataValue = "secret" });
+            var definition = new RSMetaEntity { ID = Guid.NewGuid(), Caption = "Machine", CreateDate = new DateTime(2020, 5, 1, 8, 30, 0) };
+            definition.Columns.Add(NameField, new RSMetaField { ID = NameField, Caption = "Name", Required = true, Order = 3 });
+            var machine = NewEntityChange()[0].NewEntity;
+
+            // Laid out as the client's model export writes it: one entry per part, each a root with FormatVersion 2.
+            var serializer = new Library.DataRepositoryShared.Xml.XmlSerializer();
+            Directory.CreateDirectory(_dir);
+            var zipPath = Path.Combine(_dir, "model.zip");
+            using (var zip = System.IO.Compression.ZipFile.Open(zipPath, System.IO.Compression.ZipArchiveMode.Create))
+            {
+                Action<string, string, Library.DataRepositoryShared.Xml.IXmlSerializable> add = (entry, root, item) =>
+                {
+                    using (var w = new StreamWriter(zip.CreateEntry(entry).Open()))
+                        w.Write(string.Format("<{0} FormatVersion=\"2\">{1}</{0}>", root, serializer.ToXml(new[] { item }, 2)));
+                };
+                add("users", "RSEntities", user);
+                add("definitions", "RSMetaEntities", definition);
+                add(machine.EntityTypeId.ToString(), "RSEntities", machine);
+            }
+
+            var storage = new LocalReadonlyModelStorage(new Log(), null, zipPath);
+            var loaded = storage.LoadDefinitions().Single();
+
+            Assert.Equal("Machine", loaded.Caption);
+            Assert.Equal(definition.CreateDate, loaded.CreateDate);
+            Assert.True(loaded.Columns[NameField].Required);
+            Assert.Equal(3, loaded.Columns[NameField].Order);
+            Assert.Equal("Press 4", storage.LoadEntities().Single().FieldData[NameField].DataValue);
+            Assert.Equal(user.Id, storage.Authenticate("anna", "secret"));
+            Assert.Equal(Guid.Empty, storage.Authenticate("anna", "wrong"));
+        }
+
         public class XmlStorageRunner : MarshalByRefObject
         {
             public string SaveAndLoad()
