@@ -3,7 +3,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Utils;
-using Library.Utils.Cryptography;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,12 +1,9 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.DataRepository.Data.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
-using ALNEVIO.RSProduction.Framework.Security;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Utils.JSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,14 +4,9 @@ using System.ComponentModel;
 using ALNEVIO.RSProduction.Data;
 using DataRepositoryShared;
 using Library.DataProxy;
-using Common.Interfaces;
 
-using ALNEVIO.RSProduction.Data.Model;
 using ProtoBuf;
-using Common.Interfaces.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using VS.Framework.Common;
-using VS.Framework.Data.Schema;
 
 
 namespace Library.DataProxy.Model

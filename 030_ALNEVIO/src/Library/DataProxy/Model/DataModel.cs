@@ -1,5 +1,4 @@
 using Library.DataProxy.Model;
-using Library.Utils;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
@@ -7,12 +6,7 @@ using DataRepositoryShared.Syncronization;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using DataRepositoryShared.Messages.Helpers;
-using Library.DataProxy.Vault;
-using Library.Data.Syncronization.Base;
-using ALNEVIO.RSProduction.Framework.Templates.Data;
 using ALNEVIO.RSProduction.Framework.Data;
-using Library.Communication;
 using DataRepositoryShared;
 
 namespace Library.DataProxy.Model

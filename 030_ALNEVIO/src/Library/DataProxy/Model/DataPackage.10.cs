@@ -1,5 +1,3 @@
-using DataRepositoryShared.Extensions;
-using ALNEVIO.RSProduction.Client.Utils;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ProtoBuf;

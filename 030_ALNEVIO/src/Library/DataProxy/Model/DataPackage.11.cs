@@ -1,12 +1,3 @@
-using ALNEVIO.RSProduction.Framework.DataReq;
-using ALNEVIO.RSProduction.Framework.DataReq.Compressed;
-using ALNEVIO.RSProduction.Framework.Dto;
-using ALNEVIO.RSProduction.Framework.Dto.Enum;
-using ALNEVIO.RSProduction.Framework.Dto.Stats;
-using ALNEVIO.RSProduction.Framework.VitoProduction.Stop;
-using ALNEVIO.RSProduction.Framework.VitoProduction.Stop.Bpu;
-using Library.DataProxy.DataRepository;
-using Library.Utils.Generic;
 using ProtoBuf;
 using System.Collections;
 using System.Collections.Generic;

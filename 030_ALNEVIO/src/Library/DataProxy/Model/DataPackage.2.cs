@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using ProtoBuf;
-using GR.Model.Interfaces;
 using System.ComponentModel.DataAnnotations;
-using GR.Model;
 using ALNEVIO.RSProduction.Utils;
 using System.ServiceModel;
 using Library.DataProxy;
-using GR.Caching;
-using GR.Product;
-using Library.Data.Model;
 
 #pragma warning disable 1591 // Disable missing XML comment warnings
 

@@ -1,4 +1,3 @@
-using Common.Interfaces.Model;
 using ProtoBuf;
 using System.Collections.Generic;
 

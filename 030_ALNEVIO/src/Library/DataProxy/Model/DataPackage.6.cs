@@ -1,4 +1,3 @@
-using Library.DataProxy.Model.Legacy;
 using System.Collections.Generic;
 
 namespace Library.DataProxy.Model

@@ -1,14 +1,3 @@
-using ALNEVIO.TimWin.Compiler.Model;
-using ALNEVIO.TimWin.Library.Utils;
-using ALNEVIO.TimWin.Library.WPF.Utils.DateTimeUtils;
-using ALNEVIO.TimWin.Model;
-using ALNEVIO.TimWin.Model.Tim;
-using ALNEVIO.TimWin.Model.Tim.Archive;
-using ALNEVIO.TimWin.ModelMapping;
-using ALNEVIO.TimWin.Repository;
-using ALNEVIO.TimWin.Services.Enterprise.Production.Shared.Data.Model.Compressed;
-using ALNEVIO.TimWin.Services.Shared.Shared.Data.Model.Public.Compress;
-using ALNEVIO.TimWin.Shared.Shared.Utils;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,5 @@
 using DataRepositoryShared;
-using DataRepositoryShared.Configuration;
-using DataRepositoryShared.Packaging;
 using DataRepositoryShared.Syncronization;
-using Library.DataProxy.External.DataPackageService;
-using Library.DataProxy.Model.DataPackageCalculation;
-using Library.DataProxy.Model.DataPackageCalculation.Compression;
-using Library.DataProxy.Model.DataPackageCalculation.Data;
-using Library.Utility;
-using Library.WPF.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,7 @@
 using System;
 using System.Security.Cryptography;
-using Library.DataRepositoryShared.Requests;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using Library.WPF.Utils.Messages;
 
 namespace Library.DataProxy.Model
 {

@@ -1,6 +1,5 @@
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using Library.WPF.Utils.Logging;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

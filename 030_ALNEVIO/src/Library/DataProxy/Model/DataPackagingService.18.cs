@@ -1,13 +1,8 @@
 using ProtoBuf;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using DataRepositoryShared.ViewModel;
-using ALNEVIO.RSGraphics.WPF.Utils;
-using ALNEVIO.RSProduction.Framework.Configuration.Dispatcher;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.HMI;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,3 @@
-using Common.Interfaces;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;

@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Proxies;
 using ALNEVIO.RSProduction.Utils;
 using System;
 using System.Collections.Generic;

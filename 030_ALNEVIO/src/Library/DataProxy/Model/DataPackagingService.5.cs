@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Interfaces.Model;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 

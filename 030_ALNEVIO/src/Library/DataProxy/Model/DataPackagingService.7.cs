@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Framework.Data.Extensions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using System;

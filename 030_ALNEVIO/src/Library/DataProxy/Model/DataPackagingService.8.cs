@@ -1,6 +1,4 @@
 using DataRepositoryShared;
-using DataRepositoryShared.Extensions;
-using ALNEVIO.RSProduction.Framework.Core;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Protobuf;
 
 namespace Library.DataProxy.Model
 {

@@ -1,6 +1,5 @@
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using Library.DataProxy.Model.SmartPoll.Lookup;
 
 namespace Library.DataProxy.Model
 {

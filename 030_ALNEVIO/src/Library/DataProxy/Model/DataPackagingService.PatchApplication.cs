@@ -4,7 +4,6 @@ using System.Linq;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.DataProxy.Model.SmartPoll.Lookup;
 
 namespace Library.DataProxy.Model
 {

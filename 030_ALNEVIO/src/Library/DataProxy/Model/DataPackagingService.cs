@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
-using DataRepositoryShared.Documents;
-using DataRepositoryShared.Internal;
-using DataRepositoryShared.ReportModel;
 using DataRepositoryShared.Syncronization;
-using DataRepositoryShared.Utilities;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.Data.Model.Compression;
 
 namespace Library.DataProxy.Model
 {

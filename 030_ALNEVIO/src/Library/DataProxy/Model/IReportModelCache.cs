@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Modules;
 using IInformationMessage = Common.Interfaces.Messages.IInformationMessage;
 
 namespace Library.DataProxy.Model

@@ -1,15 +1,8 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Proxy.WCF;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.DataRepositoryShared.Model;
-using Library.DataRepositoryShared.Queue;
-using Library.DataRepositoryShared.QueueProcessor;
 using Library.DataRepositoryShared.Syncronization;
-using Library.DataRepositoryShared.WCF;
-using Library.WPF.Utils.Model;
-using Library.WPF.Utils.Monitoring;
 using System;
 using System.Collections.Generic;
 using System.Linq;

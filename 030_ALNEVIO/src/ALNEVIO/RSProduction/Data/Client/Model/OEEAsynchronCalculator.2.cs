@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client;
 using System.Windows;
-using Common.Enums;
-using Common.Interfaces;
 using System.ComponentModel;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

@@ -1,6 +1,3 @@
-using ALNEVIO.RSProduction.Data.Client.Common.ErrorServices;
-using GSABRSComputingService.Common.DataContracts;
-using GSABRSComputingService.Common.DataContracts.Messages;
 
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

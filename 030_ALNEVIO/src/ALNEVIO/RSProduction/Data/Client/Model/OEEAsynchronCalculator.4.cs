@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.Concurrent;
-using StatusInterface;
-using ALNEVIO.RSProduction.Framework.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.ServiceModel;
 

@@ -1,6 +1,3 @@
-using ALNEVIO.RSProduction.Data.Client.Model.RSReferenceData;
-using ALNEVIO.RSProduction.Data.Client.Proxies.DataCollection;
-using ALNEVIO.RSProduction.Data.Client.Proxies.RSAPI;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,4 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Model.Prepared;
-using ALNEVIO.RSProduction.Data.Client.Model.Raw;
-using ALNEVIO.RSProduction.Data.Client.Model.ReferenceData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

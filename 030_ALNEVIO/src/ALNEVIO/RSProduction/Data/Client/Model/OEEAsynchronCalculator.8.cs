@@ -1,28 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.Modules.Framework.Data.Model;
-using ALNEVIO.RSProduction.Data.ProductionOrder.Items;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Utils.ProductionOrder;
-using Library.Data.Proxy.Client;
-using Library.Data.Proxy.Client.DataAccess;
-using Library.Data.Proxy.Client.Plant;
-using Library.Repository.Shared;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using ProtoBuf;
-using Services.RSProduction.Data.Client.Model;
-using Services.RSProduction.Data.ProductionOrder.Items.Cycle;
-using Services.RSProduction.Data.ProductionOrder.Items.Downtimes;
-using Services.RSProduction.Data.ProductionOrder.ProductionData;
-using Services.RSProduction.Data.ProductionOrder.QualityData;
-using Services.RSProduction.Data.ProductionOrder.Schedule;
-using Services.RSProduction.Data.Remote.WCF;
-using Services.RSProduction.Data.Shared;
 using static System.String;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 

@@ -1,5 +1,4 @@
 using System;
-using ALNEVIO.RSProduction.DataContracts;
 using ProtoBuf;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

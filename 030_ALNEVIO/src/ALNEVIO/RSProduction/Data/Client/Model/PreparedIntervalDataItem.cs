@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.DataContracts;
 using System;
 using System.Collections.Generic;
 using ProtoBuf;

@@ -2,7 +2,6 @@ using System;
 using Library.DataProxy.Model;
 using System.Windows;
 using DataRepositoryShared;
-using Library.WPF.Utils;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

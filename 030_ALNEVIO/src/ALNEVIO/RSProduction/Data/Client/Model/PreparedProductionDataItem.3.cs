@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Library.DataRepository.MultiClientShared.Model.ReportModel;
-using Library.WPF.Utils.Utils;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Library.DataProxy.Model;

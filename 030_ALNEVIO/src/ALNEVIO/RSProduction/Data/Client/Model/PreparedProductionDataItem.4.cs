@@ -1,16 +1,10 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client;
-using ALNEVIO.RSProduction.Data.Client.Interfaces;
-using ALNEVIO.RSProduction.Data.DataTransfer.Proxies.Items;
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Calculation;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.UIModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Model;
-using Library.DataRepositoryShared.Entity;
-using Library.Utils;
 using Microsoft.CSharp.RuntimeBinder;
 using System;
 using System.Collections.Concurrent;

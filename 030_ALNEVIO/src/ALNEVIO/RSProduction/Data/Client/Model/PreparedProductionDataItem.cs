@@ -2,19 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using ALNEVIO.RSProduction.Data.Client.Data.Telerik.Relations;
-using ALNEVIO.RSProduction.Data.Client.Helpers;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.OrganizationModel;
-using ALNEVIO.RSProduction.Framework.Data.Common.Model.Instances;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Exceptions;
-using ALNEVIO.RSProduction.Framework.Data.Model.Instances;
-using ALNEVIO.RSProduction.Framework.Data.UnitTesting.DataStructures;
-using Library.DataProxy.Data.WCFDataPackaging.Relations;
 using Library.DataProxy.Helpers;
 using Library.DataProxy.Model;
-using Library.DataProxy.Model.CycleData;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -1,13 +1,8 @@
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Data.DataTransfer.Proxies.Items;
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Calculation;
-using ALNEVIO.RSProduction.Framework.Data.UIModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Model;
-using Library.DataRepositoryShared.Entity;
-using Library.Utils;
 using System;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

@@ -1,9 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.UI.Controls.Behaviors;
-using ALNEVIO.RSProduction.Framework.Server.Interfaces;
-using ALNEVIO.RSProduction.Handler;
-using ALNEVIO.RSProduction.Library.DataRepository.Client.Model;
-using ALNEVIO.RSProduction.Library.DataRepository.Client.Service.PersitentContract;
 using ALNEVIO.RSProduction.Utils;
 using System;
 using System.ComponentModel;

@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using ALNEVIO.RSProduction.Data.Client.Model.LoggedEvents.Interfaces;
 using Library.DataProxy.Helpers;
-using ALNEVIO.RSProduction.Framework.Data.IO;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Report;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.InteropServices;
 using System.Collections.Specialized;
-using ALNEVIO.RSProduction.Data.Client.Model.Relations;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

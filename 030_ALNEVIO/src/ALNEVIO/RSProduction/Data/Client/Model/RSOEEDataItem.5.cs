@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Utils.Time;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

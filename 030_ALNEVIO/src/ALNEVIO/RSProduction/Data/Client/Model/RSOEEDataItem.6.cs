@@ -1,13 +1,10 @@
 using System;
 using System.Runtime.Serialization;
-using ALNEVIO.RSProduction.Utils.Time;
 
-using ALNEVIO.RSProduction.Domain.Reports.Items;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 
 using System.ComponentModel;
-using ALNEVIO.RSProduction.UI.Extensions;
 using System.ComponentModel.DataAnnotations;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

@@ -1,10 +1,4 @@
-using ALNEVIO.RS.Framework.Services.OrderProxy;
-using ALNEVIO.RSProduction.Data.Client.ModelFilters;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Services;
-using ALNEVIO.RSProduction.Framework.Diagnostics;
-using ALNEVIO.RSProduction.Framework.Serialization;
-using ALNEVIO.RSProduction.Framework.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
 

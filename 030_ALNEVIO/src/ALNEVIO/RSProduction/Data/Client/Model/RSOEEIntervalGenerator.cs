@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.RSProduction.Data.ServiceCaller.UserService;
-using ALNEVIO.RSProduction.Data.ServiceCaller.ProductionService;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Data.ServiceCaller;
-using ALNEVIO.RSProduction.Utils.Log;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Data.Client.Processing;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Library.DataRepositoryShared;

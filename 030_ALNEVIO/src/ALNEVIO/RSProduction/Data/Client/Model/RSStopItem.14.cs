@@ -1,6 +1,4 @@
 using System;
-using PluginSDK.RunHandler.Utils;
-using PluginSDK.RunHandler.Data;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,13 +7,9 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using DataRepositoryShared.Syncronization;
 using Library.DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Data.Client.DataServiceReference;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using libData;
 using System.ComponentModel.DataAnnotations;
 using DataRepositoryShared;
-using Common.Interfaces;
-using ALNEVIO.RSProduction.Data.Client.IO;
 using ALNEVIO.RSProduction.Utils;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

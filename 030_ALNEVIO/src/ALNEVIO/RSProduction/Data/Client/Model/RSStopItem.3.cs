@@ -1,8 +1,5 @@
 using ALNEVIO.RSProduction.Data.Client;
-using ALNEVIO.RSProduction.Data.Shared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Interface.Misc;
-using PropertyChanged;
 using System;
 using System.ComponentModel;
 

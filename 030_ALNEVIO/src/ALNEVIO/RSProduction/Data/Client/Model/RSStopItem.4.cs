@@ -4,8 +4,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Utils.Time;
-using ALNEVIO.RSProduction.Utils.Extensions;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -4,18 +4,9 @@ using System.Linq;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 
-using ALNEVIO.RSProduction.Common;
-using ALNEVIO.RSProduction.Common.Data.Model;
-using ALNEVIO.RSProduction.DataProxy.ServiceReference;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Entities;
-using Library.DataProxy.Client.Model;
-using Library.WPF;
 using System.Runtime.CompilerServices;
 using Library.DataProxy.Model;
-using Library.Control.Library;
-using Library.DataProxy.Controller;
-using Library.WPF.Model;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -12,7 +12,6 @@ using Library.DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
-using ALNEVIO.RSProduction.Data.Client.Actions.ArticleActions;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using System.Xml.Serialization;

@@ -1,0 +1,19 @@
+namespace ALNEVIO.RSProduction.Data.Client.Model
+{
+  /// <summary>
+  /// Unit counts calculated for one work time or production unit; the calculator scales and adds
+  /// them per interval.
+  /// </summary>
+  public class CalculatedUnitItem
+  {
+    public double OptimalProducedUnits_data { get; set; }
+    public double ProducedUnits_Scheduled_data { get; set; }
+    public double ProducedUnits_Total_data { get; set; }
+    public double ProducedUnitsGoalValue_data { get; set; }
+    public double ProducedUnitsMaxValue_data { get; set; }
+    public double ReworkedUnits_Scheduled_data { get; set; }
+    public double ReworkedUnits_Total_data { get; set; }
+    public double ScrappedUnits_Scheduled_data { get; set; }
+    public double ScrappedUnits_Total_data { get; set; }
+  }
+}
