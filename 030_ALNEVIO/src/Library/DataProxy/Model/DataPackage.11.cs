@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace Library.DataProxy.Model
 {
-    [ProtoContract]
     public partial class DataPackage
     {
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace Library.DataProxy.Model
 {
-    [ProtoContract]
     public partial class DataPackage
     {
         #region methods

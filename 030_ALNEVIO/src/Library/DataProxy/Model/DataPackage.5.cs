@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace Library.DataProxy.Model
 {
-  [ProtoContract]
   public partial class DataPackage
   {
     /// <summary>

@@ -4,7 +4,6 @@ using ProtoBuf;
 
 namespace Library.DataProxy.Model
 {
-    [ProtoContract]
     public partial class DataPackage
     {
         /// <summary>

@@ -5,10 +5,8 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Library.DataProxy.Model
 {
-    public class DataPackagingService
+    public partial class DataPackagingService
     {
-        private IReportModelCache reportModel;
-        private IDataModel dataModel;
 
         private IRSProxyItem FindNestedDataModelItem(Guid entityInstanceId, Guid entityTypeId)
         {

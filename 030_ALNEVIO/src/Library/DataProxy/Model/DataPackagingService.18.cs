@@ -17,8 +17,6 @@ namespace Library.DataProxy.Model
     public partial class DataPackagingService
     {
         // Cache of DataPackages
-        private static Dictionary<Guid, DataPackage> cachedDataPackages = new Dictionary<Guid, DataPackage>();
-        private static Dictionary<Guid, object> cachedPackageProxies = new Dictionary<Guid, object>();
 
         private static bool RemoveEntityFromPackage(DataPackage package, ChangeBase change)
         {

@@ -10,7 +10,6 @@ namespace Library.DataProxy.Model
     /// </summary>
     public partial class DataPackagingService
     {
-        private int packageSize;
 
         /// <summary>
         /// Queries to check if there are data intervals to be calculated.

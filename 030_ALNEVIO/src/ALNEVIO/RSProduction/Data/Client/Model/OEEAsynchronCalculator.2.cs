@@ -7,7 +7,7 @@ using System.ComponentModel;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {
-    public class OEEAsynchronCalculator
+    public partial class OEEAsynchronCalculator
     {
         #region OEE attributes
         /// <summary>

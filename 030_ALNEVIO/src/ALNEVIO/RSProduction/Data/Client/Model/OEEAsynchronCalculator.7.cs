@@ -7,7 +7,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 {
     public partial class OEEAsynchronCalculator
     {
-        PreparedProductionDataItem ProductionData;
 
         /// <summary>
         /// Returns reworked amounts keyed by production unit ID, then by station ID. An interval
