@@ -12,38 +12,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
     public partial class RSOEEDataItem : IRSProxyItem, INotifyPropertyChanged
     {
         /// <summary>
-        /// Static, so one setting applies to every RSOEEDataItem in the process. When true,
-        /// performance and quality come from effective times (UsedEffectiveTime_data and related)
-        /// instead of unit counts.
-        /// </summary>
-        public static bool CalculatePerformanceFromWeightedProducedUnits { get; set; }
-
-        /// <summary>
-        /// Static switch. When true, micro stop time is added back to available time, so micro
-        /// stops count against performance instead of availability.
-        /// </summary>
-        public static bool MicrostopAsPerformanceLoss { get; set; }
-
-        /// <summary>
-        /// Static switch. When true, reworked units or time are subtracted in quality. When false,
-        /// they are subtracted in performance.
-        /// </summary>
-        public static bool ReworkAsQualityLoss { get; set; }
-
-        /// <summary>
-        /// True only when both scheduled and total duration are exactly zero. Unit counts are not
-        /// checked.
-        /// </summary>
-        public bool NoData
-        {
-            get
-            {
-                return (ScheduledDuration_data == 0 && TotalDuration_data == 0);
-            }
-        }
-
-
-        /// <summary>
         /// Target percentage compared with OEE_data to pick the goal colour: 99.99 for the CTQ
         /// type, 85 for every other type.
         /// </summary>

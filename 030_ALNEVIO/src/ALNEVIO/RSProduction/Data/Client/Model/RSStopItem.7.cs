@@ -7,8 +7,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
     {
         public DateTime IntervalStart { get; set; }
         public DateTime IntervalEnd { get; set; }
-        public string Comment { get; set; }
-        public object Station { get; set; }
 
         private static void SetIntervalEnd(dynamic stopInModel,DateTime? setIntervalEnd)
         {
