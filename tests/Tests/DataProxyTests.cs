@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using Library.DataProxy.Model;
 using Xunit;
 
 namespace Tests
@@ -30,6 +32,40 @@ namespace Tests
             // Items that only touch the period at 14:00 and 18:00 are left out.
             Assert.Empty(list.GetDataInInterval(day.AddHours(14), day.AddHours(18)));
             Assert.Empty(list.GetDataInInterval(day.AddHours(12), day.AddHours(9)));
+        }
+
+        public class Stop
+        {
+            public Guid ID { get; set; }
+        }
+
+        [Fact]
+        public void SortedIntervalReportListFindsItemsPerUnitAndForgetsRemovedOnes()
+        {
+            var day = new DateTime(2024, 3, 4);
+            var unitA = new RSProxyItem { ID = Guid.NewGuid() };
+            var unitB = new RSProxyItem { ID = Guid.NewGuid() };
+            var early = new Stop { ID = Guid.NewGuid() };
+            var ongoing = new Stop { ID = Guid.NewGuid() };
+            var other = new Stop { ID = Guid.NewGuid() };
+            var list = new SortedIntervalReportList<Stop>();
+            list.AddIntervalItem(early, day.AddHours(6), day.AddHours(7), unitA);
+            list.AddIntervalItem(ongoing, day.AddHours(9), null, unitA);
+            list.AddIntervalItem(other, day.AddHours(6), day.AddHours(8), unitB);
+
+            Assert.Equal(new[] { early }, list.GetIntersectingIntervals(day.AddHours(5), day.AddHours(8), unitA.ID));
+            // An open end overlaps every later period.
+            Assert.Equal(new[] { ongoing }, list.GetIntersectingIntervals(day.AddDays(3), day.AddDays(4), unitA.ID));
+            Assert.Equal(2, list.GetIntersectingIntervals(day.AddHours(6.5), day.AddHours(7.5)).Count);
+            Assert.Same(other, list.GetItem(other.ID));
+
+            // Moving an item to a new span replaces its old entry.
+            list.AddIntervalItem(early, day.AddHours(12), day.AddHours(13), unitA, true);
+            Assert.Empty(list.GetIntersectingIntervals(day.AddHours(5), day.AddHours(8), unitA.ID));
+
+            list.RemoveItem(other);
+            Assert.Null(list.GetItem(other.ID));
+            Assert.Empty(list.GetIntersectingIntervals(day, day.AddDays(1), unitB.ID));
         }
     }
 }
