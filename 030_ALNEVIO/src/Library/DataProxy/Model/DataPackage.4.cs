@@ -1,10 +1,8 @@
-using Common.Interfaces.Model;
 using ProtoBuf;
 using System.Collections.Generic;
 
 namespace Library.DataProxy.Model
 {
-    [ProtoContract]
     public partial class DataPackage
     {
         #region methods

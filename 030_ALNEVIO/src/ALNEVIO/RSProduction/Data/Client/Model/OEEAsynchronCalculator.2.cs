@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client;
 using System.Windows;
-using Common.Enums;
-using Common.Interfaces;
 using System.ComponentModel;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {
-    public class OEEAsynchronCalculator
+    public partial class OEEAsynchronCalculator
     {
         #region OEE attributes
         /// <summary>

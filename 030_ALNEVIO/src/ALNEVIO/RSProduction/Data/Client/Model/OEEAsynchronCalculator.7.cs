@@ -1,7 +1,4 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Model.Prepared;
-using ALNEVIO.RSProduction.Data.Client.Model.Raw;
-using ALNEVIO.RSProduction.Data.Client.Model.ReferenceData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +7,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 {
     public partial class OEEAsynchronCalculator
     {
-        PreparedProductionDataItem ProductionData;
 
         /// <summary>
         /// Returns reworked amounts keyed by production unit ID, then by station ID. An interval
