@@ -4,19 +4,15 @@ using System.Linq;
 using System.Text;
 using Library.Data.Definition;
 using Library.Data;
-using Component.RSDataManager.Model;
 using System.Diagnostics;
 using System.Data.Entity;
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
-using Common.Interfaces.Plugins.guiPlugins;
 using System.Data.Entity.Core.Objects;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using System.Data.Entity.Infrastructure;
 using System.Data;
-using Library.Data.Model;
-using Library.Common;
 
 namespace Component.RSDataManager
 {

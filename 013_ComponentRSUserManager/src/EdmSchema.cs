@@ -1,0 +1,3 @@
+// Marks the assembly as holding the dbRSSystemUserTables entity classes, so the object context
+// finds them when it loads the model metadata.
+[assembly: global::System.Data.Objects.DataClasses.EdmSchemaAttribute()]

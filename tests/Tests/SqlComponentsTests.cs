@@ -1,0 +1,177 @@
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using Component.SQLServerTimeSeriesService;
+using Library.Data;
+using Library.DataProxy.Model;
+using Library.DataRepositoryShared;
+using Moq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Unity;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The SQL Server components with no SQL Server: each is set up from its own default settings
+    /// (the server address pointing at a closed port on this machine) and initialised the way the
+    /// system manager does it.
+    /// </summary>
+    public class SqlComponentsTests : IClassFixture<SqlComponentsTests.TimeSeriesFixture>
+    {
+        const string ClosedServer = "127.0.0.1,1";
+        readonly TimeSeriesFixture timeSeries;
+
+        public SqlComponentsTests(TimeSeriesFixture timeSeries)
+        {
+            this.timeSeries = timeSeries;
+        }
+
+        /// <summary>
+        /// One time series component for the class (its worker runs for the life of the process),
+        /// given only the data manager's database settings, and its first connection failure.
+        /// </summary>
+        public class TimeSeriesFixture
+        {
+            public SQLServerTimeSeriesServiceComponent Component { get; } = new SQLServerTimeSeriesServiceComponent();
+            public ITimeSeriesService Service { get; }
+            public ILogItem Failure { get; }
+
+            public TimeSeriesFixture()
+            {
+                var log = new Log();
+                var container = new UnityContainer();
+                var settings = Settings(Component, ("MillisecondsBetweenSQLInserts", "50"));
+                settings.Add(new ComponentSetting { Id = new Guid("5a23d8ce-02aa-4840-b0e7-d91985f32394"), Value = ClosedServer });
+                settings.Add(new ComponentSetting { Id = new Guid("2fbd6268-a787-423b-80bc-baa28d2d41a7"), Value = "rsdata" });
+                settings.Add(new ComponentSetting { Id = new Guid("793af8e5-b816-4241-96d0-e696db6a2412"), Value = "rsuser" });
+                Component.InitializeComponent(System(log, container), settings, 1);
+                Service = container.Resolve<ITimeSeriesService>();
+                for (var i = 0; i < 300 && Failure == null; i++, Thread.Sleep(100))
+                    Failure = log.Items.FirstOrDefault(x => x.Section == "SQLTimeSeries Initialize database");
+            }
+        }
+
+        static ISystemManager System(Log log, IUnityContainer container = null)
+        {
+            return Mock.Of<ISystemManager>(x => x.Log == log && x.Container == (container ?? new UnityContainer()));
+        }
+
+        static List<ComponentSetting> Settings(IComponent component, params (string name, string value)[] values)
+        {
+            var settings = component.GetDefaultComponentSettings();
+            foreach (var (name, value) in values)
+                settings.Single(x => x.SettingName == name).Value = value;
+            return settings;
+        }
+
+        static string Private(object component, string property)
+        {
+            return (string)component.GetType().GetProperty(property, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+        }
+
+        static Component.RSUserManager.RSUserManager UserManager(Log log, params (string, string)[] values)
+        {
+            var manager = new Component.RSUserManager.RSUserManager();
+            manager.InitializeComponent(System(log), Settings(manager, values), 1);
+            return manager;
+        }
+
+        static string Hash(string password)
+        {
+            using (var sha = SHA512.Create())
+                return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes("PASSWORD_SALT_PLACEHOLDER" + password + (password[0] * 2))));
+        }
+
+        [Fact]
+        public void UserManagerHashesANewUsersPasswordAndReportsTheMissingDatabase()
+        {
+            var log = new Log();
+            var manager = UserManager(log, ("DBSQLServerURL", ClosedServer), ("DBDatabaseName", "RSProduction"));
+            var user = new User { GUID = Guid.NewGuid(), AccountName = "op", Password = "s3cret" };
+
+            Assert.Null(manager.AddUser(user));
+            Assert.Equal(Hash("s3cret"), user.Password);
+            Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "AddUser");
+        }
+
+        [Fact]
+        public void UserManagerHashesTooShortPasswordsWithARandomValue()
+        {
+            var manager = UserManager(new Log());
+            var first = new User { GUID = Guid.NewGuid(), Password = "x" };
+            var second = new User { GUID = Guid.NewGuid(), Password = "x" };
+
+            manager.AddUser(first);
+            manager.AddUser(second);
+
+            Assert.NotEqual(first.Password, second.Password);
+            Assert.Equal(88, first.Password.Length);
+        }
+
+        [Fact]
+        public void UserManagerAnswersBusyWhenTheDatabaseCannotBeRead()
+        {
+            var log = new Log();
+            var manager = UserManager(log, ("DBSQLServerURL", ClosedServer));
+
+            Assert.Equal(ErrorCodes.LOGIN_SERVER_BUSY, manager.AuthenticateUser(new User { GUID = Guid.NewGuid(), AccountName = "op" }, "s3cret"));
+            Assert.Null(manager.GetUsers());
+            Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "AuthenticateUser");
+        }
+
+        [Fact]
+        public void UserManagerConnectsWithWindowsAccountWhenNoUserIsSet()
+        {
+            var sqlUser = UserManager(new Log(), ("DBSQLServerURL", "db"), ("DBDatabaseName", "rs"), ("DBPassword", "a<b"));
+            var windows = UserManager(new Log(), ("DBUsername", ""), ("DBPassword", ""));
+            var forced = UserManager(new Log(), ("dbUseIntegratedSecurity", "True"));
+
+            Assert.Contains("provider connection string='Data Source=db;Initial Catalog=rs;Persist Security Info=True;User ID=sa;Password=a&lt;b;", Private(sqlUser, "ConnectionString"));
+            Assert.StartsWith("metadata=res://*/dbRSSystemUserTables.csdl|", Private(sqlUser, "ConnectionString"));
+            Assert.Contains("Integrated Security=True", Private(windows, "ConnectionString"));
+            Assert.Contains("Integrated Security=True", Private(forced, "ConnectionString"));
+        }
+
+        [Fact]
+        public void TimeSeriesComponentRegistersItsServiceWhichLogsTheMissingDatabase()
+        {
+            Assert.IsType<SQLServerTimeSeriesService>(timeSeries.Service);
+            // The model metadata loads; what fails is the connection to the server.
+            Assert.NotNull(timeSeries.Failure);
+            Assert.Contains("SqlException", timeSeries.Failure.Message);
+        }
+
+        [Fact]
+        public void TimeSeriesComponentFallsBackToTheDataManagersDatabase()
+        {
+            Assert.Equal(ClosedServer, timeSeries.Component.DatabaseURL);
+            Assert.Equal("rsdata", timeSeries.Component.DatabaseName);
+            Assert.Equal("rsuser", timeSeries.Component.DatabaseUserName);
+            Assert.Equal(4096, timeSeries.Component.SegmentSize);
+            Assert.Equal(50, timeSeries.Component.MillisecondsBetweenSQLInserts);
+        }
+
+        [Fact]
+        public void TimeSeriesServiceAnswersUniversalTimeQueriesFromItsLocalTimeLog()
+        {
+            var service = timeSeries.Service;
+            var start = new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Local);
+            for (var i = 0; i < 40; i++)
+                service.AddValue(start.AddMinutes(i), i, "line1");
+            service.AddValue(start.AddMinutes(15), 99, "line2");
+
+            var local = service.GetValues(start.AddMinutes(10), start.AddMinutes(20), "line1").Select(x => x.Value).ToList();
+            var universal = service.GetValues(start.AddMinutes(10).ToUniversalTime(), start.AddMinutes(20).ToUniversalTime(), "line1").Select(x => x.Value).ToList();
+
+            Assert.Contains(15.0, local);
+            Assert.DoesNotContain(99.0, local);
+            Assert.DoesNotContain(30.0, local);
+            Assert.Equal(local, universal);
+        }
+    }
+}
