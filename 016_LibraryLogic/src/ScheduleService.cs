@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
-using Common.Interfaces;
 using System.Windows.Media;
 
 namespace Library.Logic

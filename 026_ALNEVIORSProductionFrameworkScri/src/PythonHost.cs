@@ -18,6 +18,7 @@ using Microsoft.Scripting;
 using Microsoft.Scripting.Hosting.Providers;
 using Microsoft.Scripting.Runtime;
 using IronPython.Runtime.Types;
+using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 
 namespace ALNEVIO.RSProduction.Framework.Scripting
 {
@@ -121,7 +122,7 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
                     // path_hooks is emptied so imports never go through the hook entries placed
                     // there at startup. Ordering matters: this runs after the engine is created
                     // and before it is published to _python.
-                    var path_hooks = pythonContext.SystemState.Get__dict__()["path_hooks"] as List;
+                    var path_hooks = pythonContext.SystemState.Get__dict__()["path_hooks"] as PythonList;
                     path_hooks.Clear();
 
                     // _python and _runtime are assigned only after every setup step has succeeded,

@@ -5,6 +5,7 @@ using Microsoft.Scripting;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
+using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 
 namespace ALNEVIO.RSProduction.Framework.Scripting
 {
@@ -93,9 +94,9 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
             return true;
         }
 
-        public override Stream OpenInputFileStream(string path) => OpenResourceInputStream(path) ?? base.OpenInputFileStream(path);
+        public Stream OpenInputFileStream(string path) => OpenResourceInputStream(path) ?? base.OpenInputFileStream(path);
 
-        public override Stream OpenInputFileStream(string path, FileMode mode, FileAccess access, FileShare share) => OpenResourceInputStream(path) ?? base.OpenInputFileStream(path, mode, access, share);
+        public Stream OpenInputFileStream(string path, FileMode mode, FileAccess access, FileShare share) => OpenResourceInputStream(path) ?? base.OpenInputFileStream(path, mode, access, share);
 
         public override Stream OpenInputFileStream(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize) => OpenResourceInputStream(path) ?? base.OpenInputFileStream(path, mode, access, share, bufferSize);
     }

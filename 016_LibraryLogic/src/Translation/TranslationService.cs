@@ -244,7 +244,7 @@ namespace Library.Logic.Translation
             AddLocalizedLanguageStringsToLanguages(languages);
 
             // Check if English language exists in the list of languages
-            var englishLanguage = languages.FirstOrDefault(x => x.ID == DataRepositoryShared.RSInstances.EnglishLanguage);
+            var englishLanguage = languages.FirstOrDefault(x => x.ID == global::DataRepositoryShared.RSInstances.EnglishLanguage);
 
             // If English language exists, compare and add missing translations to other languages
             if (englishLanguage != null)
@@ -403,13 +403,13 @@ namespace Library.Logic.Translation
             if (fieldLookup == null || entityLookup == null)
             {
                 // Initialize entityLookup from RSEntityDefinition items
-                entityLookup = model.GetItems(DataRepositoryShared.RSEntityTypes.RSEntityDefinition, true).Cast<dynamic>().ToDictionary(x => "ENTITY_" + TypeHelper.RemoveIllegalChars(x.Caption.ToUpper()) as string);
+                entityLookup = model.GetItems(global::DataRepositoryShared.RSEntityTypes.RSEntityDefinition, true).Cast<dynamic>().ToDictionary(x => "ENTITY_" + TypeHelper.RemoveIllegalChars(x.Caption.ToUpper()) as string);
 
                 // Initialize fieldLookup from RSFieldDefinition items
-                fieldLookup = model.GetItems(DataRepositoryShared.RSEntityTypes.RSFieldDefinition, true).Cast<dynamic>().ToDictionary(x => ("FIELD_" + TypeHelper.RemoveIllegalChars(x.EntityType.Caption.ToUpper()) + "_" + TypeHelper.RemoveIllegalChars(x.Caption.ToUpper())) as string);
+                fieldLookup = model.GetItems(global::DataRepositoryShared.RSEntityTypes.RSFieldDefinition, true).Cast<dynamic>().ToDictionary(x => ("FIELD_" + TypeHelper.RemoveIllegalChars(x.EntityType.Caption.ToUpper()) + "_" + TypeHelper.RemoveIllegalChars(x.Caption.ToUpper())) as string);
 
                 // Extend fieldLookup with reference RSFieldDefinition items that have a destination caption
-                foreach (var item in model.GetItems(DataRepositoryShared.RSEntityTypes.RSFieldDefinition, true).Cast<dynamic>().Where(x => x.IsReference && !string.IsNullOrEmpty(x.DestinationCaption)).ToDictionary(x => ("FIELD_" + TypeHelper.RemoveIllegalChars(x.DataType.Caption.ToUpper()) + "_" + TypeHelper.RemoveIllegalChars(x.DestinationCaption.ToUpper())) as string))
+                foreach (var item in model.GetItems(global::DataRepositoryShared.RSEntityTypes.RSFieldDefinition, true).Cast<dynamic>().Where(x => x.IsReference && !string.IsNullOrEmpty(x.DestinationCaption)).ToDictionary(x => ("FIELD_" + TypeHelper.RemoveIllegalChars(x.DataType.Caption.ToUpper()) + "_" + TypeHelper.RemoveIllegalChars(x.DestinationCaption.ToUpper())) as string))
                 {
                     fieldLookup.Add(item.Key, item.Value);
                 }

@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Framework.Workflow { 
+namespace ALNEVIO.RSProduction.Framework.Workflow { 
     public static class WorkflowCommonSettings {
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel {
+namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel {
     class ActionTypeDotNetWrapper : DotNetWrapper, IActionTypeDotNetWrapper {
 
         

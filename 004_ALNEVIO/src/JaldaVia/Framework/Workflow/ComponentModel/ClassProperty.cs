@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel {
+namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel {
     /// <summary>
     /// Property that also implements IClassProperty; it adds no members of its own.
     /// </summary>

@@ -1,4 +1,4 @@
-using ALNEVIO.JaldaVia.Framework.Workflow.Helpers;
+using ALNEVIO.RSProduction.Framework.Workflow.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 
-namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel {
+namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel {
     /// <summary>
     /// Node of the workflow tree. It owns its child components and properties, and its links join
     /// properties of itself and of its direct children.

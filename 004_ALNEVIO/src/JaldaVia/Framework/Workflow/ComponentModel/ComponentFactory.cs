@@ -1,20 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
-using ALNEVIO.JaldaVia.Framework.Workflow.Helpers;
+using ALNEVIO.RSProduction.Framework.Workflow.Helpers;
 using Microsoft.CSharp.RuntimeBinder;
-using DataPlugin;
 using System.IO;
 using System.Xml.Linq;
-using ALNEVIO.JaldaVia.Utils;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Data.ProxyTypes;
+using ALNEVIO.RSProduction.Utils;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using Microsoft.Practices.Unity;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
 using DataRepositoryShared;
 
-namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
+namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
 {
     public class ComponentFactory : IComponentFactory
     {
@@ -134,7 +131,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
         private IComponent CreateComponentFromXML(XElement node)
         {
             Component component = null;
-            if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.Component")
+            if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.Component")
             {
                 component = new Component();
 
@@ -165,7 +162,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
                     component.AddComponent(CreateComponentFromXML(compNode));
                 }
             }
-            else if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.ConditionalComponent")
+            else if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.ConditionalComponent")
             {
                 ConditionalComponent cond = new ConditionalComponent();
 
@@ -192,7 +189,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
                 component = cond;
             }
 
-            else if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.ExecuteOnTrueComponent")
+            else if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.ExecuteOnTrueComponent")
             {
                 ExecuteOnTrueComponent cond = new ExecuteOnTrueComponent();
 
@@ -213,7 +210,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
 
                 component = cond;
             }
-            else if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.TypeDotNetWrapper")
+            else if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.TypeDotNetWrapper")
             {
 
                 Type comptype = ResolveType(node.Attribute("TypeName").Value);
@@ -229,7 +226,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
 
                 return component;
             }
-            else if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.ActionTypeDotNetWrapper")
+            else if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.ActionTypeDotNetWrapper")
             {
                 component = CreatePrimitiveComponent(node.Attribute("Name").Value, node.Attribute("TypeName").Value) as Component;
                 ParsePresentation(node, component);
@@ -240,7 +237,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
 
                 return component;
             }
-            else if (node.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.PythonWrapper")
+            else if (node.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.PythonWrapper")
             {
                 // The script ID is read before the lookup so the fallback can still carry it when
                 // no data model is registered or the item is not found.
@@ -353,7 +350,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
 
                 // Skapa länkar
                 var linkNodes = node.Element("Links").Descendants("Link").
-                    Where(n => n.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.Link").ToList();
+                    Where(n => n.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.Link").ToList();
 
                 foreach (var linkNode in linkNodes)
                 {
@@ -378,7 +375,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
                 // Exported-property links are loaded in a second pass over the same Links element,
                 // after the plain links, and are matched by their Type attribute alone.
                 var exportedLinkNodes = node.Element("Links").Descendants("Link").
-                    Where(n => n.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.ExportedPropertyLink").ToList();
+                    Where(n => n.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.ExportedPropertyLink").ToList();
 
                 foreach (var linkNode in exportedLinkNodes)
                 {
@@ -551,7 +548,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
                         {
                             CanRead = CanRead,
                             CanWrite = CanWrite,
-                            DataType = _defaultTypeResolver.GetCLRType(propertyScript.DataType.ID, true) ?? ResolveType("ALNEVIO.JaldaVia.Framework.Data.ProxyTypes." + propertyScript.DataType.ID),
+                            DataType = _defaultTypeResolver.GetCLRType(propertyScript.DataType.ID, true) ?? ResolveType("ALNEVIO.RSProduction.Framework.Data.ProxyTypes." + propertyScript.DataType.ID),
                             Name = propertyScript.Name,
                             Parent = pyComp
                         };
@@ -772,7 +769,7 @@ namespace ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel
         {
             // Some properties denote fields in a component and some are not and we need to distinguish between these
             return node.Element("Properties").Descendants("Property").
-                Where(n => n.Attribute("Type").Value == "ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel.Property").ToList();
+                Where(n => n.Attribute("Type").Value == "ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.Property").ToList();
         }
         
         private void ParsePresentation(XElement node, IComponentModelItem comp)

@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Framework.Workflow.Helpers {
+namespace ALNEVIO.RSProduction.Framework.Workflow.Helpers {
     /// <summary>
     /// Mutable coordinate pair; the parameterless constructor leaves X and Y at zero.
     /// </summary>

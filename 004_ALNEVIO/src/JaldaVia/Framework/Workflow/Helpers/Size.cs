@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Framework.Workflow.Helpers {
+namespace ALNEVIO.RSProduction.Framework.Workflow.Helpers {
     /// <summary>
     /// Mutable width and height pair; the parameterless constructor leaves both at zero.
     /// </summary>

@@ -2,7 +2,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-namespace ALNEVIO.JaldaVia.Framework.Workflow.Helpers {
+namespace ALNEVIO.RSProduction.Framework.Workflow.Helpers {
     public class XmlHelper {
 
         /// <summary>
