@@ -74,6 +74,8 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
             {
                 InitializePythonEngine();
             }
+            // Once the framework is up (proxy types built), the engine is built again with them.
+            if (_container.IsRegistered<IMessenger>()) _container.Resolve<IMessenger>().Register<FrameworkInitialized>(this, FrameworkInitialized);
         }
 
         private void FrameworkInitialized(FrameworkInitialized msg)
