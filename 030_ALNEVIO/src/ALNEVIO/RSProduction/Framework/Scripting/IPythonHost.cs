@@ -6,7 +6,6 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
     public interface IPythonHost
     {
         void InitializePythonEngine();
-        object ExecuteStatements(string expression);
         object ExecuteExpression(string expression, object param);
         object ExecuteExpression(string expression, object param, object customObject);
         object ExecuteExpression(string expression, IScriptScope scope);
