@@ -66,6 +66,34 @@ namespace Tests
             Assert.Equal(0, workflow.Properties.ByName("Result").Value);
         }
 
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 200)]
+        public void ConditionalRunsOnlyTheChosenBranch(bool condition, int expected)
+        {
+            var (factory, executor, _) = Load(0);
+            var root = factory.CreateComponent("root");
+            var cond = factory.CreateConditionalComponent("cond");
+            root.AddComponent(cond);
+            var outOfCond = cond.AddProperty("Out", typeof(int), 0);
+            root.AddExportedPropertyLink(outOfCond, root.AddProperty("Result", typeof(int), 0));
+            foreach (var (branch, input) in new[] { (cond.TrueBranch, 1), (cond.FalseBranch, 100) })
+            {
+                var dbl = factory.CreatePrimitiveComponent("double", typeof(DoubleAction).AssemblyQualifiedName);
+                branch.AddComponent(dbl);
+                dbl.Properties.ByName("Input").Value = input;
+                var outOfBranch = branch.AddProperty("Out", typeof(int), 0);
+                branch.AddExportedPropertyLink(dbl.Properties.ByName("Output"), outOfBranch);
+                cond.AddExportedPropertyLink(outOfBranch, outOfCond);
+            }
+            cond.Properties.ByName("Condition").Value = condition;
+
+            var result = executor.Execute(factory.CreateComponent("", root.ToXml()));
+
+            Assert.Null(result.UnhandledException);
+            Assert.Equal(expected, result.Properties.ByName("Result").Value);
+        }
+
         [Fact]
         public void FailingStepIsReportedOnTheResult()
         {
