@@ -1,5 +1,4 @@
 using Library.DataProxy.Model;
-using Library.Utils;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
