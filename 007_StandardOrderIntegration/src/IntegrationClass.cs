@@ -1,11 +1,9 @@
 using Component;
-using ALNEVIO.RSProduction.Data.Client.Interfaces;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using Library.Data;
 using Library.Data.Interfaces;
-using Library.Data.Model;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -204,7 +202,7 @@ namespace StandardOrderIntegration
                 if (pythonHost != null && model != null)
                 {
 
-                    var ReadFileScript = model.GetItem(ReadFileScriptGuid);
+                    dynamic ReadFileScript = model.GetItem(ReadFileScriptGuid);
 
 
                     // When the read script is missing, both the read and the save placeholders are
@@ -328,7 +326,7 @@ namespace StandardOrderIntegration
                 if (pythonHost != null && model != null)
                 {
 
-                    var ReadFileScript = model.GetItem(GetTypesScriptGuid);
+                    dynamic ReadFileScript = model.GetItem(GetTypesScriptGuid);
 
                     if (ReadFileScript != null)
                     {
@@ -463,7 +461,7 @@ namespace StandardOrderIntegration
                 if (pythonHost != null && model != null)
                 {
 
-                    var SaveFileScript = model.GetItem(SaveFileScriptGuid);
+                    dynamic SaveFileScript = model.GetItem(SaveFileScriptGuid);
 
                     if (SaveFileScript != null)
                     {

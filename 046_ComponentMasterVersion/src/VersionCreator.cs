@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI;
-using Library.Common.Server;
 using Library.Data;
 using Library.Data.Interfaces;
 using Microsoft.Practices.Unity;

@@ -13,7 +13,7 @@ namespace Tests
     {
         // Lays out a server folder as the build does: the program folder two levels below the
         // installation configuration, with the built SystemManager and DataRepository beside it.
-        private static string LayOutServer(bool withDataRepository)
+        internal static string LayOutServer(bool withDataRepository)
         {
             var repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "RSProduction.slnx"))) repo = Path.GetDirectoryName(repo.TrimEnd('/', '\\'));
