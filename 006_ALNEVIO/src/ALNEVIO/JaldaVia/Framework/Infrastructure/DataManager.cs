@@ -1,13 +1,13 @@
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Prism.Events;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.JaldaVia.Framework.CustomizedDataObjects;
-using ALNEVIO.JaldaVia.Framework.Data;
-using ALNEVIO.JaldaVia.Framework.Data.Client;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Utilities;
+using ALNEVIO.RSProduction.Framework.CustomizedDataObjects;
+using ALNEVIO.RSProduction.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Data.Client;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Utilities;
 using Microsoft.Practices.Unity;
 using JaldaViaDataObjects.Common;
 using DataProxy.Contracts;
@@ -16,10 +16,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Library.Logic;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework;
 
-namespace ALNEVIO.JaldaVia.Framework.Infrastructure
+namespace ALNEVIO.RSProduction.Framework.Infrastructure
 {
 	public partial class DataManager
 	{

@@ -1,6 +1,5 @@
-using ALNEVIO.JaldaVia.Workflow.Services;
 
-namespace ALNEVIO.JaldaVia.Framework.Services
+namespace ALNEVIO.RSProduction.Framework.Services
 {
     public class InstallationMonitorService : InfluxDBTimeSeriesService
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ALNEVIO.JaldaVia.Framework.Services
+namespace ALNEVIO.RSProduction.Framework.Services
 {
 
 

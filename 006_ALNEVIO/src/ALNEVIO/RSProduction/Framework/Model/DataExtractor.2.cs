@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace ALNEVIO.RSProduction.Framework.Model
 {
-    public class DataExtractor:IDataExtractor
+    public partial class DataExtractor:IDataExtractor
     {
         /// <summary>
         /// Method to extract consecutive shifts in reverse

@@ -6,7 +6,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace ALNEVIO.RSProduction.Framework.Model
 {
-    public class DataExtractor : IDataExtractor
+    public partial class DataExtractor : IDataExtractor
     {
         public List<object> GetCompletedOrders(IRSProxyItem producingUnit, IDataModel model)
         {

@@ -13,7 +13,7 @@ namespace ALNEVIO.RSProduction.Framework.Model
     /// Turns the producing units in a report item's intervals into one chart entry per scrap, from
     /// scrap records and from work-time scraps.
     /// </summary>
-    public class DataExtractor : IDataExtractor
+    public partial class DataExtractor : IDataExtractor
     {
         /// <summary>
         /// Gets the scraps payload for the specified item.

@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 
 namespace ALNEVIO.RSProduction.Framework.Model
 {
-    public class DataExtractor : IDataExtractor
+    public partial class DataExtractor : IDataExtractor
     {
         public Dictionary<int, List<object>> GetConsecutiveShifts(dynamic ProducingUnit, IDataModel Model)
         {

@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Deedle;
 using DataRepositoryShared;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.Logic.Model.Conversions;
 using Library.Logic.Model.Units;
 using Library.Logic.Service;
 using Library.Logic.Service.Dummies;
-using Module.Deedle.Utils;
 
-namespace ALNEVIO.JaldaVia.Data.Client.Model
+namespace ALNEVIO.RSProduction.Data.Client.Model
 {
 	public partial class PowerCalculator : IPowerCalculator
 	{

@@ -1,12 +1,12 @@
 #region
 
 using Common.Interfaces.Web;
-using ALNEVIO.JaldaVia.Workflow.Management.Models.License;
+using ALNEVIO.RSProduction.Workflow.Management.Models.License;
 using Microsoft.Practices.Unity;
 
 #endregion
 
-namespace ALNEVIO.JaldaVia.Framework.Infrastructure.License
+namespace ALNEVIO.RSProduction.Framework.Infrastructure.License
 {
     public sealed partial class LicenseHandler : ILicenseHandler
     {
