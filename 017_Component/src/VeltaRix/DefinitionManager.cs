@@ -1,10 +1,8 @@
-using ComponentInterfaces;
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using DataRepositoryShared.Xml;
-using ALNEVIO.JaldaVia.Framework;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Library.Data;
 using Library.Data.Definition;
 using Library.DataRepositoryShared.Xml;
@@ -24,7 +22,7 @@ using System.ServiceModel.Description;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using WCF.JaldaViaServer;
+using SyncClientWCF.JaldaViaServer;
 
 namespace Component.VeltaRix
 {
