@@ -1,16 +1,10 @@
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using Prism.Events;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Framework.CustomizedDataObjects;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.Data.Client;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Utilities;
 using Microsoft.Practices.Unity;
-using JaldaViaDataObjects.Common;
-using DataProxy.Contracts;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

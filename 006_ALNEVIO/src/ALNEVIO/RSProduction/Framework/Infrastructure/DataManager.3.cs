@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Microsoft.Practices.Unity;
-using Prism.Events;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Data.Client.Model;
@@ -11,8 +10,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
-using Library.WPF.Utils;
-using Library.WPF.Utils.Extension;
 
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure {

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
-using DataRepositoryShared.Message.Syncronization;
 using DataRepositoryShared.Syncronization;
 using System;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using DataRepositoryShared.Data.Exporting;
 
 
 #pragma warning disable 1591

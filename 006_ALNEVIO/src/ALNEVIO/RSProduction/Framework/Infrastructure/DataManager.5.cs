@@ -3,13 +3,10 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 	using global::Library.DataProxy.Collections;
 	using global::DataRepositoryShared.Data;
 	using global::DataRepositoryShared.Syncronization;
-	using ALNEVIO.RSProduction.Framework.Application;
 	using ALNEVIO.RSProduction.Framework.Data;
 	using ALNEVIO.RSProduction.Framework.Data.Model;
-	using ALNEVIO.RSProduction.Framework.Model.Events;
 	using ALNEVIO.RSProduction.Framework.UI.Model;
 	using ALNEVIO.RSProduction.Utils;
-	using ALNEVIO.RSProduction.Utils.Collections;
 	using Microsoft.Practices.Unity;
 	using System;
 	using System.Collections;

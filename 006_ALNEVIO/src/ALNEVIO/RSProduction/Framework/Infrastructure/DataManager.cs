@@ -4,32 +4,24 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using DataRepositoryShared.Events;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
-using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.Design;
 using Microsoft.Practices.ServiceLocation;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using DataRepositoryShared.Data;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using System.Threading;
-using Library.WPF.Utils;
 using ALNEVIO.RSProduction.Framework.Data;
 using DataRepositoryShared;
 using Library.DataRepositoryShared;
-using DataRepositoryShared.Messages;
 using Library.DataProxy.Helpers;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.ThirdParty;
-using ALNEVIO.RSProduction.Framework.Files;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System.Linq.Expressions;
 using ALNEVIO.RSProduction.Utils;
 using System.Threading.Tasks;
-using DataRepositoryShared.Utilities;
 using Library.Data;
-using DataRepositoryShared.Job.Repositorykeeper;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure
 {

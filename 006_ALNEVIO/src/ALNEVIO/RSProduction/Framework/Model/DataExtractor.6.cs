@@ -5,7 +5,6 @@ namespace ALNEVIO.RSProduction.Framework.Model
     using System.ComponentModel;
     using System.Data;
     using System.Linq;
-    using ALNEVIO.RSProduction.Data.Proxy;
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Utils.Time;
     using ALNEVIO.RSProduction.Data.Client.Model;

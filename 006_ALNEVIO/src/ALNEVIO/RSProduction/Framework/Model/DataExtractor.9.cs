@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Utils;
-using Library.DataRepository;
 using System;
 using System.Collections.Generic;
 using System.Linq;

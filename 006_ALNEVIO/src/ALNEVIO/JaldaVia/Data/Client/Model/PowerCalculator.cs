@@ -5,10 +5,6 @@ using Deedle;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using Library.Logic.Model.Conversions;
-using Library.Logic.Model.Units;
-using Library.Logic.Service;
-using Library.Logic.Service.Dummies;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

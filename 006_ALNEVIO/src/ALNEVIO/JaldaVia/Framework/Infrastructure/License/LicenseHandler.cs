@@ -1,7 +1,5 @@
 #region
 
-using Common.Interfaces.Web;
-using ALNEVIO.RSProduction.Workflow.Management.Models.License;
 using Microsoft.Practices.Unity;
 
 #endregion

@@ -10,7 +10,6 @@ using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Model;
 using ALNEVIO.RSProduction.Framework.Services;
 using Newtonsoft.Json;
-using ALNEVIO.RSProduction.Data.Client.Service;
 #endregion Using Directives
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

@@ -1,22 +1,11 @@
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Application;
-using ALNEVIO.RSProduction.Framework.Application.UI.Controls.Menu;
 using ALNEVIO.RSProduction.Framework.Collections;
-using ALNEVIO.RSProduction.Framework.Log;
-using ALNEVIO.RSProduction.Framework.Measurements;
-using ALNEVIO.RSProduction.Framework.ProducingUnit.Models;
 using ALNEVIO.RSProduction.Framework.UI;
-using ALNEVIO.RSProduction.Framework.UI.Control;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.ViewModel;
 using Deedle;
-using ALNEVIO.RSProduction.Data.Client.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WPFUtils.Utils;
-using ALNEVIO.RSProduction.Data.Client.Events;
-using ALNEVIO.RSProduction.Data.Client.Summary;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -5,11 +5,9 @@ using System.Threading.Tasks;
 using Deedle;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Collections;
-using ALNEVIO.RSProduction.Foundation;
 #if CLIENT
 using DataProxy;
 #else
-using ALNEVIO.RSProduction.DataServer;
 #endif
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

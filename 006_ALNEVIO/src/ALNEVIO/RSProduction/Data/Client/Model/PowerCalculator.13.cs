@@ -1,16 +1,9 @@
-using ALNEVIO.RSProduction.Data.Client.Helper;
-using ALNEVIO.RSProduction.Data.Client.Server;
-using ALNEVIO.RSProduction.Data.Client.Services;
-using ALNEVIO.RSProduction.Framework.Data.Json;
 using ALNEVIO.RSProduction.Framework.Collections;
-using ALNEVIO.RSProduction.Framework.Utils;
-using ALNEVIO.RSProduction.Framework.DataStructures;
 using Deedle;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Data;
-using ALNEVIO.RSProduction.Framework.Server.DataLog;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

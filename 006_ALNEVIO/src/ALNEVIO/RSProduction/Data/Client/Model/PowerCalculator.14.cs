@@ -1,9 +1,7 @@
-using ALNEVIO.RSProduction.Data.Contract;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Library.DataRepositoryShared;
 using Newtonsoft.Json;
-using Library.WPF.Utils;
 
 using System.Web;
 

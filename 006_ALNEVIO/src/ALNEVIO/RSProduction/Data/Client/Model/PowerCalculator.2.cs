@@ -1,12 +1,7 @@
-using CommonEnvironment;
 using Deedle;
-using ALNEVIO.RSProduction.Common.Services;
-using ALNEVIO.RSProduction.Data.Client.Model.Data;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Helpers;
 using ALNEVIO.RSProduction.Framework.Services;
-using Library.DataVisualization.Ganttchart;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -15,8 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DataRepositoryShared;
 using Microsoft.Practices.ServiceLocation;
-using ALNEVIO.RSProduction.Framework.Messages;
-using ALNEVIO.RSProduction.Data.Client.Model.Power;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

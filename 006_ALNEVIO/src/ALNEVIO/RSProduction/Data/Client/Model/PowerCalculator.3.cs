@@ -7,22 +7,10 @@ using Deedle;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 
-using DataRepository;
 using DataRepositoryShared;
-using DataProxy;
 
-using ALNEVIO.RSProduction.Framework.Application;
-using ALNEVIO.RSProduction.Framework.EAI;
 using ALNEVIO.RSProduction.Framework.Collections;
-using ALNEVIO.RSProduction.Framework.Extensions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Manager;
-using ALNEVIO.RSProduction.Framework.UI.Model.Forms;
-using ALNEVIO.RSProduction.Framework.UI.ViewModel.Base;
-using ALNEVIO.RSProduction.Framework.UI.Model.Resources;
-using ALNEVIO.RSProduction.Framework.ViewModel.Workflows;
-using ALNEVIO.RSProduction.Framework.ViewModel.Entity.ViewmodelEdit;
-using ALNEVIO.RSProduction.Framework.ViewModel.Entity.ViewmodelCollections;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

@@ -1,10 +1,8 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Collections;
-using ALNEVIO.RSProduction.Framework.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.Util;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Newtonsoft.Json;
-using ALNEVIO.RSProduction.Framework.Extension;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

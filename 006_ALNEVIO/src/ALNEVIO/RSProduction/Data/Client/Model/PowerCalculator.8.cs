@@ -1,18 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.RSProduction.Business;
 using ALNEVIO.RSProduction.Data;
-using ALNEVIO.RSProduction.Data.Logging;
-using ALNEVIO.RSProduction.Data.Proxy;
-using ALNEVIO.RSProduction.Data.Server;
-using ALNEVIO.RSProduction.Data.Service;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Service;
-using ALNEVIO.RSProduction.Framework.Utilities;
-using ALNEVIO.RSProduction.WorkFlow;
-using Module.RSProduction;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
 {

@@ -1,15 +1,10 @@
-using ALNEVIO.RSProduction.Data.Client.Extensions;
-using ALNEVIO.RSProduction.Data.Client.Interface;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.Data.Interface;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using Microsoft.Practices.ObjectBuilder2;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ALNEVIO.RSProduction.Framework.UI.Interface;
 using Deedle;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model

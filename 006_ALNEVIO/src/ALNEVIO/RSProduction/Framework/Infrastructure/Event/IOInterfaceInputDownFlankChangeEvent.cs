@@ -2,7 +2,6 @@ using Library.DataProxy.Collections;
 using Library.DataProxy.Helpers;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;
-using WorkFlow.Data;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
 {

@@ -1,8 +1,6 @@
 using Library.DataProxy.Collections;
 using DataRepositoryShared.Data;
-using DataRepositoryShared.RSException;
 using DataRepositoryShared.Syncronization;
-using Helpers.Collections;
 using System.Collections.Concurrent;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event

@@ -1,9 +1,7 @@
 using Library.DataProxy.Collections;
 using DataRepositoryShared.Data;
-using DataRepositoryShared.RSException;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Helpers.Collections;
 using System.Collections.Concurrent;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using RSPshared;
 using Newtonsoft.Json;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License

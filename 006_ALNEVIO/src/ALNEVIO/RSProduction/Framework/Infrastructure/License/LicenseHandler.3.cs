@@ -1,18 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SOLDARIALicenseManager;
 using Newtonsoft.Json;
-using ALNEVIO.RSProduction.Framework.InformationMessage;
 using System.Net.Mail;
-using Microsoft.Practices.Prism.ViewModel;
-using ALNEVIO.RSProduction.Framework.CFWUtilities;
-using ALNEVIO.RSProduction.Framework.EntityFramework.DataHandler;
-using ALNEVIO.RSProduction.Framework.EntityFramework.EntityTypes;
-using ALNEVIO.RSProduction.Framework.DataStorage.DataAccessService;
-using ALNEVIO.RSProduction.Framework.DataStorage;
-using ALNEVIO.RSProduction.Framework.EntityFramework.Entity;
-using ALNEVIO.RSProduction.Framework.EntityFramework;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License {
     public sealed partial class LicenseHandler : ILicenseHandler {

@@ -1,11 +1,5 @@
 using System;
 using System.Net.Http;
-using ALNEVIO.RSProduction.Framework.Infrastructure.API.Base;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Common.Interfaces;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Model.Operation;
-using ALNEVIO.RSProduction.Framework.UI.Common.Constants;
-using Library.DataProxy.Interfaces;
-using Library.Workflow.Enums;
 using Exception = System.Exception;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License {

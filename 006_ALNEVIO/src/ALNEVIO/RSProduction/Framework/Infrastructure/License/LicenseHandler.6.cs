@@ -1,7 +1,5 @@
-using ALNEVIO.RSProduction.Framework.Common;
 using Library.DataProxy;
 using Library.DataRepositoryShared;
-using Logic;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License
 {

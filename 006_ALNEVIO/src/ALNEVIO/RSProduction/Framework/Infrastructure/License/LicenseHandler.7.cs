@@ -1,14 +1,4 @@
-using ALNEVIO.RSProduction.Framework.Domain.License;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Security;
-using ALNEVIO.RSProduction.Framework.Infrastructure.WinService;
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Infrastructure.License.DevExpress;
-using ALNEVIO.RSProduction.Framework.Infrastructure.License.Module;
-using ALNEVIO.RSProduction.Management.Infrastructure.License.Module;
-using ALNEVIO.RSProduction.MonitoringIntegration.Infrastructure.License.Module;
-using ALNEVIO.RSProduction.DeliveryExporter.Infrastructure.License.Module;
-using ALNEVIO.RSProduction.Infrastructure.License.Enum;
-using ALNEVIO.RSProduction.QAAdjustment.Infrastructure.License.Module;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License {
 	public sealed partial class LicenseHandler : ILicenseHandler {

@@ -1,13 +1,9 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using Prism.Regions;
-using Workflow;
 using System.Windows;
-using static Library.WPF.Utils.MessageBoxWPF;
-using ALNEVIO.RSProduction.Framework.API;
 using System.IO.Compression;
 
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.License

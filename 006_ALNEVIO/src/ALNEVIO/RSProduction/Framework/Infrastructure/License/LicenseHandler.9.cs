@@ -2,11 +2,9 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.License
 {
     using System;
     using System.Collections.Generic;
-    using System.Windows.Forms;
     using Library.Logic;
     using Library.Utils;
     using Library.DataProxy;
-    using Library.Utils.Cryptography;
 
     /// <summary>
     /// Class that handles loading and processing license file information for RapidSupport to determine which

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ALNEVIO.RSProduction.Data.ProductionDB;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Newtonsoft.Json;
 using ALNEVIO.RSProduction.Utils;

@@ -115,7 +115,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.License {
 			// Preview features are marked licensed and active before the real licenses are
 			// applied. The settings pass below can still switch them off through IsActive.
 			if ( FeaturePreviewTest != Guid.Empty ) {
-				var previewFeature = environment.Model.GetItem( FeaturePreviewTest );
+				dynamic previewFeature = environment.Model.GetItem( FeaturePreviewTest );
 				foreach ( dynamic item in previewFeature.Features ) {
 					if ( allFeatureList.ContainsKey( item.ProductFeature.ID ) ) {
 						allFeatureList[item.ProductFeature.ID].IsLicensed = true;
@@ -224,7 +224,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.License {
 		public void RefreshLicensedFeatureCache() {
 			HashSet<Guid> licensedProducts = new HashSet<Guid>( allFeatures.Where( x => x.IsLicensed && x.IsActive ).Select( x => x.ID ) );
 			if ( FeaturePreviewTest != Guid.Empty ) {
-				var previewFeature = environment.Model.GetItem( FeaturePreviewTest );
+				dynamic previewFeature = environment.Model.GetItem( FeaturePreviewTest );
 				foreach ( dynamic feature in previewFeature.Features ) {
 					licensedProducts.Add( feature.ProductFeature.ID );
 				}

@@ -47,7 +47,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
         IProductFeatureHandler ProductFeatureHandler { get; }
         ISecurityService SecurityService { get; }
         long InstallationID { get; }
-        object Installation { get; }
+        dynamic Installation { get; }
         bool TranslationMode { get; set; }
 
         Guid CurrentUserID { get; set; }
@@ -140,7 +140,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
         DateTime ApplicationStarted { get; }
         
 
-        object Settings { get; }
+        dynamic Settings { get; }
 
 
         /// <summary>
