@@ -7,6 +7,10 @@ namespace DataRepositoryShared.Syncronization
 	{
 		NoReference = 0x0, 
 		ReferenceAdded = 0x1, 
-		ReferenceDeleted = 0x2
+		ReferenceDeleted = 0x2,
+		// the same values under the names the sync clients use
+		None = NoReference,
+		Add = ReferenceAdded,
+		Remove = ReferenceDeleted
 	}
 }
