@@ -70,7 +70,7 @@ namespace DataRepositoryShared.Syncronization
     /// <summary>
     /// The definition of one column (field, reference or reference end point) of an entity type.
     /// </summary>
-    public class RSMetaField
+    public class RSMetaField : ALNEVIO.RSProduction.Framework.Data.Model.IRSMetaField
     {
         public Guid ID { get; set; }
         public string Caption { get; set; }

@@ -1,7 +1,6 @@
 using Library.DataProxy.Helpers;
 using Library.DataProxy.Model;
 using Library.Utils;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -242,7 +241,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
 
         public ALNEVIO.RSProduction.Framework.Infrastructure.IClientStatisticService Statistics { get; set; }
 
-        public Environment(Microsoft.Practices.Unity.IUnityContainer container)
+        public Environment(IUnityContainer container)
         {
             Container = container;
             ApplicationStarted = DateTime.Now;
@@ -503,7 +502,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
             }
         }
 
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; }
+        public IUnityContainer Container { get; }
 
         public ALNEVIO.RSProduction.Framework.Scripting.IPythonHost PythonHost
         {
