@@ -48,7 +48,7 @@ namespace DataRepositoryShared.Syncronization
         /// SendChangesSleepTime defaults to 2000; the optional flags pick a data source and the
         /// local-only or master-local modes.
         /// </summary>
-        void StartConnection(Guid ClientID, long InstallationID, string ServerURL, ILocalStorage storage, int UpdateSleepTime, bool useTCP, int SendChangesSleepTime = 2000, long? dataSourceID = null, bool localOnly = false, bool masterLocalModel = false);
+        void StartConnection(Guid ClientID, long InstallationID, string ServerURL, ILocalStorage storage, int UpdateSleepTime = 10000, bool useTCP = false, int SendChangesSleepTime = 2000, long? dataSourceID = null, bool localOnly = false, bool masterLocalModel = false);
 
         void SetCurrentDefinitions(List<RSMetaEntity> MetaEntities);
 

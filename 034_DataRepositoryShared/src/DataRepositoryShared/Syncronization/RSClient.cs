@@ -132,7 +132,7 @@ namespace DataRepositoryShared.Syncronization
         /// which keep trying to connect while the hub is away. In local-only mode nothing is
         /// connected or sent.
         /// </summary>
-        public void StartConnection(Guid ClientID, long InstallationID, string ServerURL, ILocalStorage storage, int UpdateSleepTime, bool useTCP, int SendChangesSleepTime = 2000, long? dataSourceID = null, bool localOnly = false, bool masterLocalModel = false)
+        public void StartConnection(Guid ClientID, long InstallationID, string ServerURL, ILocalStorage storage, int UpdateSleepTime = 10000, bool useTCP = false, int SendChangesSleepTime = 2000, long? dataSourceID = null, bool localOnly = false, bool masterLocalModel = false)
         {
             ID = ClientID;
             this.InstallationID = InstallationID;

@@ -16,6 +16,7 @@ using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Helpers;
 using Library.DataRepositoryShared.Syncronization.Changes;
 using WCF.RSProductionServer;
+using Library.Data;
 
 namespace Library.Syncronization.WCF
 {
@@ -452,7 +453,7 @@ namespace Library.Syncronization.WCF
             return Definitions;
         }
 
-        private Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate ConvertToChangeUpdates(global::WCF.RSProductionServer.ChangeUpdateProto x)
+        private Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate ConvertToChangeUpdates(global::Library.Data.ChangeUpdateProto x)
         {
             return new Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate()
             {
@@ -463,7 +464,7 @@ namespace Library.Syncronization.WCF
             };
         }
 
-        private ChangeBase ConvertToChangeBase(global::WCF.RSProductionServer.ChangeBaseProto change)
+        private ChangeBase ConvertToChangeBase(global::Library.Data.ChangeBaseProto change)
         {
             var cb = new ChangeBase();
             cb.ChangeDate = change.ChangeDate;
@@ -501,7 +502,7 @@ namespace Library.Syncronization.WCF
             return cb;
         }
 
-        private RSEntity ConvertToRSEntity(global::WCF.RSProductionServer.RSProtoEntity entity, bool Disabled)
+        private RSEntity ConvertToRSEntity(global::Library.Data.RSProtoEntity entity, bool Disabled)
         {
             var definition = GetCurrentDefinitions().FirstOrDefault(x => x.ID == entity.EntityTypeId);
             if (definition != null)
@@ -538,7 +539,7 @@ namespace Library.Syncronization.WCF
             else return null;
         }
 
-        private global::WCF.RSProductionServer.ChangeBaseProto ConvertToChangeBaseProto(ChangeBase change)
+        private global::Library.Data.ChangeBaseProto ConvertToChangeBaseProto(ChangeBase change)
         {
             if (change.NewEntity == null && change.Mode == ReferenceChangeMode.None)
             {
@@ -570,7 +571,7 @@ namespace Library.Syncronization.WCF
                 m.ChangeDate = change.ChangeDate;
                 m.EntityInstanceID = change.EntityInstanceID;
                 m.Id = change.Id;
-                m.NewEntity = new global::WCF.RSProductionServer.RSProtoEntity()
+                m.NewEntity = new global::Library.Data.RSProtoEntity()
                 {
                     EntityTypeId = change.EntityTypeID,
                     Id = change.EntityInstanceID
@@ -587,12 +588,12 @@ namespace Library.Syncronization.WCF
                 return m;
             }
         }
-        private global::WCF.RSProductionServer.RSProtoEntity ConvertToRSProtoEntity(RSEntity e)
+        private global::Library.Data.RSProtoEntity ConvertToRSProtoEntity(RSEntity e)
         {
             var de = GetCurrentDefinitions().FirstOrDefault(x => x.ID == e.EntityTypeId);
             if (de != null)
             {
-                var result = new global::WCF.RSProductionServer.RSProtoEntity()
+                var result = new global::Library.Data.RSProtoEntity()
                 {
                     EntityTypeId = e.EntityTypeId,
                     Id = e.Id,
@@ -604,7 +605,7 @@ namespace Library.Syncronization.WCF
             else return null;
         }
 
-        private List<RSEntity> ConvertToRSEntityList(List<global::WCF.RSProductionServer.RSProtoEntity> list)
+        private List<RSEntity> ConvertToRSEntityList(List<global::Library.Data.RSProtoEntity> list)
         {
             var result = new List<RSEntity>();
 

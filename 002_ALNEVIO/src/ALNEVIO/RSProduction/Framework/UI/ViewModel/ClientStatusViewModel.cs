@@ -1,4 +1,4 @@
-using DataRepositoryShared.Syncronization.RSClient;
+using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;

@@ -1,0 +1,8 @@
+namespace DataRepositoryShared.Syncronization
+{
+    /// <summary>
+    /// A client registered with a hub, as the hub's contract names it among the types it
+    /// exchanges (the counterpart of RSHubConnection).
+    /// </summary>
+    public class RSClientConnection { }
+}
