@@ -138,12 +138,23 @@ namespace Tests
         }
 
         [Fact]
-        public void TimeSeriesComponentRegistersItsServiceWhichLogsTheMissingDatabase()
+        public void SystemManagerInitialisesTheShippedInstallationsSqlComponentsWhichLogTheMissingDatabase()
         {
-            Assert.IsType<SQLServerTimeSeriesService>(timeSeries.Service);
-            // The model metadata loads; what fails is the connection to the server.
-            Assert.NotNull(timeSeries.Failure);
-            Assert.Contains("SqlException", timeSeries.Failure.Message);
+            var program = ServerStartTests.LayOutServer(true);
+            var components = new List<IComponent> { new Component.RSUserManager.RSUserManager(), new SQLServerTimeSeriesServiceComponent() };
+            var manager = new RSSystemManager.SystemManager();
+            manager.Initialize(program, 1);
+
+            Assert.Equal(components, manager.InitializeComponents(components));
+            Assert.Null(manager.UserManager.GetUsers());
+            var log = (Log)manager.Log;
+            Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "GetUsers");
+            Assert.Equal("SQLServerTimeSeriesService", manager.Container.Resolve<ITimeSeriesService>().GetType().Name);
+            ILogItem failure = null;
+            for (var i = 0; i < 300 && failure == null; i++, Thread.Sleep(100))
+                failure = log.Items.FirstOrDefault(x => x.Section == "SQLTimeSeries Initialize database");
+            // The model metadata loads; what fails is the connection to the server on this machine.
+            Assert.Contains("SqlException", failure?.Message);
         }
 
         [Fact]
