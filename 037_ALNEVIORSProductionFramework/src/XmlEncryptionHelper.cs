@@ -17,6 +17,11 @@ namespace ALNEVIO.RSProduction.Framework
     {
         private readonly ILog log;
         
+        /// <summary>
+        ///     Whether the RSA keys live in the machine key store (the default) or in the user's.
+        /// </summary>
+        public bool UseMachineKeyStore { get; set; } = true;
+
         public XmlEncryptionHelper(ILog log) 
         { 
             this.log = log;
@@ -145,10 +150,10 @@ namespace ALNEVIO.RSProduction.Framework
             var cspParams = new CspParameters { KeyContainerName = keyContainer };
             // Keys live in the machine store, so any account that encrypts or decrypts must be
             // able to reach the same machine container.
-            cspParams.Flags |= CspProviderFlags.UseMachineKeyStore;
+            if (UseMachineKeyStore) cspParams.Flags |= CspProviderFlags.UseMachineKeyStore;
             // This sets a process-wide static flag, so it also affects other
             // RSACryptoServiceProvider instances in the process.
-            RSACryptoServiceProvider.UseMachineKeyStore = true;            
+            RSACryptoServiceProvider.UseMachineKeyStore = UseMachineKeyStore;            
             return new RSACryptoServiceProvider(cspParams);
         }
 

@@ -6,7 +6,14 @@ using ALNEVIO.RSProduction.Framework.Data.Actions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.Services;
+using DataRepositoryShared;
+using Library.DataRepositoryShared;
+using Library.Utils.UI;
+using Moq;
+using Unity;
 using DataRepositoryShared.Syncronization;
+using RSEnvironment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 using Xunit;
 
 namespace Tests
@@ -111,6 +118,88 @@ namespace Tests
             Assert.Equal("Nej", new EducationNeededPropertyAction().Invoke(position));
             position.Minstaflexibilitet = 4;
             Assert.Equal("Ja", new EducationNeededPropertyAction().Invoke(position));
+        }
+        public class Person : RSProxyItem
+        {
+            public object Language { get; set; } = new RSProxyItem();
+            public List<IRSProxyItem> Groups { get; set; } = new List<IRSProxyItem>();
+        }
+
+        public class Installation : RSProxyItem
+        {
+            public long InstallationID { get; set; }
+            public int UIExperienceMode { get; set; }
+        }
+
+        static RSEnvironment NewEnvironment(Mock<IDataModel> model, Mock<ILocalizationService> localization)
+        {
+            // The services the framework module registers before it creates the environment.
+            var container = new UnityContainer();
+            container.RegisterInstance<ILog>(new Log());
+            container.RegisterInstance(model.Object);
+            container.RegisterInstance(localization.Object);
+            container.RegisterInstance(new Mock<IMessenger>().Object);
+            container.RegisterInstance(Mock.Of<IDataStore>(x => x.InstallationID == 7));
+            return new RSEnvironment(container);
+        }
+
+        [Fact]
+        public void EnvironmentLoadsTheLoggedInUserAndTakesTheUsersLanguage()
+        {
+            var userId = Guid.NewGuid();
+            var german = new RSProxyItem();
+            var user = new Person { ID = userId, Language = german };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.GetItem(RSEntityTypes.RSUser, userId, false)).Returns(user);
+            var localization = new Mock<ILocalizationService>();
+            localization.SetupProperty(l => l.CurrentLanguage);
+
+            var environment = NewEnvironment(model, localization);
+            environment.CurrentUserID = userId;
+            environment.Initialize();
+
+            Assert.Same(user, environment.CurrentUser);
+            Assert.Same(german, localization.Object.CurrentLanguage);
+            localization.Verify(l => l.Initialize());
+            Assert.Equal(7, environment.InstallationID);
+        }
+
+        [Fact]
+        public void AdvancedModeForAdminsOnlyGoesToDeveloperGroupMembers()
+        {
+            var model = new Mock<IDataModel>();
+            var installation = new Installation { InstallationID = 7, UIExperienceMode = (int)UIExperienceMode.NonPrivateInstallationAdvancedAdmin };
+            model.Setup(m => m.GetItems(RSEntityTypes.RSInstallation, true)).Returns(new List<IRSProxyItem> { new Installation { InstallationID = 1 }, installation });
+            var environment = NewEnvironment(model, new Mock<ILocalizationService>());
+
+            environment.CurrentUser = new Person();
+            Assert.Equal(UIExperienceMode.ClassicMode, environment.CurrentUIExperienceMode);
+
+            environment.CurrentUser = new Person { Groups = { new RSProxyItem { ID = RSInstances.RSDeveloperGroup } } };
+            Assert.Equal(UIExperienceMode.AdvancedMode, environment.CurrentUIExperienceMode);
+        }
+
+        [Fact]
+        public void LocalVariablesAreReadBackFromTheirFile()
+        {
+            var file = System.IO.Path.GetTempFileName();
+            System.IO.File.Delete(file);
+            try
+            {
+                var store = new BasicKeyValueStore(file);
+                store["PinnedTabs"] = "[1,2]";
+                store["CardSettings"] = "x";
+                Assert.True(store.RemoveValue("CardSettings"));
+
+                var reopened = new BasicKeyValueStore(file);
+                Assert.Equal("[1,2]", reopened["PinnedTabs"]);
+                Assert.False(reopened.ContainsKey("CardSettings"));
+                Assert.Null(reopened["BlogCardLastUpdatedDate"]);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
         }
     }
 }
