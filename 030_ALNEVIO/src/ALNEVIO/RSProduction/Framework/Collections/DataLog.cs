@@ -7,6 +7,7 @@ using System.Text;
 
 namespace ALNEVIO.RSProduction.Framework.Collections
 {
+	using SerializeHelper = Library.Utils.SerializeHelper;
 	/// <summary>
 	/// Keeps the newest values in a fixed array and, every time it fills, stores them as a segment
 	/// with a new id. All state is guarded by _lock.

@@ -5,6 +5,7 @@ using System.Text;
 
 namespace ALNEVIO.RSProduction.Framework.Collections
 {
+	using SerializeHelper = Library.Utils.SerializeHelper;
 	/// <summary>
 	/// Stored run of values: its id, time range, dimensions and the packed value blob.
 	/// </summary>

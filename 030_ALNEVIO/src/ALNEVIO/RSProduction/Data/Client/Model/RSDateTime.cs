@@ -7,6 +7,14 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
     /// </summary>
     public static class RSDateTime
     {
+        /// <summary>
+        /// A stored time (DateTime.ToBinary of a UTC value) in the reader's local time.
+        /// </summary>
+        public static DateTime DeserializeBinaryUTCDateTime(long value)
+        {
+            return DateTime.FromBinary(value).ToLocalTime();
+        }
+
         public static DateTime Now
         {
             get { return DateTime.Now; }
