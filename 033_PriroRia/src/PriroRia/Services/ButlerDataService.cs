@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Butler.Common;
-using ALNEVIO.RSProduction.Data.Asset;
 using ALNEVIO.RSProduction.Utils.JSON;
 using ALNEVIO.RSProduction.Utils.Net;
 using PriroRia.Data;
@@ -20,7 +19,7 @@ namespace PriroRia.Services
         public ButlerDataService(IButlerSettings settings)
         {
             this.settings = settings;
-            this.dataService = new JsonDataService(this.settings.JobServerUrl, this.settings.Installation, 30L, this.settings.ProxyEnabled, this.settings.ProxyAddress, this.settings.ProxyPort);
+            this.dataService = new JsonDataService(this.settings.JobServerUrl, 30L, this.settings.ProxyEnabled, this.settings.ProxyAddress, this.settings.ProxyPort);
             this.dataService.PermanentRedirect += PermanentRedirectEventHandler;
             this.serializer = new ButlerJsonSerializer();
         }
@@ -42,7 +41,7 @@ namespace PriroRia.Services
 
         public void Configure()
         {
-            this.dataService.Configure(this.settings.JobServerUrl, this.settings.Installation, 30L, this.settings.ProxyEnabled, this.settings.ProxyAddress, this.settings.ProxyPort);
+            this.dataService.Configure(this.settings.JobServerUrl, 30L, this.settings.ProxyEnabled, this.settings.ProxyAddress, this.settings.ProxyPort);
         }
 
         private Guid? CreateAndRegisterButlerInstance()

@@ -11,7 +11,10 @@ namespace PriroRia.Services
         Initialized,
         ExecutingJob,
         Running,
-        Error
+        Error,
+        NotInit = Uninitialised,
+        BreakPoint = Initialized,
+        IsExecuting = ExecutingJob
     }
 
     /// <summary>

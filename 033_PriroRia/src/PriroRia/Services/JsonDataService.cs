@@ -23,6 +23,8 @@ namespace PriroRia.Services
         private int _proxyPort = 8080;
         private string _webhookUrl;
 
+        public event EventHandler<PermanentRedirectEventArgs> PermanentRedirect;
+
         public JsonDataService(string baseUrl, long timeout = 30, bool proxyEnabled = false, string proxyAddress = "127.0.0.1", int proxyPort = 8080)
         {
             Configure(baseUrl, timeout, proxyEnabled, proxyAddress, proxyPort);
@@ -129,6 +131,7 @@ namespace PriroRia.Services
                 var content = new StringContent(data, Encoding.UTF8, "application/json");
               
                 var response = client.PutAsync(url, content).Result;
+                CheckPermanentRedirect(url, response);
 
                 return response;
             }
@@ -144,6 +147,7 @@ namespace PriroRia.Services
 
 
                 var response = client.PostAsync(url, content).Result;
+                CheckPermanentRedirect(url, response);
 
                 return response;           
             }
@@ -160,6 +164,17 @@ namespace PriroRia.Services
 
 
                 return client.GetStringAsync(url).Result;
+            }
+        }
+
+        /// <summary>
+        /// Redirects are not followed: a permanent one (301, 308) is reported with its new address.
+        /// </summary>
+        private void CheckPermanentRedirect(string url, HttpResponseMessage response)
+        {
+            if ((response.StatusCode == HttpStatusCode.MovedPermanently || (int)response.StatusCode == 308) && response.Headers.Location != null)
+            {
+                PermanentRedirect?.Invoke(this, new PermanentRedirectEventArgs(new Uri(new Uri(url), response.Headers.Location).ToString()));
             }
         }
 
@@ -186,7 +201,7 @@ namespace PriroRia.Services
 
                 var handler = new HttpClientHandler
                     {
-                        Proxy = proxy
+                        Proxy = proxy, AllowAutoRedirect = false
                     };
 
                 // Responses are decompressed with gzip or deflate, depending on what the server
@@ -204,7 +219,7 @@ namespace PriroRia.Services
             {
                 var compressions = new ICompressor[] { new GZipCompressor(), new DeflateCompressor() };
 
-                var clientHandler = new ClientCompressionHandler(compressions);
+                var clientHandler = new ClientCompressionHandler(new HttpClientHandler { AllowAutoRedirect = false }, compressions);
 
                 var client = new HttpClient(clientHandler);
 

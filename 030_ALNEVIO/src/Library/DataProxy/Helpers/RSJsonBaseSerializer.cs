@@ -4,6 +4,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Utils.JSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -11,6 +11,11 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
         bool DiagnosticMode { get; set; }
 
         /// <summary>
+        /// Whether information entries are kept; on by default.
+        /// </summary>
+        bool ShowInformation { get; set; }
+
+        /// <summary>
         /// The latest entries, oldest first.
         /// </summary>
         IList<ILogItem> Items { get; }
@@ -33,7 +38,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
     /// </summary>
     public interface ILogItem
     {
-        DateTime Time { get; }
+        DateTime Date { get; }
         LogItemType Type { get; }
         string Message { get; }
         string Section { get; }

@@ -16,6 +16,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 
         public bool DiagnosticMode { get; set; }
 
+        public bool ShowInformation { get; set; } = true;
+
         public IList<ILogItem> Items
         {
             get
@@ -30,6 +32,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
         public void Write(LogItemType type, string message, string section = "")
         {
             if ((type == LogItemType.Trace || type == LogItemType.Debug) && !DiagnosticMode)
+                return;
+            if (type == LogItemType.Information && !ShowInformation)
                 return;
 
             var item = new LogItem(DateTime.Now, type, message, section ?? "");
@@ -111,13 +115,13 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
         {
             public LogItem(DateTime time, LogItemType type, string message, string section)
             {
-                Time = time;
+                Date = time;
                 Type = type;
                 Message = message;
                 Section = section;
             }
 
-            public DateTime Time { get; }
+            public DateTime Date { get; }
             public LogItemType Type { get; }
             public string Message { get; }
             public string Section { get; }
