@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 using System.Windows;
 
 using GalaSoft.MvvmLight.Threading;
+using DispatcherHelper = GalaSoft.MvvmLight.Threading.DispatcherHelper;
 using RSButlerTrayApplication.Properties;
 using RSButlerTrayApplication.Views;
 using RSButlerTrayApplication.ViewModels;
@@ -139,7 +140,7 @@ namespace RSButlerTrayApplication
             {
                 // BreakPoint and NotInit share the plain application icon; Starting already uses
                 // the ready icon.
-                case ButlerState.BreakPoint:
+                case ButlerState.Initialized:
                     _notifyIcon.Text = "Ready";
                     _notifyIcon.Icon = Properties.Resources.AppIcon;
                     break;
@@ -151,11 +152,11 @@ namespace RSButlerTrayApplication
                     _notifyIcon.Text = "Starting";
                     _notifyIcon.Icon = Properties.Resources.ReadyIcon;
                     break;
-                case ButlerState.IsExecuting:
+                case ButlerState.ExecutingJob:
                     _notifyIcon.Text = "Executing";
                     _notifyIcon.Icon = Properties.Resources.IsExecutingIcon;
                     break;
-                case ButlerState.NotInit:
+                case ButlerState.Uninitialised:
                     _notifyIcon.Text = "Not Ready";
                     _notifyIcon.Icon = Properties.Resources.AppIcon;
                     break;
@@ -334,19 +335,19 @@ namespace RSButlerTrayApplication
             switch (_butler.State)
             {
 
-                case ButlerState.NotInit:
+                case ButlerState.Uninitialised:
                     break;
 
                 case ButlerState.Starting:
                     break;
 
-                case ButlerState.BreakPoint:
+                case ButlerState.Initialized:
                     break;
 
                 case ButlerState.Running:
                     break;
 
-                case ButlerState.IsExecuting:
+                case ButlerState.ExecutingJob:
                     break;
 
                 case ButlerState.Error:

@@ -49,6 +49,8 @@ namespace Telerik.Windows.Controls
 
     public class Theme { }
 
+    public class Windows8Theme : Theme { }
+
     public static class StyleManager
     {
         public static Theme ApplicationTheme { get; set; }

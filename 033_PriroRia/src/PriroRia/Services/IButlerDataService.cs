@@ -11,10 +11,7 @@ namespace PriroRia.Services
         Initialized,
         ExecutingJob,
         Running,
-        Error,
-        NotInit = Uninitialised,
-        BreakPoint = Initialized,
-        IsExecuting = ExecutingJob
+        Error
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using ALNEVIO.RSProduction.Utils;
 using PriroRia.Data;
+using DispatcherHelper = ALNEVIO.RSProduction.Framework.DispatcherHelper;
 
 namespace PriroRia.Services
 {
@@ -127,7 +128,7 @@ namespace PriroRia.Services
 
             if (!_container.IsRegistered<IPythonHost>())
             {
-                _container.RegisterInstance<IPythonHost>(new PythonHost());
+                _container.RegisterInstance<IPythonHost>(new PythonHost(_container, _log));
             }
 
             if (!_container.IsRegistered<ITypeResolver>())

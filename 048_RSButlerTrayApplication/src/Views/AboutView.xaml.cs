@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace RSButlerTrayApplication.Views
+{
+    public partial class AboutView : Window
+    {
+        public AboutView()
+        {
+            InitializeComponent();
+        }
+    }
+}

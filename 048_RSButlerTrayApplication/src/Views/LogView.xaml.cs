@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace RSButlerTrayApplication.Views
+{
+    public partial class LogView : Window
+    {
+        public LogView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace RSButlerTrayApplication.Views
+{
+    public partial class SettingsView : Window
+    {
+        public SettingsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
