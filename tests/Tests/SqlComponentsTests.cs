@@ -1,4 +1,5 @@
 using ALNEVIO.RSProduction.Framework.Infrastructure;
+using Component.RSDataManager;
 using Component.SQLServerTimeSeriesService;
 using Library.Data;
 using Library.DataProxy.Model;
@@ -6,6 +7,7 @@ using Library.DataRepositoryShared;
 using Moq;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -141,11 +143,12 @@ namespace Tests
         public void SystemManagerInitialisesTheShippedInstallationsSqlComponentsWhichLogTheMissingDatabase()
         {
             var program = ServerStartTests.LayOutServer(true);
-            var components = new List<IComponent> { new Component.RSUserManager.RSUserManager(), new SQLServerTimeSeriesServiceComponent() };
+            var components = new List<IComponent> { new Component.RSUserManager.RSUserManager(), new DataManager(), new SQLServerTimeSeriesServiceComponent() };
             var manager = new RSSystemManager.SystemManager();
             manager.Initialize(program, 1);
 
             Assert.Equal(components, manager.InitializeComponents(components));
+            Assert.Same(components[1], manager.DefaultDataManager);
             Assert.Null(manager.UserManager.GetUsers());
             var log = (Log)manager.Log;
             Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "GetUsers");
@@ -183,6 +186,55 @@ namespace Tests
             Assert.DoesNotContain(99.0, local);
             Assert.DoesNotContain(30.0, local);
             Assert.Equal(local, universal);
+        }
+        static DataManager DataManager(params (string, string)[] values)
+        {
+            var manager = new DataManager();
+            manager.InitializeComponent(System(new Log()), Settings(manager, values), 1);
+            return manager;
+        }
+
+        [Fact]
+        public void DataManagerSavesThroughItsModelAndPassesOnTheMissingDatabase()
+        {
+            var manager = DataManager(("dbSQLServerURL", ClosedServer), ("dbUserName", "sa"));
+
+            Assert.Empty(manager.SaveDataItems(new List<BaseData>()));
+            var error = Assert.ThrowsAny<Exception>(() => manager.SaveDataItems(new List<BaseData> { new EntityData { Id = Guid.NewGuid(), EntityTypeId = Guid.NewGuid() } }));
+            // The model metadata loads; what fails is the connection to the server.
+            for (; !(error is System.Data.SqlClient.SqlException) && error.InnerException != null; error = error.InnerException) { }
+            Assert.IsType<System.Data.SqlClient.SqlException>(error);
+        }
+
+        [Fact]
+        public void DataManagerSettingsBuildItsConnectionAndBatchSize()
+        {
+            var sqlUser = DataManager(("dbSQLServerURL", "db"), ("dbDatabaseName", "rs"), ("dbUserName", "rs"), ("dbPassword", "p&w"), ("dbEncrypt", "True"), ("LongStringBatchSize", "100"));
+            var windows = DataManager(("LongStringBatchSize", "0"));
+            var batch = typeof(DataManager).GetField("_longStringBatchSize", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.Equal("metadata=res://*/dbRSSystem.csdl|res://*/dbRSSystem.ssdl|res://*/dbRSSystem.msl;provider=System.Data.SqlClient;provider connection string='Data Source=db;Initial Catalog=rs;Persist Security Info=True;User ID=rs;Password=p&amp;w;MultipleActiveResultSets=True;Encrypt=True'", Private(sqlUser, "ConnectionString"));
+            Assert.Contains("Integrated Security=True", Private(windows, "ConnectionString"));
+            Assert.Equal(100, batch.GetValue(sqlUser));
+            Assert.Equal(25000, batch.GetValue(windows));
+        }
+
+        [Fact]
+        public void DefinitionUserManagerLocksOutAfterTooManyFailedLogins()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "definition-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(root + "MasterVersion");
+            File.WriteAllText(root + "MasterVersion/DefinitionModel", "{\"fileRepositoryPath\": \"" + root.TrimEnd(Path.DirectorySeparatorChar) + "\"}");
+            var system = Mock.Of<ISystemManager>(x => x.Log == new Log() && x.GetBaseDirectory() == root);
+            var manager = new Component.RSDefinitionUserManager.RSUserManager();
+            var settings = Settings(manager, ("MaximumLoginAttempts", "2"));
+            manager.InitializeComponent(system, settings, 1);
+            var user = new User { GUID = Guid.NewGuid(), AccountName = "op" };
+
+            Assert.Empty(manager.GetUsers());
+            var results = Enumerable.Range(0, 4).Select(i => manager.AuthenticateUser(user, "s3cret")).ToList();
+            Assert.Equal(new[] { ErrorCodes.LOGIN_UNAUTHORIZED, ErrorCodes.LOGIN_UNAUTHORIZED, ErrorCodes.LOGIN_UNAUTHORIZED, ErrorCodes.LOGIN_TOO_MANY_REQUESTS }, results);
+            Assert.Equal(ErrorCodes.LOGIN_UNAUTHORIZED, manager.AuthenticateUser(new User { GUID = Guid.NewGuid(), AccountName = "op" }, "s3cret"));
         }
     }
 }

@@ -1,7 +1,6 @@
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Database.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -21,10 +20,6 @@ using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Library.MasterStorage;
 using Microsoft.Practices.Unity;
-using Library.Data.AnalyticsData;
-using Library.Data.Log;
-using Library.Data.SPC;
-using Library.Data.SPC.Definition;
 using Library.DataProxy.Helpers;
 using Library.Data;
 using Library.Data.Definition;
