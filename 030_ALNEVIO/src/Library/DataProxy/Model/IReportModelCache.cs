@@ -21,15 +21,15 @@ namespace Library.DataProxy.Model
         object GetItem(Guid type, Guid id);
 
         SortedIntervalReportList<PreparedCycleDataItem> PreparedCycles { get; set; }
-        SortedIntervalReportList<object> PreparedIntervals { get; set; }
-        SortedIntervalReportList<object> PreparedReworks { get; set; }
-        SortedIntervalReportList<object> PreparedScraps { get; set; }
-        SortedIntervalReportList<object> PreparedSetupStatusIntervals { get; set; }
-        SortedIntervalReportList<object> PreparedShifts { get; set; }
-        SortedIntervalReportList<object> PreparedShiftBreaks { get; set; }
-        SortedIntervalReportList<object> PreparedStops { get; set; }
-        SortedIntervalReportList<object> PreparedWorkTimes { get; set; }
-        SortedIntervalReportList<object> PreparedOEEIntervals { get; set; }
+        SortedIntervalReportList<dynamic> PreparedIntervals { get; set; }
+        SortedIntervalReportList<dynamic> PreparedReworks { get; set; }
+        SortedIntervalReportList<dynamic> PreparedScraps { get; set; }
+        SortedIntervalReportList<dynamic> PreparedSetupStatusIntervals { get; set; }
+        SortedIntervalReportList<dynamic> PreparedShifts { get; set; }
+        SortedIntervalReportList<dynamic> PreparedShiftBreaks { get; set; }
+        SortedIntervalReportList<dynamic> PreparedStops { get; set; }
+        SortedIntervalReportList<dynamic> PreparedWorkTimes { get; set; }
+        SortedIntervalReportList<dynamic> PreparedOEEIntervals { get; set; }
 
         void RemoveItem(object item);
         /// <summary>

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace ALNEVIO.RSProduction.Utils.Time
 {
     /// <summary>
-    /// Calendar groups of a date: its quarter and its ISO-8601 week.
+    /// Calendar groups of a date (its quarter and its ISO-8601 week) and durations as text.
     /// </summary>
     public static class DateTimeExtensions
     {
@@ -27,6 +27,27 @@ namespace ALNEVIO.RSProduction.Utils.Time
             if (day >= DayOfWeek.Monday && day <= DayOfWeek.Wednesday)
                 date = date.AddDays(3);
             return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+        }
+
+        /// <summary>
+        /// A duration in seconds as text: short "h:mm:ss" (hours run past 24), long "1 h 5 min 3 s".
+        /// </summary>
+        public static string FormatTimeSpan(this double seconds, bool longText = false)
+        {
+            return TimeSpan.FromSeconds(seconds).FormatTimeSpan(longText);
+        }
+
+        public static string FormatTimeSpan(this TimeSpan span, bool longText = false)
+        {
+            var sign = span < TimeSpan.Zero ? "-" : "";
+            span = span.Duration();
+            var hours = (long)span.TotalHours;
+            if (!longText)
+                return string.Format("{0}{1}:{2:00}:{3:00}", sign, hours, span.Minutes, span.Seconds);
+            var text = hours > 0 ? hours + " h " : "";
+            if (hours > 0 || span.Minutes > 0)
+                text += span.Minutes + " min ";
+            return sign + text + Math.Round(span.Seconds + span.Milliseconds / 1000.0, 1).ToString(CultureInfo.CurrentCulture) + " s";
         }
     }
 }

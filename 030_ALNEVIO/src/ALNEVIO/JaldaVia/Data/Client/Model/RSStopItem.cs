@@ -9,13 +9,9 @@ using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
-using ALNEVIO.RSProduction.Framework.UI.MVVM;
-using ALNEVIO.RSProduction.Framework.UI.MVVM.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.MVVM.View;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.CollapsibleTreeItems;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 
 namespace ALNEVIO.RSProduction.Data.Client.Model
@@ -27,7 +23,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
     {
         private DateTime intervalEnd;
 
-        private List<Object> shiftInstances;
+        private List<dynamic> shiftInstances;
 
         [Display(AutoGenerateField = false)]
         private Object categorizedStop;
@@ -35,13 +31,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         private static Boolean noScheduleStopReasonExistsFieldIsCached;
 
         private static Boolean noScheduleStopReasonFieldExistsCache;
-
-        /// <summary>
-        /// Micro stop needs a cycle time above the stop threshold and a stop no longer than that
-        /// cycle time. Example: cycle 5000 ms, threshold 2000, a 4000 ms stop counts as micro; a
-        /// 6000 ms stop does not.
-        /// </summary>
-        public Boolean IsMicroStop => LongestCycleTime > ProductionStopThreshold && (IntervalEnd - IntervalStart).TotalMilliseconds <= LongestCycleTime;
 
         [Display(AutoGenerateField=false)]
         public Guid CreateScript { get => Guid.Empty; set {} }
@@ -99,6 +88,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         [Display(AutoGenerateField=false)]
         public Double ShortestStopToDisplay { get; set;  }
 
-        public Object ProducingUnit { get; set; }
+        public dynamic ProducingUnit { get; set; }
     }
 }

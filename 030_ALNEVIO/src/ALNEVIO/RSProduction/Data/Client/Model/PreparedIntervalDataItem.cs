@@ -13,7 +13,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 		/// it.
 		/// </summary>
 		[ProtoMember(1, OverwriteList = true)]
-		public List<object> WorkTimes = new List<object>();
+		public List<dynamic> WorkTimes = new List<dynamic>();
 		
 
 		[ProtoMember(3, OverwriteList = true)]
@@ -83,10 +83,10 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 		public bool IsCalculated { get; set; }
 
 		[ProtoMember(25)]
-		public object OEETotalData { get; set; }
+		public dynamic OEETotalData { get; set; }
 
 		[ProtoMember(26)]
-		public object Category { get; set; }
+		public dynamic Category { get; set; }
 
 		[ProtoMember(27)]
 		public bool DisableCycleSignalStopHandling { get; set; }
@@ -102,7 +102,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 		/// deserialized.
 		/// </summary>
 		[ProtoMember(30, OverwriteList = true)]
-		public List<object> ScheduleInstances { get; set; }
+		public List<dynamic> ScheduleInstances { get; set; }
 
 		/// <summary>
 		/// This overload, not the base one, is picked when both operands are typed

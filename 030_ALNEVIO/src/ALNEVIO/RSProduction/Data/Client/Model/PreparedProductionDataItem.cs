@@ -51,7 +51,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
         public Guid ProducingUnitID { get; set; }
 
-        public object ProducingUnit { get; set; }
+        public dynamic ProducingUnit { get; set; }
 
         /// <summary>
         /// Builds one prepared item covering all given intervals, widened to whole days, then fills

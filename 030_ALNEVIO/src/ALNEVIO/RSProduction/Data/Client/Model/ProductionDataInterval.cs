@@ -28,7 +28,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             }
         }
 
-        public object ProducingUnit { get; set; }
+        public dynamic ProducingUnit { get; set; }
 
         /// <summary>
         /// Checks the stored field, because IntervalEnd is never null.

@@ -11,5 +11,13 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         {
             get { return DateTime.Now; }
         }
+
+        /// <summary>
+        /// The zone RSDateTime.Now is given in: the machine's local zone.
+        /// </summary>
+        public static TimeZoneInfo CurrentTimeZone
+        {
+            get { return TimeZoneInfo.Local; }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System;
+using ALNEVIO.RSProduction.Utils.Time;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

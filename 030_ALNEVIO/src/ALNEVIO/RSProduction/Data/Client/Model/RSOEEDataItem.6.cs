@@ -1,4 +1,5 @@
 using System;
+using ALNEVIO.RSProduction.Utils.Time;
 using System.Runtime.Serialization;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;

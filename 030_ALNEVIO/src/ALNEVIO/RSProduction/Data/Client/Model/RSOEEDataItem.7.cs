@@ -11,7 +11,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         /// <summary>
         /// This overrides a proxy property by getting the result of an eval script
         /// </summary>
-        private object CalculateOverrideValue(string PropertyName)
+        private dynamic CalculateOverrideValue(string PropertyName)
         {
             object Result;
             try

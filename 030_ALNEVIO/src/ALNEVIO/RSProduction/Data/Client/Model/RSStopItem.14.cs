@@ -157,8 +157,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         {
             public DateTime IntervalStart { get; set; }
             public DateTime IntervalEnd { get; set; }
-            public object StopReason { get; set; }
-            public object Station { get; set; }
+            public dynamic StopReason { get; set; }
+            public dynamic Station { get; set; }
             public string Comment { get; set; }
             public bool IsManuallySplit { get; set; }
         }

@@ -1,4 +1,5 @@
 using System;
+using ALNEVIO.RSProduction.Utils.Time;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;

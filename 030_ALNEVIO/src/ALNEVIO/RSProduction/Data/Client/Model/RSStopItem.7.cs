@@ -5,8 +5,6 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 {
     public partial class RSStopItem : IRSProxyItem, System.ComponentModel.INotifyPropertyChanged, IComparable<RSStopItem>
     {
-        public DateTime IntervalStart { get; set; }
-        public DateTime IntervalEnd { get; set; }
 
         private static void SetIntervalEnd(dynamic stopInModel,DateTime? setIntervalEnd)
         {
