@@ -7,6 +7,8 @@ namespace DataRepositoryShared.Syncronization
 	{
 		NoReference = 0x0, 
 		ReferenceAdded = 0x1, 
-		ReferenceDeleted = 0x2
+		ReferenceDeleted = 0x2,
+		// a whole entity changed (compressed production data)
+		ChangeReference = 0x4
 	}
 }

@@ -14,6 +14,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.Serialization;
 using System.Security;
 using System.Text;
+using ALNEVIO.RSProduction.Utils.JSON;
 
 namespace Library.DataProxy.Helpers
 {

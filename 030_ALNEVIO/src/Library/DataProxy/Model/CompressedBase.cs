@@ -668,7 +668,7 @@ namespace Library.DataProxy.Model
                 item.BaseTypeID == RSEntityTypes.RSProducingUnitWorkTimeProducedUnit;
         }
 
-        protected void RegisterNestedWorkTimeChange(bool delete)
+        protected void RegisterNestedWorkTimeChange(bool delete = false)
         {
             // When a nested item has a compressed parent, the parent's whole serialized tree is
             // recorded instead of the item's own change. A nested item without a parent records

@@ -36,7 +36,7 @@ namespace Library.DataProxy.Model
 
                 if (interval == null)
                 {
-                    interval = dataModel.CreateNew(DataRepositoryShared.RSEntityTypes.RSDataPackage);
+                    interval = dataModel.CreateNew(global::DataRepositoryShared.RSEntityTypes.RSDataPackage);
                     interval.IntervalStart = IntervalStart;
                     interval.IntervalEnd = IntervalEnd;
                     interval.ProducingUnit = prodUnit;

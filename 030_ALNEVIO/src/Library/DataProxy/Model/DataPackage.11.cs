@@ -26,7 +26,7 @@ namespace Library.DataProxy.Model
         /// </summary>
         public CompressedProducingUnitWorkTime GetWorkTime(ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem item)
         {
-            return this.CompressedProducingUnitWorkTimes.Where(x => x.ID == item.ID).FirstOrDefault();
+            return this.WorkTimes.Where(x => x.ID == item.ID).FirstOrDefault();
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Library.DataProxy.Model
         /// </summary>
         public CompressedStop GetStop(ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem item)
         {
-            return this.CompressedStops.Where(x => x.ID == item.ID).FirstOrDefault();
+            return this.Stops.Where(x => x.ID == item.ID).FirstOrDefault();
         }
     }
 }

@@ -15,14 +15,14 @@ namespace Library.DataProxy.Model
         /// saved again.
         /// </summary>
         private void VerifyIntervalInPreviousPackages(IRSProxyItem item, bool isWorkTime) {
-            foreach (dynamic f in item.Model.GetItems(RSEntityTypes.RSDataPackage, true).Where(s => !s.Deleted).ToList()) {
+            foreach (dynamic f in item.Model.GetItems(RSEntityTypes.RSDataPackage, true).Where(s => !s.Disabled).ToList()) {
                 DataPackage d = DataPackage.Deserialize(f.Data);
                 dynamic e;
 
                 if (isWorkTime) {
-                    e = d.WorkTimes.FirstOrDefault(wt => wt.Guid == item.Guid);
+                    e = d.WorkTimes.FirstOrDefault(wt => wt.ID == item.ID);
                 } else {
-                    e = d.Stops.FirstOrDefault(wt => wt.Guid == item.Guid);
+                    e = d.Stops.FirstOrDefault(wt => wt.ID == item.ID);
                 }
 
                 if (e != null && e.IntervalEnd != ((dynamic)item).IntervalEnd) {

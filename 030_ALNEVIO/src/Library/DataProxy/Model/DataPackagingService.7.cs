@@ -25,7 +25,7 @@ namespace Library.DataProxy.Model
                 // compression.
                 if (binaryOrder.UseUpdatedDataCompression)
                 {
-                    foreach (IRSProxyItem producingUnit in dataModel.GetItems(DataRepositoryShared.RSEntityTypes.RSPulseProducingUnit, true))
+                    foreach (IRSProxyItem producingUnit in dataModel.GetItems(global::DataRepositoryShared.RSEntityTypes.RSPulseProducingUnit, true))
                     {
                         try
                         {

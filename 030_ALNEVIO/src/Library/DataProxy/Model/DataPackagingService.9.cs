@@ -15,7 +15,7 @@ namespace Library.DataProxy.Model
             cachedPackageProxies[packageId] = packageProxy;
         }
 
-        private IEnumerable<object> GetKnownPackageProxies()
+        private IEnumerable<dynamic> GetKnownPackageProxies()
         {
             HashSet<Guid> packageIds = new HashSet<Guid>();
             // The iterator is lazy: the data model and the cache are only read as the caller

@@ -20,10 +20,10 @@ namespace Library.DataProxy.Model
         private ILog log;
 
         // Compression settings loaded from Global settings (cached per instance)
-        private object compressionSettings;
+        private dynamic compressionSettings;
         private bool compressionSettingsLoaded;
 
-        private object GetCompressionSettings()
+        private dynamic GetCompressionSettings()
         {
             if (!compressionSettingsLoaded)
             {

@@ -32,7 +32,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
 		public double ShortestMeasuredCycleTime { get { return OriginalItem.MinCycleTime; } }
 
-		public object ProductionUnit
+		public dynamic ProductionUnit
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 			}
 		}
 
-		public object Station
+		public dynamic Station
 		{
 			get
 			{

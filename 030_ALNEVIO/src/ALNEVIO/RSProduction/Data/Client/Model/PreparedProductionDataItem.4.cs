@@ -65,7 +65,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 {
                     // The first producing unit stands in for all of them: if its type has this
                     // property, alternate units are assumed for the whole set.
-                    if (TypeHelper.PropertyExists(producingUnit, nameof(RSProducingUnitProxy.CalculationProductionUnit)))
+                    if (TypeHelper.PropertyExists(producingUnit, "CalculationProductionUnit"))
                     {
                         RSOEEDataItem.ContainsAlternateUnits = true;
                     }

@@ -31,7 +31,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             // add the same stop more than once.
             foreach (var timeInterval in timeIntervals)
             {
-                result.AddRange(PreparedProductionDataItem.ExtractStops(typeof(RSStopItem), producingUnit, productionData, timeInterval, 0, false, false, false, false));
+                result.AddRange(RSStopItem.ExtractStops(producingUnit, productionData, timeInterval, 0, false, false, false, false));
             }
 
             return result;
