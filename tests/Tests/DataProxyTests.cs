@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Dynamic;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
@@ -66,6 +68,46 @@ namespace Tests
             list.RemoveItem(other);
             Assert.Null(list.GetItem(other.ID));
             Assert.Empty(list.GetIntersectingIntervals(day, day.AddDays(1), unitB.ID));
+        }
+            private static dynamic Expando(params (string Name, object Value)[] members)
+        {
+            IDictionary<string, object> item = new ExpandoObject();
+            foreach (var member in members)
+                item[member.Name] = member.Value;
+            return item;
+        }
+
+        [Fact]
+        public void OEECalculationLeavesBreaksOutOfScheduleAndCountsCyclesScrapAndOptimalUnits()
+        {
+            var day = new DateTime(2024, 3, 4);
+            // Without a work time no stop is forced and cycles are not searched for gaps.
+            RSOEEDataItem.DisableForcedStoppageWhenNoOrder = true;
+            RSOEEDataItem.CalculateManualScrapInTime = false;
+            var unit = Expando(("ID", Guid.NewGuid()), ("Model", null), ("DisableCycleSignalStopHandling", true));
+            PreparedCycleDataItem Cycle(double fromHour, double toHour, long quantity) => new PreparedCycleDataItem(Expando(("ID", Guid.NewGuid()),
+                ("TimeStamp", day.AddHours(fromHour)), ("LastTimeStamp", day.AddHours(toHour)), ("Quantity", quantity), ("MaxCycleTime", 70.0), ("MinCycleTime", 40.0)));
+
+            var data = new PreparedProductionDataItem { ProducingUnit = unit, DefaultOptimalCycleTime = 50, DefaultUnitsPerCycle = 1 };
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(8), IntervalEnd = day.AddHours(10), HasSchedule = true, ScheduleInstances = new List<dynamic>() });
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(9), IntervalEnd = day.AddHours(9.25), HasBreak = true });
+            data.PreparedCycles.Add(Cycle(8, 8.75, 40));
+            data.PreparedCycles.Add(Cycle(9.5, 9.9, 50));
+            data.PreparedScraps.Add(new PreparedScrapDataItem { TimeStamp = day.AddHours(9.6), Amount = 9 });
+
+            var result = new OEEAsynchronCalculator(data).Calculate(new List<PreparedIntervalDataItem> { Item(8, 10) });
+
+            Assert.Equal(7200, result.TotalDuration_data, 3);
+            // The 15 minute break is not scheduled time.
+            Assert.Equal(900, result.BreakDuration_data, 3);
+            Assert.Equal(6300, result.ScheduledDuration_data, 3);
+            Assert.Equal(0, result.StopDuration_data, 3);
+            Assert.Equal(90, result.ProducedUnits_Scheduled_data, 3);
+            Assert.Equal(9, result.ScrappedUnits_Scheduled_data, 3);
+            // 6300 s of running time at 50 s per unit.
+            Assert.Equal(126, result.OptimalProducedUnits_data, 3);
+            Assert.Equal(70, result.LongestMeasuredCycleTime_data, 3);
+            Assert.Equal(40, result.ShortestMeasuredCycleTime_data, 3);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 data.ScheduledDuration_data = duration;
 
             List<RSStopItem> stops = counted
-                ? RSStopItem.ExtractStops(ProductionData.ProducingUnit, ProductionData, OEEInterval, 0, false, false, false, false)
+                ? RSStopItem.ExtractStops((object)ProductionData.ProducingUnit, ProductionData, OEEInterval, 0, false, false, false, false)
                 : new List<RSStopItem>();
             double setupTimeDuration = 0;
             if (counted && OEEInterval.IsSetup)
