@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Logging;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System;
 using static DataRepositoryShared.RSEntityTypes;

@@ -216,6 +216,13 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeListView : RadGridView { }
 
+    public class GridViewAutoGeneratingColumnEventArgs : EventArgs
+    {
+        public GridViewAutoGeneratingColumnEventArgs(GridViewColumn column) { Column = column; }
+        public GridViewColumn Column { get; set; }
+        public bool Cancel { get; set; }
+    }
+
     public class RadDataPager : Control
     {
         public static readonly DependencyProperty SourceProperty =
@@ -252,13 +259,6 @@ namespace Telerik.Windows.Controls.GridView
     {
         private readonly List<GridViewCellBase> cells = new List<GridViewCellBase>();
         public IList<GridViewCellBase> Cells { get { return cells; } }
-    }
-
-    public class GridViewAutoGeneratingColumnEventArgs : EventArgs
-    {
-        public GridViewAutoGeneratingColumnEventArgs(GridViewColumn column) { Column = column; }
-        public GridViewColumn Column { get; set; }
-        public bool Cancel { get; set; }
     }
 
     public class GridViewDataLoadingEventArgs : EventArgs

@@ -7,6 +7,7 @@ using Library.GUIControls.Model;
 using Telerik.Windows.DragDrop.Behaviors;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Telerik.Windows.Controls;
+using DragDropState = Telerik.Windows.Controls.DragDropState;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Behaviors
 {

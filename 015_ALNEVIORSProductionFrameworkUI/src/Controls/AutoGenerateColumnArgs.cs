@@ -1,5 +1,6 @@
 using Telerik.Windows.Controls;
 using Telerik.Windows;
+using System.Windows;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls {
 	/// <summary>

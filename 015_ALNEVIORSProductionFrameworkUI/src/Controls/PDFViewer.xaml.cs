@@ -1,13 +1,10 @@
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using Library.Utils.FileSystem;
-using Library.Utils.Web;
 using System;
 using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Data;
-using Telerik.Windows.Documents.Fixed;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls
 {

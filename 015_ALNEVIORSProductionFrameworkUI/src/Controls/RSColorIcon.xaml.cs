@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using ALNEVIO.RSProduction.Framework.Data.Types;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls {
 	public partial class RSColorIcon : UserControl {

@@ -37,6 +37,7 @@ using Library.GUIControls.Helpers;
 using System.Windows.Media.Animation;
 using System.Windows.Interactivity;
 using System.Timers;
+using FilterOperator = Telerik.Windows.Data.FilterOperator;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls
 {

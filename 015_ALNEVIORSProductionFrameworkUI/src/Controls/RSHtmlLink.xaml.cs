@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
 using Telerik.Windows.Controls;
-using ALNEVIO.Common.Interfaces;
 using DataRepositoryShared;
 namespace ALNEVIO.RSProduction.Framework.UI.Controls
 {

@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.Common.Interfaces;
 using DataRepositoryShared;
 namespace ALNEVIO.RSProduction.Framework.UI.Controls
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using ALNEVIO.RSProduction.Framework.UI.Resources;
 using Telerik.Windows.Controls;
 using ALNEVIO.RSProduction.Utils;
 using System.Windows.Threading;

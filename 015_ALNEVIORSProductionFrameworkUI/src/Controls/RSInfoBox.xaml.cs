@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Collections.Generic;
 using System.Linq;
 using DataRepositoryShared;
-using RSPResource;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 namespace ALNEVIO.RSProduction.Framework.UI.Controls
 {

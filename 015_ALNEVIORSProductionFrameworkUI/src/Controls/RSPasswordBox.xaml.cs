@@ -167,13 +167,4 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
 
     }
-    public enum InputMode
-    {
-        /// <summary>
-        /// Unset is -1, so Touch is 0 and Keyboard is 1.
-        /// </summary>
-        Unset = -1,
-        Touch,
-        Keyboard
-    }
 }

@@ -7,20 +7,10 @@ using System.Windows.Media.Animation;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Data;
-using ALNEVIO.RSProduction.Framework.Shared.Communication;
-using ALNEVIO.RSProduction.Framework.UI.Controllers;
-using ALNEVIO.RSProduction.Framework.UI.DataBinding;
-using ALNEVIO.RSProduction.Framework.UI.Helpers;
-using ALNEVIO.RSProduction.Framework.UI.Messages;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Library.DataProxy;
 using Library.DataRepositoryShared;
-using ALNEVIO.RSProduction.Framework.UI.Utilities;
-using ALNEVIO.RSProduction.Framework.UI.Dialogs;
-using ALNEVIO.RSProduction.Framework.UI.DataBinding.DataCache;
-using ALNEVIO.RSProduction.Framework.UI.Controls.Dialogs;
-using ALNEVIO.RSProduction.Framework.UI.MvvmCompatibility;
 using GalaSoft.MvvmLight.Command;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls

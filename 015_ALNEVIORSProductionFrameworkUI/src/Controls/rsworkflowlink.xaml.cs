@@ -6,11 +6,8 @@ using System.Windows.Media.Animation;
 using System.ComponentModel;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
-using ALNEVIO.RSProduction.Framework.Data.Providers;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.UI.Views;
-using ALNEVIO.RSProduction.Service.DataAccessService.Model;
 using ALNEVIO.RSProduction.Utils;
 using DataRepositoryShared;
 

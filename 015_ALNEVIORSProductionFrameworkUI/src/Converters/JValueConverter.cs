@@ -1,4 +1,3 @@
-using Library.Utils.JSON;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Windows;

@@ -1,7 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Proxy;
-using RSPClient.Framework.Client.Data.Proxy.Collections;
-using RSPClient.Framework.Client.Data.Proxy.Collections.NodeComparers;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;

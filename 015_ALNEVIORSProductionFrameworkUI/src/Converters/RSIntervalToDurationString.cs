@@ -1,10 +1,6 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Proxy;
 using ALNEVIO.RSProduction.Utils.Time;
-using RSPClient.Framework.Client.Data.Proxy.Collections;
-using RSPClient.Framework.Client.Data.Proxy.Collections.NodeComparers;
-using RSPResource;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;

@@ -1,8 +1,6 @@
 using ALNEVIO.RSProduction.Framework.UI.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.UIHelpers;
-using ALNEVIO.RSProduction.Utils.Automation;
-using ALNEVIO.RSProduction.UtilsUI.Automation.ExcelHelpers;
 using System;
 using System.Diagnostics;
 using System.Globalization;

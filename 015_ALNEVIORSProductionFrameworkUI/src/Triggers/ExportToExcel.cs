@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Framework.UI.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Utils.Automation;
 using Library.GUIControls.Helpers;
 using Microsoft.Win32;
 using System;

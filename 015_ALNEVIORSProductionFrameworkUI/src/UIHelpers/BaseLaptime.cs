@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using System.Threading;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
-using ALNEVIO.RSProduction.Framework.UI.Messaging;
 using ALNEVIO.RSProduction.Utils;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;

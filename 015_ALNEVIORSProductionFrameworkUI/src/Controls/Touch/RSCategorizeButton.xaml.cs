@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;
 

@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ALNEVIO.RSProduction.DataProxies;
-using ALNEVIO.RSProduction.DataRepositories;
-using Telerik.Windows.Controls.Navigation;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ALNEVIO.RSProduction.DataRepositories;
 using System.ComponentModel;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch

@@ -8,10 +8,8 @@ using System.Windows.Media.Animation;
 using System.Reflection;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.DataProxies;
 using System.ComponentModel;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.DataRepositories;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
 {

@@ -1,11 +1,9 @@
 using System;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Modules.OperatorTools;
-using ALNEVIO.JaldaVia.ApplicationHelpers;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Microsoft.Practices.Unity;
 
-namespace ALNEVIO.JaldaVia.Framework 
+namespace ALNEVIO.RSProduction.Framework
 {
     /// <summary>
     /// Application State Instance for WPF UI Module

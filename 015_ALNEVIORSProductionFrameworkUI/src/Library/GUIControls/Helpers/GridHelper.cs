@@ -1,10 +1,9 @@
 namespace Library.GUIControls.Helpers
 {
     using DataRepositoryShared;
-    using DataRepositoryShared.Syncronization;
+    using global::DataRepositoryShared.Syncronization;
     using System;
     using System.Windows.Media;
-    using ALNEVIO.RSProduction.Framework.Data.Extensions;
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Framework.Infrastructure;
     using ALNEVIO.RSProduction.Framework.UI.Model;

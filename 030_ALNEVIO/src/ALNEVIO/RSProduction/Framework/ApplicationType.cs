@@ -15,7 +15,13 @@ namespace ALNEVIO.RSProduction.Framework
         OperatorTools,
         OfficeTools,
         BigScreen,
-        Server
+        Server,
+        // used by the client start (Client, WPF), the integration server and the preferred UI type (Production)
+        Client,
+        WPF,
+        Silverlight,
+        Production,
+        RSIntegrationServer
 
     }
 }

@@ -1,5 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.DataModel.EntityManagement;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.UI.Controls;

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Library.WPF.Utils.Extensions;
 using Microsoft.Practices.Unity;
 using NLog;
 using Newtonsoft.Json;
-using ThinkSharp.FeatureTour.Core;
-using ALNEVIO.RSProduction.Framework.Locator;
-using ALNEVIO.RSProduction.Framework.Configuration;
-using ALNEVIO.RSProduction.Framework.Exceptions;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Services {
     /// <summary>

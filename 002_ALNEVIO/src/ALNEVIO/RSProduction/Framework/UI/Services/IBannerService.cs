@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Threading;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Configuration;
 using System.Windows.Controls;
 namespace ALNEVIO.RSProduction.Framework.UI.Services
 {

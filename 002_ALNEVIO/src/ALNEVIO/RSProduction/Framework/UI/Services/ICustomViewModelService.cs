@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Exceptions;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;

@@ -1,14 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Configuration;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Exceptions;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Telerik.Windows.Controls;
-using ViewBase = ALNEVIO.RSProduction.Framework.UI.View.ViewBase;
 namespace ALNEVIO.RSProduction.Framework.UI.Services {
     /// <summary>
     /// Opens a view model in a popup window.

@@ -1,22 +1,13 @@
 using System;
-using ActiproSoftware.Windows;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Resources;
 using ALNEVIO.RSProduction.Framework.UI.View;
-using ALNEVIO.RSProduction.Framework.UI.View.Docking;
-using ALNEVIO.RSProduction.Framework.UI.View.Standard;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Utils;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Animation;
-using Telerik.Windows.Controls.Docking;
-using Telerik.Windows.Documents.Fixed.Model.Collections;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 namespace ALNEVIO.RSProduction.Framework.UI.Services
 {

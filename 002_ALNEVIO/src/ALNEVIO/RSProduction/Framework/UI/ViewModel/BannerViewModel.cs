@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Enumerables;
 using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Services;

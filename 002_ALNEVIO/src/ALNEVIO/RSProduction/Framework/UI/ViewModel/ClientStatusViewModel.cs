@@ -1,4 +1,3 @@
-using DataRepositoryShared.Syncronization.RSClient;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;

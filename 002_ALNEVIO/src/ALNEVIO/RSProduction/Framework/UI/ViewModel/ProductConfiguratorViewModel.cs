@@ -1,6 +1,5 @@
 using Common.Interfaces;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Framework.Graphics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Library.DataRepositoryShared.Xml;
@@ -15,7 +14,6 @@ using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Workflow;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Workflow;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using System.Windows.Media.Imaging;

@@ -8,8 +8,6 @@ using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using System.Windows;
-using MasterStorageShared;
-using RSConnectionStringBuilder;
 using DataRepositoryShared;
 using System.Windows.Media;
 using System.ComponentModel.DataAnnotations;

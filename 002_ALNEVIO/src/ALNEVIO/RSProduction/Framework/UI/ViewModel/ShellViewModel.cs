@@ -1,11 +1,8 @@
-using ALNEVIO.RSProduction.Framework.Infrastructure.Events;
-using ALNEVIO.RSProduction.Framework.Security;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using Microsoft.Practices.Unity;
 using System.Windows;
 using System.Windows.Controls;
-using RSUIInterface = ALNEVIO.RSProduction.Framework.UI.Interface;
 
 namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
 {

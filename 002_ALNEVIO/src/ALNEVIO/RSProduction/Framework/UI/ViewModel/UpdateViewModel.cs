@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Security;
-using ALNEVIO.RSProduction.Framework.UI.Interface;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;

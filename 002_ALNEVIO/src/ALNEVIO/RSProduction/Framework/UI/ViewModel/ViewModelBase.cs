@@ -6,14 +6,11 @@ using System.Windows;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Helpers;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Restriction;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.Workflow;
 using Microsoft.Practices.Unity;
-using DataRepositoryShared = ALNEVIO.RSProduction.Framework.Data.DataRepositoryShared;
 
 namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
 {
@@ -59,7 +56,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             {
                 // The workflow is looked up as an item under an empty parent id; the parse above
                 // ensures only a well-formed id reaches the data model.
-                var activityItem = _container.Resolve<IDataModel>().GetItem(Guid.Empty, workflowId, false).Activity;
+                var activityItem = ((dynamic)_container.Resolve<IDataModel>().GetItem(Guid.Empty, workflowId, false)).Activity;
 
                 var root = _container.Resolve<ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IComponentFactory>().CreateComponent("root", activityItem);
                 _container.Resolve<IExecutor>().Execute(root);

@@ -6,7 +6,6 @@ using System.Linq;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.Core;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Framework.Core;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;

@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Module.WPFUI.Framework.UI.ViewModel {

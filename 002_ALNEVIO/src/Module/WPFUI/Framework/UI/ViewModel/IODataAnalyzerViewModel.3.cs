@@ -1,12 +1,7 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Proxy;
-using ALNEVIO.RSProduction.Framework.Data.Service;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.UI.ViewModel.Attribute;
 using Module.WPFUI.Framework;
-using Prism.Commands;
 using Prism.Regions;
-using RSModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

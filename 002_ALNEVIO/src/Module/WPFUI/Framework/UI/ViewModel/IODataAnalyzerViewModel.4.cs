@@ -2,15 +2,11 @@ using Library.DataProxy.Model;
 using System;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using System.Collections.Generic;
-using Library.WPFUtils;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Collections;
 using System.Linq;
-using ALNEVIO.RSProduction.Framework.Utils;
 using DataRepositoryShared;
-using Workflow;
 using ALNEVIO.RSProduction.Framework;
-using ThinkSharp.FeatureTour.Lib;
 
 
 namespace Module.WPFUI.Framework.UI.ViewModel

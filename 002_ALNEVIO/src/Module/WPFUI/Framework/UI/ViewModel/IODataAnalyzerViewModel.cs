@@ -8,14 +8,11 @@ using System.Windows.Threading;
 using Microsoft.Practices.Unity;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Client;
-using ALNEVIO.RSProduction.Framework.Utils;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 
 using GalaSoft.MvvmLight.CommandWpf;
 
-using Module.Base.Context;
 
 namespace Module.WPFUI.Framework.UI.ViewModel
 {

@@ -72,7 +72,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
         List<IRSProxyItem> MessageInbox { get; }
         Guid TerminalID { get; set; }
 
-        object Terminal { get; }
+        dynamic Terminal { get; }
 
         IDataModel Model { get; }
 

@@ -1,0 +1,16 @@
+namespace Module.WPFUI.Framework.UI.View
+{
+    /// <summary>
+    /// The IO data analyzer's view, as the container resolves it.
+    /// </summary>
+    public interface IIODataAnalyzerView
+    {
+    }
+
+    /// <summary>
+    /// The power analyzer's view, as the container resolves it.
+    /// </summary>
+    public interface IPowerAnalyzerView
+    {
+    }
+}
