@@ -1,25 +1,19 @@
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using Prism.Events;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.JaldaVia.Framework.CustomizedDataObjects;
-using ALNEVIO.JaldaVia.Framework.Data;
-using ALNEVIO.JaldaVia.Framework.Data.Client;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Utilities;
+using ALNEVIO.RSProduction.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Microsoft.Practices.Unity;
-using JaldaViaDataObjects.Common;
-using DataProxy.Contracts;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Library.Logic;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework;
 
-namespace ALNEVIO.JaldaVia.Framework.Infrastructure
+namespace ALNEVIO.RSProduction.Framework.Infrastructure
 {
 	public partial class DataManager
 	{
