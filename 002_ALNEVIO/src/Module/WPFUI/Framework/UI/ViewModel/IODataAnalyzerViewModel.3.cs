@@ -64,7 +64,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
 
         public bool FetchingData { get { return fetchingData; } }
 
-        public object CurrentSession
+        public dynamic CurrentSession
         {
             get { return currentSession; }
             set

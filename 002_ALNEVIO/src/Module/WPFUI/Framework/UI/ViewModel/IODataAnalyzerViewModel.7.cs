@@ -91,6 +91,9 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             public double XFrequency { get; set; }
             public double YFrequency { get; set; }
             public double ZFrequency { get; set; }
+            // set by UpdateCalculations: the averaged input value and the debounced on/off state
+            public double ModifiedValue { get; set; }
+            public int LogicalValue { get; set; }
         }
     }
 }

@@ -235,7 +235,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             // Keeps only items that have power sources, plus the one item with the ID checked
             // below, even if it has none. Every kept item starts selected.
             foreach (var producingUnit 
-                in from x 
+                in from dynamic x 
                    in environment.Model.GetItems(new Guid("02e13860-79f9-48e8-b977-18ae4930854d"), true) 
                    where x.PowerSources.Count > 0 || x.ID == new Guid("c8752320-5917-4710-be3b-2f70b551e33c") 
                    select x)
