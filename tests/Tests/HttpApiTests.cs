@@ -1,14 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.Services;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using Component.HTTPJsonAPI;
+using DataRepositoryShared.Syncronization;
 using Library.Data;
 using Library.Data.Classes.System;
+using Library.DataProxy.Helpers;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -97,6 +106,121 @@ namespace Tests
             Assert.EndsWith("image 1", first);
             Assert.EndsWith("image 1", second);
             Assert.Equal(1, served);
+        }
+    }
+
+    public interface ISettingItem { string Value { get; } }
+
+    /// <summary>A data item as the model's generated classes have it: data members on a proxy item.</summary>
+    public class MachineItem : RSProxyItem
+    {
+        [DataMember] public Guid Id => ID;
+        [DataMember] public string Name { get; set; }
+    }
+
+    /// <summary>
+    /// The HTTP API started by the real system manager on the shipped installation 1 (its address
+    /// points at this machine), after the framework environment that the server client boots.
+    /// </summary>
+    public class HttpApiFixture
+    {
+        public static readonly Guid Machines = Guid.NewGuid(), Machine = Guid.NewGuid();
+        public string Address { get; }
+
+        public HttpApiFixture()
+        {
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(ServerStartTests.LayOutServer(true), 1);
+            var model = new Mock<IDataModel>();
+            model.Setup(x => x.GetItem(new Guid("ce9bc9c3-eeb6-4dec-9e67-101eb7f77fa3"))).Returns(Setting("false"));
+            model.Setup(x => x.GetItem(new Guid("e6ac71b0-76e7-4a5d-8077-ecc8e329b8ce"))).Returns(Setting("2"));
+            var apiGroup = Mock.Of<IRSProxyItem>(x => x.ID == new Guid("49b81aac-ae51-4073-83d3-0ef2304c6d6b"));
+            model.Setup(x => x.GetItems(new Guid("273fb9ec-3f94-464b-b78d-85088f251286"), true)).Returns(new List<IRSProxyItem> { apiGroup });
+            model.Setup(x => x.GetItems(Machines, true)).Returns(new List<IRSProxyItem> { new MachineItem { ID = Machine, Name = "Saw 1" } });
+            var messenger = new Mock<IMessenger>().Object;
+            var store = new Mock<RSClient>(messenger, false).Object;
+            store.CurrentSettings.InstallationID = 1;
+            var container = system.Container;
+            container.RegisterInstance(model.Object);
+            container.RegisterInstance(messenger);
+            container.RegisterInstance(new Mock<ILocalizationService>().Object);
+            container.RegisterInstance(new Mock<IPythonHost>().Object);
+            container.RegisterInstance(new Mock<ISerializeHelper>().Object);
+            container.RegisterInstance<IDataStore>(store);
+            container.RegisterInstance<IEnvironment>(new ALNEVIO.RSProduction.Framework.UI.Model.Environment(container) { FrameworkInitialized = true });
+
+            var api = system.InitializeComponents(new List<IComponent> { new HTTPAPIComponent() }).OfType<HTTPAPIComponent>().Single();
+            Address = api.ServiceAddress;
+        }
+
+        static IRSProxyItem Setting(string value)
+        {
+            var setting = new Mock<IRSProxyItem>();
+            setting.As<ISettingItem>().Setup(x => x.Value).Returns(value);
+            return setting.Object;
+        }
+    }
+
+    [Collection("Environment")]
+    public class HttpApiServiceTests : IClassFixture<HttpApiFixture>
+    {
+        readonly HttpApiFixture api;
+
+        public HttpApiServiceTests(HttpApiFixture api)
+        {
+            this.api = api;
+        }
+
+        /// <summary>Sends one request from the given local address and returns the status line and body.</summary>
+        string Send(string method, string path, string from = "127.0.0.1", string body = "")
+        {
+            var uri = new Uri(api.Address + path);
+            using (var client = new TcpClient(new IPEndPoint(IPAddress.Parse(from), 0)))
+            {
+                for (int attempt = 0; !client.Connected; attempt++)
+                {
+                    try
+                    {
+                        client.Connect(uri.Host, uri.Port);
+                    }
+                    catch (SocketException) when (attempt < 50)
+                    {
+                        Thread.Sleep(200); // the service opens in the background
+                    }
+                }
+                var stream = client.GetStream();
+                var request = Encoding.ASCII.GetBytes(method + " " + uri.PathAndQuery + " HTTP/1.1\r\nHost: " + uri.Authority + "\r\nAccept: application/json\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
+                stream.Write(request, 0, request.Length);
+                return new StreamReader(stream).ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void ServerCheckIsAnswered()
+        {
+            Assert.StartsWith("http://127.0.0.1:", api.Address);
+            Assert.StartsWith("HTTP/1.1 200 Framework initialized", Send("GET", "api/ServerCheck"));
+        }
+
+        [Fact]
+        public void DataRequestAnswersTheItemsOfTheType()
+        {
+            var answer = Send("GET", "api/Data/" + HttpApiFixture.Machines);
+
+
+            Assert.StartsWith("HTTP/1.1 200", answer);
+            Assert.EndsWith("[{\n\"Id\":\"" + HttpApiFixture.Machine + "\",\n\"Name\":\"Saw 1\"}]", answer);
+        }
+
+        [Fact]
+        public void BlackListedAddressIsRefused()
+        {
+            // Mono's HTTP channel gives the caller's address to posted messages only.
+            var body = "{\"EntityTypeID\": \"" + HttpApiFixture.Machines + "\"}";
+            var refused = Send("POST", "api/Data/", "127.0.0.2", body);
+            var allowed = Send("POST", "api/Data/", "127.0.0.1", body);
+            Assert.StartsWith("HTTP/1.1 401", refused);
+            Assert.DoesNotContain("401", allowed.Split('\r')[0]);
         }
     }
 }

@@ -38,6 +38,7 @@ namespace Tests
         }
     }
 
+    [Collection("Environment")]
     public class MqttBrokerTests : IClassFixture<MqttBrokerFixture>
     {
         readonly MqttBrokerFixture broker;

@@ -80,6 +80,7 @@ namespace Library.Data.Api.Http
             }
 
             _config.DependencyResolver = resolver;
+            _config.Services.Replace(typeof(IAssembliesResolver), new ComponentAssembliesResolver());
             _config.TransferMode = System.ServiceModel.TransferMode.Streamed;
             _config.ReceiveTimeout = new TimeSpan(0, 0, recieveTimeout);
             _config.SendTimeout = new TimeSpan(0, 0, sendTimeout);
