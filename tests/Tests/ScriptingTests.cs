@@ -6,7 +6,6 @@ using Xunit;
 
 // The Python host loads every assembly of the domain into its runtime; Mono's class loader can
 // crash when other tests load types at the same time, so the tests run one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
