@@ -32,11 +32,11 @@ namespace Component.IOInterface
                         try
                         {
                             // Lookup all input tags for this interface that are enabled
-                            var allInputs = ((RSReferenceCollectionBase) CurrentDataInterfaceEntity.Inputs).Where(x => x.Enabled).ToList();
+                            var allInputs = ((RSReferenceCollectionBase) CurrentDataInterfaceEntity.Inputs).Where(x => ((dynamic)x).Enabled).ToList();
 
                             // allInputs is a snapshot taken once per pass, so entities enabled
                             // after it was built are picked up on the next pass.
-                            foreach (var inputEntity in allInputs)
+                            foreach (dynamic inputEntity in allInputs)
                             {
                                 // Each tag has its own handler so one faulty entity does not stop
                                 // the others from being added or checked.
@@ -146,9 +146,9 @@ namespace Component.IOInterface
                         {
                             // Only enabled inputs get the error state; disabled inputs keep their
                             // last error message and quality.
-                            var allInputs =  ((RSReferenceCollectionBase) CurrentDataInterfaceEntity.Inputs).Where(x => x.Enabled).ToList();
+                            var allInputs =  ((RSReferenceCollectionBase) CurrentDataInterfaceEntity.Inputs).Where(x => ((dynamic)x).Enabled).ToList();
 
-                            foreach (var inputEntity in allInputs)
+                            foreach (dynamic inputEntity in allInputs)
                             {
                                 inputEntity.Errormessage = $"Connection lost to {UnitModel}";
                                 inputEntity.Quality = "Bad";

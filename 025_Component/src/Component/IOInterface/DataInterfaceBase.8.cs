@@ -71,7 +71,7 @@ namespace Component.IOInterface
                     // Reversing "00000001" makes the last character drive the lowest IdNumber.
                     char[] variableValue = inputContainer.CurrentValue.ToCharArray();
                     if (inputContainer.Reverse)
-                        variableValue = variableValue.Reverse().ToArray();
+                        variableValue = Enumerable.Reverse(variableValue).ToArray();
 
                     List<dynamic> inputBlackBox = ((RSReferenceCollectionBase)inputContainer.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList<dynamic>();
 

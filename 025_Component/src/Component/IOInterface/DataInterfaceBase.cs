@@ -63,7 +63,7 @@ namespace Component.IOInterface
 
         private DateTime lastStatusChange = RSDateTime.Now;
 
-        private object iointerfaceInstance;
+        private dynamic iointerfaceInstance;
 
         private bool hasEventCounterFilter;
         private bool hasEventCounterFilterIsSet;

@@ -133,7 +133,7 @@ namespace Component.IOInterface
                             }
                             else
                             {
-                                this.IOMetricServiceClient.AddMeasure(this.InputEntity.IOMetric, readDate, currentValue);
+                                IOMetricServiceClient.AddMeasure(this.InputEntity.IOMetric, readDate, currentValue);
                             }
                         }
                     }

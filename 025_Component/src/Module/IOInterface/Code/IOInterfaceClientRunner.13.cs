@@ -1,5 +1,6 @@
 using System;
 using Library.Data;
+using DataRepositoryShared;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
 using Microsoft.Win32;

@@ -37,7 +37,7 @@ namespace Module.IOInterface.Code
                             var currentTerminal = _environment.Model.GetItem(_environment.TerminalID);
 
                             // Get all IOInterfaceSettings from the data model server
-                            this.IOInterfaceSettings = _environment.Model.GetItems(RSEntityTypes.RSIOInterfaceSetting, true).Cast<dynamic>().Where(x => (bool)((x.User == currentUser && x.Terminal == null) || (currentTerminal != null && x.Terminal == currentTerminal))).Cast<IRSProxyItem>().ToList();
+                            IOInterfaceSettings = _environment.Model.GetItems(RSEntityTypes.RSIOInterfaceSetting, true).Cast<dynamic>().Where(x => (bool)((x.User == currentUser && x.Terminal == null) || (currentTerminal != null && x.Terminal == currentTerminal))).Cast<IRSProxyItem>().ToList();
 
                             System.Threading.Interlocked.Increment(ref _numberOfIOInterfaceChecks);
                             // With the ten-second pause, every 30th pass is about every five
@@ -102,7 +102,7 @@ namespace Module.IOInterface.Code
                                         iOInterfaceID = connectedUnit.getIOInterfaceID();
                                         _log.Information(string.Format("Found IOInterface with ID: {0} Try number: {1}", iOInterfaceID, i + 1), "IOInterface");
                                         ioInterface = _environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).
-                                                                Where(x => x.IdNumber == iOInterfaceID).
+                                                                Where(x => ((dynamic)x).IdNumber == iOInterfaceID).
                                                                 FirstOrDefault();
                                     }
 
@@ -122,7 +122,7 @@ namespace Module.IOInterface.Code
                                         while (!exists)
                                         {
                                             newID = random.Next(MAX_ID);
-                                            exists = _environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).Where(i => i.IdNumber == newID).Count() == 0;
+                                            exists = _environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).Where(i => ((dynamic)i).IdNumber == newID).Count() == 0;
                                         }
 
                                         newIOInterface.IdNumber = newID; // When creating new IOInterface server it has to identify the unit

@@ -5,6 +5,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.MQTT;
+using ALNEVIO.RSProduction.Utils.JSON;
 using DataRepositoryShared;
 using Module.IOInterface.Code;
 using System.IO.Ports;
@@ -60,7 +61,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             ioInterfaceID = newID;
             // Stores this unit's port on the interface record with that id, so testConnection can
             // find it by port later.
-            var ioInterfaceProxy = Environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).FirstOrDefault(x => x.IdNumber == newID);
+            dynamic ioInterfaceProxy = Environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).FirstOrDefault(x => ((dynamic)x).IdNumber == newID);
             ioInterfaceProxy.IOInterfaceStringKey = currentPort;
             Environment.Model.Save(ioInterfaceProxy);
         }
@@ -78,7 +79,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             if (matchedPort != null)
             {
                 currentPort = matchedPort;
-                var entity = Environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).FirstOrDefault(x => x.IOInterfaceStringKey == currentPort);
+                dynamic entity = Environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).FirstOrDefault(x => ((dynamic)x).IOInterfaceStringKey == currentPort);
                 // Only a connect message under this installation's id counts; without one the unit
                 // is not returned, even though currentPort was already set.
                 var message = MQTTManager.Current.ActiveMessages.GetList().FirstOrDefault(x => x.Topic == "jaldavia/rsiot/" + Environment.InstallationID.ToString() + "/" + currentPort + "/Connect");

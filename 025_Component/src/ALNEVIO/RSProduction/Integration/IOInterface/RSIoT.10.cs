@@ -54,7 +54,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                             t = v[i];
                         }
                         RSReferenceCollectionBase inputs = (RSReferenceCollectionBase)IOInterfaceInstance.Inputs;
-                        dynamic inputItem = inputs.FirstOrDefault(x => { return (x.IdNumber == i); });
+                        dynamic inputItem = inputs.FirstOrDefault(x => { return (((dynamic)x).IdNumber == i); });
                         // A change is detected if the value differs from either the cached state
                         // or the stored item's status. inputItem is read here before the null
                         // check below.
@@ -67,7 +67,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
                                 var ex = RSDateTime.Now;
 
-                                ExecuteInputEvent(this, t, inputItem.IdNumber, ex, 0, ex);
+                                ExecuteInputEvent(t, inputItem.IdNumber, ex, 0, ex);
                             }
                         }
 

@@ -35,11 +35,11 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             // series and its history. Tag names and Persist are still overwritten on every call.
             if (inputEnergy.IOMetric == null)
             {
-                var tsd = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
+                dynamic tsd = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
                 tsd.PhysicalUnit = Environment.Model.GetItem(new Guid("b234bc74-d06f-4ad7-8177-38f5cff85ba1"));
                 tsd.PhysicalQuantity = Environment.Model.GetItem(new Guid("9ce70e75-7ef4-4be2-8401-d8d1c167f184"));
 
-                var parser = Environment.Model.CreateNew(new Guid("8e6adbe8-8001-4c5f-800e-f3f51d4c2738"));
+                dynamic parser = Environment.Model.CreateNew(new Guid("8e6adbe8-8001-4c5f-800e-f3f51d4c2738"));
                 parser.Name = "Summary parser " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString();
                 // The parser is saved before it is assigned, so the metric refers to a stored
                 // item.
@@ -54,7 +54,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
             if (inputPower.IOMetric == null)
             {
-                var tsd_pwr = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
+                dynamic tsd_pwr = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
                 tsd_pwr.PhysicalUnit = Environment.Model.GetItem(new Guid("4a35726f-4d46-4a67-aea9-310310cd7c9c"));
                 tsd_pwr.PhysicalQuantity = Environment.Model.GetItem(new Guid("39a58bfe-1144-4d9b-b7f6-e442045da4ff"));
                 tsd_pwr.Name = "Power " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString() + " W";
@@ -69,7 +69,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
             // The existing record is matched on the power series only. When one is found it is
             // left unchanged, so its WattHourSerie is not pointed at the current energy metric.
-            dynamic t = Environment.Model.GetItems(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"), true).FirstOrDefault(x => x.WattSerie == inputPower.IOMetric);
+            dynamic t = Environment.Model.GetItems(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"), true).FirstOrDefault(x => ((dynamic)x).WattSerie == inputPower.IOMetric);
             if (t == null)
             {
                 t = Environment.Model.CreateNew(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"));

@@ -12,7 +12,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
     public partial class RSIoT : IIOUnit
     {
-        private object CreateMQTTDataTag(string topic)
+        private dynamic CreateMQTTDataTag(string topic)
         {
             // Looks up the first tag with this topic; one is created and saved when none exists,
             // so later calls find it.

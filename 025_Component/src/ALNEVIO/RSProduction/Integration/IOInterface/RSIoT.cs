@@ -53,8 +53,8 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
         //Vibration analyzis
         private bool vibrationAnalyzisActive;
-        private Object currentArticle = null;
-        private Object currentWorktime = null;
+        private dynamic currentArticle = null;
+        private dynamic currentWorktime = null;
         private bool disableSendAccSettings = false;
 
         //Hardware version
@@ -329,7 +329,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
         /// <summary>
         /// Contains the wpf class or the com class
         /// </summary>
-        public object IOInterfaceInstance
+        public dynamic IOInterfaceInstance
         {
             get
             {

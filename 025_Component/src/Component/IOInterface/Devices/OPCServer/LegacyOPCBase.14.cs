@@ -78,7 +78,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
         partial class InputReader
         {
-            public object OPCInput { get; set; }
+            public dynamic OPCInput { get; set; }
             public bool CancelExecution;
             public double LastReadTime;
             public int NumberOfReads;

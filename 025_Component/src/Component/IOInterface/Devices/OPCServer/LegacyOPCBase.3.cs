@@ -57,7 +57,7 @@ namespace Component.IOInterface.Devices.OPCServer
                     _environment.Log.Information("Adding InputThreadWorker for " + x.Caption, LogSection);
                     // Keyed by input ID, so each enabled input gets exactly one reader; disabled
                     // inputs are skipped and their existing readers are left as they are.
-                    InputThreadList.Add(x.ID, new InputReader(typeof(InputReader), this, x, ActionList));
+                    InputThreadList.Add(x.ID, new InputReader(this, x, ActionList));
                 }
 
             }

@@ -40,7 +40,7 @@ namespace Component.IOInterface.Devices.OPCServer
         private string[] _inputNames = new string[] { };
         private int _numberOfInputs;
         public dynamic CurrentOPCServer;
-        private object _iointerfaceInstance;
+        private dynamic _iointerfaceInstance;
         private bool _hasEventCounterFilter = false;
         private bool _hasEventCounterFilterIsSet = false;
         private bool tagsGenerated;

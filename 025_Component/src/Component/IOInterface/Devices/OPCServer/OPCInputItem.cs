@@ -17,7 +17,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
         public object Value { get; set; }
 
-        public object OPCInput { get; set; }
+        public dynamic OPCInput { get; set; }
 
         public NodeId NodeID { get; set; }
 

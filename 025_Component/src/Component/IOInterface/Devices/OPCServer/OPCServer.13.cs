@@ -75,7 +75,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
 		private partial class InputReader
 		{
-			public object OPCInput { get; set; }
+			public dynamic OPCInput { get; set; }
 			OPCServer _instance;
 			public bool CancelExecution = false;
 

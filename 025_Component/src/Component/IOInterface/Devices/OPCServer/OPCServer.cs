@@ -31,7 +31,7 @@ namespace Component.IOInterface.Devices.OPCServer
         private string[] _inputNames = new string[] { };
         private Task AddInputActionsTask;
         private Task GetOPCTags;
-        private object _iointerfaceInstance;
+        private dynamic _iointerfaceInstance;
         private bool _hasEventCounterFilter;
         private bool _hasEventCounterFilterIsSet;
 

@@ -23,6 +23,13 @@ namespace Component.IOInterface.Devices.OPCServer
 	public class OPCUA : DataInterfaceBase
 	{
 		private int nameSpaceErrorCounter;
+
+		public void TriggerConnectedOPCInputs(OPCUAInputItem inputItem, DateTime serverDate)
+		{
+			DataInterfaceInputItem item = dataInterfaceInputItems.GetItem(inputItem.ID);
+			if (item != null)
+				TriggerConnectedInputs(item, serverDate);
+		}
 		private NamespaceTable nameSpaces;
 		private Session session;
 

@@ -167,6 +167,11 @@ namespace Component.IOInterface.Devices.OPCServer
 
         #endregion
 
+        public override List<OPCTagFolder> GetOPCTagFolders()
+        {
+            return new List<OPCTagFolder>();
+        }
+
         #region CD4 Methodes
 
         /// <summary>
