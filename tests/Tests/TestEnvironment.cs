@@ -19,6 +19,8 @@ namespace Tests
         public const long InstallationID = 270001;
         static readonly object sync = new object();
         static ISystemManager system;
+        /// <summary>The data model that Environment.Current hands out.</summary>
+        public static readonly Mock<IDataModel> Model = new Mock<IDataModel>();
 
         public static ISystemManager System
         {
@@ -31,7 +33,7 @@ namespace Tests
                         var container = new UnityContainer();
                         var log = new Log();
                         container.RegisterInstance<ILog>(log);
-                        container.RegisterInstance(new Mock<IDataModel>().Object);
+                        container.RegisterInstance(Model.Object);
                         container.RegisterInstance(new Mock<ILocalizationService>().Object);
                         container.RegisterInstance(new Mock<IMessenger>().Object);
                         container.RegisterInstance(Mock.Of<IDataStore>(x => x.InstallationID == InstallationID));
