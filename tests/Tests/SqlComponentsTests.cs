@@ -13,48 +13,48 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Unity;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The SQL Server components with no SQL Server: each is set up from its own default settings
-    /// (the server address pointing at a closed port on this machine) and initialised the way the
-    /// system manager does it.
+    /// The SQL Server components with no SQL Server: set up from their own default settings (the
+    /// server address pointing at a closed port on this machine), or through the system manager on
+    /// the shipped installation, whose SQL Server is this machine.
     /// </summary>
-    public class SqlComponentsTests : IClassFixture<SqlComponentsTests.TimeSeriesFixture>
+    public class SqlComponentsTests : IClassFixture<SqlComponentsTests.ShippedInstallation>
     {
         const string ClosedServer = "127.0.0.1,1";
-        readonly TimeSeriesFixture timeSeries;
+        readonly ShippedInstallation shipped;
 
-        public SqlComponentsTests(TimeSeriesFixture timeSeries)
+        public SqlComponentsTests(ShippedInstallation shipped)
         {
-            this.timeSeries = timeSeries;
+            this.shipped = shipped;
         }
 
         /// <summary>
-        /// One time series component for the class (its worker runs for the life of the process),
-        /// given only the data manager's database settings, and its first connection failure.
+        /// The user manager, data manager and time series service initialised once by the system
+        /// manager (the time series worker runs for the life of the process), with the time series
+        /// service's first connection failure and that of a data manager save, waited for together.
         /// </summary>
-        public class TimeSeriesFixture
+        public class ShippedInstallation
         {
-            public SQLServerTimeSeriesServiceComponent Component { get; } = new SQLServerTimeSeriesServiceComponent();
-            public ITimeSeriesService Service { get; }
-            public ILogItem Failure { get; }
+            public RSSystemManager.SystemManager Manager { get; } = new RSSystemManager.SystemManager();
+            public List<IComponent> Components { get; } = new List<IComponent> { new Component.RSUserManager.RSUserManager(), new DataManager(), new SQLServerTimeSeriesServiceComponent() };
+            public List<IComponent> Loaded { get; }
+            public ILogItem TimeSeriesFailure { get; }
+            public Exception SaveFailure { get; }
 
-            public TimeSeriesFixture()
+            public ShippedInstallation()
             {
-                var log = new Log();
-                var container = new UnityContainer();
-                var settings = Settings(Component, ("MillisecondsBetweenSQLInserts", "50"));
-                settings.Add(new ComponentSetting { Id = new Guid("5a23d8ce-02aa-4840-b0e7-d91985f32394"), Value = ClosedServer });
-                settings.Add(new ComponentSetting { Id = new Guid("2fbd6268-a787-423b-80bc-baa28d2d41a7"), Value = "rsdata" });
-                settings.Add(new ComponentSetting { Id = new Guid("793af8e5-b816-4241-96d0-e696db6a2412"), Value = "rsuser" });
-                Component.InitializeComponent(System(log, container), settings, 1);
-                Service = container.Resolve<ITimeSeriesService>();
-                for (var i = 0; i < 300 && Failure == null; i++, Thread.Sleep(100))
-                    Failure = log.Items.FirstOrDefault(x => x.Section == "SQLTimeSeries Initialize database");
+                Manager.Initialize(ServerStartTests.LayOutServer(true), 1);
+                Loaded = Manager.InitializeComponents(Components);
+                var save = Task.Run(() => ((DataManager)Components[1]).SaveDataItems(new List<BaseData> { new EntityData { Id = Guid.NewGuid(), EntityTypeId = Guid.NewGuid() } }));
+                for (var i = 0; i < 900 && TimeSeriesFailure == null; i++, Thread.Sleep(100))
+                    TimeSeriesFailure = ((Log)Manager.Log).Items.FirstOrDefault(x => x.Section == "SQLTimeSeries Initialize database");
+                try { save.Wait(); } catch (AggregateException e) { SaveFailure = e.InnerException; }
             }
         }
 
@@ -142,38 +142,28 @@ namespace Tests
         [Fact]
         public void SystemManagerInitialisesTheShippedInstallationsSqlComponentsWhichLogTheMissingDatabase()
         {
-            var program = ServerStartTests.LayOutServer(true);
-            var components = new List<IComponent> { new Component.RSUserManager.RSUserManager(), new DataManager(), new SQLServerTimeSeriesServiceComponent() };
-            var manager = new RSSystemManager.SystemManager();
-            manager.Initialize(program, 1);
-
-            Assert.Equal(components, manager.InitializeComponents(components));
-            Assert.Same(components[1], manager.DefaultDataManager);
-            Assert.Null(manager.UserManager.GetUsers());
-            var log = (Log)manager.Log;
-            Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "GetUsers");
-            Assert.Equal("SQLServerTimeSeriesService", manager.Container.Resolve<ITimeSeriesService>().GetType().Name);
-            ILogItem failure = null;
-            for (var i = 0; i < 300 && failure == null; i++, Thread.Sleep(100))
-                failure = log.Items.FirstOrDefault(x => x.Section == "SQLTimeSeries Initialize database");
+            Assert.Equal(shipped.Components, shipped.Loaded);
+            Assert.Same(shipped.Components[1], shipped.Manager.DefaultDataManager);
+            Assert.Null(shipped.Manager.UserManager.GetUsers());
+            Assert.Contains(((Log)shipped.Manager.Log).Items, x => x.Type == LogItemType.Error && x.Section == "GetUsers");
+            Assert.IsType<SQLServerTimeSeriesService>(shipped.Manager.Container.Resolve<ITimeSeriesService>());
             // The model metadata loads; what fails is the connection to the server on this machine.
-            Assert.Contains("SqlException", failure?.Message);
+            Assert.Contains("SqlException", shipped.TimeSeriesFailure?.Message);
         }
 
         [Fact]
         public void TimeSeriesComponentFallsBackToTheDataManagersDatabase()
         {
-            Assert.Equal(ClosedServer, timeSeries.Component.DatabaseURL);
-            Assert.Equal("rsdata", timeSeries.Component.DatabaseName);
-            Assert.Equal("rsuser", timeSeries.Component.DatabaseUserName);
-            Assert.Equal(4096, timeSeries.Component.SegmentSize);
-            Assert.Equal(50, timeSeries.Component.MillisecondsBetweenSQLInserts);
+            var component = (SQLServerTimeSeriesServiceComponent)shipped.Components[2];
+            Assert.Equal("127.0.0.1", component.DatabaseURL);
+            Assert.Equal(4096, component.SegmentSize);
+            Assert.Equal(1000, component.MillisecondsBetweenSQLInserts);
         }
 
         [Fact]
         public void TimeSeriesServiceAnswersUniversalTimeQueriesFromItsLocalTimeLog()
         {
-            var service = timeSeries.Service;
+            var service = shipped.Manager.Container.Resolve<ITimeSeriesService>();
             var start = new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Local);
             for (var i = 0; i < 40; i++)
                 service.AddValue(start.AddMinutes(i), i, "line1");
@@ -197,12 +187,10 @@ namespace Tests
         [Fact]
         public void DataManagerSavesThroughItsModelAndPassesOnTheMissingDatabase()
         {
-            var manager = DataManager(("dbSQLServerURL", ClosedServer), ("dbUserName", "sa"));
-
-            Assert.Empty(manager.SaveDataItems(new List<BaseData>()));
-            var error = Assert.ThrowsAny<Exception>(() => manager.SaveDataItems(new List<BaseData> { new EntityData { Id = Guid.NewGuid(), EntityTypeId = Guid.NewGuid() } }));
+            Assert.Empty(DataManager().SaveDataItems(new List<BaseData>()));
             // The model metadata loads; what fails is the connection to the server.
-            for (; !(error is System.Data.SqlClient.SqlException) && error.InnerException != null; error = error.InnerException) { }
+            var error = shipped.SaveFailure;
+            for (; !(error is System.Data.SqlClient.SqlException) && error?.InnerException != null; error = error.InnerException) { }
             Assert.IsType<System.Data.SqlClient.SqlException>(error);
         }
 

@@ -11,6 +11,8 @@ namespace DataRepositoryShared.Syncronization
 		// the same values under the names the sync clients use
 		None = NoReference,
 		Add = ReferenceAdded,
-		Remove = ReferenceDeleted
+		Remove = ReferenceDeleted,
+		// a whole entity changed (compressed production data)
+		ChangeReference = 0x4
 	}
 }
