@@ -4,14 +4,10 @@ using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.DataAccess;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Data.Client.Services;
-using ALNEVIO.RSProduction.Mill.Proxies.Model;
 
 namespace Library.Reports.Service
 {
-    using ALNEVIO.RSProduction.Data.Client.Contract;
 
     public partial class SpeedLossCalculator
     {

@@ -1,11 +1,5 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Client.Model.Unit;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Domain.Shared;
-using ALNEVIO.RSProduction.Framework.Client.Model.Production;
-using ALNEVIO.RSProduction.Framework.Client.Model.Shared;
-using ALNEVIO.RSProduction.Framework.Client.Model.ShiftCalendar;
-using ALNEVIO.RSProduction.Framework.Client.Model.ConfigurationSchedule;
 
 namespace Library.Reports.Service
 {

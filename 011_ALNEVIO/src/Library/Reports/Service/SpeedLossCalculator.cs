@@ -5,7 +5,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Library.Reports.Service
 {
-    public class SpeedLossCalculator
+    public partial class SpeedLossCalculator
     {
         public static List<IRSProxyItem> GetSpeedLossInPeriod(dynamic producingUnit, DateTime intervalStart,
             DateTime intervalEnd, int amount = 0, bool onlyNotCategorized = false, bool onlyOverLimit = true,

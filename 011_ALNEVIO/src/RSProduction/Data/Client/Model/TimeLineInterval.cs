@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Media;
-using RSProduction.Data;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Client;
 using Telerik.Windows.Controls.ScheduleView;
 using System.Xml.Serialization;
 

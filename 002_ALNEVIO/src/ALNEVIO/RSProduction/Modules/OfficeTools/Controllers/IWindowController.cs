@@ -4,11 +4,8 @@ using System.Windows;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 using Telerik.Windows.Controls;
-using ALNEVIO.RSProduction.Modules.OfficeTools.View;
 using ICommand = System.Windows.Input.ICommand;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using System.Windows.Controls;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers {

@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
   using System;
   using System.Collections.Concurrent;
@@ -8,17 +8,14 @@ namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report
   using System.Threading;
   using System.Windows;
 
-  using ALNEVIO.JaldaVia.Framework.Data.Model;
-  using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-  using Framework.Utils;
-  using ALNEVIO.JaldaVia.Readire;
-  using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
-  using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout;
+  using ALNEVIO.RSProduction.Framework.Data.Model;
+  using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+  using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
+  using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout;
   using Newtonsoft.Json.Linq;
-  using ALNEVIO.JaldaVia.Utils.JSON;
+  using ALNEVIO.RSProduction.Utils.JSON;
   using Framework.UI.Model;
-  using UI;
-  using ALNEVIO.JaldaVia.Utils;
+  using ALNEVIO.RSProduction.Utils;
   
 
   /// <summary>

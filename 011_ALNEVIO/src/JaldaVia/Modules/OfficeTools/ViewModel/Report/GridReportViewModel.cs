@@ -15,32 +15,22 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 
 using System.Xml.Linq;
-using ALNEVIO.JaldaVia.Framework.UI.Constants.Enum;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Data.Interfaces;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 
-using ALNEVIO.JaldaVia.Framework.Data.Service;
-using ALNEVIO.JaldaVia.Framework.Data.Themes;
-using ALNEVIO.JaldaVia.Framework.UI.Constants.Interface;
-using ALNEVIO.JaldaVia.Framework.UI.Constants.DTO;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Framework.BuildUI;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.Model;
-using ALNEVIO.JaldaVia.Framework.UI.View;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout;
-using Telerik.Windows.Controls.GridView.FilterMenu.Conditions;
-using Module.ClientFramework;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.View;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout;
 using DataRepositoryShared;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Event;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using Library.GUIControls.Controls;
 using Microsoft.Win32;
 using System.Windows.Resources;
 using Telerik.Windows.Controls.DragDrop;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
     public partial class GridReportViewModel : ALNEVIO.JaldaVia.Framework.UI.ViewModel.ViewModelBase, IGridReportViewModel
     {

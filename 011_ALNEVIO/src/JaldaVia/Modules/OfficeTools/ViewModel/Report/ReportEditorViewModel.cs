@@ -9,7 +9,7 @@ using System.Linq;
 using System.Windows.Media;
 using System.Xml.Linq;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
     public partial class ReportEditorViewModel : DiagramEditorViewModelBase, IDetailsViewModel
     {

@@ -16,9 +16,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             IsBaseSetting = false;
         }
 
-        public FilterSetting(bool isBaseSetting)
+        public FilterSetting(bool soft)
         {
-            IsBaseSetting = isBaseSetting;
+            IsBaseSetting = soft;
         }
 
         #endregion

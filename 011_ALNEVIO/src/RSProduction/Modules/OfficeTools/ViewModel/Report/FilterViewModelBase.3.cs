@@ -7,7 +7,6 @@ using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters.BindableCollections;
 using ALNEVIO.RSProduction.Utils;
 using Microsoft.Practices.Unity;
 using System;

@@ -1,7 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Data;
-using ALNEVIO.RSProduction.Modules.OfficeTools.DataSource;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Helper;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
@@ -52,6 +49,5 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 
         private static double time;
 
-        protected static IDataModel model;
     }
 }

@@ -3,7 +3,6 @@ using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Filters;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ALNEVIO.RSProduction.Framework.Algorithms.Periods;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
@@ -16,7 +15,6 @@ using Telerik.Windows.Controls.ScheduleView;
 using System.Windows;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Util;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report {
     public class TimeFilterViewModel : ViewModelBase {

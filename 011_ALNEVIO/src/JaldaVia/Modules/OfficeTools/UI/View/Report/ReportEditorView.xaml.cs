@@ -11,7 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.View.Report
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report
 {
     public partial class ReportEditorView : UserControl, IReportEditorView
     {

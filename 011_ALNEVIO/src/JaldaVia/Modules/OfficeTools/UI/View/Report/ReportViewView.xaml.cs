@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.View.Report
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report
 {
     public partial class ReportViewView : UserControl, IReportViewView
     {

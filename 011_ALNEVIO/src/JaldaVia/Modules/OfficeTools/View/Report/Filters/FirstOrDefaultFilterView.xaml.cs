@@ -5,7 +5,7 @@ using System.Windows.Media.Animation;
 using ALNEVIO.JaldaVia.Framework.UI.View;
 using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 {
     public partial class FirstOrDefaultFilterView : UserControl, IFirstOrDefaultFilterView
     {

@@ -8,7 +8,7 @@ using ALNEVIO.JaldaVia.Framework.UI.View;
 using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
 using Telerik.Windows.Controls;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 {
     public partial class GridFilterView : UserControl, IGridFilterView
     {

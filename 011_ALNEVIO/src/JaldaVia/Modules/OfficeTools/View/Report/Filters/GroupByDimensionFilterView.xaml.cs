@@ -3,7 +3,7 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using ALNEVIO.JaldaVia.Framework.UI.View;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 {
     public partial class GroupByDimensionFilterView : UserControl, IGroupByDimensionFilterView
     {

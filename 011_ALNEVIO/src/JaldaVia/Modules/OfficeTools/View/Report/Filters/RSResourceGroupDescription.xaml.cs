@@ -3,7 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.View.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 {
     public class RSResourceGroupDescription : Telerik.Windows.Controls.ResourceGroupDescription, INotifyPropertyChanged
     {

@@ -12,7 +12,7 @@ using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters.FilterData;
 using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
 using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters.FilterData.Grid;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
     public partial class AndonReasonFilterViewModel : FilterViewModelBase
     {
         public List<AndonReasonFilterViewModel.CategoryState> InterruptReasonCategories { get; set; }

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
     /// <summary>
     /// Puts the resolved application state into the Payload of every item in Source, then passes

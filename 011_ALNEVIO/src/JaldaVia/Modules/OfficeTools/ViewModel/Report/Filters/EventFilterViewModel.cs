@@ -15,7 +15,7 @@ using DataRepositoryShared.Syncronization;
 using RSPhoenixClient;
 using ALNEVIO.JaldaVia.Framework.Foundation;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
     public class EventFilterViewModel : FilterViewModelBase {
 
         private Action<object> _handleEventAction;

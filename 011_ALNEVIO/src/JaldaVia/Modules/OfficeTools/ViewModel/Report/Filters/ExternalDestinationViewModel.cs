@@ -3,7 +3,7 @@ using ALNEVIO.JaldaVia.Framework.Data.Model;
 using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
 using Microsoft.Practices.Unity;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
 
     public class ExternalDestinationViewModel : FilterViewModelBase {
         public ExternalDestinationViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item,

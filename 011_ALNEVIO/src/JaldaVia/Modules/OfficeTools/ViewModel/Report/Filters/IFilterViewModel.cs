@@ -2,7 +2,7 @@ using System.Windows;
 using ALNEVIO.JaldaVia.Framework.Data.Model;
 using System.Collections.Generic;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
     /// <summary>
     /// Filter placed on a report canvas; FilteredSource is the part of Source that remains after

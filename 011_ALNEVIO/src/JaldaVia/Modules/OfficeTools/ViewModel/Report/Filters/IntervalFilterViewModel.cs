@@ -1,18 +1,16 @@
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Event;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Prism.Event;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.JaldaVia.Utils;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Utils;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
-using Telerik.Windows.Media.Imaging;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
     public partial class IntervalFilterViewModel : FilterViewModelBase
     {

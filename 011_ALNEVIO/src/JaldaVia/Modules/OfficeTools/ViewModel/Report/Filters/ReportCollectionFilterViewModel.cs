@@ -5,7 +5,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.TabControl;
 using SLPropertyGrid;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
     public partial class ReportCollectionFilterViewModel : FilterViewModelBase
     {

@@ -1,10 +1,8 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.JaldaVia.Framework;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Attributes;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
-using ALNEVIO.JaldaVia.Proxies.Backend.Reporting;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -17,7 +15,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
 {
     public partial class GridLayoutViewModel : ViewModelBase, ILayout, IPrintObjectContentProvider
     {

@@ -4,21 +4,19 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.JaldaVia.Framework.Model;
-using ALNEVIO.JaldaVia.Framework.UI.Services;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.Controllers;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
+using ALNEVIO.RSProduction.Framework.UI.Services;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using Microsoft.Practices.Unity;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.DataVisualization.Charting;
-using Library.WPF.Utils;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using System;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
 {
     #region Grid Layout ViewModel
 

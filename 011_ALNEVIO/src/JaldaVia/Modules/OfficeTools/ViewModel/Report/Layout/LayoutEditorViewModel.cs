@@ -1,13 +1,13 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using Microsoft.Practices.Unity;
 using SLPropertyGrid;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Resources;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
 {
     /// <summary>
     /// Hosts a layout in a filter frame and keeps the layout's size matched to this frame's content

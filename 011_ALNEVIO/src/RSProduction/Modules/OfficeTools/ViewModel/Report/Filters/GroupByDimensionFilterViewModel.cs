@@ -8,7 +8,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     using System.Windows;
     using ALNEVIO.RSProduction.Framework;
     using ALNEVIO.RSProduction.Framework.Data.Model;
-    using ALNEVIO.RSProduction.Framework.Environment;
     using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
     using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
     using Microsoft.Practices.Unity;

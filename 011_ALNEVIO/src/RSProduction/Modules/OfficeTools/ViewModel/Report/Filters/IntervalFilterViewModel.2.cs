@@ -9,7 +9,6 @@ using Telerik.Windows.Controls.GridView;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.ServiceRepository;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

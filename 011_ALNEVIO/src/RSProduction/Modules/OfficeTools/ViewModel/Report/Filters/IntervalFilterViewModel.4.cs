@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight;
-using ALNEVIO.RSProduction.Framework.Data.Enum;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Media;
-using Telerik.Windows.Controls.Calendar;
 using Telerik.Windows.Diagrams.Core;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

@@ -1,9 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Data.Client;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Service;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Utilities;
 using ALNEVIO.RSProduction.Utils;
 using System;
 using System.Collections.Generic;

@@ -8,19 +8,6 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Model;
-using ALNEVIO.RSProduction.Data.Proxy;
-using ALNEVIO.RSProduction.Client.Resource;
-using ALNEVIO.RSProduction.Data.Shared;
-using ALNEVIO.RSProduction.IOC;
-using ALNEVIO.RSProduction.Module.WPFUI.Shell;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Params;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Services.DataProxy;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Data.Shared.BindingModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Data.Shared.Services;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Services.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ReportControl;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ScheduleAndPriority;
 using Microsoft.Practices.Unity;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -28,8 +15,6 @@ using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Diagrams.Core;
 using Action = ALNEVIO.RSProduction.Client.Resource.Action;
 using GalaSoft.MvvmLight.Messaging;
-using ALNEVIO.RSProduction.Data.Shared.Message;
-using ALNEVIO.RSProduction.Data.Shared.Message.Properties;
 #endregion
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

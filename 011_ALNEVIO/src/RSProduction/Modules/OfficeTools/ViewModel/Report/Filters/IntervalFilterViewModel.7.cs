@@ -2,12 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using Module.ClientFramework.Modules.RSProduction.DataAccessLayer.Utility;
-using ALNEVIO.RSProduction.Application.DataAccessLayer.Models.Report;
 using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Data;
-using ALNEVIO.RSProduction.Application.DataAccessLayer.Utility;
-using Module.ClientFramework.Modules.RSProduction.ViewModel.Utilities;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

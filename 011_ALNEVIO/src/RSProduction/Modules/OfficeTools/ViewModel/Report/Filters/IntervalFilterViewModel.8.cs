@@ -3,8 +3,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
     using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.Helpers;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.Wizard.Visitors;
     using Microsoft.Practices.Unity;
     using System.Windows.Media;
     using Telerik.Windows.Controls;

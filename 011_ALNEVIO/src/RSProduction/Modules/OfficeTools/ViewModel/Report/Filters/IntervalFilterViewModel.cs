@@ -1,16 +1,10 @@
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSPMaterials.Modules.Report.Filters;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Core;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Enums;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views.Report;
-using Library.DataRepositoryShared.Proxies.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Data;
 

@@ -13,9 +13,6 @@ using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using System.Printing;
 using System.Collections.ObjectModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters.Assessment;
-using ALNEVIO.RSProduction.Hyperlinks;
 using ALNEVIO.RSProduction.Framework.Model;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
