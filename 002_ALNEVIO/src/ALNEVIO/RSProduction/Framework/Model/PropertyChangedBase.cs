@@ -24,5 +24,13 @@ namespace ALNEVIO.RSProduction.Framework.Model
                 body = unary.Operand;
             NotifyPropertyChanged((body as MemberExpression)?.Member.Name);
         }
+
+        /// <summary>
+        /// Drops every PropertyChanged subscriber, as a disposed view model does.
+        /// </summary>
+        protected void RemoveAllEventHandlers()
+        {
+            PropertyChanged = null;
+        }
     }
 }
