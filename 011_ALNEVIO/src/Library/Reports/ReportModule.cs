@@ -8,11 +8,8 @@ using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ServiceLocator = ALNEVIO.RSProduction.Framework.UI.ViewModel.ViewModelLocator;
 using RSEntityTypes = global::DataRepositoryShared.RSEntityTypes;
 using Library.Reports.Service;
-using Library.Reports.ViewModel.Report.Filters;
-using Library.Reports.View;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Layout;
 

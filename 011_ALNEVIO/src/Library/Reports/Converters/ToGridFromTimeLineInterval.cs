@@ -1,6 +1,5 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.UI.Converters;
-using ALNEVIO.RSProduction.Framework.WPF.Utils;
 
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using System.Windows;
 using System.Windows.Controls;
-using Library.ModelService.Client;
 using Newtonsoft.Json;
 using PageOrientation = Library.Reports.Service.PageOrientation;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Library.DataRepository;
-using Library.ModelService.Client;
 using Newtonsoft.Json;
 
 namespace Library.Reports.Service

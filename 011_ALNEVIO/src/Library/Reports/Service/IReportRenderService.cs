@@ -7,7 +7,6 @@ using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using System.Windows.Threading;
-using Library.ModelService.Client;
 using Microsoft.Win32;
 
 namespace Library.Reports.Service

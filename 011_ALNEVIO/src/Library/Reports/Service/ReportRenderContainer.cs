@@ -5,15 +5,9 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.Reports;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.WPFUtils;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views.Report;
 using System.Runtime.ExceptionServices;
-using ALNEVIO.RSProduction.Framework.Catalogue;
-using Library.Reports.Controls;
-using ALNEVIO.RSProduction.Framework.Main;
 
 namespace Library.Reports.Service
 {

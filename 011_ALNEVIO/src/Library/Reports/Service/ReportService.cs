@@ -1,12 +1,10 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Services;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
-using ALNEVIO.RSProduction.Modules.Report;
 using System;
 using System.Collections;
 using System.Collections.Generic;

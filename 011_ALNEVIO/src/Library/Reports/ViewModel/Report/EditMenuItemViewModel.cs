@@ -13,7 +13,6 @@ using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
-using ALNEVIO.RSProduction.Modules.ClientFramework.Service;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using Telerik.Windows.Controls;

@@ -1,7 +1,7 @@
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Generic;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Generic;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Library;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;
 using System.Collections.Generic;
@@ -16,7 +15,6 @@ using Library.DataProxy.Model;
 using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Res;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using DataRepositoryShared;
 

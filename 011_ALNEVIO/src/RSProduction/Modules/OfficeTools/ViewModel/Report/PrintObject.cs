@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Framework.DataRepository.Proxy;
 using System;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report

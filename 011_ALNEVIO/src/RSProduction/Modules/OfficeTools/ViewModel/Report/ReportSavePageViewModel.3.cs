@@ -1,17 +1,8 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Backend.Reports;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.FilterEditors;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ReportEditor;
-using ALNEVIO.RSProduction.Modules.WPFUI.ModuleHelpers.Dialog;
-using ALNEVIO.RSProduction.Modules.WPFUI.ViewModel.Tag;
 using Library.DataProxy;
-using Library.DataProxy.Interface;
-using Library.Interfaces.DataProxy;
 using Newtonsoft.Json;
-using Prism.Logging;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -3,21 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
 using System.ComponentModel;
-using ALNEVIO.RSProduction.Framework.Utilities;
-using ALNEVIO.RSProduction.Data.Model;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.DataProxy.Report;
-using ALNEVIO.RSProduction.Framework.UI.Factory;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Common.Logging;
 using System.Windows;
 using System.Windows.Controls;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report;
-using ALNEVIO.RSProduction.Framework.UI.Control;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Controls.CommonDialog;
-using ALNEVIO.RSProduction.Library.WPFUtils.Misc;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {

@@ -1,6 +1,6 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Event;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using Library.DataProxy.Model;
 using Library.DataRepositoryShared.Syncronization;
 using Microsoft.Practices.Unity;
@@ -12,8 +12,6 @@ using System.ComponentModel;
 using System.Linq;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using RSPhoenixClient;
-using ALNEVIO.JaldaVia.Framework.Foundation;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
     public class EventFilterViewModel : FilterViewModelBase {

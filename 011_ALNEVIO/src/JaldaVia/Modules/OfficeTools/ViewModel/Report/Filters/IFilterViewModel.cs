@@ -1,5 +1,5 @@
 using System.Windows;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Collections.Generic;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

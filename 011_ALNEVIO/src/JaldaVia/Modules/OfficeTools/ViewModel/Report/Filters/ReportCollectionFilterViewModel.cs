@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TabControl;
 using SLPropertyGrid;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

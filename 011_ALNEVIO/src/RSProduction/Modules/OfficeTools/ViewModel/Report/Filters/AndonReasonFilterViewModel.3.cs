@@ -1,15 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
-using ALNEVIO.RSProduction.Common.Implementation;
-using ALNEVIO.RSProduction.Common.Interfaces;
-using ALNEVIO.RSProduction.Common.Proxy;
-using ALNEVIO.RSProduction.Framework.Common.Proxy;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Messages;
-using ALNEVIO.RSProduction.WPF.Utils;
-using Prism.Commands;
-using Prism.Events;
 using Prism.Regions;
-using RSProduction.Models.Production_Line_Editor_Proxy;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Framework.Data.Metadata.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;

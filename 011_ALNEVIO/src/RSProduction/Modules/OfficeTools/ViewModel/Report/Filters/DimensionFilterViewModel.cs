@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Repository;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Library;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Telerik.Windows.Controls;

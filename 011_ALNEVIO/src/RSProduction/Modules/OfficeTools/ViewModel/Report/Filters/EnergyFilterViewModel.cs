@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Model.Reports;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Repository;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Constants;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using System.Windows;
 

@@ -1,14 +1,9 @@
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Client.Library.Extensions;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Reports;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Controllers;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.Library.GUIControls.Common;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Plugins.Execution.GUIExecuters.ViewModels.PlantModelExplorer;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;

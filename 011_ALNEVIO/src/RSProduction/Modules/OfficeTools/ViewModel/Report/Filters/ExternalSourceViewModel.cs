@@ -1,9 +1,6 @@
-using ALNEVIO.RSProduction.Data.Client.ViewModel;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Utils.ExtensionMethods;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views.Report;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Model;
-using ALNEVIO.RSProduction.Framework.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;

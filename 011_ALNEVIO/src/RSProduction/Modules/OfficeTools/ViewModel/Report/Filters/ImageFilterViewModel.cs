@@ -8,9 +8,6 @@ using SLPropertyGrid;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Functions.Core;
-using ALNEVIO.RSProduction.Library.GUIControls.Report;
-using ALNEVIO.RSProduction.Framework.DataProxy;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

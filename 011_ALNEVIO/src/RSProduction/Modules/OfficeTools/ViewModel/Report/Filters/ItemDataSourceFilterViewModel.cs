@@ -1,12 +1,9 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Model.DataSources;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Extensions;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Framework.Utils;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Services;
-using ALNEVIO.RSProduction.Framework.UI.Telerik;
 using Telerik.Windows.Data;
 using DataRepositoryShared;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Windows.Media;
-using ALNEVIO.RSProduction.Framework.Data.Client;
 using GalaSoft.MvvmLight.CommandWpf;
 using System.ComponentModel.DataAnnotations;
 using ALNEVIO.RSProduction.Data.Client.Model;

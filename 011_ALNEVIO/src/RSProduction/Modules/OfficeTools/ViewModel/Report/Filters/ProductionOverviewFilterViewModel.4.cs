@@ -4,11 +4,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Proxy;
-using ALNEVIO.RSProduction.Data.Client.Services;
-using ALNEVIO.RSProduction.Framework.UI.Message;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.View.Query;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {

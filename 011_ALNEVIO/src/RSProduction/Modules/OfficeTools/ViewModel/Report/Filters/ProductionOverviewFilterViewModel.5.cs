@@ -3,23 +3,14 @@ using System;
 using GalaSoft.MvvmLight.Messaging;
 
 using Prism.Regions;
-using Prism.Logging;
 
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.UI;
-using ALNEVIO.RSProduction.Framework.UI.Controllers;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.View;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Model;
-using ALNEVIO.RSProduction.Framework.UI.Base;
-using ALNEVIO.RSProduction.Library.UI.GUIControls.Model.Grid;
-using ALNEVIO.RSProduction.Library.WPF.Utils;
 
 using Telerik.Windows.Controls.ScheduleView;
-using ALNEVIO.RSProduction.Data.Client.Model.Base;
-using ALNEVIO.RSProduction.Library.UI.GUIControls.Model.DateTimeRangePicker;
-using ALNEVIO.RSProduction.Modules.ProductionMgmt.View;
 
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

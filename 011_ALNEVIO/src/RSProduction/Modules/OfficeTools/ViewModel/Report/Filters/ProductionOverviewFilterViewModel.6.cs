@@ -7,17 +7,10 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 
-using ALNEVIO.RSProduction.Library.WPF.Utils;
 
-using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Draws;
 
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Client.Model.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Library.Model;
-using ALNEVIO.RSProduction.Library.Model.Event;
-using ALNEVIO.RSProduction.Library.Model.Request;
-using ALNEVIO.RSProduction.Library.Model.Response;
 
 using White = System.Windows.Media.Color;
 

@@ -4,30 +4,11 @@ using System.Windows;
 
 using ALNEVIO.RSProduction.Data.Client;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Data.Model;
-using ALNEVIO.RSProduction.Framework.Configuration.Extensions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Controls;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.StandardTimes;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.StopPatterns;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Utility;
-using ALNEVIO.RSProduction.UI.Controls.Extensions.Commands;
 
-using Prism.Commands;
-using Prism.Interactivity;
-using Prism.Interactivity.DefaultPopupWindows;
-using Prism.Logging;
-using Prism.Ioc;
 
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Common;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 
-using Production5.Modules.OfficeTools.Application.Properties;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Data;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Equipment;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.DataGrid;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.SystemTools.Diagnostics;
-using ALNEVIO.RSProduction.UI.Controls.Enums.Commands;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
     /// <summary>

@@ -4,16 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using ALNEVIO.RSProduction.Data.Client.Dictionaries;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Data.Entities;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.Common.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Parameters;
-using ALNEVIO.RSProduction.Modules.Production.Utils.Products;
 using ALNEVIO.RSProduction.Utils.Time;
-using ALNEVIO.RSProduction.Utils.Translation;
 using Microsoft.Practices.Unity;
 using DataRepositoryShared;
 

@@ -14,17 +14,9 @@ using Microsoft.Practices.Unity;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using System.Runtime.CompilerServices;
-using ALNEVIO.RSProduction.Library.DataRepository.Shared.Category.Service;
-using ALNEVIO.RSProduction.Library.DataRepository.Shared.FormatPlaceholder.Service;
-using ALNEVIO.RSProduction.Library.GUIControls.Templates;
-using ALNEVIO.RSProduction.Library.DataRepository.Shared.UI.Service;
-using ALNEVIO.RSProduction.Modules.Client.Framework.GUIControls.Templates;
 using ALNEVIO.RSProduction.Framework.Infrastructure.License;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Base.Utils.NavigationCore.ViewModelLocators;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Utils;
 using Microsoft.CSharp.RuntimeBinder;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters.SubFilters;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Telerik.Windows.Data;
-using Telerik.Windows.Controls.TabControl;
 using System.Windows.Markup;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 

@@ -1,15 +1,6 @@
-using ALNEVIO.RSProduction.CommonTools.Model;
-using ALNEVIO.RSProduction.Framework.Communication;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.UI.Custom.Behaviours;
-using ALNEVIO.RSProduction.Framework.UI.Extensions;
-using ALNEVIO.RSProduction.Framework.UI.Interfaces.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.Utils.GUIUtils;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UserControls.Reporting;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Factories;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -18,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.TabControl;
 using DataRepositoryShared;
 using System.Xml.Linq;
 

@@ -5,14 +5,12 @@ using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Microsoft.Practices.Unity;
 using System.Windows.Media;
-using ALNEVIO.RSProduction.UI.Util;
 using ALNEVIO.RSProduction.Framework.UI.IxnoLor;
 using GalaSoft.MvvmLight.Command;
 using Telerik.Windows.Controls;
 using System.ComponentModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Modules.Shared.Backends;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

@@ -3,15 +3,11 @@ using System.Linq;
 using System.Windows;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using Telerik.Windows.Data;
 using System.Collections.Generic;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Framework.Data.DataEntry.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Security.Service;
 using Library.GUIControls.Controls;
-using Library.GUIControls.Serializer;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

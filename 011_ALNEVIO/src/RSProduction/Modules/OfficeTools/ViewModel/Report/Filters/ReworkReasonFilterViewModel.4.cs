@@ -6,9 +6,7 @@ using System.Windows.Media;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
-    using ALNEVIO.Library.ProductionFramework.Core.FilterDTO;
     using ALNEVIO.RSProduction.Framework.Data.Model;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.OfficeTools;
 
     public partial class ReworkReasonFilterViewModel : FilterViewModelBase
     {

@@ -1,14 +1,6 @@
 using GalaSoft.MvvmLight.Threading;
-using ALNEVIO.RSProduction.Framework.Client;
-using ALNEVIO.RSProduction.Framework.Client.Extension;
-using ALNEVIO.RSProduction.Framework.Client.Logging;
-using ALNEVIO.RSProduction.Framework.Client.MVVM;
-using ALNEVIO.RSProduction.Framework.Client.UserAdministration;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Repository.RSProxies.WIP.Model.Maintenance;
 using ALNEVIO.RSProduction.Framework.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Report;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.FilterContentViewModels;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 using System;
@@ -21,7 +13,6 @@ using System.Windows.Media;
 
 using DataRepositoryShared;
 using Telerik.Windows.Controls.GridView;
-using ALNEVIO.RSProduction.Framework.Client.Misc;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

@@ -1,6 +1,4 @@
-using Common.Interface;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Command;
 
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Base;
 using ALNEVIO.RSProduction.Framework.Model;
-using ALNEVIO.RSProduction.Framework.Utils;
 using Microsoft.Practices.Unity;
 using System.Windows.Media;
 

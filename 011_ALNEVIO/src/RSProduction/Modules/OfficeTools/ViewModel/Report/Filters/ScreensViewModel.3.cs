@@ -5,7 +5,6 @@ using SLPropertyGrid;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Services;
-using ALNEVIO.RSProduction.Framework.Threads;
 using System.Windows;
 using Library.Reports.Service;
 using DataRepositoryShared;

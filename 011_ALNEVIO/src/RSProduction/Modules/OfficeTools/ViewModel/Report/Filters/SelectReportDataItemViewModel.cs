@@ -4,8 +4,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Modules.OfficeTools.View.Reports.Filter;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Filters;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;

@@ -5,17 +5,10 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Printing;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.Data.BackendService;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Printing;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Library.WPF.Utils;
-using ALNEVIO.RSProduction.Library.WPF.GUIControls;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Printers;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views.Report.Printers;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views.Report.Filters;
 using System.Windows;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 #endregion

@@ -1,5 +1,3 @@
-using RSCSDNET.Classes.Model.DataProxy.Interfaces.Extensions;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Localization;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Report.Filters;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {

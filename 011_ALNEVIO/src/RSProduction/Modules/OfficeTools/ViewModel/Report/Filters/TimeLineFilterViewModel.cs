@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Enum.Diagram;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using Microsoft.Practices.Unity;
 
