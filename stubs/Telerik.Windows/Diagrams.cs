@@ -16,6 +16,12 @@ namespace Telerik.Windows.Diagrams.Core
         IEnumerable<ILink> Links { get; }
     }
 
+    public interface IGraphSource<TNode>
+    {
+        IEnumerable<TNode> Items { get; }
+        IEnumerable<ILink<TNode>> Links { get; }
+    }
+
     public interface ILink
     {
         object Source { get; set; }

@@ -32,7 +32,7 @@ using Telerik.Windows.Controls.DragDrop;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
-    public partial class GridReportViewModel : ALNEVIO.JaldaVia.Framework.UI.ViewModel.ViewModelBase, IGridReportViewModel
+    public partial class GridReportViewModel : ALNEVIO.RSProduction.Framework.UI.ViewModel.ViewModelBase, IGridReportViewModel
     {
         /// <summary>
         /// Reapplies saved filter settings from XML. Each FilterSetting element needs a Guid
@@ -233,7 +233,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
         }
 
 
-        public GridLayoutViewModel Layout { get; set; }
 
         
     }

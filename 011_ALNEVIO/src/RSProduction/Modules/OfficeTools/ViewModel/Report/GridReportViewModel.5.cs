@@ -18,7 +18,7 @@ using Library.DataProxy;
 using Library.Reports.ViewModel.Report;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
-using UnityResolver = Microsoft.Practices.Unity.ParameterOverride;
+using UnityResolver = Unity.Resolution.ParameterOverride;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
@@ -6,16 +7,89 @@ using Microsoft.Practices.Unity;
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
     /// <summary>
-    /// Base of the items placed on a report (filters and layouts): the backend record it was built
-    /// from and the render context it runs in.
+    /// Base of the items placed on a report (filters and layouts): the backend record the item was
+    /// built from, the render context it runs in and its place on the report canvas.
     /// </summary>
     public abstract class ReportItemViewModelBase : ViewModelBase
     {
+        private RenderContext context;
+        private Point position;
+        private double width;
+        private double height;
+        private int zOrder;
+        private string signature;
+
         protected ReportItemViewModelBase(IUnityContainer container, IRSProxyItem item, RenderContext context)
             : base(container)
         {
-            BackendInstance = item as dynamic;
+            BackendInstance = item;
             Context = context;
+        }
+
+        /// <summary>
+        /// The report item record (a filter instance or a layout) the view model was built from.
+        /// </summary>
+        public dynamic BackendInstance { get; set; }
+
+        public bool HasBackend { get { return BackendInstance != null; } }
+
+        public virtual string Name { get { return GetType().Name; } }
+
+        public string Signature
+        {
+            get { return signature; }
+            set { if (signature != value) { signature = value; NotifyPropertyChangedGUI(() => Signature); } }
+        }
+
+        public RenderContext Context
+        {
+            get { return context; }
+            set { if (context != value) { context = value; OnContextSet(); } }
+        }
+
+        /// <summary>
+        /// The layout the item is placed in; empty while it is shown in the layout editor.
+        /// </summary>
+        public Guid Layout { get; set; }
+
+        public bool IsLoading { get; set; }
+
+        public bool ShowBusyIndicatior { get; set; }
+
+        [FilterSetting(true)]
+        public Point Position
+        {
+            get { return position; }
+            set { if (position != value) { position = value; NotifyPropertyChangedGUI(() => Position); } }
+        }
+
+        [FilterSetting(true)]
+        public double Width
+        {
+            get { return width; }
+            set { if (width != value) { width = value; NotifyPropertyChangedGUI(() => Width); } }
+        }
+
+        [FilterSetting(true)]
+        public double Height
+        {
+            get { return height; }
+            set { if (height != value) { height = value; NotifyPropertyChangedGUI(() => Height); } }
+        }
+
+        [FilterSetting(true)]
+        public int ZOrder
+        {
+            get { return zOrder; }
+            set { if (zOrder != value) { zOrder = value; NotifyPropertyChangedGUI(() => ZOrder); } }
+        }
+
+        protected virtual void OnContextSet()
+        {
+        }
+
+        internal virtual void OnReportLoaded()
+        {
         }
     }
 }

@@ -20,7 +20,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
 {
     #region Grid Layout ViewModel
 
-    public partial class GridLayoutViewModel : ALNEVIO.JaldaVia.Framework.UI.ViewModel.ViewModelBase, ILayout, IPrintObjectContentProvider
+    public partial class GridLayoutViewModel : ALNEVIO.RSProduction.Framework.UI.ViewModel.ViewModelBase, ILayout, IPrintObjectContentProvider
     {
         /// <summary>
         /// Rebuilds the visual tree on every read and detaches the children of the previous holder.

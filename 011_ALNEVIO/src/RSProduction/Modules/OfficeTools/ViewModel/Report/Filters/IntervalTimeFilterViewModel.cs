@@ -270,7 +270,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     /// <summary>
     /// Filters the data source.
     /// </summary>
-    [Browsable(false)]
     protected override void ApplyFilter()
     {
       if (Source == null)

@@ -1,11 +1,9 @@
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Services;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report;
 using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Layout;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
-using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

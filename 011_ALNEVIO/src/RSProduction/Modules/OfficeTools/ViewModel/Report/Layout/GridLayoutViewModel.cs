@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.Model;
@@ -31,7 +30,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
         private bool _autoHeight;
         private bool _autoWidth;
         private System.Windows.Controls.Grid _builtHolder;
-        private int _currentTabIndex;
         private bool _dragHighlight;
         private Thickness _gridControlOffsetThickness;
         private string _gridSettingsString;
@@ -73,16 +71,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
         #endregion
 
         #region Public
-        /// <summary>
-        /// Rebuilt on every read from the view's current size less padding. Returns null until a
-        /// view is attached.
-        /// </summary>
-        public Grid BuiltCellContent { get { return EditorView != null ? ReportEditor.GridLayoutViewModelToGrid(CalculatedActualWidth, CalculatedActualHeight, this, ReportEditorViewModel.ExportFormat.AsEditor, true, false, false, false, false, true, true) : null; } }
-        public int CurrentTabIndex
-        {
-            get { return _currentTabIndex; }
-            set { _currentTabIndex = value; }
-        }
 
         [BrowsableAttribute(false)]
         public RelayCommand RemoveCellRow { get; set; }
