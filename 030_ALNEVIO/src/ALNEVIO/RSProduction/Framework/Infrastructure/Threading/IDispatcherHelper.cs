@@ -10,8 +10,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Threading
     {
         void Invoke(Action action);
         void Invoke(Action action, DispatcherPriority priority);
-        void InvokeSynchronized(Action action, int timeout = 60000);
-        void InvokeSynchronized(Action action, DispatcherPriority priority, int timeout = 60000);
+        void InvokeSynchronized(Action action, int timeoutInMs = 60000);
+        void InvokeSynchronized(Action action, DispatcherPriority priority, int timeoutInMs = 60000);
         bool RunningInGuiThread();
         void InvokeLocked(Action action, string lockString, int timeout = 0, Action timedOut = null);
     }
