@@ -181,7 +181,7 @@ namespace ALNEVIO.RSProduction.Utils
             return pInfoList;
         }
 
-        public static IEnumerable<PropertyInfo> GetPropertiesWithAttribute(object obj, Type attributeType, bool includeParent) {
+        public static IEnumerable<PropertyInfo> GetPropertiesWithAttribute(this object obj, Type attributeType, bool includeParent) {
             List<PropertyInfo> pInfoList = new List<PropertyInfo>();
             try {
                 var props = obj.GetType().GetProperties();
@@ -254,7 +254,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// Takes a propName and sets the value of the fitting property of the object, if that property is writeable
         /// </summary>
         /// <returns></returns>
-        public static void SetProperty(object obj, String propName, object value) {
+        public static void SetProperty(this object obj, String propName, object value) {
             // Goes through the cache, so an unknown name throws KeyNotFoundException rather than
             // returning null.
             PropertyInfo pInfo = InternalGetPropertyInfo(obj, propName);
@@ -308,7 +308,7 @@ namespace ALNEVIO.RSProduction.Utils
                 return default(T);
             }
         }
-        public static object GetProperty(object obj, String propName) {
+        public static dynamic GetProperty(object obj, String propName) {
             return GetProperty<object>(obj, propName);
         }
 

@@ -15,6 +15,14 @@ namespace ALNEVIO.RSProduction.Utils.JSON
             return JsonConvert.SerializeObject(value);
         }
 
+        /// <summary>
+        /// Reads a JSON object into a JObject, as report filters keep their JSON settings.
+        /// </summary>
+        public static Newtonsoft.Json.Linq.JObject ParseJSON(string json)
+        {
+            return Newtonsoft.Json.Linq.JObject.Parse(json);
+        }
+
         public static T ParseTo<T>(string json)
         {
             return JsonConvert.DeserializeObject<T>(json);
