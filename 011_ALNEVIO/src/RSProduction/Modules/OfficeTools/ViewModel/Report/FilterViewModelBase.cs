@@ -77,7 +77,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 // Without a backend or an item, the debug view gets a null template.
                 if (HasBackend && item != null)
                     t = (((dynamic)item).ReportTemplate as RSReferenceCollectionBase).FirstOrDefault();
-                FilterDebug = new FilterDebugViewModel(typeof(FilterDebugViewModel), dispatcherHelper, container, t);                
+                FilterDebug = new FilterDebugViewModel(dispatcherHelper, container, t);                
             }
 
             if (this.container == null)

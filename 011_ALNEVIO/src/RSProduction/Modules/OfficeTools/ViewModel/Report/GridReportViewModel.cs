@@ -276,7 +276,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                         {
                             base.IsBusy = false;
                             NotifyPropertyChanged(() => BusyIndicatorActive);
-                        }, timeOutMilliseconds: 60000);
+                        }, timeoutInMs: 60000);
 
                         // This runs on the background thread, not on the dispatcher. It is raised
                         // before render readiness is signalled.
