@@ -4,7 +4,6 @@ using System.Windows;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 using Telerik.Windows.Controls;
 using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Controls;

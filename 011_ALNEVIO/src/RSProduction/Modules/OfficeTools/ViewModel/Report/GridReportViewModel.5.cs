@@ -7,23 +7,18 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Framework.Configuration;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.Data.FilterModel;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Security.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout;
-using ALNEVIO.RSProduction.ThirdParty.SLPropertyGrid;
 using Library.DataProxy;
-using Library.GUIControls.JSON;
 using Library.Reports.ViewModel.Report;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
-using UnityResolver = Microsoft.Practices.Unity.ParameterOverride;
+using UnityResolver = Unity.Resolution.ParameterOverride;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {

@@ -1,12 +1,12 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
     /// <summary>
     /// Puts the resolved application state into the Payload of every item in Source, then passes

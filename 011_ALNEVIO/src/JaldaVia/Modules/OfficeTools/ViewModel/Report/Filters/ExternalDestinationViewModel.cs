@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using Microsoft.Practices.Unity;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
 
     public class ExternalDestinationViewModel : FilterViewModelBase {
         public ExternalDestinationViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item,

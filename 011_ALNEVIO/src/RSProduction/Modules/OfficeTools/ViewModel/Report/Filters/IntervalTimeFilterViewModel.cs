@@ -2,10 +2,8 @@ using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Extensions;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.RSProduction.Framework.Utils;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -272,7 +270,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     /// <summary>
     /// Filters the data source.
     /// </summary>
-    [Browsable(false)]
     protected override void ApplyFilter()
     {
       if (Source == null)
