@@ -1,4 +1,3 @@
-using DataRepositoryShared.QueryableDataLayer;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Utils;

@@ -2,25 +2,11 @@ using System;
 using System.Linq;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.API;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Library.Logic.Panel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Bootstrapping;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Services;
-using ALNEVIO.RSProduction.Framework.Bootstrapping;
-using ALNEVIO.RSProduction.Library.Logic;
-using RSPResource.Bootstrapping;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Views;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Context;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Automation;
-using static ALNEVIO.RSProduction.Library.Logic.LogicConstants;
-using ALNEVIO.RSProduction.Framework.Data.XML;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Media.Imaging;
-using RSPResource.UI.Journal;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

@@ -2,14 +2,12 @@ using System;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Providers.Interfaces;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Services;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard.MeasurePoint;
 using Microsoft.Practices.Unity;
-using RSDataShared.Shared.Interfaces;
 using Telerik.Windows.Controls;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel

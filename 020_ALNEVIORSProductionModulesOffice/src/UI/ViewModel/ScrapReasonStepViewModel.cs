@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Hook;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard;

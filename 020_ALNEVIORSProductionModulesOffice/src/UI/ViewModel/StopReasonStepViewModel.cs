@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard;
 using Microsoft.Practices.Unity;
 using Module.WPFUI.Framework.Services;

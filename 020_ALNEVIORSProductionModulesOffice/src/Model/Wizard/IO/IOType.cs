@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Module.DataModels.Internals;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard.IO
 {

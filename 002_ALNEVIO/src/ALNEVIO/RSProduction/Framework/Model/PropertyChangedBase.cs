@@ -14,7 +14,19 @@ namespace ALNEVIO.RSProduction.Framework.Model
 
         public virtual void NotifyPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+                OnNotifyPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Runs after each notification that had a subscriber.
+        /// </summary>
+        protected virtual void OnNotifyPropertyChanged()
+        {
         }
 
         public virtual void NotifyPropertyChanged<T>(Expression<Func<T>> propertyExpression)

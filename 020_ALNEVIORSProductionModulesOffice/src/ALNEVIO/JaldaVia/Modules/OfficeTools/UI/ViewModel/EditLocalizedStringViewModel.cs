@@ -3,14 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Library.DataProxy.Model;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using GalaSoft.MvvmLight.Command;
 using DataRepositoryShared;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Utils;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Utils;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     public class EditLocalizedStringViewModel : ViewModelBase
     {

@@ -1,17 +1,15 @@
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Modules.RSOEE.UI;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using RSResource = ALNEVIO.JaldaVia.Resources.Localization.Local.RSOEE;
+using ALNEVIO.RSProduction.Data.Client.Model;
 using DataRepositoryShared;
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     /// <summary>
     /// Wizard step that edits the installation name and industry class and, when the step is left,
@@ -80,7 +78,7 @@ namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
             if (!model.GetItems(RSEntityTypes.RSSection, true).Any() 
                 && !environment.LicenseHandler.HasValidRSOEETrackLicense)
             {
-                var section = model.CreateNew(RSEntityTypes.RSSection);
+                dynamic section = model.CreateNew(RSEntityTypes.RSSection);
                 section.Name = environment.Installation.Name;
                 model.Save(section);
             }

@@ -1,11 +1,11 @@
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel {
     using System;
     using System.Collections.Generic;
     using DataRepositoryShared;
-    using ALNEVIO.JaldaVia.Framework.Data.Model;
-    using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
+    using ALNEVIO.RSProduction.Framework.Data.Model;
+    using ALNEVIO.RSProduction.Framework.UI.ViewModel;
     using System.Linq;
-    using ALNEVIO.JaldaVia.Modules.OfficeTools.Model.Wizard.MeasurePoint;
+    using ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard.MeasurePoint;
 
     public partial class MeasurePointsStepViewModel : WizardStepViewModelBase {
         /// <summary>

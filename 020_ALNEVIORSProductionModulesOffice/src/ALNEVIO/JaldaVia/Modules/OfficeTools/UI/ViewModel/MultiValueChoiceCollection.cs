@@ -1,10 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using Library.DataProxy.Model;
-using ALNEVIO.JaldaVia.Framework.Model;
+using ALNEVIO.RSProduction.Framework.Model;
 using System.Windows;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     public class MultiValueChoiceCollection : PropertyChangedBase
     {

@@ -1,14 +1,14 @@
 using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Messages;
-using ALNEVIO.JaldaVia.Framework.UI.Controls;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Framework.Workflow.Actions;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
+using ALNEVIO.RSProduction.Framework.UI.Controls;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.Workflow.Actions;
 using Microsoft.Practices.Unity;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     public partial class OfficeToolsMainViewModel : ViewModelBase
     {

@@ -1,4 +1,4 @@
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel {
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel {
     /// <summary>
     /// Header and IconPath start as empty strings rather than null.
     /// </summary>

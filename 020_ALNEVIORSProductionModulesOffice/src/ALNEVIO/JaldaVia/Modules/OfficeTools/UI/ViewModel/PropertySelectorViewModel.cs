@@ -1,11 +1,11 @@
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     /// <summary>
     /// View model for a dialog with a list of properties.

@@ -1,13 +1,13 @@
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.UI.ViewModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     public class ReferenceEditorViewModel : ViewModelBase
     {

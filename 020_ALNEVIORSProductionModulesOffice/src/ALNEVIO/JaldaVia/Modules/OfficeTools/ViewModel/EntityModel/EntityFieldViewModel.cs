@@ -1,7 +1,7 @@
 using System;
 using Telerik.Windows.Diagrams.Core;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.EntityModel
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.EntityModel
 {
     public class EntityFieldViewModel
     {

@@ -1,7 +1,7 @@
 using Microsoft.Practices.Unity;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 
-namespace ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Wizard.IO
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Wizard.IO
 {
     public class HttpInformationViewModel : ViewModelBase
     {
