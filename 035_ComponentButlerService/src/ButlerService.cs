@@ -8,7 +8,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using Microsoft.Practices.Unity;
 using PriroRia.Services;
 using System.Threading;
-using ALNEVIO.RSProduction.Framework.Utility;
 using System.Diagnostics;
 
 namespace Component.ButlerService

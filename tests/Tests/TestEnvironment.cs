@@ -19,6 +19,7 @@ namespace Tests
         public const long InstallationID = 270001;
         static readonly object sync = new object();
         static ISystemManager system;
+        static ALNEVIO.RSProduction.Framework.UI.Model.IEnvironment environment;
         /// <summary>The data model that Environment.Current hands out.</summary>
         public static readonly Mock<IDataModel> Model = new Mock<IDataModel>();
 
@@ -37,10 +38,15 @@ namespace Tests
                         container.RegisterInstance(new Mock<ILocalizationService>().Object);
                         container.RegisterInstance(new Mock<IMessenger>().Object);
                         container.RegisterInstance(Mock.Of<IDataStore>(x => x.InstallationID == InstallationID));
-                        new ALNEVIO.RSProduction.Framework.UI.Model.Environment(container).FrameworkInitialized = true;
+                        environment = new ALNEVIO.RSProduction.Framework.UI.Model.Environment(container) { FrameworkInitialized = true };
 
                         var users = Mock.Of<IUserManager>(x => x.GetUsers() == new List<User>());
                         system = Mock.Of<ISystemManager>(x => x.Log == log && x.UserManager == users && x.Container == container);
+                    }
+                    else if (ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current != environment)
+                    {
+                        // another test class made its own environment current: this one comes back
+                        environment = new ALNEVIO.RSProduction.Framework.UI.Model.Environment(system.Container) { FrameworkInitialized = true };
                     }
                     return system;
                 }
