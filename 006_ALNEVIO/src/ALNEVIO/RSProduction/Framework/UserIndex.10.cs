@@ -9,7 +9,7 @@ namespace ALNEVIO.RSProduction.Framework
 		public double ActiveScreens_OfLicenseMax()
 		{
 			// Throws if the item value is not an integer string; this method has no catch.
-			var val = int.Parse(this.environment.Model.GetItem(Guid.Parse("8a84de9d-9cd7-4279-b3f4-318ca8a4dd91")).Value);
+			var val = int.Parse(((dynamic)this.environment.Model.GetItem(Guid.Parse("8a84de9d-9cd7-4279-b3f4-318ca8a4dd91"))).Value);
 			// Counts only screens with no parts that have at least one of the three views set;
 			// members are resolved at runtime through the dynamic binder.
 			int num = this.environment.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSScreen, true).Cast<dynamic>().Where((dynamic x) => {

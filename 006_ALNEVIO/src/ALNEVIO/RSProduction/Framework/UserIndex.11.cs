@@ -5,7 +5,6 @@ namespace ALNEVIO.RSProduction.Framework
 	using System.Windows;
 
 	using ALNEVIO.RSProduction.Framework;
-	using ALNEVIO.RSProduction.Framework.Model.Validation;
 	using ALNEVIO.RSProduction.Framework.UI.Model;
 	
 	using System.Collections.Generic;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using System.Windows;
-using DataRepositoryProxy;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.DataProvider.Proxy.Remote.Client;
-using Library.WPF.Utils;
 
 namespace ALNEVIO.RSProduction.Framework
 {

@@ -4,7 +4,7 @@ using ALNEVIO.RSProduction.Data.Client.Model;
 
 namespace ALNEVIO.RSProduction.Framework
 {
-	public class UserIndex
+	public partial class UserIndex
 	{
 		/// <summary>
 		/// Splits each period at its unit's shifts; e.g. period 08:00–16:00 with shifts 09–12 and

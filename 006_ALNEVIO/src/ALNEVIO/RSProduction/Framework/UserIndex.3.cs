@@ -1,10 +1,7 @@
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Base;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Library;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared;
-using ALNEVIO.RSProduction.Library.Logic;
+using DataRepositoryShared;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,11 +9,9 @@ using System.Runtime.CompilerServices;
 
 namespace ALNEVIO.RSProduction.Framework
 {
-    public class UserIndex
+    public partial class UserIndex
     {
-        private ALNEVIO.RSProduction.Framework.UI.Model.IEnvironment environment;
 
-        private HashSet<Guid> excludedUsers;
 
         public int UsersLookingAtReports()
         {

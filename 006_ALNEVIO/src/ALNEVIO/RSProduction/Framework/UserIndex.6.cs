@@ -1,6 +1,5 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Configuration;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
@@ -13,10 +12,8 @@ namespace ALNEVIO.RSProduction.Framework
     /// <summary>
     /// Used to calculate usage data per user
     /// </summary>
-    public class UserIndex
+    public partial class UserIndex
     {
-        IEnvironment environment;
-        HashSet<Guid> excludedUsers;
 
         public int OfficeToolsUniqueActiveUsers()
         {    

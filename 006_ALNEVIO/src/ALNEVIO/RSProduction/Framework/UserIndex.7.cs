@@ -8,10 +8,8 @@ namespace ALNEVIO.RSProduction.Framework
     using System.Linq;
     using UI.Model;
 
-    public class UserIndex
+    public partial class UserIndex
     {
-        IEnvironment environment;
-        HashSet<Guid> excludedUsers;
 
         public int OfficeToolsAllUsers()
         {

@@ -1,24 +1,19 @@
 namespace ALNEVIO.RSProduction.Framework
 {
-   using Data.Client.Model;
-   using Data.Client.Navigation;
+   using ALNEVIO.RSProduction.Data.Client.Model;
    using Data.Model;
    using DataRepositoryShared;
    using System;
    using System.Collections.Generic;
    using System.Dynamic;
    using System.Linq;
-   using ModuleData;
    using UI.Model;
-    using Constants;
 
     /// <summary>
     /// Usage figures read from the shared model; each method returns zero rather than throwing.
     /// </summary>
-    public class UserIndex
+    public partial class UserIndex
    {
-      private IEnvironment environment;
-        private HashSet<Guid> excludedUsers;
      
       public int OfficeToolsActivity()
       {

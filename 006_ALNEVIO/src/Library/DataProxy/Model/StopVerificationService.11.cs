@@ -14,7 +14,7 @@ namespace Library.DataProxy.Model
 		{
 			// A null Item counts as not categorized; ev itself is dereferenced, so a null event
 			// throws.
-			return (ev.Item != null) && (ev.Item.EntityTypeID == DataRepositoryShared.RSEntityTypes.RSCategorizedStop);
+			return (ev.Item != null) && (ev.Item.EntityTypeID == global::DataRepositoryShared.RSEntityTypes.RSCategorizedStop);
 		}
 
 		/// <summary>

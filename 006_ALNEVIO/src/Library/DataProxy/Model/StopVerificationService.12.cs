@@ -1,12 +1,9 @@
-using Library.DataAccessFramework;
 using Library.Utils;
 using Library.Logic;
 using System.Collections.Generic;
 using System.Linq;
 using Utils = Library.Utils;
 
-using ALNEVIO.RSProduction.Framework.Base;
-using ALNEVIO.RSProduction.Framework.Object;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 

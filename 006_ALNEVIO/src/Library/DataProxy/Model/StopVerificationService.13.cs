@@ -1,6 +1,4 @@
 using System.Linq;
-using Library.DataRepository.DataContract;
-using ALNEVIO.RSProduction.DataLayer;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Library.DataProxy.Model

@@ -1,10 +1,4 @@
-using ALNEVIO.Academics.DataRepository.RSR.Model;
-using ALNEVIO.Common.Utils;
-using ALNEVIO.RSProduction.DataAccessLayer.Services;
-using ALNEVIO.RSProduction.Framework.Data.DataAccessLayer;
-using ALNEVIO.RSProduction.Framework.Data.Exceptions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Annotations;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
@@ -14,13 +8,10 @@ using System.Net.Http;
 using System.Collections;
 using Common.Interfaces;
 using Newtonsoft.Json;
-using ALNEVIO.Academics.DataRepository.RSR.Model.Custom;
-using ALNEVIO.RSProduction.DataAccessLayer.Model;
-using ALNEVIO.RSProduction.DataAccessLayer.Constants;
 
 namespace Library.DataProxy.Model
 {
-    public class StopVerificationService
+    public partial class StopVerificationService
     {
 
      /// <summary>

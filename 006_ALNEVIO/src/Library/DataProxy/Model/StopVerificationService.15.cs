@@ -1,11 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using DataProxy.WebAPIComms;
-using ALNEVIO.RSProduction.Data.Client.Extentions;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using LibraryData.Source.correctstops;
-using Syleto.Reporting;
 
 namespace Library.DataProxy.Model
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using Microsoft.CSharp.RuntimeBinder;
-using ALNEVIO.RSProduction.Data.Client.Common;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using ALNEVIO.RSProduction.Framework.Data.Model;

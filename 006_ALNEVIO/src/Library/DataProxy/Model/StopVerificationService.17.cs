@@ -1,7 +1,6 @@
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
-using ALNEVIO.RSProduction.Framework.Utility;
 using System;
 
 namespace Library.DataProxy.Model
@@ -16,7 +15,6 @@ namespace Library.DataProxy.Model
 
         #region Members
 
-        private static StopVerificationService instance = null;
 
         #endregion
 

@@ -28,7 +28,7 @@ namespace Library.DataProxy.Model
             }
         }
 
-        public object Item
+        public dynamic Item
         {
             get;
             set;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.DataRepositoryShared.Database;
 using Library.Logic;
 
 namespace Library.DataProxy.Model

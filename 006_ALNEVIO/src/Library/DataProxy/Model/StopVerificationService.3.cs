@@ -1,10 +1,4 @@
-using Common.Interfaces.Logic;
-using Library.DataRepositoryShared.Common;
-using Library.DataRepositoryShared.Mocks;
-using Library.Logic.DateTimeLogic;
-using Library.Logic.PickingLogic;
 using Microsoft.Practices.Unity;
-using Microsoft.Practices.Unity.Utility;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 
 namespace Library.DataProxy.Model

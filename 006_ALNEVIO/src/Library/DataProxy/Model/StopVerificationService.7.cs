@@ -1,11 +1,6 @@
-using ClientFramework.Core.Events;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System.Collections.Generic;
-using ClientFramework.Model;
 using Common.Interfaces;
-using Common.Proxy;
-using Common.Proxy.Helpers;
-using ALNEVIO.RSProduction.Framework.Data.Model.Items;
 
 namespace Library.DataProxy.Model
 {

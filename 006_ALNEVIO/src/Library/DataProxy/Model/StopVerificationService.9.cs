@@ -1,6 +1,4 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using Library.DataLogic;
-using Library.DataLogic.DataProxy.Model;
 
 namespace Library.DataProxy.Model
 {

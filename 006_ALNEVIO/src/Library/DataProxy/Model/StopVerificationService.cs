@@ -89,7 +89,7 @@ namespace Library.DataProxy.Model
         {
             Log("Starting maintenance run");
 
-            var productionUnits = dataModel.GetItems(RSEntityTypes.RSPulseProducingUnit, true).ToList();
+            var productionUnits = dataModel.GetItems(RSEntityTypes.RSPulseProducingUnit, true).Cast<dynamic>().ToList();
 
             // Budget resets on every run, so each run makes at most 100 changes in total across
             // all producing units, not 100 per unit.

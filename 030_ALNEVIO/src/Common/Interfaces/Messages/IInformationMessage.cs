@@ -11,12 +11,14 @@ namespace Common.Interfaces.Messages
     }
 
     /// <summary>
-    /// A notice of progress: how far a job has come and how long the step takes.
+    /// A notice of progress: how far a job has come (percent), how long the step takes and
+    /// how long it has left.
     /// </summary>
     public interface IProgressMessage : IInformationMessage
     {
         double Progress { get; }
         TimeSpan Duration { get; }
+        TimeSpan TimeLeft { get; }
     }
 
     /// <summary>

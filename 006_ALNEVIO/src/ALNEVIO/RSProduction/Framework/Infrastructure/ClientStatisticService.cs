@@ -2,7 +2,7 @@ using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Library.DataRepositoryShared.Syncronization;
+using DataRepositoryShared.Syncronization;
 using Microsoft.Practices.Unity;
 using System;
 using System.Threading;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.ScreenModel;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using DataRepositoryShared;
 

@@ -133,7 +133,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
                 // queries filter on.
                 tags.Add("Metric", metric.ID.ToString());
                 tags.Add("InstallationID", this.installationId);
-                var items = new List<SingleMetricValue> {new SingleMetricValue(typeof(SingleMetricValue), time, value, physicalQuantity, tags) };
+                var items = new List<SingleMetricValue> {new SingleMetricValue(time, value, physicalQuantity, tags) };
 
                 EnqueueItems(items);
             }
@@ -264,7 +264,6 @@ namespace ALNEVIO.RSProduction.Framework.Services
                     var localTime = item.time.Value.ToLocalTime();
 
                     values.Add(new DataLogValue(
-                            typeof(DataLogValue),
                             localTime,
                             (double)item.value.Value
                         )

@@ -3,7 +3,6 @@ using System.Linq;
 using Library.DataProxy.Collections;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Utils;
 using ALNEVIO.RSProduction.Framework.Infrastructure.License;
 using ALNEVIO.RSProduction.Utils;
 using DataRepositoryShared;

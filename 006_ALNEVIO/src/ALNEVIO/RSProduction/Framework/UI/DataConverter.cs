@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Model;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Helpers;
 using Library.DataProxy.Collections;

@@ -1,3 +1,4 @@
+using System;
 using System.Dynamic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -10,6 +11,15 @@ namespace ALNEVIO.RSProduction.Utils.JSON
     /// </summary>
     public static class JsonService
     {
+        /// <summary>
+        /// A time as UTC in the round-trip form ("2024-05-01T08:30:00.0000000Z"), as the time series
+        /// service takes it.
+        /// </summary>
+        public static string DateTimeToUniversalTimeString(DateTime time)
+        {
+            return time.ToUniversalTime().ToString("o", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static string SerializeToJSON(object value)
         {
             return JsonConvert.SerializeObject(value);

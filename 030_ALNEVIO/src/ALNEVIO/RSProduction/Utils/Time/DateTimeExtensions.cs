@@ -9,6 +9,19 @@ namespace ALNEVIO.RSProduction.Utils.Time
     public static class DateTimeExtensions
     {
         /// <summary>
+        /// The culture of the user's language (LocalizationService sets it); durations are written in it.
+        /// </summary>
+        public static CultureInfo Culture { get; set; } = CultureInfo.CurrentCulture;
+
+        /// <summary>
+        /// Nanoseconds since 1970-01-01 of a UTC time, as the time series line protocol takes them.
+        /// </summary>
+        public static string EpochAsString(this DateTime utcTime)
+        {
+            return ((utcTime.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks) * 100).ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// 1 for January to March, up to 4 for October to December.
         /// </summary>
         public static int Quarter(this DateTime date)
@@ -47,7 +60,7 @@ namespace ALNEVIO.RSProduction.Utils.Time
             var text = hours > 0 ? hours + " h " : "";
             if (hours > 0 || span.Minutes > 0)
                 text += span.Minutes + " min ";
-            return sign + text + Math.Round(span.Seconds + span.Milliseconds / 1000.0, 1).ToString(CultureInfo.CurrentCulture) + " s";
+            return sign + text + Math.Round(span.Seconds + span.Milliseconds / 1000.0, 1).ToString(Culture) + " s";
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using ALNEVIO.RSProduction.Framework.Collections;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.Data.ExtensionMethods;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;

@@ -64,7 +64,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
 
         bool DisableSave { get; set; }
 
-        object CurrentUser { get; set; }
+        dynamic CurrentUser { get; set; }
 
         void AddToHistory(object item);
         ILog Log { get; }
