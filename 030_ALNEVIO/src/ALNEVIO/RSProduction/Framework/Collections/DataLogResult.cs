@@ -38,6 +38,13 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 
         [DataMember]
         public IReadOnlyDictionary<string, string> Tags { get; private set; }
+
+        /// <summary>
+        /// The series' name, compared with a power source's watt series by the power calculator;
+        /// none of the constructors sets it.
+        /// </summary>
+        [DataMember]
+        public string Name { get; private set; }
     }
 
 }

@@ -254,14 +254,13 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // filter value.
                 List<RSStopItem> stops = RSStopItem.GetRSStopItemsInIntervalList(
                           producingUnitPowerSourceData[i].ProducingUnit,
-                          startDate: startDate,
-                          endDate: endDate,
-                          reason: 0,
-                          getIncludedStops: false,
-                          getNotIncludedStops: true,
-                          isEmptyStopsHere: false,
-                          isOriginalWorst: false,
-                          isOriginalBest: false);
+                          startDate,
+                          endDate,
+                          0,
+                          false,
+                          false,
+                          false,
+                          false);
 
                 List<StopDataItem> stopData = new List<StopDataItem>();
 
