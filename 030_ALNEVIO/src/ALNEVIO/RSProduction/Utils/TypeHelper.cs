@@ -128,7 +128,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// Results are cached by input in an unlocked static dictionary, so the cache grows with
         /// each distinct string. A null input throws.
         /// </summary>
-        public static string RemoveIllegalChars(String p) {
+        public static string RemoveIllegalChars(this String p) {
             if (!TranslationCache.ContainsKey(p)) {
                 var resultin = new StringBuilder(p);
                 resultin = resultin.Replace(" ", "");
@@ -219,7 +219,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// Finds only non-public instance fields declared on the object's runtime type. A missing
         /// field is silently ignored.
         /// </summary>
-        public static void SetField(object obj, String propName, object value) {
+        public static void SetField(this object obj, String propName, object value) {
             FieldInfo fi = obj.GetType().GetField(propName, BindingFlags.NonPublic | BindingFlags.Instance);
             if (fi != null) {
                 fi.SetValue(obj, value);
@@ -254,7 +254,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// Takes a propName and sets the value of the fitting property of the object, if that property is writeable
         /// </summary>
         /// <returns></returns>
-        public static void SetProperty(object obj, String propName, object value) {
+        public static void SetProperty(this object obj, String propName, object value) {
             // Goes through the cache, so an unknown name throws KeyNotFoundException rather than
             // returning null.
             PropertyInfo pInfo = InternalGetPropertyInfo(obj, propName);
@@ -298,7 +298,7 @@ namespace ALNEVIO.RSProduction.Utils
             return propertyInfoCache[type].Values;
         }
 
-        public static T GetProperty<T>(object obj, String propName) {
+        public static T GetProperty<T>(this object obj, String propName) {
             PropertyInfo pInfo = obj.GetType().GetProperty(propName);
             if (pInfo != null) {
                 // The cast throws if the value is not a T. A missing property returns default(T).
@@ -308,7 +308,7 @@ namespace ALNEVIO.RSProduction.Utils
                 return default(T);
             }
         }
-        public static object GetProperty(object obj, String propName) {
+        public static object GetProperty(this object obj, String propName) {
             return GetProperty<object>(obj, propName);
         }
 

@@ -7,7 +7,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
     {
         bool NotifyEnabled { get; set; }
         bool Enabled { get; }
-        object CurrentItem { get; }
+        dynamic CurrentItem { get; }
         void UpdateEnvironmentVariables();
         void EventThrown();
         void WorkflowExecuted();
