@@ -65,6 +65,21 @@ namespace DataRepositoryShared.Syncronization
 
         public List<Guid> PluginDependencies { get; set; } = new List<Guid>();
         public Dictionary<Guid, RSMetaField> Columns { get; set; } = new Dictionary<Guid, RSMetaField>();
+
+        /// <summary>
+        /// The methods defined for the type (the client's data manager adds them after loading).
+        /// </summary>
+        public Dictionary<Guid, RSMetaMethod> Methods { get; set; }
+
+        /// <summary>
+        /// A copy with its own columns and method list, so a converter can change it freely.
+        /// </summary>
+        public RSMetaEntity Clone()
+        {
+            var clone = new RSMetaEntity(ToXml());
+            clone.Methods = Methods == null ? null : new Dictionary<Guid, RSMetaMethod>(Methods);
+            return clone;
+        }
     }
 
     /// <summary>

@@ -22,8 +22,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             {
                 // Both lists are filtered once up front so the per-method parameter lookup below
                 // scans only parameter entities, not the whole entity list.
-                var rsMethods = entityList.GetList().Where(e => e.IdType == RSEntityTypes.RSMethodDefinition.ToGuid()).ToList();
-                var rsMethodPara = entityList.GetList().Where(e => e.IdType == RSEntityTypes.RSMethodParameterDefinition.ToGuid()).ToList();
+                var rsMethods = entityList.GetList().Where(e => e.EntityTypeId == RSEntityTypes.RSMethodDefinition).ToList();
+                var rsMethodPara = entityList.GetList().Where(e => e.EntityTypeId == RSEntityTypes.RSMethodParameterDefinition).ToList();
 
                 foreach (RSEntity entity in rsMethods)
                 {
@@ -74,7 +74,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                         Int32 count = 0;
                         // Parameters belong to this method when their first linked entity id
                         // equals the method's id.
-                        foreach (RSEntity methodPara in rsMethodPara.Where(p => ((List<Guid>) p.FieldData[RSEntityTypes.RSMethodParameterDefinition_EntityDefinition].DataValue).FirstOrDefault() == entity.Id).ToList())
+                        foreach (RSEntity methodPara in rsMethodPara.Where(p => ((List<Guid>) p.FieldData[RSEntityTypes.RSMethodParameterDefinition_MethodDefinition].DataValue).FirstOrDefault() == entity.Id).ToList())
                         {
                             var basDataTypePId = ((List<Guid>)methodPara.FieldData[RSEntityTypes.RSMethodParameterDefinition_DataType].DataValue).FirstOrDefault();
                             // The load order index is the fallback position when no stored

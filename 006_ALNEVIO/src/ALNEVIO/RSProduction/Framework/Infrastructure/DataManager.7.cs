@@ -115,7 +115,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 			{
 				_log.UnhandledException("Exiting the application because this could result in a faulty model.", ex, "InitializeProxyInstance");
 				//stop app
-				Environment.Exit(8);
+				System.Environment.Exit(8);
 			}
 			catch (Exception ex)
 			{
@@ -125,7 +125,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 				{
 					_log.UnhandledException("Exiting the application because this could result in a faulty model.", ex.InnerException, "InitializeProxyInstance");
 					//stop app
-					Environment.Exit(8);
+					System.Environment.Exit(8);
 				}
 
 				_log.UnhandledException(ex, "InitializeProxyInstance");
