@@ -13,6 +13,7 @@ namespace Tests
         public void ARaisedEventReachesTheHandlersBoundToItsTypeOnly()
         {
             var dispatcher = new EventDispatcher(null, new UnityContainer(), new Log(), null, null);
+            dispatcher.StartEventThreads();
             var added = new ManualResetEventSlim();
             object received = null;
             int removedCalls = 0;

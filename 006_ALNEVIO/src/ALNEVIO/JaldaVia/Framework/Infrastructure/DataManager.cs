@@ -89,7 +89,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             else
             {
                 _log.SevereUnhandledException("Error in datamanager PreInit. Restarting application", e.Error, "_store_PreInitLoadCompleteEvent");
-                _container.Resolve<IJaldaViaApplication>().RestartApplication(false, 10, false, "", "", "", "", "");
+                _container.Resolve<IRSProductionApplication>().RestartApplication(false, 10, false, "", "", "", "", "");
             }
         }
     }

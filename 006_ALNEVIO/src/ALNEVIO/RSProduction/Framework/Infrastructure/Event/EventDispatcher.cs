@@ -10,10 +10,11 @@ using Microsoft.Practices.Unity;
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
 {
     /// <summary>
-    /// The client's event dispatcher (created by RSPFrameworkModule): raised events are queued and
-    /// handed by a worker thread to the handlers bound to the event's type; a second thread starts
-    /// the registered continuous tasks (ContinuousTask, UpdateGUIContinuousTask), which keep their
-    /// own interval. Queue length and worker threads go to the client statistic.
+    /// The client's event dispatcher (created by RSPFrameworkModule): raised events are queued and,
+    /// once the threads run (StartEventThreads, when the data manager has loaded the model), handed
+    /// by a worker thread to the handlers bound to the event's type; a second thread starts the
+    /// registered continuous tasks (ContinuousTask, UpdateGUIContinuousTask), which keep their own
+    /// interval. Queue length and worker threads go to the client statistic.
     /// </summary>
     public class EventDispatcher : IEventDispatcher
     {
@@ -25,7 +26,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
         private readonly BlockingCollection<ISystemEvent> queue = new BlockingCollection<ISystemEvent>();
         private readonly ConcurrentDictionary<Guid, object> tasks = new ConcurrentDictionary<Guid, object>();
         private readonly ConcurrentDictionary<Guid, CancellationTokenSource> taskTokens = new ConcurrentDictionary<Guid, CancellationTokenSource>();
-        private readonly CancellationTokenSource stop = new CancellationTokenSource();
+        private readonly object threadLock = new object();
+        private CancellationTokenSource stop;
         private int workerThreads;
 
         public EventDispatcher(IExecutor executor, IUnityContainer container, ILog log, IMessenger messenger, IDispatcherHelper dispatcherHelper)
@@ -33,13 +35,11 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
             this.container = container;
             this.log = log;
             this.dispatcherHelper = dispatcherHelper;
-            StartThread("EventDispatcher events", DispatchEvents);
-            StartThread("EventDispatcher tasks", RunTasks);
         }
 
         public void RaiseEvent(ISystemEvent systemEvent)
         {
-            if (systemEvent == null || stop.IsCancellationRequested)
+            if (systemEvent == null)
                 return;
             queue.Add(systemEvent);
             ReportStatistic(s => s.SetEventDispatcherQueue(queue.Count));
@@ -112,20 +112,36 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
             taskTokens.TryRemove(id, out token);
         }
 
+        public void StartEventThreads()
+        {
+            lock (threadLock)
+            {
+                if (stop != null)
+                    return;
+                stop = new CancellationTokenSource();
+                var token = stop.Token;
+                StartThread("EventDispatcher events", () => DispatchEvents(token));
+                StartThread("EventDispatcher tasks", () => RunTasks(token));
+            }
+        }
+
         /// <summary>
-        /// Ends both worker threads: queued events are dropped and continuous tasks no longer start.
+        /// Ends both worker threads; events raised meanwhile wait in the queue until they start again.
         /// </summary>
         public void StopEventThreads()
         {
-            stop.Cancel();
-            queue.CompleteAdding();
+            lock (threadLock)
+            {
+                stop?.Cancel();
+                stop = null;
+            }
         }
 
-        private void DispatchEvents()
+        private void DispatchEvents(CancellationToken token)
         {
             try
             {
-                foreach (var systemEvent in queue.GetConsumingEnumerable(stop.Token))
+                foreach (var systemEvent in queue.GetConsumingEnumerable(token))
                 {
                     ReportStatistic(s => s.SetEventDispatcherQueue(queue.Count));
                     List<Action<object>> handlers;
@@ -152,9 +168,9 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
             }
         }
 
-        private void RunTasks()
+        private void RunTasks(CancellationToken token)
         {
-            while (!stop.Token.WaitHandle.WaitOne(TaskTickMilliseconds))
+            while (!token.WaitHandle.WaitOne(TaskTickMilliseconds))
             {
                 foreach (var pair in tasks.ToArray())
                     Execute(pair.Key, pair.Value);

@@ -24,6 +24,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event
 
         void UnregisterContinuousGuiTask(Guid id, bool cancelRunning);
 
+        void StartEventThreads();
+
         void StopEventThreads();
     }
 }

@@ -15,10 +15,37 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             return DateTime.FromBinary(value).ToLocalTime();
         }
 
+        /// <summary>
+        /// The machine's time moved by the server's clock difference (SyncDifference).
+        /// </summary>
         public static DateTime Now
         {
-            get { return DateTime.Now; }
+            get { return DateTime.Now.AddSeconds(syncDifference); }
         }
+
+        private static double syncDifference;
+
+        /// <summary>
+        /// Seconds the server's clock is ahead of this machine's (the data manager sets it on each
+        /// server time update); each change is counted as a correction.
+        /// </summary>
+        public static double SyncDifference
+        {
+            get { return syncDifference; }
+            set
+            {
+                LastCorrection = value - syncDifference;
+                LastCorrectionDate = DateTime.Now;
+                NumberOfCorrections++;
+                syncDifference = value;
+            }
+        }
+
+        public static long NumberOfCorrections { get; private set; }
+
+        public static double LastCorrection { get; private set; }
+
+        public static DateTime LastCorrectionDate { get; private set; }
 
         /// <summary>
         /// The zone RSDateTime.Now is given in: the machine's local zone.

@@ -22,6 +22,15 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
 
         public static string TerminalID { get; set; }
 
+        /// <summary>
+        /// Takes the installation and terminal tags from the client's environment once its data has loaded.
+        /// </summary>
+        public static void SetGSEnvironment(ALNEVIO.RSProduction.Framework.UI.Model.IEnvironment environment)
+        {
+            InstallationID = Convert.ToString(environment.Installation?.InstallationID);
+            TerminalID = environment.TerminalID.ToString();
+        }
+
         public string Url { get; set; }
 
         public string Database { get; set; } = "logs";
