@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Unity;
 using Xunit;
+using DataManager = Component.RSDataManager.DataManager;
 
 namespace Tests
 {

@@ -1,4 +1,5 @@
 using System;
+using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Workflow;
 using ALNEVIO.RSProduction.Framework.Workflow.Actions;
