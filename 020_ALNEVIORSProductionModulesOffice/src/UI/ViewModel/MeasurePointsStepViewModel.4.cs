@@ -20,7 +20,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         {
 			if (!model.GetItems(DataRepositoryShared.RSEntityTypes.RSScrapReason, true).Any())
 			{
-				var defaultGroup = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReasonSchedule);
+				dynamic defaultGroup = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReasonSchedule);
 				defaultGroup.Name = "Default folder";
 				defaultGroup.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#0b0930");
 
@@ -36,7 +36,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 				var changeoverScrapReasonSchedule = model.GetItem(new Guid("a24a63cb-4d36-4e18-be43-a85ed1d5b490"));
 				var otherScrapReasonSchedule = model.GetItem(new Guid("3e605451-3531-4761-926e-d6143eb725a7"));
 
-				var material = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
+				dynamic material = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
 				// Names hold one entry per culture, written as culture|text and separated by §.
 				material.ReasonName = "en-EN|Material§sv-SE|Material";
 				material.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#F94144");
@@ -49,7 +49,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
 				model.Save(material);
 
-				var changeover = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
+				dynamic changeover = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
 				changeover.ReasonName = "en-EN|Changeover§sv-SE|Omställning";
 				changeover.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#F8961E");
 				changeover.SortOrder = 10;
@@ -59,7 +59,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
 				model.Save(changeover);
 
-				var other = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
+				dynamic other = model.CreateNew(DataRepositoryShared.RSEntityTypes.RSScrapReason);
 				other.ReasonName = "en-EN|Other§sv-SE|Annan orsak";
 				other.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#F94144");
 				other.SortOrder = 100;
