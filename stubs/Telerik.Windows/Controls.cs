@@ -40,7 +40,26 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeView : TreeView { }
 
-    public class RadTabControl : TabControl { }
+    public enum TabStripAlign { Left, Center, Right, Justify }
+
+    public delegate void RadSelectionChangedEventHandler(object sender, RadSelectionChangedEventArgs e);
+
+    public class RadTabControl : TabControl
+    {
+        public Orientation TabOrientation { get; set; }
+        public TabStripAlign Align { get; set; }
+
+        public event RadSelectionChangedEventHandler PreviewSelectionChanged;
+        public new event RadSelectionChangedEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            var args = new RadSelectionChangedEventArgs(e.RoutedEvent, e.RemovedItems, e.AddedItems);
+            PreviewSelectionChanged?.Invoke(this, args);
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, args);
+        }
+    }
 
     public class RadTabItem : TabItem { }
 

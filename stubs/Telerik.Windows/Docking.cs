@@ -51,6 +51,8 @@ namespace Telerik.Windows.Controls
 
     public class Windows8Theme : Theme { }
 
+    public class Office_BlueTheme : Theme { }
+
     public static class StyleManager
     {
         public static Theme ApplicationTheme { get; set; }

@@ -84,6 +84,92 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             set { if (zOrder != value) { zOrder = value; NotifyPropertyChangedGUI(() => ZOrder); } }
         }
 
+        private Thickness padding;
+        private Thickness margin;
+        private Thickness borderThickness;
+        private System.Windows.Media.Color borderColor;
+        private System.Windows.Media.Color backgroundColor;
+        private CornerRadius cornerRadius;
+        private bool visibleDuringRendering = true;
+        private bool hide;
+        private bool viewIsLoaded;
+
+        [FilterSetting(true)]
+        public Thickness Padding
+        {
+            get { return padding; }
+            set { if (padding != value) { padding = value; NotifyPropertyChangedGUI(() => Padding); } }
+        }
+
+        [FilterSetting(true)]
+        public Thickness Margin
+        {
+            get { return margin; }
+            set { if (margin != value) { margin = value; NotifyPropertyChangedGUI(() => Margin); } }
+        }
+
+        [FilterSetting(true)]
+        public Thickness BorderThickness
+        {
+            get { return borderThickness; }
+            set { if (borderThickness != value) { borderThickness = value; NotifyPropertyChangedGUI(() => BorderThickness); } }
+        }
+
+        [FilterSetting(true)]
+        public System.Windows.Media.Color BorderColor
+        {
+            get { return borderColor; }
+            set { if (borderColor != value) { borderColor = value; NotifyPropertyChangedGUI(() => BorderColor); } }
+        }
+
+        [FilterSetting(true)]
+        public System.Windows.Media.Color BackgroundColor
+        {
+            get { return backgroundColor; }
+            set { if (backgroundColor != value) { backgroundColor = value; NotifyPropertyChangedGUI(() => BackgroundColor); } }
+        }
+
+        [FilterSetting(true)]
+        public CornerRadius CornerRadius
+        {
+            get { return cornerRadius; }
+            set { if (cornerRadius != value) { cornerRadius = value; NotifyPropertyChangedGUI(() => CornerRadius); } }
+        }
+
+        /// <summary>
+        /// The room inside the item's border and padding.
+        /// </summary>
+        public double ContentWidth
+        {
+            get { return Math.Max(0, Width - Padding.Left - Padding.Right - BorderThickness.Left - BorderThickness.Right); }
+        }
+
+        public double ContentHeight
+        {
+            get { return Math.Max(0, Height - Padding.Top - Padding.Bottom - BorderThickness.Top - BorderThickness.Bottom); }
+        }
+
+        /// <summary>
+        /// Whether the item is shown on a rendered report; helper filters clear it.
+        /// </summary>
+        public bool VisibleDuringRendering
+        {
+            get { return visibleDuringRendering; }
+            set { if (visibleDuringRendering != value) { visibleDuringRendering = value; NotifyPropertyChangedGUI(() => VisibleDuringRendering); } }
+        }
+
+        public bool Hide
+        {
+            get { return hide; }
+            set { if (hide != value) { hide = value; NotifyPropertyChangedGUI(() => Hide); } }
+        }
+
+        public bool ViewIsLoaded
+        {
+            get { return viewIsLoaded; }
+            set { if (viewIsLoaded != value) { viewIsLoaded = value; NotifyPropertyChangedGUI(() => ViewIsLoaded); } }
+        }
+
         protected virtual void OnContextSet()
         {
         }

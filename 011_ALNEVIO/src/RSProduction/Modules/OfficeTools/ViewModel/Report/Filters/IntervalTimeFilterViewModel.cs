@@ -51,7 +51,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     /// <param name="item">The item.</param>
     /// <param name="context">The context.</param>
     public IntervalTimeFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-      : base(container, dispatcherHelper, item, context, transformOnly: false)
+      : base(container, dispatcherHelper, item, context, loadFilterSettings: false)
     {
       // The time filter comes from the container. Its change event re-runs this filter and
       // refreshes the saved selection.

@@ -35,7 +35,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     /// <param name="item">The item.</param>
     /// <param name="context">The context.</param>
     public ItemDataSourceFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-      : base(container, dispatcherHelper, item, context, transformOnly: true)
+      : base(container, dispatcherHelper, item, context, loadFilterSettings: true)
     {
       // Sizes and the type list are set only when there is a backend. The initial build also runs
       // only then.
