@@ -9,5 +9,6 @@ namespace Library.Data
     {
         public Guid Id { get; set; }
         public bool Disabled { get; set; }
+        public string EntityKey { get; set; }
     }
 }

@@ -82,7 +82,7 @@ namespace Library.Data
         {
             var result = new List<Guid>();
             result.Add(entityTypeID);
-            foreach (var item in DataStore.Definitions.GetList().Where(x => x.BaseType == entityTypeID).ToList())
+            foreach (var item in DataStore.Definitions.GetList().Where(x => x.BaseTypeID == entityTypeID).ToList())
             {
                 result.AddRange(PopulateWithChildren(item.ID));
             }

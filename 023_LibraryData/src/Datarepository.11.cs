@@ -60,7 +60,7 @@ namespace Library.Data
                 result = refinedEntities.Select(c => new
                 {
                     CurrentEntity = c,
-                    CurrentFields = c.CurrentType.Columns.ToDictionary(o => o.ID, o =>
+                    CurrentFields = c.CurrentType.Columns.Values.ToDictionary(o => o.ID, o =>
                     {
                         // Only the first field record for a column is passed as the current field;
                         // the whole group is still passed along for reference handling.
@@ -70,11 +70,8 @@ namespace Library.Data
                         // open-ended.
                         return new RSField()
                         {
-                            EndDate = value is List<Guid> || value is Guid || value is string ? (DateTime?)null : null,
-                            ID = o.ID,
-                            IsDirty = false,
-                            StartDate = c.CurrentEntity.CreateDate,
-                            Value = value
+                            FieldDefinitionId = o.ID,
+                            DataValue = value
                         };
                     })
                 }).Where(c => c.CurrentFields.Count == c.CurrentEntity.CurrentType.Columns.Count)
@@ -83,10 +80,11 @@ namespace Library.Data
                     return new RSEntity()
                     {
                         CreateDate = createDate,
-                        DataManagerId = preferedPluginManagerGuid,
-                        ID = c.CurrentEntity.CurrentEntity.Id,
-                        RSDefinition = c.CurrentEntity.CurrentType,
-                        RSFields = c.CurrentFields
+                        Source = preferedPluginManagerGuid,
+                        Id = c.CurrentEntity.CurrentEntity.Id,
+                        EntityTypeId = c.CurrentEntity.CurrentType.ID,
+                        BaseTypeId = c.CurrentEntity.CurrentType.BaseTypeID,
+                        FieldData = c.CurrentFields
                     };
                 }).ToList();
             }
@@ -95,17 +93,14 @@ namespace Library.Data
                 result = refinedEntities.Select(c => new
                 {
                     CurrentEntity = c,
-                    CurrentFields = c.CurrentType.Columns.ToDictionary(o => o.ID, o =>
+                    CurrentFields = c.CurrentType.Columns.Values.ToDictionary(o => o.ID, o =>
                     {
                         var CurrentField = c.CurrentFields.Where(x => x.FieldDefinitionId == o.ID).FirstOrDefault();
                         var value = GetDataValue(CurrentField, o, c.CurrentFields, c.CurrentEntity.Id, defaultManagerGuid);
                         return new RSField()
                         {
-                            EndDate = value is List<Guid> || value is Guid || value is string ? (DateTime?)null : null,
-                            ID = o.ID,
-                            IsDirty = false,
-                            StartDate = c.CurrentEntity.CreateDate,
-                            Value = value
+                            FieldDefinitionId = o.ID,
+                            DataValue = value
                         };
                     })
                 }).Where(c => c.CurrentFields.Count == c.CurrentEntity.CurrentType.Columns.Count)
@@ -114,10 +109,11 @@ namespace Library.Data
                     return new RSEntity()
                     {
                         CreateDate = createDate,
-                        DataManagerId = preferedPluginManagerGuid,
-                        ID = c.CurrentEntity.CurrentEntity.Id,
-                        RSDefinition = c.CurrentEntity.CurrentType,
-                        RSFields = c.CurrentFields
+                        Source = preferedPluginManagerGuid,
+                        Id = c.CurrentEntity.CurrentEntity.Id,
+                        EntityTypeId = c.CurrentEntity.CurrentType.ID,
+                        BaseTypeId = c.CurrentEntity.CurrentType.BaseTypeID,
+                        FieldData = c.CurrentFields
                     };
                 }).ToList();
             }

@@ -41,7 +41,7 @@ namespace Library.Data
 		private bool IsServerChange(ChangeBase change) {
 			return change.SourceClientID == RSEntityTypes.RSServerSyncClient;
 		}
-		private object GetClient(Guid clientId) {
+		private dynamic GetClient(Guid clientId) {
 			// Cached clients are returned without checking the data model again.
 			dynamic client = _clientList.GetItem(clientId);
 			if (client != null)

@@ -30,7 +30,6 @@ using ALNEVIO.RSProduction.Framework.Infrastructure;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using Library.DataRepositoryShared.Syncronization;
-using System.Collections.Generic.Extensions;
 using System.Timers;
 using System.Windows.Forms;
 using Library.Data.Classes.Data;

@@ -11,7 +11,6 @@ using Microsoft.Practices.Unity;
 using System.Linq;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework;
-using Resource = Library.Data.Definition.Resource;
 
 namespace Library.Data
 {

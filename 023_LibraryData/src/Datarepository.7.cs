@@ -9,8 +9,6 @@ namespace Library.Data
     using global::DataRepositoryShared;
     using global::DataRepositoryShared.Data;
     using global::DataRepositoryShared.Syncronization;
-    using global::DataRepositoryShared.Syncronization.Snapshots;
-    using global::DataRepositoryShared.Utils;
     using Library.Data.Classes.System;
     using Library.DataProxy;
     using Library.DataProxy.Helpers;

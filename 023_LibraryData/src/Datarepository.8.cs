@@ -44,7 +44,7 @@ namespace Library.Data
             }
 
             // Delete deleted users
-            foreach (var user in previousUsers.Where(x => x.IsRemoved))
+            foreach (var user in previousUsers.Where(x => x.Disabled))
             {
                 // Looks the user up again by GUID; if it is already gone, nothing is removed.
                 var removedUser = _userManager.GetUsers().Where(x => x.GUID == user.Id).FirstOrDefault();
@@ -113,7 +113,7 @@ namespace Library.Data
             }
 
             // Delete deleted user roles
-            foreach (var userRole in previousUserRoles.Where(x => x.IsRemoved))
+            foreach (var userRole in previousUserRoles.Where(x => x.Disabled))
             {
                 var removedUserRole = _userManager.GetUserRoles().Where(x => x.GUID == userRole.Id).FirstOrDefault();
                 if (removedUserRole != null)

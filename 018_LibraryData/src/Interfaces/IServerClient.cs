@@ -13,6 +13,6 @@ namespace Library.Data.Interfaces
         void Initialize(IDataStore store);
 
         //Return the datamodel
-        object GetDataModel();
+        dynamic GetDataModel();
     }
 }

@@ -12,6 +12,9 @@ namespace DataRepositoryShared.Syncronization
 		None = NoReference,
 		Add = ReferenceAdded,
 		Remove = ReferenceDeleted,
+		// the names the data repository uses: a reference coupled, and the whole value of a new item's reference field
+		Create = ReferenceAdded,
+		NewItem = NoReference,
 		// a whole entity changed (compressed production data)
 		ChangeReference = 0x4
 	}
