@@ -40,6 +40,27 @@ namespace Tests
         }
 
         [Fact]
+        public void FullStartLoadsTheComponentsAndInitialisesTheInstallation()
+        {
+            var program = LayOutServer(true);
+            var built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Component.StandardOrderIntegration.dll");
+            Directory.CreateDirectory(Path.Combine(program, "Components"));
+            File.Copy(built, Path.Combine(program, "Components", "Component.StandardOrderIntegration.dll"));
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                // No data store component is laid out, so the data repository's initialisation
+                // stops the start after the components of installation 1 have been initialised.
+                Record.Exception(() => new RSProductionSystem(program));
+            }
+            finally { Console.SetOut(console); }
+            Assert.Contains(" : 1 : RSProductionSystem : Initializing installation", output.ToString());
+            Assert.Contains(" : 1 : PythonOrderIntegration : Initializing", output.ToString());
+        }
+
+        [Fact]
         public void SystemManagerInitialisesTheConfiguredComponentsOfTheShippedInstallation()
         {
             var program = LayOutServer(true);
