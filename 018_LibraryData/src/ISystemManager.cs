@@ -37,7 +37,7 @@ namespace Library.Data
 
         #region Members
         ILog Log { get; }
-        IComponent ServerClient { get; }
+        dynamic ServerClient { get; }
 
         /// <summary>
         /// These members can be set, so components may be swapped at runtime.

@@ -388,7 +388,7 @@ namespace Library.Data
         private List<Guid> GetReferenceInfo(Guid entityID, string propertyName)
         {
             List<Guid> references = new List<Guid>();
-            dynamic entity = ((Library.Data.Interfaces.IServerClient)_systemManager.ServerClient).GetDataModel().GetItem(entityID);
+            dynamic entity = _systemManager.ServerClient.GetDataModel().GetItem(entityID);
             if (entity != null)
             {
                 try

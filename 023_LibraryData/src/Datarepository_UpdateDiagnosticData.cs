@@ -21,7 +21,7 @@ namespace Library.Data
         {
             try
             {
-                dynamic dataModel = ((Library.Data.Interfaces.IServerClient)_systemManager.ServerClient).GetDataModel();
+                dynamic dataModel = _systemManager.ServerClient.GetDataModel();
                 if (dataModel != null)
                 {
                     dynamic myInstallation = ((List<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>)dataModel.GetItems(RSEntityTypes.RSInstallation)).FirstOrDefault();

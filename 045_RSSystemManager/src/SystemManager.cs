@@ -66,7 +66,7 @@ namespace RSSystemManager
         }
 
         public ILog Log { get; }
-        public IComponent ServerClient { get; private set; }
+        public dynamic ServerClient { get; private set; }
 
         public SystemConfiguration GetSystemConfiguration()
         {

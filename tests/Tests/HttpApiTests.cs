@@ -38,7 +38,7 @@ namespace Tests
             public List<long> GetAllAvailableInstallationID(string baseDirectory) => new List<long> { 1 };
             public string GetBaseDirectory() => AppDomain.CurrentDomain.BaseDirectory;
             public ISystemManager Clone() => this;
-            public IComponent ServerClient => null;
+            public dynamic ServerClient => null;
             public IDataRepository DataRepository { get; set; }
             public IUserManager UserManager { get; set; }
             public List<IDataManager> DataManagers { get; set; }
