@@ -10,7 +10,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services {
     /// </summary>
     public enum GuidedTour {
         FirstTimeLogin = 1, StartPage = 2, SelectTerminal = 3, MainMenu = 4, MessageHub = 5, ReportInterface = 6,
-        ManualStopPage = 7, MeasurePointWizardTour = 8, ReportDashboard = 9, SettingsTour = 10 };
+        ManualStopPage = 7, MeasurePointWizardTour = 8, ReportDashboard = 9, SettingsTour = 10, Initialization = 11 };
 
     public interface IGuidedTourService {
         List<String> GetAllTours();
