@@ -30,7 +30,10 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadComboBox : ComboBox { }
+    public class RadComboBox : ComboBox
+    {
+        public string EmptyText { get; set; }
+    }
 
     public class RadSlider : Slider { }
 

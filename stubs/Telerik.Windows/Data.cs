@@ -42,5 +42,28 @@ namespace Telerik.Windows.Data
 
     public class SortDescriptorCollection : ObservableCollection<ISortDescriptor> { }
     public class GroupDescriptorCollection : ObservableCollection<IGroupDescriptor> { }
-    public class FilterDescriptorCollection : ObservableCollection<IFilterDescriptor> { }
+    /// <summary>While notifications are suspended, changes are held back and announced as one reset on resume.</summary>
+    public class FilterDescriptorCollection : ObservableCollection<IFilterDescriptor>
+    {
+        private bool suspended;
+        private bool changed;
+
+        public void SuspendNotifications() { suspended = true; }
+
+        public void ResumeNotifications()
+        {
+            suspended = false;
+            if (changed)
+            {
+                changed = false;
+                OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
+            }
+        }
+
+        protected override void OnCollectionChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            if (suspended) { changed = true; return; }
+            base.OnCollectionChanged(e);
+        }
+    }
 }

@@ -18,7 +18,7 @@ namespace Telerik.Windows.Controls
 {
     public enum SortingState { None, Ascending, Descending }
 
-    public enum GridViewValidationMode { None, Default, InEditMode, InViewMode }
+    public enum GridViewValidationMode { None, Default, InEditMode, InViewMode, InErrorState }
 
     public class GridViewColumn : FrameworkContentElement
     {
@@ -56,6 +56,12 @@ namespace Telerik.Windows.Controls
         public bool IsSortable { get; set; } = true;
         public bool IsGroupable { get; set; } = true;
         public RadGridView DataControl { get; internal set; }
+
+        private ColumnFilterDescriptor columnFilterDescriptor;
+        public IColumnFilterDescriptor ColumnFilterDescriptor
+        {
+            get { return columnFilterDescriptor ?? (columnFilterDescriptor = new ColumnFilterDescriptor(this)); }
+        }
     }
 
     public class GridViewBoundColumnBase : GridViewColumn
@@ -63,6 +69,7 @@ namespace Telerik.Windows.Controls
         public Binding DataMemberBinding { get; set; }
         public Type DataType { get; set; }
         public string DataFormatString { get; set; }
+        public GridViewValidationMode ValidatesOnDataErrors { get; set; }
     }
 
     public class GridViewDataColumn : GridViewBoundColumnBase { }
@@ -98,13 +105,31 @@ namespace Telerik.Windows.Controls
         public ListSortDirection? SortDirection { get; set; }
     }
 
-    public class ColumnFilterDescriptor : IFilterDescriptor
+    /// <summary>
+    /// A column's filter: the distinct values picked and up to two operator filters. It joins the grid's
+    /// FilterDescriptors once any part of it is set.
+    /// </summary>
+    public class ColumnFilterDescriptor : IColumnFilterDescriptor
     {
-        public ColumnFilterDescriptor(GridViewColumn column) { Column = column; }
+        public ColumnFilterDescriptor(GridViewColumn column)
+        {
+            Column = column;
+            DistinctFilter = new DistinctValuesFilterDescriptor(Activate);
+            FieldFilter = new FieldFilterDescriptor(Activate);
+        }
+
         public GridViewColumn Column { get; private set; }
+        public IDistinctValuesFilterDescriptor DistinctFilter { get; private set; }
+        public IFieldFilterDescriptor FieldFilter { get; private set; }
+
+        private void Activate()
+        {
+            var grid = Column.DataControl;
+            if (grid != null && !grid.FilterDescriptors.Contains(this)) grid.FilterDescriptors.Add(this);
+        }
     }
 
-    public class RadGridView : MultiSelector
+    public partial class RadGridView : MultiSelector
     {
         public static readonly DependencyProperty IsBusyProperty =
             DependencyProperty.Register("IsBusy", typeof(bool), typeof(RadGridView), new PropertyMetadata(false));
@@ -232,6 +257,7 @@ namespace Telerik.Windows.Controls
 
         public IEnumerable Source { get { return (IEnumerable)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public int PageSize { get { return (int)GetValue(PageSizeProperty); } set { SetValue(PageSizeProperty, value); } }
+        public int PageIndex { get; set; }
     }
 }
 

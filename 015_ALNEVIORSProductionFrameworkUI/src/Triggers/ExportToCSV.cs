@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Windows.Interactivity;
+using ALNEVIO.RSProduction.Utils.Automation;
 
 namespace ALNEVIO.RSProduction.Framework.UI.Triggers
 {

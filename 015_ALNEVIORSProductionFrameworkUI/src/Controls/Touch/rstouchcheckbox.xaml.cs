@@ -8,6 +8,7 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 
 using System.Windows;
+using DependencyPropertyHelper = ALNEVIO.RSProduction.Framework.UI.UIHelpers.DependencyPropertyHelper;
 
 
 namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch

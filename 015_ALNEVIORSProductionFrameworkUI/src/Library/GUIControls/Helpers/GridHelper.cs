@@ -1,6 +1,6 @@
 namespace Library.GUIControls.Helpers
 {
-    using DataRepositoryShared;
+    using global::DataRepositoryShared;
     using global::DataRepositoryShared.Syncronization;
     using System;
     using System.Windows.Media;

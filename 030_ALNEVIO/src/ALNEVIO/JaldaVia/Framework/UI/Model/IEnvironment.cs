@@ -123,7 +123,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
         void SetLanguage(IRSProxyItem language);
 
 
-        string GetConfigValue(IRSProxyItem page, string key, IRSProxyItem producingUnit);
+        string GetConfigValue(IRSProxyItem page, string key, IRSProxyItem producingUnit = null);
 
         void AddLocalString(string key, string code, string value, string description);
 
