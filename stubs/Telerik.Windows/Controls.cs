@@ -83,5 +83,8 @@ namespace Telerik.Windows.Controls
 
     public class RadTimeBar : ContentControl { }
 
-    public class RadPdfViewer : Control { }
+    public class RadPdfViewer : Control
+    {
+        public Telerik.Windows.Data.PdfDocumentSource DocumentSource { get; set; }
+    }
 }

@@ -66,4 +66,11 @@ namespace Telerik.Windows.Data
             base.OnCollectionChanged(e);
         }
     }
+
+    /// <summary>The PDF document a viewer shows, read from its address (nothing is rendered here).</summary>
+    public class PdfDocumentSource
+    {
+        public PdfDocumentSource(Uri uri) { Uri = uri; }
+        public Uri Uri { get; private set; }
+    }
 }

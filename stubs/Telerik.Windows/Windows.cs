@@ -78,10 +78,17 @@ namespace Telerik.Windows.Controls
 
     public class RadTabbedWindow : RadWindow { }
 
+    public enum AlertScreenPosition { TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
+
     public class RadDesktopAlert : ContentControl
     {
         public object Header { get; set; }
-        public TimeSpan ShowDuration { get; set; }
+        /// <summary>Milliseconds the alert stays up.</summary>
+        public int ShowDuration { get; set; }
+        public object Icon { get; set; }
+        public double IconColumnWidth { get; set; }
+        public System.Windows.Input.ICommand Command { get; set; }
+        public event EventHandler<Telerik.Windows.RadRoutedEventArgs> Click;
     }
 
     /// <summary>Keeps the alerts that are shown until they are closed.</summary>
@@ -90,7 +97,12 @@ namespace Telerik.Windows.Controls
         private readonly System.Collections.Generic.List<RadDesktopAlert> alerts = new System.Collections.Generic.List<RadDesktopAlert>();
 
         public System.Collections.Generic.IEnumerable<RadDesktopAlert> GetAllAlerts() { return alerts.ToArray(); }
+        public RadDesktopAlertManager() { }
+        /// <summary>Alerts placed at a screen corner, moved by the offset, this far apart (no screen here).</summary>
+        public RadDesktopAlertManager(AlertScreenPosition position, System.Windows.Point offset, int alertsDistance) { }
+
         public void ShowAlert(RadDesktopAlert alert) { alerts.Add(alert); }
+        public void ShowAlert(RadDesktopAlert alert, bool useAnimation) { ShowAlert(alert); }
         public void CloseAlert(RadDesktopAlert alert) { alerts.Remove(alert); }
         public void CloseAllAlerts() { alerts.Clear(); }
     }
