@@ -67,9 +67,9 @@ namespace Telerik.Windows.Controls
         {
             var visible = Columns.Where(c => c.IsVisible).OrderBy(c => c.DisplayIndex).ToList();
             if (headers)
-                yield return visible.Select(c => Raise(new GridViewElementExportingToDocumentEventArgs(ExportElement.HeaderCell, c.Header, c))).ToArray();
+                yield return visible.Select(c => Raise(new GridViewElementExportingToDocumentEventArgs(ExportElement.HeaderCell, c.Header))).ToArray();
             foreach (var item in Items.Cast<object>().ToList())
-                yield return visible.Select(c => Raise(new GridViewCellExportingEventArgs(ValueOf(c, item), c, item))).ToArray();
+                yield return visible.Select(c => Raise(new GridViewCellExportingEventArgs(ValueOf(c, item)))).ToArray();
         }
 
         private GridViewElementExportingToDocumentEventArgs Raise(GridViewElementExportingToDocumentEventArgs args)
@@ -116,27 +116,22 @@ namespace Telerik.Windows.Controls.GridView
 
     public class GridViewElementExportingToDocumentEventArgs : EventArgs
     {
-        public GridViewElementExportingToDocumentEventArgs(ExportElement element, object value, GridViewColumn column)
+        public GridViewElementExportingToDocumentEventArgs(ExportElement element, object value)
         {
             Element = element;
             Value = value;
-            Column = column;
         }
 
         public ExportElement Element { get; private set; }
         public object Value { get; set; }
-        public GridViewColumn Column { get; private set; }
         public object VisualParameters { get; } = new GridViewDocumentVisualExportParameters();
     }
 
     public class GridViewCellExportingEventArgs : GridViewElementExportingToDocumentEventArgs
     {
-        public GridViewCellExportingEventArgs(object value, GridViewColumn column, object dataContext)
-            : base(ExportElement.Cell, value, column)
+        public GridViewCellExportingEventArgs(object value)
+            : base(ExportElement.Cell, value)
         {
-            DataContext = dataContext;
         }
-
-        public object DataContext { get; private set; }
     }
 }

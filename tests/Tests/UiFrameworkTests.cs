@@ -86,5 +86,27 @@ namespace Tests
             Assert.False(vm.StartInFullscreen || vm.StartIOModule);
             store.Verify(s => s.ClearStorage(), Times.Once());
         }
+
+        [Fact]
+        public void ExcelExport_CellValuesTakeTheFormsASpreadsheetCellHolds()
+        {
+            var duration = new Telerik.Windows.Controls.GridView.GridViewCellExportingEventArgs(TimeSpan.FromMinutes(90));
+            Library.GUIControls.Helpers.ExcelExportHelper.HandleElementExportingToDocument(null, duration);
+            Assert.Equal(0.0625, duration.Value);
+            var parameters = (Telerik.Windows.Controls.GridView.GridViewDocumentVisualExportParameters)duration.VisualParameters;
+            Assert.Equal("[h]:mm:ss", parameters.Style.Format.FormatString);
+
+            var notANumber = new Telerik.Windows.Controls.GridView.GridViewCellExportingEventArgs(double.NaN);
+            Library.GUIControls.Helpers.ExcelExportHelper.HandleElementExportingToDocument(null, notANumber);
+            Assert.Equal("NaN", notANumber.Value);
+
+            var list = new Telerik.Windows.Controls.GridView.GridViewCellExportingEventArgs(new List<int> { 1, 2 });
+            Library.GUIControls.Helpers.ExcelExportHelper.HandleElementExportingToDocument(null, list);
+            Assert.Equal("1,2", list.Value);
+
+            var header = new Telerik.Windows.Controls.GridView.GridViewElementExportingToDocumentEventArgs(Telerik.Windows.Controls.GridView.ExportElement.HeaderCell, double.NaN);
+            Library.GUIControls.Helpers.ExcelExportHelper.HandleElementExportingToDocument(null, header);
+            Assert.Equal(double.NaN, header.Value);
+        }
     }
 }
