@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Utils;
+using ALNEVIO.RSProduction.Framework.UI.Resources;
 using Telerik.Windows.Controls;
 using ToolTip = System.Windows.Controls.ToolTip;
 using ToolTipService = System.Windows.Controls.ToolTipService;
