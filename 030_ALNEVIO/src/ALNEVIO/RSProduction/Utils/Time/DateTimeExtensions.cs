@@ -50,6 +50,14 @@ namespace ALNEVIO.RSProduction.Utils.Time
             return TimeSpan.FromSeconds(seconds).FormatTimeSpan(longText);
         }
 
+        /// <summary>
+        /// The date in the short date form of the user's culture.
+        /// </summary>
+        public static string GetShortDateString(this DateTime date)
+        {
+            return date.ToString("d", Culture);
+        }
+
         public static string FormatTimeSpan(this TimeSpan span, bool longText = false)
         {
             var sign = span < TimeSpan.Zero ? "-" : "";
