@@ -80,7 +80,7 @@ namespace ALNEVIO.JaldaVia.Framework.UI.Controls
         }
         private void BuildData()
         {
-            if (this.DataContext != null && this.DataContext is ALNEVIO.JaldaVia.Data.Client.Model.RSOEEDataItem || (OEE != null && OEE is ALNEVIO.JaldaVia.Data.Client.Model.RSOEEDataItem))
+            if (this.DataContext != null && this.DataContext is ALNEVIO.RSProduction.Data.Client.Model.RSOEEDataItem || (OEE != null && OEE is ALNEVIO.RSProduction.Data.Client.Model.RSOEEDataItem))
 
             {
 
@@ -91,7 +91,7 @@ namespace ALNEVIO.JaldaVia.Framework.UI.Controls
 
                 // A DataContext of type RSOEEDataItem wins over the OEE property. Members are
                 // resolved at runtime through dynamic.
-                dynamic dataitem = this.DataContext == null || !(this.DataContext is ALNEVIO.JaldaVia.Data.Client.Model.RSOEEDataItem) ? OEE : this.DataContext;
+                dynamic dataitem = this.DataContext == null || !(this.DataContext is ALNEVIO.RSProduction.Data.Client.Model.RSOEEDataItem) ? OEE : this.DataContext;
 
                 double availabilityLoss = 100 - dataitem.Availability_data, performanceLoss = 100 - dataitem.Performance_data, qualityLoss = 100 - dataitem.Quality_data;
 
