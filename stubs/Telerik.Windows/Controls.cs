@@ -30,7 +30,10 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadComboBox : ComboBox { }
+    public class RadComboBox : ComboBox
+    {
+        public string EmptyText { get; set; }
+    }
 
     public class RadSlider : Slider { }
 
@@ -99,5 +102,8 @@ namespace Telerik.Windows.Controls
 
     public class RadTimeBar : ContentControl { }
 
-    public class RadPdfViewer : Control { }
+    public class RadPdfViewer : Control
+    {
+        public Telerik.Windows.Data.PdfDocumentSource DocumentSource { get; set; }
+    }
 }

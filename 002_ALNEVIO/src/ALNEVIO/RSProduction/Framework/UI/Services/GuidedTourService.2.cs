@@ -11,7 +11,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services {
     public enum GuidedTour {
         FirstTimeLogin = 1, StartPage = 2, SelectTerminal = 3, MainMenu = 4, MessageHub = 5, ReportInterface = 6,
         ManualStopPage = 7, MeasurePointWizardTour = 8, ReportDashboard = 9, SettingsTour = 10,
-        Tempo = 11, Basic = 12, NewTab = 13, OfficeTools = 14 };
+        Initialization = 11, Tempo = 12, Basic = 13, NewTab = 14, OfficeTools = 15 };
 
     public interface IGuidedTourService {
         List<String> GetAllTours();
