@@ -1,18 +1,9 @@
 using System.Windows;
 
-using ALNEVIO.RSProduction.Framework.Core;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Library.DataProxy.RepositoryContext.ProductionDataRepositoryContext.Model;
-using ALNEVIO.RSProduction.Library.DataProxy.RepositoryContext.ProductionDataRepositoryContext.Repository;
-using ALNEVIO.RSProduction.Library.Specific.WPF.Implementation;
-using ALNEVIO.RSProduction.Library.Utils.UtilsType;
 using ALNEVIO.RSProduction.Modules.OperatorTools.View;
-using ALNEVIO.RSProduction.Modules.WorkInstructionRepresentation.ActivityImplementation;
-using ALNEVIO.RSProduction.Modules.WorkInstructionRepresentation.Controls;
-using ALNEVIO.RSProduction.Modules.WorkInstructionRepresentation.WindowsAndDialog;
 using Microsoft.Practices.Unity;
-using Prism.Commands;
 
 namespace ALNEVIO.RSProduction.Modules.OperatorTools.ViewModel
 {

@@ -64,7 +64,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
                         // The conversion script is read from a fixed model item. If the item
                         // cannot be found or has no code, the failure is handled by the catch
                         // below in the same way as a failed conversion.
-                        var xamlDeclaration = env.Model.GetItem(new Guid("07543ab3-f14e-4bb5-809d-9c0aa0fa9ff4"));
+                        dynamic xamlDeclaration = env.Model.GetItem(new Guid("07543ab3-f14e-4bb5-809d-9c0aa0fa9ff4"));
 
                         var scope = env.PythonHost.CreateEmptyScopeWithEnvironment();
                         scope.SetVariable("scriptStr", s);
