@@ -184,7 +184,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard
         }
 
         private object stopReason;
-        public object StopReason
+        public dynamic StopReason
         {
             get { return stopReason; }
             set

@@ -12,7 +12,7 @@ namespace Module.WPFUI.Framework.Services
         /// <summary>
         /// cloneVM asks for a copy rather than a shared instance.
         /// </summary>
-        IViewModelBase GetViewModelFromPage(PageMenuItem page, object item, bool useToolBar, bool cloneVM,
+        IViewModelBase GetViewModelFromPage(PageMenuItem page, object item = null, bool useToolBar = true, bool cloneVM = true,
             object parameters = null);
 
         IViewModelBase GetViewModelFromNavigateMessage(NavigateMessage msg);

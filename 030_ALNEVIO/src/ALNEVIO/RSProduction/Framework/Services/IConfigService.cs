@@ -8,5 +8,6 @@ namespace ALNEVIO.RSProduction.Framework.Services
         bool MissingConfig();
         string GetConfigValue(dynamic page, string key, dynamic producingUnit);
         void SetConfigValue(string key, string value);
+        System.Collections.Generic.IEnumerable<IValidatorResult> ValidateConfiguration(params IConfigurationValidator[] validators);
     }
 }

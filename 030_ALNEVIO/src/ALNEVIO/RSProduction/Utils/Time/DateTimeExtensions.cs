@@ -62,5 +62,17 @@ namespace ALNEVIO.RSProduction.Utils.Time
                 text += span.Minutes + " min ";
             return sign + text + Math.Round(span.Seconds + span.Milliseconds / 1000.0, 1).ToString(Culture) + " s";
         }
+
+        /// <summary>
+        /// The seven days of the week in the culture's order, beginning with its first day of the week.
+        /// </summary>
+        public static System.Collections.Generic.IList<DayOfWeek> GetDaysOrdered(CultureInfo culture)
+        {
+            var first = (int)culture.DateTimeFormat.FirstDayOfWeek;
+            var days = new System.Collections.Generic.List<DayOfWeek>();
+            for (int i = 0; i < 7; i++)
+                days.Add((DayOfWeek)((first + i) % 7));
+            return days;
+        }
     }
 }
