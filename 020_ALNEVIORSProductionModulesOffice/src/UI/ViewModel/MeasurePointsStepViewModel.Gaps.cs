@@ -11,8 +11,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     // names, and the check that runs when a point is edited.
     public partial class MeasurePointsStepViewModel : WizardStepViewModelBase
     {
-        const String cycleSignalDefaultName = "Cycle signal";
-        const String onOffSignalDefaultName = "On/off signal";
+        internal const String cycleSignalDefaultName = "Cycle signal";
+        internal const String onOffSignalDefaultName = "On/off signal";
 
         /// <summary>Adds an empty point with a random theme, counted as an OEE point.</summary>
         private void AddMeasurePointContainer()
@@ -57,7 +57,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         {
         }
 
-        private static string GetInputName(string signalName, string measurePointName)
+        internal static string GetInputName(string signalName, string measurePointName)
         {
             return measurePointName + " - " + signalName;
         }
