@@ -1,7 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.ProxyObject;
-using ALNEVIO.RSProduction.Framework.Entities.Base;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Services;
 using ALNEVIO.RSProduction.Framework.UI.Model;

@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Framework.Common;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
