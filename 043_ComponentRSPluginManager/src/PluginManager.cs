@@ -20,7 +20,7 @@ using Library.Syncronization.WCF;
 using Library.DataRepositoryShared.Xml;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework;
-using JaldaViaMetaServer = SyncClientWCF.JaldaViaServer;
+using JaldaViaMetaServer = SyncClientWCF.RSProductionServer;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using DataRepositoryShared;
@@ -1040,9 +1040,9 @@ namespace Component.RSPluginManager
 			}
 		}
 
-		public JaldaViaMetaServer.JaldaViaSystemServiceClient ConnectToMetaServer()
+		public JaldaViaMetaServer.RSProductionSystemServiceClient ConnectToMetaServer()
 		{
-			var client = new JaldaViaMetaServer.JaldaViaSystemServiceClient(ServiceHelper.CreateDefaultBinding(), ServiceHelper.CreateEndpoint(@"http://www.metaserver.example/MetaServer/"));
+			var client = new JaldaViaMetaServer.RSProductionSystemServiceClient(ServiceHelper.CreateDefaultBinding(), ServiceHelper.CreateEndpoint(@"http://www.metaserver.example/MetaServer/"));
 
 			ConfigureClientEndPoint(client.Endpoint);
 			return client;

@@ -11,6 +11,7 @@ using DataRepositoryShared.Data;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Library.DataRepositoryShared.Syncronization.Changes;
 using System.Runtime.CompilerServices;
+using Library.Syncronization.WCF;
 using System.Net;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Web;
@@ -245,7 +246,7 @@ namespace SyncClientWCF
             {
                 Statistics.GetModelPackageExecuted();
                 var guid = Guid.NewGuid();
-                var CommandState = Client.SynchronousCall(this, Statistics, "GetModelPackage", RSClientSyncSettings.GetModelPackageTimeout, new GetZippedModelPackageRequest()
+                var CommandState = Client.SynchronousCall(this, Statistics, "GetModelPackage", RSClientSyncSettings.GetModelPackageTimeout, new GetModelPackageRequest()
                 {
                     InstallationID = this.InstallationID,
                     LoadSessionID = LoadSessionID,

@@ -22,7 +22,7 @@ using System.ServiceModel.Description;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using SyncClientWCF.JaldaViaServer;
+using JaldaViaSystemServiceClient = SyncClientWCF.RSProductionServer.RSProductionSystemServiceClient;
 
 namespace Component.VeltaRix
 {
