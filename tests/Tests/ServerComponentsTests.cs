@@ -80,6 +80,73 @@ namespace Tests
             plugins.GetChangedDataItems(new List<RSEntity>());
         }
 
+        [Fact]
+        public void DefinitionManagerReadsTheDefinitionDataAndItsVersionWhenTheDefinitionServerCannotBeReached()
+        {
+            // The last definition data the server kept: the installation, its definition version
+            // and its part; the version's zip holds the entity definition linked to the part.
+            var program = ServerStartTests.LayOutServer(true);
+            var installation = Guid.NewGuid();
+            File.WriteAllText(Path.Combine(program, "DefinitionData.xml"),
+                "<RSEntity FormatVersion=\"1\">" +
+                Entity(installation, "d5b1cad4-42b9-4e4a-8bf4-57a57cb601b3", Field("4476249b-a0e4-4eaa-a8d5-433c498622f0", "1"), Reference("2e09fab3-16ae-4724-b1a3-d3a2a97c648b", VersionId)) +
+                Entity(VersionId, "d98b2420-a6b2-466f-9eeb-49468518b092", Field("a8204e10-65de-4aa4-8ef8-acb930e0b23f", "v1")) +
+                Entity(PartId, "821e8776-afde-42f2-be73-dd35ea465230", Reference("ef33cc94-c256-4602-b39c-c0337ac16acf", installation)) +
+                "</RSEntity>");
+            var definition = Guid.NewGuid();
+            Directory.CreateDirectory(Path.Combine(program, "DefinitionVersions"));
+            using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(program, "DefinitionVersions", "v1.zip"), System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(zip.CreateEntry("v1.xml").Open()))
+                writer.Write("<RSEntity FormatVersion=\"1\">" + Entity(definition, "71071d70-ab27-40a9-8690-f32ce6a6bc6b",
+                    Field("a97e7739-0841-4373-85af-9a9b0972d581", "Order"), Field("3a79a7b2-7583-41d8-964b-53e1d1d2a4a2", "True"),
+                    Field("8a226685-59ce-496f-a213-c4fe59bc89be", "False"), Field("cebf364d-a260-4bcb-b819-94e9a5b386f5", "True"),
+                    Reference("80401be1" + PartId.ToString().Substring(8), PartId)) + "</RSEntity>");
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(program, 1);
+
+            var manager = (Component.VeltaRix.DefinitionManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.VeltaRix.DefinitionManager() }));
+
+            var read = Assert.IsType<EntityDefinition>(Assert.Single(manager.GetDefinitions()));
+            Assert.Equal(definition, read.Id);
+            Assert.Equal("Order", read.Caption);
+            Assert.True(read.IsDimension);
+            Assert.Equal(new[] { installation, definition }, manager.GetAllDataItems().OfType<EntityData>().Select(x => x.Id));
+        }
+
+        [Fact]
+        public void DefinitionDataManagerServesTheDefinitionsOfTheBundledDefinitionModel()
+        {
+            // MasterVersion/DefinitionModel names the file repository; its definition folder
+            // holds one entity definition as JSON.
+            var program = ServerStartTests.LayOutServer(true);
+            var repository = Path.Combine(program, "Definitions");
+            var definition = Guid.NewGuid();
+            var folder = Path.Combine(repository, "Definition", "RSEntities", "71071d70-ab27-40a9-8690-f32ce6a6bc6b_Entity");
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Path.Combine(program, "MasterVersion"));
+            File.WriteAllText(Path.Combine(program, "MasterVersion", "DefinitionModel"), "{\"fileRepositoryPath\": \"" + repository + "\"}");
+            File.WriteAllText(Path.Combine(folder, definition + ".json"), "{\"" + definition + "\": {\"Id\": \"" + definition + "\", \"EntityTypeId\": \"71071d70-ab27-40a9-8690-f32ce6a6bc6b\", \"FieldData\": {" +
+                "\"a97e7739-0841-4373-85af-9a9b0972d581\": {\"FieldDefinitionId\": \"a97e7739-0841-4373-85af-9a9b0972d581\", \"DataValue\": \"Shift\"}," +
+                "\"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\": {\"FieldDefinitionId\": \"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\", \"DataValue\": \"True\"}," +
+                "\"8a226685-59ce-496f-a213-c4fe59bc89be\": {\"FieldDefinitionId\": \"8a226685-59ce-496f-a213-c4fe59bc89be\", \"DataValue\": \"True\"}," +
+                "\"cebf364d-a260-4bcb-b819-94e9a5b386f5\": {\"FieldDefinitionId\": \"cebf364d-a260-4bcb-b819-94e9a5b386f5\", \"DataValue\": \"False\"}}}}");
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(program, 1);
+
+            var manager = (Component.DefinitionDataManager.DefinitionDataManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.DefinitionDataManager.DefinitionDataManager() }));
+
+            var read = Assert.IsType<EntityDefinition>(Assert.Single(manager.GetDefinitions()));
+            Assert.Equal(definition, read.Id);
+            Assert.Equal("Shift", read.Caption);
+            Assert.True(read.IsReadOnly);
+            Assert.Equal(definition, Assert.Single(manager.GetAllDataItems().OfType<EntityData>()).Id);
+        }
+
+        static readonly Guid VersionId = Guid.NewGuid(), PartId = Guid.NewGuid();
+        static string Entity(Guid id, string type, params string[] fields) => "<RSEntity Id=\"" + id + "\" EntityTypeId=\"" + type + "\"><FieldData>" + string.Concat(fields) + "</FieldData></RSEntity>";
+        static string Field(string id, string value) => "<RSField FieldDefinitionId=\"" + id + "\" DataValue=\"" + value + "\" />";
+        static string Reference(string id, Guid value) => "<RSField FieldDefinitionId=\"" + id + "\" IsReference=\"True\" DataValue=\"" + value + "\" />";
+
         private class TestServerClient : IComponent, IServerClient
         {
             private readonly object model;
