@@ -1,13 +1,3 @@
-using Data;
-using ALNEVIO.RSProduction.DataModel.Decorators;
-using IxneLiaWPFCore.DBAccess;
-using IxneLiaWPFCore.MessagePoster;
-using IxneLiaWPFMessageViewer.DBAccess;
-using Library.Common.Server;
-using Library.Common.Server.MessageAdapter;
-using Library.DataProxy.Data.Handlers;
-using Library.DataProxy.Data.Utils.DataTree;
-using Library.WPF.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,22 +5,14 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using Library.Data.BOTimeline.Model;
 using Common.Interfaces;
 using Library.DataProxy;
-using Library.DataProxy.Implementation;
-using Library.DataProxy.Implementation.NHibernate;
-using Library.Python;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using DataRepositoryShared.Data.Model.DetailsOfEntity;
-using DataRepositoryShared.Data.Model.Procedures;
-using DataRepositoryShared.Data.Model.Reporting;
 using Library.Data;
 using Library.Data.Interfaces;
-using Library.Data.Utils;
 
 namespace Library.Syncronization
 {
@@ -118,7 +100,7 @@ namespace Library.Syncronization
                                 {
                                     List<IRSProxyItem> items = ((dynamic)cs.GetDataModel()).GetItems(entityTypeID);
                                     var h = PythonHost.Current;
-                                    List<object> results = h.ExecuteExpression(scriptText, items);
+                                    List<object> results = (List<object>)h.ExecuteExpression(scriptText, items);
                                     // Only items of this group whose ID matches a script result
                                     // are kept; results from the base type's items that match
                                     // nothing in the group are ignored.

@@ -2,13 +2,10 @@ using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Data.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Data;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.Data;
-using Library.Data.Client;
 using Library.Data.Interfaces;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
@@ -138,7 +135,7 @@ namespace Library.Syncronization
             {
                 try
                 {
-                    var item = CurrentSystem.ServerClient.GetDataModel().GetItem(proxyItemId);
+                    var item = GetDataModel().GetItem(proxyItemId);
                     if (item != null)
                     {
                         foreach (var lsc in loadSessionCache.GetList())

@@ -142,6 +142,38 @@ namespace Tests
             Assert.Equal(definition, Assert.Single(manager.GetAllDataItems().OfType<EntityData>()).Id);
         }
 
+        [Fact]
+        public void SyncHubHandsAChangeOnToTheOtherClientsAndReportsItsSaveToItsSource()
+        {
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(ServerStartTests.LayOutServer(true), 1);
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var hub = new Component.RSServerSyncClient();
+            var settings = hub.GetDefaultComponentSettings();
+            settings.Single(x => x.SettingName == "PortNumber").Value = port.ToString();
+            hub.InitializeComponent(system, settings, 1);
+            hub.RecieveChanges = true;
+            var toSave = new List<ChangeBase>();
+            hub.ChangeRecievedEvent += (sender, e) => toSave.Add(e.Change);
+            Guid source = Guid.NewGuid(), other = Guid.NewGuid();
+            Assert.True(hub.ClientCheckIn(other, DateTime.Now, 1, new List<Guid>()).IsNewClient);
+
+            var change = new ChangeBase { Id = Guid.NewGuid(), SourceClientID = source, EntityInstanceID = Guid.NewGuid(), FieldID = Guid.NewGuid(), Value = "7" };
+            hub.AddNewChangeItems(new List<ChangeBase> { change }, 1);
+
+            Assert.Same(change, Assert.Single(toSave));
+            Assert.Equal(change.Id, Assert.Single(hub.ClientCheckIn(other, DateTime.Now, 1, new List<Guid>()).NotSeenChanges).Id);
+            Assert.Empty(hub.ClientCheckIn(other, DateTime.Now, 1, new List<Guid> { change.Id }).NotSeenChanges);
+            hub.ReportSavedChanges(new List<Guid> { change.Id });
+            var update = Assert.Single(hub.CreateCheckInMessage(source, DateTime.Now).ChangeUpdates);
+            Assert.Equal(change.Id, update.ChangeID);
+            Assert.Equal(1, update.EventType);
+            hub.Disconnect();
+        }
+
         static readonly Guid VersionId = Guid.NewGuid(), PartId = Guid.NewGuid();
         static string Entity(Guid id, string type, params string[] fields) => "<RSEntity Id=\"" + id + "\" EntityTypeId=\"" + type + "\"><FieldData>" + string.Concat(fields) + "</FieldData></RSEntity>";
         static string Field(string id, string value) => "<RSField FieldDefinitionId=\"" + id + "\" DataValue=\"" + value + "\" />";

@@ -386,6 +386,12 @@ namespace DataRepositoryShared.Syncronization
         {
             foreach (var id in ChangeGuids)
             {
+                var taken = CurrentChanges.GetItem(id);
+                if (taken != null)
+                {
+                    taken.Saved = true;
+                    AddChangeUpdate(SavedChangesDictionary, taken, ChangeSavedEvent, null);
+                }
                 var change = _pendingChanges.GetItem(id);
                 if (change == null)
                     continue;
@@ -399,6 +405,8 @@ namespace DataRepositoryShared.Syncronization
 
         public void ReportSaveChangesFailed(List<Guid> ChangeGuids, string Message)
         {
+            foreach (var taken in CurrentChanges.GetItems(ChangeGuids).Where(x => x != null))
+                AddChangeUpdate(SavedChangesErrorDictionary, taken, ChangeSaveFailedEvent, Message);
             foreach (var change in _pendingChanges.GetItems(ChangeGuids).Where(x => x != null))
             {
                 change.SaveError = true;
@@ -438,6 +446,69 @@ namespace DataRepositoryShared.Syncronization
                 LongestChangeDelaySeconds = overdue.Count == 0 ? 0 : (long)overdue.Max(x => (now - x.ChangeDate).TotalSeconds)
             });
         }
+
+        #region The hub's side: the changes of the clients that check in here
+
+        /// <summary>The changes taken in from the clients, by id.</summary>
+        public ThreadsafeGenericGuidDictionary<ChangeBase> CurrentChanges { get; } = new ThreadsafeGenericGuidDictionary<ChangeBase>();
+
+        /// <summary>Per registered client, the changes it has not seen yet.</summary>
+        public ThreadsafeGenericGuidDictionary<ThreadsafeGenericGuidDictionary<ChangeBase>> ClientSyncChangeList { get; } = new ThreadsafeGenericGuidDictionary<ThreadsafeGenericGuidDictionary<ChangeBase>>();
+
+        public ThreadsafeGenericGuidDictionary<RSClientConnection> KnownClients { get; } = new ThreadsafeGenericGuidDictionary<RSClientConnection>();
+
+        /// <summary>Per source client, the answers on its changes: saved, or failed to save.</summary>
+        public ThreadsafeGenericGuidDictionary<ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>> SavedChangesDictionary { get; } = new ThreadsafeGenericGuidDictionary<ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>>();
+        public ThreadsafeGenericGuidDictionary<ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>> SavedChangesErrorDictionary { get; } = new ThreadsafeGenericGuidDictionary<ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>>();
+
+        /// <summary>
+        /// When set, the changes taken in are handed on for saving (ChangeRecievedEvent) and the
+        /// outcome reported back to the client they came from.
+        /// </summary>
+        public bool SaveChangeData { get; set; }
+
+        public void RegisterClient(Guid ClientID, string Name, long InstallationID)
+        {
+            KnownClients.AddItem(ClientID, new RSClientConnection() { ID = ClientID, Name = Name });
+            if (!ClientSyncChangeList.ContainsKey(ClientID))
+                ClientSyncChangeList.AddItem(ClientID, new ThreadsafeGenericGuidDictionary<ChangeBase>());
+        }
+
+        public void DisconnectClient(Guid ClientID)
+        {
+            KnownClients.RemoveItem(ClientID);
+            ClientSyncChangeList.RemoveItem(ClientID);
+        }
+
+        /// <summary>
+        /// Takes in a change of a client: kept, queued for every other registered client, applied
+        /// to the entities and, with SaveChangeData, handed on for saving.
+        /// </summary>
+        public void AddChangeDataItem(ChangeBase change)
+        {
+            CurrentChanges.AddItem(change.Id, change);
+            foreach (var client in ClientSyncChangeList.GetIndexes().Where(x => x != change.SourceClientID))
+                ClientSyncChangeList.GetItem(client).AddItem(change.Id, change);
+            ApplyToEntities(change);
+            if (SaveChangeData)
+                ChangeRecievedEvent?.Invoke(this, new ChangeRecievedEventArgs() { Change = change });
+        }
+
+        /// <summary>A client has seen a change: it is no longer queued for it.</summary>
+        public void AddChangeDataClientRecieved(Guid ChangeID, Guid ClientID)
+        {
+            if (ClientSyncChangeList.ContainsKey(ClientID))
+                ClientSyncChangeList.GetItem(ClientID).RemoveItem(ChangeID);
+        }
+
+        void AddChangeUpdate(ThreadsafeGenericGuidDictionary<ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>> updates, ChangeBase change, int eventType, string message)
+        {
+            if (!updates.ContainsKey(change.SourceClientID))
+                updates.AddItem(change.SourceClientID, new ThreadsafeGenericList<Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate>());
+            updates.GetItem(change.SourceClientID).AddItem(new Library.DataRepositoryShared.Syncronization.Changes.ChangeUpdate() { ChangeID = change.Id, EventType = eventType, EventDate = RSDateTime.Now, Message = message });
+        }
+
+        #endregion
 
         public List<ChangeBase> GetCurrentChanges()
         {
