@@ -1,3 +1,4 @@
+using DataManager = Component.RSDataManager.DataManager;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Component.RSDataManager;
 using Component.SQLServerTimeSeriesService;
