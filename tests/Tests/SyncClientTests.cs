@@ -41,6 +41,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Sync_client_WCF_counts_the_failed_calls_when_no_hub_answers()
+        {
+            var log = new Log();
+            var statistics = new Moq.Mock<IClientStatisticService>();
+            var container = new Unity.UnityContainer();
+            container.RegisterInstance(statistics.Object);
+            var client = new SyncClientWCF.WCFClient(container, null, log);
+
+            client.StartConnection(Guid.NewGuid(), 1, NoHub, null, 60000);
+            client.Disconnect();
+
+            Assert.False(client.ConnectionActive);
+            // HTTPS, then HTTP: each GetInstallationNumber call fails and is counted as such.
+            statistics.Verify(x => x.WebserviceTotalCalls(), Moq.Times.Exactly(2));
+            statistics.Verify(x => x.WebserviceCallFailed(), Moq.Times.Exactly(2));
+            Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "Connection");
+        }
+
+        [Fact]
         public void StartConnection_without_a_hub_reports_no_connection()
         {
             var log = new Log();
