@@ -195,7 +195,7 @@ namespace Library.Syncronization
             {
                 Id = item.ID,
                 EntityTypeId = item.EntityTypeID,
-                Values = columns.Where(x => !x.IsReference).Select(x => excludeNotNeeded && x.IsCalculated ? "" : serializer.SerializeObject(TypeHelper.GetProperty(item, TypeHelper.RemoveIllegalChars(x.Caption)))).ToArray(),
+                Values = columns.Where(x => !x.IsReference).Select(x => excludeNotNeeded && x.IsCalculated ? "" : serializer.SerializeObject((object)TypeHelper.GetProperty(item, TypeHelper.RemoveIllegalChars(x.Caption)))).ToArray(),
                 ReferenceValues = columns.Where(x => x.IsReference).Select(x => References(item, x)).ToArray()
             };
         }

@@ -17,7 +17,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Unity;
 using Xunit;
-using DataManager = Component.RSDataManager.DataManager;
 
 namespace Tests
 {
