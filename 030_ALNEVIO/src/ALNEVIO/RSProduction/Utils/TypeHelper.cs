@@ -308,11 +308,7 @@ namespace ALNEVIO.RSProduction.Utils
                 return default(T);
             }
         }
-<<<<<<< HEAD
-        public static dynamic GetProperty(object obj, String propName) {
-=======
-        public static object GetProperty(this object obj, String propName) {
->>>>>>> ui2
+        public static dynamic GetProperty(this object obj, String propName) {
             return GetProperty<object>(obj, propName);
         }
 

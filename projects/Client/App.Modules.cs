@@ -1,0 +1,26 @@
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools;
+using Microsoft.Practices.Unity;
+using Prism.Modularity;
+using Prism.Regions;
+
+namespace Client
+{
+    public partial class App
+    {
+        /// <summary>
+        /// The office tools module registers itself as IOfficeToolsModule and switches to its UI,
+        /// whose main view model replaces the loading screen. The operator tools module is loaded by
+        /// the office tools' operator views when they first need it.
+        /// </summary>
+        partial void InitializeModules()
+        {
+            ((IModule)Container.Resolve<RSPOfficeToolsModule>()).Initialize();
+            IRSModule module = Container.Resolve<IOfficeToolsModule>();
+            var region = Container.Resolve<IRegionManager>().Regions[ShellRegion];
+            foreach (var view in new System.Collections.Generic.List<object>(region.Views)) region.Remove(view);
+            ShowInShell((ViewModelBase)module.MainViewModel);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.View;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
+using Microsoft.Practices.Unity;
+using Prism.Regions;
+
+namespace Client
+{
+    /// <summary>
+    /// The client's start: builds the container, shows the shell with the start-up screens in its
+    /// region and initialises the framework and the modules.
+    /// </summary>
+    public partial class App : Application
+    {
+        const string ShellRegion = ClientContainer.ShellRegion;
+
+        /// <summary>The application's container, as the shell reads it from Application.Current.</summary>
+        public IUnityContainer Container { get; private set; }
+
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
+        partial void InitializeModules();
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            Container = ClientContainer.Create();
+
+            // The shell shows the last view added to its region.
+            var shell = Container.Resolve<ShellView>();
+            shell.DataContext = Container.Resolve<ShellViewModel>();
+            var region = Container.Resolve<IRegionManager>().Regions[ShellRegion];
+            region.Views.CollectionChanged += (s, a) => ((ContentControl)shell.ShellRegion).Content = region.Views.LastOrDefault();
+            MainWindow = shell;
+            shell.Show();
+
+            // Until a terminal type is chosen the start-up asks for it; otherwise the framework
+            // loading screen stands while the modules start.
+            if (!Container.Resolve<ILocalDataStore>().IsConfigured)
+            {
+                ShowInShell(Container.Resolve<SelectTerminalTypeViewModel>());
+                return;
+            }
+            ShowInShell(Container.Resolve<FrameworkLoadingViewModel>());
+            InitializeModules();
+        }
+
+        /// <summary>Adds the view model's view (or the view model, without one) to the shell's region.</summary>
+        void ShowInShell(ViewModelBase viewModel)
+        {
+            viewModel.Wakeup();
+            Container.Resolve<IRegionManager>().AddToRegion(ShellRegion, (object)viewModel.View ?? viewModel);
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.Services;
+using ALNEVIO.RSProduction.Modules.ClientStartup;
+using Microsoft.Practices.Unity;
+using Prism.Regions;
+
+namespace Client
+{
+    /// <summary>
+    /// The container that the client's start builds; apart from App, so that it is built without
+    /// loading WPF's PresentationFramework.
+    /// </summary>
+    public static partial class ClientContainer
+    {
+        /// <summary>The region of the shell that the modules switch their main views into.</summary>
+        public const string ShellRegion = "ShellRegion";
+
+        /// <summary>
+        /// The container with the services that the shell, the start-up screens and the modules
+        /// resolve; the framework module registers its types into it.
+        /// </summary>
+        public static IUnityContainer Create()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<ILog>(new Log());
+            container.RegisterInstance<IMessenger>(new Messenger());
+            container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.RSProduction.Framework.Infrastructure.DispatcherHelper());
+            container.RegisterType<ILocalDataStore, LocalDataFileStore>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IGuidedTourService, GuidedTourService>(new ContainerControlledLifetimeManager());
+
+            var applicationState = new ApplicationState { AppType = ApplicationType.Client };
+            container.RegisterInstance<IApplicationState>(applicationState);
+            container.RegisterInstance<IOperatorToolsApplicationState>(applicationState);
+
+            var regionManager = new RegionManager();
+            regionManager.Regions.Add(new Region { Name = ShellRegion, RegionManager = regionManager });
+            container.RegisterInstance<IRegionManager>(regionManager);
+
+            new RSPClientStartupModule(container).Initialize();
+            InitializeFramework(container);
+            return container;
+        }
+
+        static partial void InitializeFramework(IUnityContainer container);
+    }
+}
