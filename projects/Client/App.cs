@@ -1,8 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
@@ -15,7 +18,7 @@ namespace Client
     /// The client's start: builds the container, shows the shell with the start-up screens in its
     /// region and initialises the framework and the modules.
     /// </summary>
-    public partial class App : Application
+    public partial class App : Application, IRSProductionApplication
     {
         const string ShellRegion = ClientContainer.ShellRegion;
 
@@ -33,7 +36,7 @@ namespace Client
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            Container = ClientContainer.Create();
+            Container = ClientContainer.Create(this);
 
             // The shell shows the last view added to its region.
             var shell = Container.Resolve<ShellView>();
@@ -59,6 +62,30 @@ namespace Client
         {
             viewModel.Wakeup();
             Container.Resolve<IRegionManager>().AddToRegion(ShellRegion, (object)viewModel.View ?? viewModel);
+        }
+
+        public void ShowMessagePrompt(string caption, string message)
+        {
+            Dispatcher.Invoke(() => MessageBox.Show(message, caption));
+        }
+
+        public void CloseApplication(bool option)
+        {
+            Dispatcher.Invoke(Shutdown);
+        }
+
+        /// <summary>
+        /// Starts the client again after the given seconds (with the non-empty arguments on its
+        /// command line) and closes this one.
+        /// </summary>
+        public void RestartApplication(bool option1, int seconds, bool option2, string argument1, string argument2, string argument3, string argument4, string argument5)
+        {
+            var arguments = string.Join(" ", new[] { argument1, argument2, argument3, argument4, argument5 }.Where(a => !string.IsNullOrEmpty(a)));
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(t => Dispatcher.Invoke(() =>
+            {
+                Process.Start(ResourceAssembly.Location, arguments);
+                Shutdown();
+            }));
         }
     }
 }

@@ -1,9 +1,13 @@
 using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.Services;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using Library.DataProxy.Helpers;
 using ALNEVIO.RSProduction.Modules.ClientStartup;
 using Microsoft.Practices.Unity;
 using Prism.Regions;
@@ -21,13 +25,19 @@ namespace Client
 
         /// <summary>
         /// The container with the services that the shell, the start-up screens and the modules
-        /// resolve; the framework module registers its types into it.
+        /// resolve; the framework module registers its types into it. The application that the
+        /// framework asks to prompt, close or restart is registered before it.
         /// </summary>
-        public static IUnityContainer Create()
+        public static IUnityContainer Create(IRSProductionApplication application)
         {
             var container = new UnityContainer();
+            container.RegisterInstance(application);
             container.RegisterInstance<ILog>(new Log());
+            container.RegisterInstance<IPythonHost>(new PythonHost(container, container.Resolve<ILog>()));
             container.RegisterInstance<IMessenger>(new Messenger());
+            container.RegisterInstance<ITypeResolver>(new TypeResolver());
+            container.RegisterInstance<ISerializeHelper>(new SerializeHelper());
+            container.RegisterType<IRSProxyItem, RSProxyItem>();
             container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.RSProduction.Framework.Infrastructure.DispatcherHelper());
             container.RegisterType<ILocalDataStore, LocalDataFileStore>(new ContainerControlledLifetimeManager());
             container.RegisterType<IGuidedTourService, GuidedTourService>(new ContainerControlledLifetimeManager());

@@ -3,6 +3,8 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Modules.ClientStartup;
 using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
 using Client;
+using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
+using Moq;
 using Prism.Regions;
 using Xunit;
 
@@ -11,13 +13,16 @@ namespace Tests
     public class ClientStartTests
     {
         [Fact]
-        public void StartContainer_ServesTheStartUpScreenTheOperatorToolsStateAndTheShellRegion()
+        public void StartContainer_JoinsTheFrameworkAndServesTheStartUpScreenAndTheShellRegion()
         {
-            var container = ClientContainer.Create();
+            var previous = Environment.Current;
+            var container = ClientContainer.Create(new Mock<IRSProductionApplication>().Object);
+            // The framework module's environment becomes the program's; other tests keep theirs.
+            typeof(Environment).GetProperty("Current").SetValue(null, previous);
 
             // The operator tools (hierarchy picker) and the framework read one client state.
             var state = container.Resolve<IOperatorToolsApplicationState>();
-            Assert.Same(state, container.Resolve<IApplicationState>());
+            Assert.Same(state, container.Resolve<IEnvironment>().ApplicationState);
             Assert.Equal(ApplicationType.Client, state.AppType);
             Assert.NotNull(container.Resolve<RSPClientStartupModule>());
             Assert.NotNull(container.Resolve<InstallationSelectionViewModel>());

@@ -28,7 +28,11 @@ namespace Tests
             var mapping = new StorageMappingItemCollection(conceptual, store, new[] { Resource("dbRSSystemEntities.msl") });
 
             Assert.Equal("tblModules", store.GetEntityContainer("dbRSSystemModelStoreContainer").GetEntitySetByName("Module", false).Table);
-            var classes = typeof(dbRSSystemEntities).Assembly.GetTypes().Where(t => t.Namespace == "Library.dbRSSystemEntities" && t.IsSubclassOf(typeof(EntityObject))).ToList();
+            // Under Mono, Framework's types with WPF-typed fields fail to load once the framework module has run.
+            System.Type[] types;
+            try { types = typeof(dbRSSystemEntities).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            var classes = types.Where(t => t.Namespace == "Library.dbRSSystemEntities" && t.IsSubclassOf(typeof(EntityObject))).ToList();
             var container = conceptual.GetEntityContainer("dbRSSystemEntities");
             Assert.Equal(classes.Count, container.BaseEntitySets.Count);
             foreach (var type in classes)
