@@ -1,7 +1,6 @@
 using DataManager = Component.RSDataManager.DataManager;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using Component.RSDataManager;
-using DataManager = Component.RSDataManager.DataManager;
 using Component.SQLServerTimeSeriesService;
 using Library.Data;
 using Library.DataProxy.Model;
