@@ -12,7 +12,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Workflow;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
-using ALNEVIO.RSProduction.Runtime;
 using Library.DataProxy.Helpers;
 using DataRepositoryShared.Data;
 using ALNEVIO.RSProduction.Framework.Scripting;
@@ -32,7 +31,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
         /// short Name matches, so Name must be unique per ID.
         /// </summary>
         private static List<TypeBuilder> typeBuilders = new List<TypeBuilder>();
-        private const string NAME_SPACE = "ALNEVIO.JaldaVia.Framework.Data.ProxyTypes";
+        private const string NAME_SPACE = "ALNEVIO.RSProduction.Framework.Data.ProxyTypes";
 
         /// <summary>
         /// Keyed by entity type ID. BuildTypeCache uses Add, so building the same IDs a second time

@@ -163,7 +163,7 @@ namespace ALNEVIO.RSProduction.Utils
             }
         }
 
-        public static IEnumerable<PropertyInfo> GetPropertiesOfType(object obj, Type propertyType, bool includeParent) {
+        public static IEnumerable<PropertyInfo> GetPropertiesOfType(this object obj, Type propertyType, bool includeParent) {
             List<PropertyInfo> pInfoList = new List<PropertyInfo>();
             try {
                 var props = obj.GetType().GetProperties();

@@ -9,7 +9,6 @@ using System.Windows;
 using System.ComponentModel.DataAnnotations;
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Framework.Data.Descriptors;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
@@ -20,9 +19,7 @@ using ALNEVIO.RSProduction.Framework.Workflow;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using ALNEVIO.RSProduction.Utils;
 using Microsoft.Practices.Unity;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Exceptions;
-using Common.Library.Extensions;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Security;
+using IComponent = ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IComponent;
 
 namespace ALNEVIO.RSProduction.Framework.Data.Model
 {
@@ -126,7 +123,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
         IPopupService _popupService;
         bool _isAwake = false;
 
-        public void Initialize(Microsoft.Practices.Unity.IUnityContainer container)
+        public void Initialize(IUnityContainer container)
         {
             // Initialization runs once; later calls with another container are ignored.
             if (_initialized)

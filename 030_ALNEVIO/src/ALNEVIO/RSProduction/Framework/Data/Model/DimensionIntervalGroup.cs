@@ -5,11 +5,9 @@ using System.ComponentModel;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.OEE;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Utils.Time;
-using ALNEVIO.RSProduction.Data.Client.Helpers;
 using System.ComponentModel.DataAnnotations;
 
 
@@ -19,7 +17,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
     /// A set of intervals exposed as an IRSProxyItem so it can be handled like an entity. Most
     /// interface members are fixed values or no-ops.
     /// </summary>
-    public class DimensionIntervalGroup : IRSProxyItem, INotifyPropertyChanged
+    public class DimensionIntervalGroup : RSProxyItem, IRSProxyItem, INotifyPropertyChanged
     {
 
 

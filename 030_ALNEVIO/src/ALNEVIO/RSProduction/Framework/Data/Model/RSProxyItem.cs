@@ -199,6 +199,20 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
             return value;
         }
 
+        /// <summary>
+        /// Body of a method of a generated proxy type (methodID: the method's ID): the method's
+        /// script from this item's definitions, run by the Python host in scope (which holds
+        /// _this and the arguments); its value is the method's result.
+        /// </summary>
+        public object ExecutePythonMethod(string methodID, IScriptScope scope)
+        {
+            var id = new Guid(methodID);
+            var method = GetDefinitions().Where(e => e.Methods != null).SelectMany(e => e.Methods.Values).FirstOrDefault(m => m.ID == id);
+            if (method == null || _python == null || string.IsNullOrEmpty(method.MethodBody))
+                return null;
+            return _python.ExecuteExpression(method.MethodBody, scope);
+        }
+
         public void InvalidateCalculatedValueFromCache(Guid fieldID)
         {
             lock (_calculatedValues)
