@@ -2,16 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.Data.Actions;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.Services;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using DataRepositoryShared;
 using Library.DataRepositoryShared;
 using Library.Utils.UI;
 using Moq;
 using Unity;
+using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
 using RSEnvironment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 using Xunit;
@@ -200,6 +204,33 @@ namespace Tests
             {
                 System.IO.File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void ProxyTypeBuiltFromItsDefinitionIsFoundByNameAndRunsItsPythonMethod()
+        {
+            Guid machineID = Guid.NewGuid(), methodID = Guid.NewGuid();
+            var definition = new RSMetaEntity
+            {
+                ID = machineID, BaseTypeID = RSEntityTypes.RSDataProxyItem, Caption = "Machine",
+                Methods = new Dictionary<Guid, RSMetaMethod>
+                {
+                    { methodID, new RSMetaMethod { ID = methodID, EntityTypeID = machineID, Caption = "Scaled", ReturnDataType = RSEntityTypes.RSInt, MethodBody = "factor * 3",
+                        Parameters = new Dictionary<Guid, RSMetaMethodParameter> { { Guid.NewGuid(), new RSMetaMethodParameter { Caption = "factor", DataType = RSEntityTypes.RSInt } } } } }
+                }
+            };
+            // the data types by their CLR types, without the resolver's WPF colour type that Mono lacks
+            var dataTypes = new Mock<ITypeResolver>();
+            dataTypes.Setup(r => r.GetCLRType(RSEntityTypes.RSInt, It.IsAny<bool>())).Returns(typeof(int));
+            var proxy = new RSItemDataProxy(dataTypes.Object, new Log());
+
+            proxy.BuildTypeCache(new List<RSMetaEntity> { definition });
+            var machine = (RSProxyItem)proxy.CreateInstance(new RSEntity { Id = Guid.NewGuid(), EntityTypeId = machineID, BaseTypeId = RSEntityTypes.RSDataProxyItem });
+            machine.MetaEntity = definition;
+            machine.Python = new PythonHost(new UnityContainer(), new Log());
+
+            Assert.IsType(new TypeResolver().Resolve("ALNEVIO.RSProduction.Framework.Data.ProxyTypes." + machineID), machine);
+            Assert.Equal(42, machine.GetType().GetMethod("Scaled").Invoke(machine, new object[] { 14 }));
         }
     }
 }
