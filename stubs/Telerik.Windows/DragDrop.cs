@@ -1,6 +1,6 @@
 // Stand-in for Telerik UI for WPF's drag and drop (Telerik.Windows.DragDrop, .Behaviors,
-// Telerik.Windows.Controls.DragDrop): handler registration kept per element, payload look-up and the
-// data converter base. No drag is started here; the handlers are kept for whoever raises them.
+// Telerik.Windows.Controls.DragDrop): handler registration kept per element, payload look-up, the
+// dragged items of a type and the data converter base. No drag is started here; the handlers are kept for whoever raises them.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -43,6 +43,45 @@ namespace Telerik.Windows.DragDrop
 
 namespace Telerik.Windows.DragDrop.Behaviors
 {
+    public static class DataObjectHelper
+    {
+        /// <summary>Whether the dragged data holds items of the type.</summary>
+        public static bool GetDataPresent(object data, Type format, bool autoConvert = false)
+        {
+            return GetData(data, format, autoConvert) != null;
+        }
+
+        /// <summary>
+        /// The dragged items of the type: those stored in a data object under any of its formats,
+        /// or the data itself (an item or a list of items); null when none is of the type.
+        /// </summary>
+        public static System.Collections.IEnumerable GetData(object data, Type format, bool autoConvert = false)
+        {
+            var payloads = new List<object>();
+            var dataObject = data as IDataObject;
+            if (dataObject != null)
+            {
+                foreach (var name in dataObject.GetFormats(autoConvert))
+                    payloads.Add(dataObject.GetData(name, autoConvert));
+            }
+            else
+                payloads.Add(data);
+            var items = new List<object>();
+            foreach (var payload in payloads)
+            {
+                var list = payload as System.Collections.IEnumerable;
+                if (list != null && !(payload is string))
+                {
+                    foreach (var item in list)
+                        if (format.IsInstanceOfType(item)) items.Add(item);
+                }
+                else if (format.IsInstanceOfType(payload))
+                    items.Add(payload);
+            }
+            return items.Count > 0 ? items : null;
+        }
+    }
+
     public class DataConverter
     {
         public virtual string[] GetConvertToFormats() { return new string[0]; }

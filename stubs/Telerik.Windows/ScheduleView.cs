@@ -95,7 +95,7 @@ namespace Telerik.Windows.Controls
         public DateTime Start { get; set; }
         public DateTime End { get; set; }
         public bool IsReadOnly { get; set; }
-        public IList Resources { get { return resources; } }
+        public IList<object> Resources { get { return resources; } }
     }
 
     public class DragDropSlot : Slot

@@ -16,13 +16,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Behaviors
     public class CommandDragDropBehavior2 : Behavior<RadDiagram>
     {
         public static readonly DependencyProperty DragCommandProperty =
-            DependencyProperty.Register("DragCommand", typeof(ICommand), typeof(CommandDragDropBehavior), new PropertyMetadata(null));
+            DependencyProperty.Register("DragCommand", typeof(ICommand), typeof(CommandDragDropBehavior2), new PropertyMetadata(null));
 
         public static readonly DependencyProperty DropCommandProperty =
-            DependencyProperty.Register("DropCommand", typeof(ICommand), typeof(CommandDragDropBehavior), new PropertyMetadata(null));
+            DependencyProperty.Register("DropCommand", typeof(ICommand), typeof(CommandDragDropBehavior2), new PropertyMetadata(null));
 
         public static readonly DependencyProperty DragCueTemplateProperty =
-            DependencyProperty.Register("DragCueTemplate", typeof(DataTemplate), typeof(CommandDragDropBehavior), new PropertyMetadata(null));
+            DependencyProperty.Register("DragCueTemplate", typeof(DataTemplate), typeof(CommandDragDropBehavior2), new PropertyMetadata(null));
 
         protected override void OnAttached()
         {

@@ -242,12 +242,12 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
                         // Languages without a code are skipped. Sorting by Caption sets the row
                         // order in the popup.
-                        foreach (IRSProxyItem language in languages.Where(x => !String.IsNullOrEmpty(x.Code)))
+                        foreach (IRSProxyItem language in languages.Where(x => !String.IsNullOrEmpty(((dynamic)x).Code)))
                         {
                             LocalizedStringItem item = null;
                             // Entries are matched by prefix, so the first entry that starts with
                             // the language code is used.
-                            string s = arrValues.FirstOrDefault(x => x.StartsWith(language.Code));
+                            string s = arrValues.FirstOrDefault(x => x.StartsWith(((dynamic)language).Code));
                             if (s != null)
                             {
                                 var splitted = s.Split('|');
@@ -425,7 +425,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
             public event PropertyChangedEventHandler PropertyChanged;
 
-            public IRSProxyItem Language
+            public dynamic Language
             {
                 get;
                 set;

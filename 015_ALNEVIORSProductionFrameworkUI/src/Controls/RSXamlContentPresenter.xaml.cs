@@ -76,7 +76,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                     string xamlSource = "";
                     if (ALNEVIO.RSProduction.Utils.TypeHelper.PropertyExist(rsItem, "XAMLSource"))
                     {
-                        xamlSource = rsItem.XAMLSource.Value.ToString();
+                        xamlSource = ((dynamic)rsItem).XAMLSource.Value.ToString();
                     }
                     else if (!string.IsNullOrEmpty(uc.PropertyName))
                     {

@@ -30,7 +30,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
                 {
                     // The expression gets the bound item and all items of the referenced type, the
                     // second argument to GetItems being true here as below.
-                    var res = ri.Python.ExecuteExpression(exp, ri, new ObservableCollection<IRSProxyItem>(ri.Model.GetItems(referenceInfo.ReferenceDataType, true)));
+                    dynamic res = ri.Python.ExecuteExpression(exp, ri, new ObservableCollection<IRSProxyItem>(ri.Model.GetItems(referenceInfo.ReferenceDataType, true)));
                     ObservableCollection<IRSProxyItem> golbresulist = new ObservableCollection<IRSProxyItem>();
                     foreach (var item in res)
                     {

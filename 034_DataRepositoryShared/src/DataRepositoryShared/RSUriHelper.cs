@@ -22,5 +22,20 @@ namespace Library.DataRepositoryShared
             }
             return new Uri(new Uri(String.Format("http://{0}/{1}/", hub.URL, store.InstallationID)), "api/webhook/");
         }
+
+        /// <summary>
+        /// The installer of the server's current client on the store's installation's first known
+        /// hub (the HTTP API's download route), as the client's update fetches it; null while no hub
+        /// is known.
+        /// </summary>
+        public static Uri GetClientDownloadUri(IDataStore store)
+        {
+            var hub = store.CurrentSettings?.KnownHubs.FirstOrDefault();
+            if (hub == null)
+            {
+                return null;
+            }
+            return new Uri(new Uri(String.Format("http://{0}/{1}/", hub.URL, store.InstallationID)), "data/download/currentclient.msi");
+        }
     }
 }

@@ -58,11 +58,16 @@ namespace ALNEVIO.RSProduction.Utils.Time
             return date.ToString("d", Culture);
         }
 
-        public static string FormatTimeSpan(this TimeSpan span, bool longText = false)
+        /// <summary>
+        /// The short form "h:mm:ss" takes the milliseconds as "h:mm:ss.fff" when showMilliseconds is set.
+        /// </summary>
+        public static string FormatTimeSpan(this TimeSpan span, bool longText = false, bool showMilliseconds = false)
         {
             var sign = span < TimeSpan.Zero ? "-" : "";
             span = span.Duration();
             var hours = (long)span.TotalHours;
+            if (!longText && showMilliseconds)
+                return string.Format("{0}{1}:{2:00}:{3:00}.{4:000}", sign, hours, span.Minutes, span.Seconds, span.Milliseconds);
             if (!longText)
                 return string.Format("{0}{1}:{2:00}:{3:00}", sign, hours, span.Minutes, span.Seconds);
             var text = hours > 0 ? hours + " h " : "";

@@ -141,7 +141,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
         }
         private IRSProxyItem _selectedEntityType;
 
-        public IRSProxyItem SelectedEntityType
+        public dynamic SelectedEntityType
         {
             get
             {
@@ -206,7 +206,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             }
         }
 
-        private List<PropertyItem> GetMethods(IRSProxyItem EntityType)
+        private List<PropertyItem> GetMethods(dynamic EntityType)
         {
             List<PropertyItem> MethodList = new List<PropertyItem>();
             // These two types are described from their client model classes through reflection
@@ -246,7 +246,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
                     
                     // Parameters are ordered by Position so the signature reads in declaration
                     // order, e.g. "Calc(System.Int32 a, System.String b)".
-                    RS.PropertyName = method.Caption + "(" + string.Join(", ", ((RSReferenceCollectionBase)method.Parameters).OrderBy(x => x.Position).Select(x => x.DataType.ToString() + " " + x.Caption).ToList()) + ")";
+                    RS.PropertyName = method.Caption + "(" + string.Join(", ", ((RSReferenceCollectionBase)method.Parameters).Cast<dynamic>().OrderBy(x => x.Position).Select(x => x.DataType.ToString() + " " + x.Caption).ToList()) + ")";
                     // A method without a return type leaves DataType null.
                     RS.DataType = method.ReturnDataType?.ToString();
                     RS.Item = method;
@@ -265,7 +265,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             return MethodList;
         }
 
-        private List<PropertyItem> GetFields(IRSProxyItem EntityType)
+        private List<PropertyItem> GetFields(dynamic EntityType)
         {
             //Alapból visszaadja az EntityTypehoz rendelt tulajdonságokat
             List<PropertyItem> PropertyList = new List<PropertyItem>();

@@ -5,6 +5,7 @@ using GalaSoft.MvvmLight.Command;
 using RSFramework = ALNEVIO.RSProduction.Framework;
 using RSData = ALNEVIO.RSProduction.Framework.Data.Model;
 using Library.DataRepositoryShared;
+using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using System.Windows;

@@ -4,6 +4,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Library.DataRepositoryShared;
 using Library.DataRepositoryShared.Syncronization;
+using DataRepositoryShared.Syncronization;
 using Microsoft.Practices.Unity;
 using System;
 using System.Diagnostics;

@@ -73,7 +73,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             }
             return obj;
         }
-        public object FormVM
+        public dynamic FormVM
         {
             get
             {

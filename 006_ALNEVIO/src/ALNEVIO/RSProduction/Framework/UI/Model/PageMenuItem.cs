@@ -29,6 +29,15 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
         PartsManager = 15,
         ShowDetails = 16,
         PDFViewer = 17,
+        // the page kinds the page icons are chosen by
+        Edit = EditView,
+        Grid = GridView,
+        WebPage = ExternalPageView,
+        Settings = 18,
+        List = 19,
+        Informative = 20,
+        Chart = 21,
+        HTML = 22,
     }
 
     /// <summary>
