@@ -1,5 +1,6 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): RadWindow and its alert and confirm
-// dialogs, shown here as plain WPF windows and message boxes.
+// dialogs, shown here as plain WPF windows and message boxes; the animation switch and the parent
+// look-up.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -47,6 +48,31 @@ namespace Telerik.Windows.Controls
             Close();
         }
 
+        /// <summary>The window that owns this one; a control stands for the window it is in.</summary>
+        public new ContentControl Owner
+        {
+            get { return base.Owner; }
+            set { base.Owner = value as Window ?? (value == null ? null : GetWindow(value)); }
+        }
+
+        private object icon;
+
+        /// <summary>An image source, or an Image control whose source the window shows.</summary>
+        public new object Icon
+        {
+            get { return icon; }
+            set { icon = value; base.Icon = value as System.Windows.Media.ImageSource ?? (value as Image)?.Source; }
+        }
+
+        public bool CanClose { get; set; } = true;
+
+        public bool IsTopmost { get { return Topmost; } set { Topmost = value; } }
+
+        public void BringToFront()
+        {
+            Activate();
+        }
+
         public static void Alert(object content)
         {
             Alert(new DialogParameters { Content = content });
@@ -77,6 +103,32 @@ namespace Telerik.Windows.Controls
     }
 
     public class RadTabbedWindow : RadWindow { }
+
+    public static class AnimationManager
+    {
+        public static readonly DependencyProperty IsAnimationEnabledProperty =
+            DependencyProperty.RegisterAttached("IsAnimationEnabled", typeof(bool), typeof(AnimationManager), new PropertyMetadata(true));
+
+        public static void SetIsAnimationEnabled(DependencyObject element, bool value) { element.SetValue(IsAnimationEnabledProperty, value); }
+        public static bool GetIsAnimationEnabled(DependencyObject element) { return (bool)element.GetValue(IsAnimationEnabledProperty); }
+    }
+
+    public static class ParentOfTypeExtensions
+    {
+        /// <summary>The nearest element of the type above this one, through visual and logical parents; null if none.</summary>
+        public static T ParentOfType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            var parent = element == null ? null : Up(element);
+            while (parent != null && !(parent is T))
+                parent = Up(parent);
+            return parent as T;
+        }
+
+        private static DependencyObject Up(DependencyObject element)
+        {
+            return (element is System.Windows.Media.Visual ? System.Windows.Media.VisualTreeHelper.GetParent(element) : null) ?? LogicalTreeHelper.GetParent(element);
+        }
+    }
 
     public enum AlertScreenPosition { TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
 

@@ -3,6 +3,7 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.Resources;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Utils;
