@@ -16,7 +16,7 @@ namespace Telerik.Windows.Diagrams.Core
         IEnumerable<ILink> Links { get; }
     }
 
-    public interface IGraphSource<TNode>
+    public interface IGraphSource<TNode> : IGraphSource
     {
         IEnumerable<TNode> Items { get; }
         IEnumerable<ILink<TNode>> Links { get; }
@@ -41,6 +41,12 @@ namespace Telerik.Windows.Diagrams.Core
 
     /// <summary>Key/value store that a diagram item writes itself into and reads itself back from.</summary>
     public class SerializationInfo : Dictionary<string, object> { }
+}
+
+namespace Telerik.Windows.Controls.Diagrams.Extensions
+{
+    /// <summary>An entry of a shape gallery.</summary>
+    public class GalleryItem { }
 }
 
 namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
@@ -99,6 +105,9 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("GraphSource", typeof(IGraphSource), typeof(RadDiagram), new PropertyMetadata(null));
 
         public IGraphSource GraphSource { get { return (IGraphSource)GetValue(GraphSourceProperty); } set { SetValue(GraphSourceProperty, value); } }
+
+        /// <summary>The shapes among the diagram's items.</summary>
+        public IEnumerable<IShape> Shapes { get { return System.Linq.Enumerable.OfType<IShape>(Items); } }
     }
 }
 

@@ -17,7 +17,13 @@ namespace Telerik.Windows.Controls
 
     public class RadSplitContainer : ItemsControl { }
 
-    public class RadPaneGroup : TabControl { }
+    public enum DockPosition { Center, Left, Top, Right, Bottom }
+
+    public class RadPaneGroup : RadTabControl
+    {
+        /// <summary>Adds the pane to the group (the stand-in does not split the group by position).</summary>
+        public void AddItem(RadPane pane, DockPosition dockPosition) { Items.Add(pane); }
+    }
 
     public class RadPane : HeaderedContentControl
     {

@@ -22,6 +22,9 @@ namespace Telerik.Windows.Controls
         public EventHandler<WindowClosedEventArgs> Closed { get; set; }
     }
 
+    /// <summary>The content of a confirmation window: the text or control it shows.</summary>
+    public class RadConfirm : ContentControl { }
+
     public class RadWindow : Window
     {
         public static readonly DependencyProperty HeaderProperty =

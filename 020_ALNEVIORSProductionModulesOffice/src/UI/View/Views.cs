@@ -491,8 +491,31 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    /// <summary>
+    /// The entity model view's layout (its XAML is not in the sources): the diagram of the view
+    /// model's graph source.
+    /// </summary>
+    public partial class EntityModelView
+    {
+        private Telerik.Windows.Controls.RadDiagram diagram;
+
+        private void InitializeComponent()
+        {
+            diagram = new Telerik.Windows.Controls.RadDiagram();
+            diagram.SetBinding(Telerik.Windows.Controls.RadDiagram.GraphSourceProperty, new System.Windows.Data.Binding("GraphSource"));
+            Content = diagram;
+        }
+    }
+
     public class WorkflowEditorView : UserControl, IWorkflowEditorView
     {
+        public WorkflowEditorView()
+        {
+            Content = Panes;
+        }
+
+        /// <summary>The pane group the editor docks one tab per open container into.</summary>
+        public Telerik.Windows.Controls.RadPaneGroup Panes { get; } = new Telerik.Windows.Controls.RadPaneGroup();
     }
 
     public class WorkflowObservationActionDetailsView : UserControl, IWorkflowObservationActionDetailsView

@@ -5,9 +5,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Utils.Converters;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Execute;
-using ALNEVIO.RSProduction.UtilsWCF.Services.UtilityRS;
 using Library.DataProxy.Collections;
 using Library.GUIControls;
 using Microsoft.Practices.Unity;
@@ -22,10 +19,8 @@ using System.Windows.Controls;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Library.WPF.Utils;
 using ALNEVIO.RSProduction.Framework.Services;
 using Library.DataProxy;
-using ALNEVIO.RSProduction.Utils.Json;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

@@ -3,25 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.MessageBroker;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.Core.Messages;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Modules.Base.Extensions;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using ALNEVIO.RSProduction.Modules.RSCoreModule.Business;
-using ALNEVIO.RSProduction.Modules.RSCoreModule.Messages;
-using ALNEVIO.RSProduction.Modules.RSCoreModule.Utils;
-using ALNEVIO.RSProduction.Modules.RSCoreModule.View;
-using Metadata.Enums;
 using Microsoft.Practices.Unity;
-using Prism.Events;
-using RSPResource;
 using Telerik.Windows.Controls.GridView;
-using static ALNEVIO.RSProduction.Modules.OfficeTools.Modules.Base.Constants.RSOfficeToolsGlobalConstants;
-using static ALNEVIO.RSProduction.Modules.RSCoreModule.Utils.Dispatcher;
-using static ALNEVIO.RSProduction.Modules.RSCoreModule.Utils.OperationsUtil;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

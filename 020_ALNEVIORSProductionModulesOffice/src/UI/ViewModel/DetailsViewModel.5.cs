@@ -20,7 +20,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using DataRepositoryShared.Syncronization;
-using Library.DataRepositoryShared.Service;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

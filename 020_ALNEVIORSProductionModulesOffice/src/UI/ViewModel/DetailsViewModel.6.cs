@@ -1,11 +1,9 @@
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
     using GalaSoft.MvvmLight.Command;
-    using ALNEVIO.RSProduction.Framework.Data.Logic;
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Framework.UI.Model;
     using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.Logic;
     using Microsoft.Practices.Unity;
     using System;
     using System.Collections.Generic;

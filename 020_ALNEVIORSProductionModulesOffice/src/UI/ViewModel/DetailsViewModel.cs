@@ -6,18 +6,11 @@ using Microsoft.Practices.Unity;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Common.Enums;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Framework.Common.ExceptionHandling;
 using System.Collections.ObjectModel;
-using ALNEVIO.RSProduction.Framework.UI.Command;
-using ALNEVIO.RSProduction.Framework.Common;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.FlowModule.Services;
-using ALNEVIO.RSProduction.FlowModule.Model;
-using ALNEVIO.RSProduction.Framework.Data.Proxy;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

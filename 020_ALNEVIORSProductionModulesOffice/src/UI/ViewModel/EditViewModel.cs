@@ -1,21 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Config.Model.Config;
-using ALNEVIO.RSProduction.Framework.Data.DataRepository;
-using ALNEVIO.RSProduction.Framework.Data.DataRepository.Interfaces;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.UI.Commands;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Exceptions;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using Microsoft.Practices.Unity;
 using System;
 using ALNEVIO.RSProduction.Framework.Services;
-using ALNEVIO.RSProduction.Framework.Services.datatypeinheritance;
 using System.Collections.Concurrent;
-using ALNEVIO.RSProduction.Framework.Services.constraints;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

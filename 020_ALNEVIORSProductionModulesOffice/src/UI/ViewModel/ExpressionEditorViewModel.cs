@@ -3,10 +3,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     using ALNEVIO.RSProduction.Framework;
     using DataRepositoryShared.Syncronization;
     using GalaSoft.MvvmLight.Command;
-    using ALNEVIO.RSProduction.Framework.CodeEditor;
     using ALNEVIO.RSProduction.Framework.Data.Model;
     using ALNEVIO.RSProduction.Framework.Infrastructure;
-    using ALNEVIO.RSProduction.Framework.UI.Modal;
     using ALNEVIO.RSProduction.Framework.UI.ViewModel;
     using Microsoft.Practices.Unity;
     using System;

@@ -1,32 +1,18 @@
 using System;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Data.DataProvider;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Classes;
 using ALNEVIO.RSProduction.Framework.Collections;
-using DataRepositoryShared.Async;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Views.Controls;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Controls;
 using Telerik.Windows.Data;
 using System.Windows;
-using ALNEVIO.RSProduction.Modules.Registry.UI.Views.Controls;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Framework.ModuleInterface;
-using RSPResource.Strings.Modules.OfficeTools.Resource;
-using DataRepositoryShared.Query;
 using ALNEVIO.RSProduction.Utils;
-using ALNEVIO.RSProduction.Modules.Registry.UI;
-using Telerik.Windows.Controls.GridView.GridViewPager;
-using LogicService.Proxy.Service;
 using System.Timers;
-using ALNEVIO.RSProduction.Framework.ModuleInterface.ModulesBaseViewModel.Base;
-using ALNEVIO.RSProduction.Framework.ModuleInterface.ModulesBaseViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Services;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

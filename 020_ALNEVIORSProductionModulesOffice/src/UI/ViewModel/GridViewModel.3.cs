@@ -10,13 +10,11 @@ using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.Serialization;
 using ALNEVIO.RSProduction.Framework.Services;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Utils;
 using Newtonsoft.Json;
-using RSResource;
 using DataRepositoryShared.Syncronization;
 using GridViewDataColumn = Telerik.Windows.Controls.GridViewDataColumn;
 

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Framework.Constants;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;

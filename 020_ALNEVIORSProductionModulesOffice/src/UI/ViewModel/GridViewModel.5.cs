@@ -1,10 +1,7 @@
-using DataRepositoryShared.Sharding;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Core.Constants;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Model;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 
@@ -16,9 +13,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
     using ALNEVIO.RSProduction.Framework.UI.Data;
     using ALNEVIO.RSProduction.Framework.UI.Model;
-    using ALNEVIO.RSProduction.Framework.UI.Utils;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.Core.Model;
-    using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Model;
     using ALNEVIO.RSProduction.Utils;
     using Library.GUIControls.Helpers;
     using Microsoft.Practices.Unity;

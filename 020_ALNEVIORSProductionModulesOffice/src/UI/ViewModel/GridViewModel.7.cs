@@ -3,22 +3,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     #region Using Directives
     using Controllers;
     using DataRepositoryShared;
-    using Framework.Data.DataAccess.Proxys;
     using Framework.Data.Model;
     using Framework.UI.ViewModel;
     using GalaSoft.MvvmLight.Messaging;
-    using Library.DataRepositoryShared.Messaging;
-    using Library.DataRepositoryShared.Services;
-    using Library.Logic.Results;
-    using Library.WPF.Utils;
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Practices.Unity;
-    using Models;
-    using Modules.Workflow.Events;
-    using Prism.Events;
-    using RSProduction.Utils.DialogService;
-    using Services.OfficeTools;
-    using Support.Utils.Collections;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -27,7 +16,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     using System.Windows;
     using Telerik.Windows.Controls;
     using Utils;
-    using ViewModels;
     using ViewModelBase = Framework.UI.ViewModel.ViewModelBase;
     #endregion
 

@@ -8,19 +8,13 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.Unity;
 using Telerik.Windows.Data;
+using FilterOperator = Telerik.Windows.Data.FilterOperator;
 
-using ALNEVIO.RSProduction.Framework.Data.Curve;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Utils;
-using ALNEVIO.RSProduction.Framework.UI.Controller;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Resources;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.UI.Model.SearchVisitor;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Properties;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Model;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Workflow;
 
 using NPOI.SS.Util;
 using NPOI.SS.UserModel;

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 
-using ALNEVIO.RSProduction.Modules.SpecificationControl.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.Services;
-using ALNEVIO.RSProduction.Framework.UI.Core;
-using ALNEVIO.RSProduction.Framework.UI.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using Telerik.Windows.Controls.GridView;
 using ALNEVIO.RSProduction.Utils;
@@ -13,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Framework.UI.Services.Common;
 using Telerik.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.Services;
 

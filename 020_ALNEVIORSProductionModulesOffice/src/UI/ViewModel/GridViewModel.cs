@@ -7,7 +7,6 @@ using Microsoft.Practices.Unity;
 using GalaSoft.MvvmLight.Command;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Model.Impl;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
@@ -17,7 +16,6 @@ using ALNEVIO.RSProduction.Framework.Collections;
 
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using System.Collections.ObjectModel;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 using System.Linq;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel

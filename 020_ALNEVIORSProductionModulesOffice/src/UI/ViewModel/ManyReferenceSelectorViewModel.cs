@@ -6,7 +6,6 @@ using ALNEVIO.RSProduction.Framework.Services;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using Library.GUIControls.Progress;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.ProxyTypes;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
@@ -27,7 +26,6 @@ using System.Threading.Tasks;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Controls.Docking;
 using System.Collections.ObjectModel;
 using System.Xml.Linq;
 using System.Xml.XPath;

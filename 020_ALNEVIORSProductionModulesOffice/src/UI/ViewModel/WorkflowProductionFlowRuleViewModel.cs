@@ -2,12 +2,10 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Services;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Helpers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
 using System.ComponentModel.DataAnnotations;
-using ALNEVIO.RSProduction.Framework.Helpers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using DataRepositoryShared;
 
