@@ -11,6 +11,7 @@ namespace Telerik.Windows.Controls.GridView
         GridViewColumn Column { get; }
         IDistinctValuesFilterDescriptor DistinctFilter { get; }
         IFieldFilterDescriptor FieldFilter { get; }
+        bool IsActive { get; }
     }
 
     public interface IDistinctValuesFilterDescriptor

@@ -122,8 +122,12 @@ namespace Telerik.Windows.Controls
         public IDistinctValuesFilterDescriptor DistinctFilter { get; private set; }
         public IFieldFilterDescriptor FieldFilter { get; private set; }
 
+        /// <summary>Set once any part of the filter is set.</summary>
+        public bool IsActive { get; private set; }
+
         private void Activate()
         {
+            IsActive = true;
             var grid = Column.DataControl;
             if (grid != null && !grid.FilterDescriptors.Contains(this)) grid.FilterDescriptors.Add(this);
         }
@@ -153,6 +157,18 @@ namespace Telerik.Windows.Controls
             {
                 if (e.NewItems != null) foreach (GridViewColumn c in e.NewItems) c.DataControl = this;
             };
+        }
+
+        private readonly ObservableCollection<object> selectedItems = new ObservableCollection<object>();
+
+        /// <summary>The selected rows, kept in step with the selection.</summary>
+        public new ObservableCollection<object> SelectedItems { get { return selectedItems; } }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            foreach (var item in e.RemovedItems) selectedItems.Remove(item);
+            foreach (var item in e.AddedItems) selectedItems.Add(item);
+            base.OnSelectionChanged(e);
         }
 
         public bool IsBusy { get { return (bool)GetValue(IsBusyProperty); } set { SetValue(IsBusyProperty, value); } }

@@ -307,6 +307,13 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
 
     public class GridView : UserControl, IGridView
     {
+        public GridView()
+        {
+            Content = grdGridView;
+        }
+
+        /// <summary>The grid of the entities the view model lists.</summary>
+        public ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid grdGridView { get; } = new ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid();
     }
 
     public class GuidedTourCardView : UserControl, ICardView

@@ -87,7 +87,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 }
             }
 
-            var ed = _environment.Model.GetItem(RSEntityTypes.RSEntityDefinition, item.EntityTypeID, false);
+            dynamic ed = _environment.Model.GetItem(RSEntityTypes.RSEntityDefinition, item.EntityTypeID, false);
             if (ed != null)
             {
                 // Delete and create stay visible for read-only entity types only for the super
@@ -102,12 +102,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // and no groups applies to everyone; otherwise the current user must be listed
                     // directly or belong to one of its groups. The result is ordered by
                     // Sortnumber.
-                    DetailViewSettings = (((RSReferenceCollectionBase)ed.ViewSettings).Where(x => x.EntityTypeID == RSEntityTypes.RSDetailViewSetting
+                    DetailViewSettings = (((RSReferenceCollectionBase)ed.ViewSettings).Where((dynamic x) => x.EntityTypeID == RSEntityTypes.RSDetailViewSetting
                                     &&
                                     (x.Users.Count == 0 && x.UserGroups.Count == 0
                                      || x.Users.Contains(_environment.CurrentUser)
-                                     || ((RSReferenceCollectionBase)x.UserGroups).Any(y => y.Users.Contains(_environment.CurrentUser))))
-                        .OrderBy(x => x.Sortnumber)).ToList();
+                                     || ((RSReferenceCollectionBase)x.UserGroups).Any((dynamic y) => y.Users.Contains(_environment.CurrentUser))))
+                        .OrderBy(x => x.Sortnumber)).Cast<IRSProxyItem>().ToList();
                 }
             }
 

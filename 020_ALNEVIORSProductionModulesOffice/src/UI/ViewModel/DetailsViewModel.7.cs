@@ -24,10 +24,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             var references = CurrentItem.GetReferenceCollections().OrderBy(x=>GetTranslatedCaption(_currentItem.MetaEntity, x)).ToList();
 
             //Collection columns and pages should be maintained as one collection.
-            var leftLinkObject = CustomReferences.Select(x => new LeftLinkObject() {Item = x, SortNumber = x.Sortnumber}).ToList();
+            var leftLinkObject = CustomReferences.Select((dynamic x) => new LeftLinkObject() {Item = x, SortNumber = x.Sortnumber}).ToList();
             // Pages and reference columns share one sort-number space, so the two kinds of entry
             // end up interleaved rather than grouped.
-            leftLinkObject.AddRange(Pages.Select(x => new LeftLinkObject() { Item = x, SortNumber = x.Sortnumber, IsPage = true }).ToList());
+            leftLinkObject.AddRange(Pages.Select((dynamic x) => new LeftLinkObject() { Item = x, SortNumber = x.Sortnumber, IsPage = true }).ToList());
 
             // OrderBy is stable, so equal sort numbers keep their insertion order, references
             // before pages.

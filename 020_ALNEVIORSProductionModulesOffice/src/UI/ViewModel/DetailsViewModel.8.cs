@@ -19,7 +19,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     {
         public class LeftLinkObject
         {
-            public object Item { get; set; }
+            public dynamic Item { get; set; }
             public int SortNumber { get; set; }
             public bool IsPage { get; set; }
         }

@@ -99,7 +99,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
             HasParent = parent != null;
 
-            var type = _environment.Model.GetItem(DataRepositoryShared.RSEntityTypes.RSEntityDefinition, dataType, false);
+            dynamic type = _environment.Model.GetItem(DataRepositoryShared.RSEntityTypes.RSEntityDefinition, dataType, false);
 
             // Create and delete are offered when the type is writable, or for the super admin even
             // when it is read-only. If the type definition is missing, the flag keeps its default.
@@ -114,7 +114,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // only to its listed users or to members of its listed groups. Layouts are
                     // ordered by Sortnumber. A failure leaves GridViewSettings as it was rather
                     // than stopping construction.
-                    GridViewSettings = ((RSReferenceCollectionBase)type.ViewSettings).Where(x => x.EntityTypeID == DataRepositoryShared.RSEntityTypes.RSGridViewSetting && ((x.Users.Count == 0 && x.UserGroups.Count == 0) || x.Users.Contains(_environment.CurrentUser) || ((RSReferenceCollectionBase)x.UserGroups).Any(y => y.Users.Contains(_environment.CurrentUser)))).OrderBy(x => x.Sortnumber).ToList();
+                    GridViewSettings = ((RSReferenceCollectionBase)type.ViewSettings).Where((dynamic x) => x.EntityTypeID == DataRepositoryShared.RSEntityTypes.RSGridViewSetting && ((x.Users.Count == 0 && x.UserGroups.Count == 0) || x.Users.Contains(_environment.CurrentUser) || ((RSReferenceCollectionBase)x.UserGroups).Any((dynamic y) => y.Users.Contains(_environment.CurrentUser)))).OrderBy(x => x.Sortnumber).Cast<IRSProxyItem>().ToList();
                 }
                 catch (Exception ex)
                 {

@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (_environment.MetaEntities.ContainsKey(viewSetting.EntityType.ID)) mainEntity = _environment.MetaEntities[viewSetting.EntityType.ID];
 
             // Columns are added in SortNumber order, which sets their display order.
-            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.FieldSettings).Where(x => x.FieldDefinition != null).OrderBy(x => x.SortNumber).ToList())
+            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.FieldSettings).Where((dynamic x) => x.FieldDefinition != null).OrderBy(x => x.SortNumber).ToList())
             {
                 RSMetaField column = null;
                 // The first related table that yields a column wins, so the order of RelatedTypes
@@ -60,7 +60,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (FilterDescriptors == null) FilterDescriptors = new ObservableCollection<ColumnFilterDescriptor>();
             else if (clear) FilterDescriptors.Clear();
             //copy filter setting to the filter descriptor
-            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.FilterSettings).Where(x => x.FieldDefinition != null).ToList())
+            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.FilterSettings).Where((dynamic x) => x.FieldDefinition != null).ToList())
             {
                 var column = GetColumnFromFieldDefinition(columns, fieldSetting.FieldDefinition);
                 if (column != null)
@@ -77,7 +77,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (SortDescriptors == null) SortDescriptors = new ObservableCollection<ColumnSortDescriptor>();
             else if (clear) SortDescriptors.Clear();
             //sort
-            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.SortSettings).Where(x => x.FieldDefinition != null).ToList())
+            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.SortSettings).Where((dynamic x) => x.FieldDefinition != null).ToList())
             {
                 var column = GetColumnFromFieldDefinition(columns, fieldSetting.FieldDefinition);
                 if (column != null)
@@ -89,7 +89,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (GroupDescriptors == null) GroupDescriptors = new ObservableCollection<ColumnGroupDescriptor>();
             else if (clear) GroupDescriptors.Clear();
             // group by
-            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.GroupSettings).Where(x => x.FieldDefinition != null).OrderBy(x => x.GroupOrderingNumber).ToList())
+            foreach (dynamic fieldSetting in ((RSReferenceCollectionBase)viewSetting.GroupSettings).Where((dynamic x) => x.FieldDefinition != null).OrderBy(x => x.GroupOrderingNumber).ToList())
             {
                 var column = GetColumnFromFieldDefinition(columns, fieldSetting.FieldDefinition);
                 if (column != null)

@@ -30,7 +30,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         /// </summary>
         private void SaveSettings(Guid currentViewID, string name)
         {
-            var settings = _environment.Model.GetItem(currentViewID);
+            dynamic settings = _environment.Model.GetItem(currentViewID);
             bool isNew = false;
             var baseTypeProxy = _environment.Model.GetItem(BaseType);
             if (settings == null)

@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     {
         public void SaveGridViewAsMethod()
         {
-            base.SaveSettings(Guid.Empty, "Testsetting");
+            SaveSettings(Guid.Empty, "Testsetting");
         }
 
         private void CreateNewItem(Guid id)

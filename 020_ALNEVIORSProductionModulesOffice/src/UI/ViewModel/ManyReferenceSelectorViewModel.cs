@@ -94,7 +94,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // is offered. Otherwise only the records the script returns are offered.
             if (expression != "" && expression != null)
             {
-                var items = parent.Python.ExecuteExpression(expression,parent, availibleItems);
+                dynamic items = parent.Python.ExecuteExpression(expression,parent, availibleItems);
                 availibleItems = new List<IRSProxyItem>();
                 // The script result is taken item by item through dynamic, and each item is added
                 // as an IRSProxyItem.
