@@ -113,7 +113,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 // instance, not the proxy from the list.
                 this._dispatcher.Invoke(() => {
 
-                    var parentItem = parentGrid.Environment.Model.GetItem(parentGrid.ParentItem.ID);
+                    var parentItem = parentGrid.ParentItem != null ? parentGrid.Environment.Model.GetItem(parentGrid.ParentItem.ID) : null;
 
                     foreach (var i in items)
                     {
