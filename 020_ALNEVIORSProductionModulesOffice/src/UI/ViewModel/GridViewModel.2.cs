@@ -7,57 +7,32 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Services;
 using System.Linq;
-using DataRepositoryProxy.RSProxyService;
 using ALNEVIO.RSProduction.Framework.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.RSProduction.Framework.Syncronization;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Framework.Collections;
 using System.ComponentModel;
-using ALNEVIO.RSProduction.Framework.Data.Model.Infrastructure;
-using DataRepositoryProxy;
 using System.Windows.Data;
-using RefreshEventArgs = ALNEVIO.RSProduction.Framework.Data.Model.RefreshEventArgs;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using RSPOfficeTools.Module;
 using System.Windows.Documents;
 using System.Windows;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Client.Update;
-using ALNEVIO.RSProduction.Framework.Controls;
 using System.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Services.Reporting;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Reporting;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Controls;
-using ALNEVIO.RSProduction.Utils.Print;
-using ALNEVIO.RSProduction.Framework.Data.EventArguments;
-using ALNEVIO.RSProduction.Views.Popup;
-using RelationType = DataRepositoryShared.RelationType;
-using DataRepositoryProxy.Services;
 using Microsoft.Win32;
 using NPOI.HSSF.UserModel;
 using NPOI.OpenXmlFormats.Dml.Spreadsheet;
 using NPOI.POIFS.FileSystem;
 using NPOI.XSSF.UserModel;
-using Telerik.Windows.Controls.Data.DataFilter;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Media.Imaging;
-using Telerik.Windows.Documents.FormatProviders.Xaml;
-using Telerik.Windows.Documents.FormatProviders.Txt;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Graphs;
 using Telerik.Windows.Diagrams.Core;
 using System.Windows.Threading;
-using Backup = ALNEVIO.RSProduction.Framework.Services.Backup;
 using Telerik.Windows.Data;
 using Microsoft.CSharp.RuntimeBinder;
-using ALNEVIO.RSProduction.Framework.TermsAndConditions;
-using ALNEVIO.RSProduction.Lib.Win.Util;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {
@@ -124,7 +99,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
             HasParent = parent != null;
 
-            var type = _environment.Model.GetItem(DataRepositoryShared.RSEntityTypes.RSEntityDefinition, dataType, false);
+            dynamic type = _environment.Model.GetItem(DataRepositoryShared.RSEntityTypes.RSEntityDefinition, dataType, false);
 
             // Create and delete are offered when the type is writable, or for the super admin even
             // when it is read-only. If the type definition is missing, the flag keeps its default.
@@ -139,7 +114,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // only to its listed users or to members of its listed groups. Layouts are
                     // ordered by Sortnumber. A failure leaves GridViewSettings as it was rather
                     // than stopping construction.
-                    GridViewSettings = ((RSReferenceCollectionBase)type.ViewSettings).Where(x => x.EntityTypeID == DataRepositoryShared.RSEntityTypes.RSGridViewSetting && ((x.Users.Count == 0 && x.UserGroups.Count == 0) || x.Users.Contains(_environment.CurrentUser) || ((RSReferenceCollectionBase)x.UserGroups).Any(y => y.Users.Contains(_environment.CurrentUser)))).OrderBy(x => x.Sortnumber).ToList();
+                    GridViewSettings = ((RSReferenceCollectionBase)type.ViewSettings).Where((dynamic x) => x.EntityTypeID == DataRepositoryShared.RSEntityTypes.RSGridViewSetting && ((x.Users.Count == 0 && x.UserGroups.Count == 0) || x.Users.Contains(_environment.CurrentUser) || ((RSReferenceCollectionBase)x.UserGroups).Any((dynamic y) => y.Users.Contains(_environment.CurrentUser)))).OrderBy(x => x.Sortnumber).Cast<IRSProxyItem>().ToList();
                 }
                 catch (Exception ex)
                 {
