@@ -1,4 +1,5 @@
 using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools;
 using Microsoft.Practices.Unity;
@@ -11,13 +12,15 @@ namespace Client
     {
         /// <summary>
         /// The office tools module registers itself as IOfficeToolsModule and switches to its UI,
-        /// whose main view model replaces the loading screen. The operator tools module is loaded by
-        /// the office tools' operator views when they first need it.
+        /// whose main view model replaces the loading screen. The operator tools module registers
+        /// itself as IOperatorToolsModule; its panel is the main view of a terminal started as one.
         /// </summary>
         partial void InitializeModules()
         {
             ((IModule)Container.Resolve<RSPOfficeToolsModule>()).Initialize();
-            IRSModule module = Container.Resolve<IOfficeToolsModule>();
+            Container.Resolve<ModuleManager>().LoadModule("RSPOperatorToolsModule");
+            IRSModule module = Container.Resolve<ILocalDataStore>().StartupModule == "RSPOperatorToolsModule"
+                ? (IRSModule)Container.Resolve<IOperatorToolsModule>() : Container.Resolve<IOfficeToolsModule>();
             var region = Container.Resolve<IRegionManager>().Regions[ShellRegion];
             foreach (var view in new System.Collections.Generic.List<object>(region.Views)) region.Remove(view);
             ShowInShell((ViewModelBase)module.MainViewModel);

@@ -9,7 +9,11 @@ using ALNEVIO.RSProduction.Framework.UI.Services;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
 using Library.DataProxy.Helpers;
 using ALNEVIO.RSProduction.Modules.ClientStartup;
+using ALNEVIO.RSProduction.Modules.OperatorTools;
+using System;
+using System.Collections.Generic;
 using Microsoft.Practices.Unity;
+using Prism.Modularity;
 using Prism.Regions;
 
 namespace Client
@@ -52,6 +56,12 @@ namespace Client
 
             new RSPClientStartupModule(container).Initialize();
             InitializeFramework(container);
+
+            // The modules that are loaded by name (the office tools' operator views load the operator tools).
+            container.RegisterInstance(new ModuleManager(new Dictionary<string, Func<IModule>>
+            {
+                { "RSPOperatorToolsModule", () => container.Resolve<RSPOperatorToolsModule>() },
+            }));
             return container;
         }
 

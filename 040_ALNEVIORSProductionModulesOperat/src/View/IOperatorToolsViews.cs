@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OperatorTools.View
@@ -13,6 +14,25 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools.View
     /// The scrap categorize header's view, as the container resolves it.
     /// </summary>
     public interface IScrapCategorizeHeaderView : IView
+    {
+    }
+
+    /// <summary>
+    /// The operator panel's view, which the office tools' operator views show.
+    /// </summary>
+    public interface IOperatorToolsMainView : IView
+    {
+    }
+
+    public class GenericHierarchyPickerView : UserControl, IGenericHierarchyPickerView
+    {
+    }
+
+    public class ScrapCategorizeHeaderView : UserControl, IScrapCategorizeHeaderView
+    {
+    }
+
+    public class OperatorToolsMainView : UserControl, IOperatorToolsMainView
     {
     }
 }
