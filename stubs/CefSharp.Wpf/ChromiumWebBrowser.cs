@@ -19,6 +19,14 @@ namespace CefSharp.Wpf
         public bool IsLoading { get; private set; }
 
         public IBrowser GetBrowser() { return this; }
+
+        /// <summary>Releases the page: its address, content and queued scripts.</summary>
+        public void Dispose()
+        {
+            Address = null;
+            Html = null;
+            pendingScripts.Clear();
+        }
         IBrowserHost IBrowser.GetHost() { return this; }
         IRequestContext IBrowserHost.RequestContext { get { return requestContext; } }
 

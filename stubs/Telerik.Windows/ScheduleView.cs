@@ -30,7 +30,7 @@ namespace Telerik.Windows.Controls
         public Brush CategoryBrush { get; set; }
     }
 
-    public class Resource
+    public class Resource : IResource
     {
         public Resource() { }
         public Resource(string resourceName) { ResourceName = resourceName; DisplayName = resourceName; }
@@ -42,13 +42,21 @@ namespace Telerik.Windows.Controls
 
     public class ResourceType
     {
-        private readonly ObservableCollection<Resource> resources = new ObservableCollection<Resource>();
+        private readonly ResourceCollection resources = new ResourceCollection();
         public ResourceType() { }
         public ResourceType(string name) { Name = name; DisplayName = name; }
         public string Name { get; set; }
         public string DisplayName { get; set; }
         public bool AllowMultipleSelection { get; set; }
-        public ObservableCollection<Resource> Resources { get { return resources; } }
+        public ResourceCollection Resources { get { return resources; } }
+    }
+
+    public class ResourceCollection : ObservableCollection<Resource>
+    {
+        public void AddRange(IEnumerable<Resource> items)
+        {
+            foreach (var item in items) Add(item);
+        }
     }
 
     public class ResourceGroupDescription : GroupDescription
@@ -211,6 +219,13 @@ namespace Telerik.Windows.Controls
 
 namespace Telerik.Windows.Controls.ScheduleView
 {
+    public interface IResource
+    {
+        string ResourceName { get; }
+        string DisplayName { get; }
+        string ResourceType { get; }
+    }
+
     public interface IOccurrence
     {
         DateTime Start { get; set; }
@@ -229,7 +244,7 @@ namespace Telerik.Windows.Controls.ScheduleView
 
     public abstract class AppointmentBase : IAppointment, INotifyPropertyChanged
     {
-        private readonly ObservableCollection<object> resources = new ObservableCollection<object>();
+        private readonly ObservableCollection<IResource> resources = new ObservableCollection<IResource>();
         private DateTime start, end;
         private string subject, body;
         private ICategory category;
@@ -242,7 +257,7 @@ namespace Telerik.Windows.Controls.ScheduleView
         public virtual string Body { get { return body; } set { body = value; OnPropertyChanged("Body"); } }
         public virtual ICategory Category { get { return category; } set { category = value; OnPropertyChanged("Category"); } }
         public virtual bool IsAllDayEvent { get; set; }
-        public ObservableCollection<object> Resources { get { return resources; } }
+        public ObservableCollection<IResource> Resources { get { return resources; } }
         IList IAppointment.Resources { get { return resources; } }
 
         public abstract IAppointment Copy();
@@ -255,7 +270,7 @@ namespace Telerik.Windows.Controls.ScheduleView
             Body = other.Body;
             Category = other.Category;
             resources.Clear();
-            foreach (var r in other.Resources) resources.Add(r);
+            foreach (IResource r in other.Resources) resources.Add(r);
         }
 
         protected virtual void OnPropertyChanged(string propertyName)
@@ -305,6 +320,12 @@ namespace Telerik.Windows.Controls.ScheduleView
         protected virtual IEnumerable<IOccurrence> GetSelectedAppointments(AppointmentSelectionState state, IOccurrence target)
         {
             return target == null ? Enumerable.Empty<IOccurrence>() : new[] { target };
+        }
+
+        /// <summary>The occurrence that was clicked is the one selected.</summary>
+        protected virtual IOccurrence GetItemToSelect(AppointmentSelectionState state, IOccurrence occurrence)
+        {
+            return occurrence;
         }
     }
 

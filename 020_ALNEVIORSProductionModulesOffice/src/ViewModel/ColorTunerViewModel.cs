@@ -1,18 +1,9 @@
-using ALNEVIO.RSProduction.Framework.Model.Security;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
-using ALNEVIO.RSProduction.Modules.OfficeTools.MenuGroups.Views;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Properties;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Views;
-using ALNEVIO.RSProduction.Framework.Commands;
-using ALNEVIO.RSProduction.Framework.Helpers;
-using ALNEVIO.RSProduction.Library.Logic.DataProxy;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.Unity;
 using System.Windows;
-using Telerik.Windows.Controls.Docking;
-using ALNEVIO.RSProduction.Framework.IO;
 using System.Windows.Controls;
 using System.Windows.Media;
 

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using Module.WPFUI.Framework.Commands;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 

@@ -194,7 +194,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.ViewModel
             __users = users.OrderBy(u => u.Username).ToList();
         }
 
-        public static object RSUsers { get; set; }
+        public static dynamic RSUsers { get; set; }
 
         public static List<UserResourceLevel> Users
         {

@@ -1,8 +1,6 @@
 using ALNEVIO.RSProduction.Modules.OfficeTools.JALVOLIA.ViewModel;
-using ALNEVIO.RSProduction.Module.ClientFramework.Events;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.UI.Helpers;
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.JALVOLIA.View

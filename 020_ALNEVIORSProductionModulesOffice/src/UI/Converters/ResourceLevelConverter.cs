@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using DataRepository;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.Data;
 using ALNEVIO.RSProduction.Framework.UI.Model;

@@ -1,4 +1,3 @@
-using ALNEVIO.RSProduction.Modules.OfficeTools.Properties;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
@@ -6,9 +5,8 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using ALNEVIO.RSProduction.Domain.Entity;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Library.Logic.Lib;
+using Caretaker = ALNEVIO.RSProduction.Framework.UI.Model.IEnvironment;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.Converters
 {

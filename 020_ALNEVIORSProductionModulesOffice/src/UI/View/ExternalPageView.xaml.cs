@@ -12,7 +12,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     using CefSharp;
     using CefSharp.Wpf;
     using Telerik.Windows.Controls;
-    using ALNEVIO.RSProduction.Framework.UI.Exceptions;
     using ALNEVIO.RSProduction.Framework.UI.View;
 
     /// <summary>

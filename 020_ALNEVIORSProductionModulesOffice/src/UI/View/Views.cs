@@ -22,6 +22,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface ICompetenceMatrixViewOld : IView
+    {
+    }
+
     public interface IConfigureCardsView : IView
     {
     }

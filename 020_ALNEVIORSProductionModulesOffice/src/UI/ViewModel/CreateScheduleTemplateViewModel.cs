@@ -11,7 +11,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Resources;
 using ALNEVIO.RSProduction.Utils;
 using GalaSoft.MvvmLight.Command;
 
@@ -31,7 +30,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         /// Holds the base items of shifts removed through Delete. They are already marked Disabled
         /// and are sent with the next batch save, then cleared.
         /// </summary>
-        private List<object> _deletedShifts = new List<object>();
+        private List<IRSProxyItem> _deletedShifts = new List<IRSProxyItem>();
         private bool isNew;
         #endregion
         /// <summary>
@@ -90,7 +89,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 CurrentScheduleTemplateCreation = new Schedule();
             }
             // Reset on every Initialize so pending deletions never carry over to another template.
-            _deletedShifts = new List<object>();
+            _deletedShifts = new List<IRSProxyItem>();
             Save = new RelayCommand(SaveCurrentScheduleTemplateCreation);
             SaveAndClose = new RelayCommand(SaveAndCloseAction);
             Close = new RelayCommand(CloseAction);

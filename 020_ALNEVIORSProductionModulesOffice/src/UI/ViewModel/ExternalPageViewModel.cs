@@ -1,8 +1,5 @@
-using ALNEVIO.RSProduction.Framework.Config.Model.Config;
-using ALNEVIO.RSProduction.Framework.Data.DataRepository.Session;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
-using ALNEVIO.RSProduction.Framework.UI.Commands;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using Microsoft.Practices.Unity;

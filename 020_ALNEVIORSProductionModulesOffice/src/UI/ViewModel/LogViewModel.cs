@@ -5,10 +5,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     using ALNEVIO.RSProduction.Framework;
     using DataRepositoryShared.Syncronization;
     using GalaSoft.MvvmLight.Command;
-    using Library.Logic.Framework;
     using ALNEVIO.RSProduction.Framework.Collections;
-    using ALNEVIO.RSProduction.Framework.Data.DataProxy;
-    using ALNEVIO.RSProduction.Framework.DataReader;
     using ALNEVIO.RSProduction.Framework.Infrastructure;
     using ALNEVIO.RSProduction.Framework.UI.Data;
     using ALNEVIO.RSProduction.Framework.UI.Model;

@@ -42,7 +42,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
         #region Properties
 
-        public object RSBaseItem { get; set; }
+        public dynamic RSBaseItem { get; set; }
         public System.Guid GUID { get; set; }
 
         public string Name

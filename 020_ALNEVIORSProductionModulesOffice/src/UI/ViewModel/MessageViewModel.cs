@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Entities;
 using DataRepositoryShared;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel

@@ -1,10 +1,8 @@
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using GalaSoft.MvvmLight;
 using Microsoft.Practices.Unity;
 using Prism.Modularity;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Entities;
 using Module.WPFUI.Framework;
 using ALNEVIO.RSProduction.Framework;
 using DataRepositoryShared;

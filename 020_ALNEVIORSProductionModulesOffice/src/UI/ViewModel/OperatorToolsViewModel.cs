@@ -14,7 +14,6 @@ using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using System.Windows;
-using Telerik.Windows.Controls.Scheduler;
 using Module.WPFUI.Framework;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel

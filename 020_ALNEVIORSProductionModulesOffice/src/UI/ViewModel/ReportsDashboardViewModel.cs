@@ -8,17 +8,12 @@ using ALNEVIO.RSProduction.Framework.UI.Services;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
-using ALNEVIO.RSProduction.Framework.Utils;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.Service.Guide;
-using ALNEVIO.RSProduction.Framework.Logic;
 using ALNEVIO.RSProduction.Framework.UI.Data;
 using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
 using System.Windows;
 using ALNEVIO.RSProduction.Modules.OfficeTools;
-using ALNEVIO.RSProduction.editViewModelLogic;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.Components;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel {

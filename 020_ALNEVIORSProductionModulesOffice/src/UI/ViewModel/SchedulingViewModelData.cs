@@ -5,11 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
-using ALNEVIO.RSProduction.Application.BusinessRules;
-using ALNEVIO.RSProduction.Application.ClientServiceProxies;
-using ALNEVIO.RSProduction.Application.Initialization;
-using ALNEVIO.RSProduction.Application.PresentationServices.MessageSystem;
-using ALNEVIO.RSProduction.Application.PresentationServices.Views;
 using ALNEVIO.RSProduction.Data.Client.Model;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;
@@ -18,8 +13,6 @@ using ALNEVIO.RSProduction.Framework.Infrastructure;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.UI.Views;
-using ALNEVIO.RSProduction.NPOI.Helper;
 
 using Microsoft.Practices.Unity;
 
@@ -28,7 +21,6 @@ using Telerik.Windows.Controls;
 using ALNEVIO.RSProduction.Utils;
 using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Data;
-using ALNEVIO.RSProduction.UI.ViewModel;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

@@ -43,7 +43,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
         #region Properties
 
-        public object RSBaseItem { get; set; }
+        public dynamic RSBaseItem { get; set; }
 
         public string Name
         {

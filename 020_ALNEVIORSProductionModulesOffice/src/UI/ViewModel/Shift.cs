@@ -46,7 +46,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         #region Properties
 
         public Category BaseCategory { get; set; }
-        public object RSBaseItem { get; set; }
+        public dynamic RSBaseItem { get; set; }
 
         #endregion Properties
 

@@ -90,7 +90,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 this.Subject = value.Name;
             }
         }
-        public object RSBaseItem { get; set; }
+        public dynamic RSBaseItem { get; set; }
         /// <summary>
         /// Gets or sets the schedule offset minutes.
         /// </summary>

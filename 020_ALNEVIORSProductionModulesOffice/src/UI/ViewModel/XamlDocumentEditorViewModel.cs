@@ -15,7 +15,6 @@ using Microsoft.Practices.Unity;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
-using RSPOfficeTools.UI;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

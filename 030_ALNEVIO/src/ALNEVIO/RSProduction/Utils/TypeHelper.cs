@@ -251,6 +251,20 @@ namespace ALNEVIO.RSProduction.Utils
         }
 
         /// <summary>
+        /// As CopyProperties, but only the properties that the given type has are read from the source.
+        /// </summary>
+        public static object CopyProperties(Type type, object source, object destination) {
+            var destProps = GetPropertyInfos(destination);
+            foreach (var prop in type.GetProperties()) {
+                var destProp = destProps.FirstOrDefault(p => p.Name == prop.Name && p.PropertyType == prop.PropertyType && prop.CanRead && p.CanWrite);
+                if (destProp != null) {
+                    destProp.SetValue(destination, prop.GetValue(source, null), null);
+                }
+            }
+            return destination;
+        }
+
+        /// <summary>
         /// Takes a propName and sets the value of the fitting property of the object, if that property is writeable
         /// </summary>
         /// <returns></returns>
