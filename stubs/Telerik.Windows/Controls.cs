@@ -77,7 +77,7 @@ namespace Telerik.Windows.Controls
         public object BusyContent { get { return GetValue(BusyContentProperty); } set { SetValue(BusyContentProperty, value); } }
     }
 
-    public class RadDateTimePicker : Control
+    public partial class RadDateTimePicker : Control
     {
         public static readonly DependencyProperty SelectedValueProperty =
             DependencyProperty.Register("SelectedValue", typeof(DateTime?), typeof(RadDateTimePicker),
@@ -98,9 +98,9 @@ namespace Telerik.Windows.Controls
         public System.Windows.Media.Color SelectedColor { get { return (System.Windows.Media.Color)GetValue(SelectedColorProperty); } set { SetValue(SelectedColorProperty, value); } }
     }
 
-    public class RadFluidContentControl : ContentControl { }
+    public partial class RadFluidContentControl : ContentControl { }
 
-    public class RadTimeBar : ContentControl { }
+    public partial class RadTimeBar : ContentControl { }
 
     public class RadPdfViewer : Control
     {

@@ -88,9 +88,9 @@ namespace Telerik.Windows.Controls
 
     public class TimelineViewDefinition : ViewDefinitionBase
     {
-        public TimeSpan MinorTickLength { get; set; }
-        public TimeSpan MajorTickLength { get; set; }
-        public TimeSpan GroupTickLength { get; set; }
+        public ITickProvider MinorTickLength { get; set; }
+        public ITickProvider MajorTickLength { get; set; }
+        public ITickProvider GroupTickLength { get; set; }
         public Orientation Orientation { get; set; }
         public DateTime? StretchGroupHeaders { get; set; }
     }
@@ -171,7 +171,7 @@ namespace Telerik.Windows.Controls
         public event EventHandler<ShowDialogEventArgs> ShowDialog;
     }
 
-    public class RadScheduleView : ScheduleViewBase { }
+    public partial class RadScheduleView : ScheduleViewBase { }
 
     public class ScheduleViewDragDropBehavior
     {

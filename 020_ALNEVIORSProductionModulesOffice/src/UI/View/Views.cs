@@ -182,6 +182,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface ISchedulingView : IView
+    {
+    }
+
     public interface IScrapReasonStepView : IView
     {
     }
@@ -420,6 +424,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     }
 
     public class ScheduleStepView : UserControl, IScheduleStepView
+    {
+    }
+
+    /// <summary>The scheduling view's small content in its thumbnail.</summary>
+    public class SchedulingThumbnailView : UserControl
     {
     }
 
