@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for WPF (Telerik.Windows.Controls): the schedule view's tick lengths and
 // selected appointment, the time bar's visible period, the date/time picker's selection event, the
-// fluid content control's states and the data form's field generation arguments, as the client's
-// scheduling view uses them.
+// fluid content control's states and the data form (with its field generation arguments), as the client's
+// scheduling and article details views use them.
 using System;
 using System.Windows.Controls;
 
@@ -123,5 +123,27 @@ namespace Telerik.Windows.Controls.Data.DataForm
 {
     public class AutoGeneratingFieldEventArgs : EventArgs
     {
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>A form over its current item; editing is begun on request.</summary>
+    public class RadDataForm : Control
+    {
+        private object currentItem;
+
+        public event EventHandler<EventArgs> CurrentItemChanged;
+        public event EventHandler<Telerik.Windows.Controls.Data.DataForm.AutoGeneratingFieldEventArgs> AutoGeneratingField;
+
+        public object CurrentItem
+        {
+            get { return currentItem; }
+            set { currentItem = value; CurrentItemChanged?.Invoke(this, EventArgs.Empty); }
+        }
+
+        public bool IsEditing { get; private set; }
+
+        public void BeginEdit() { IsEditing = currentItem != null; }
     }
 }
