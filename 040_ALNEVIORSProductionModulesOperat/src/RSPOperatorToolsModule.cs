@@ -38,8 +38,7 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools
         }
 
         /// <summary>
-        /// Registers the views; the view models take theirs in their constructors (the picker and the
-        /// scrap header are built as they are asked for).
+        /// Registers the views and view models; the view models take their views in their constructors.
         /// </summary>
         public void Initialize()
         {
@@ -47,6 +46,9 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools
             Container.RegisterType<IGenericHierarchyPickerView, GenericHierarchyPickerView>();
             Container.RegisterType<IScrapCategorizeHeaderView, ScrapCategorizeHeaderView>();
             Container.RegisterType<IOperatorToolsMainViewModel, OperatorToolsMainViewModel>();
+            Container.RegisterType<GenericHierarchyPickerViewModel>();
+            Container.RegisterType<ScrapCategorizeHeaderViewModel>();
+            Container.RegisterType<ReworkManagerViewModel>();
         }
 
         public void PopulateProducingUnitsMenu(Guid terminalID)

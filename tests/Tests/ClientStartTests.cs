@@ -4,6 +4,7 @@ using ALNEVIO.RSProduction.Modules.ClientStartup;
 using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Modules.OperatorTools.View;
+using ALNEVIO.RSProduction.Modules.OperatorTools.ViewModel;
 using Module.WPFUI.Framework;
 using Prism.Modularity;
 using Client;
@@ -51,6 +52,7 @@ namespace Tests
             var module = container.Resolve<IOperatorToolsModule>();
             Assert.True(module.Container.IsRegistered<IOperatorToolsMainViewModel>());
             Assert.True(module.Container.IsRegistered<IGenericHierarchyPickerView>());
+            Assert.True(module.Container.IsRegistered<GenericHierarchyPickerViewModel>());
 
             // The module's view replaces what the shell's region showed.
             var regions = container.Resolve<IRegionManager>();
