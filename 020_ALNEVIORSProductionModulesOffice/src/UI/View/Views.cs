@@ -22,6 +22,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface ICompetenceMatrixViewOld : IView
+    {
+    }
+
     public interface IConfigureCardsView : IView
     {
     }
@@ -175,6 +179,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     }
 
     public interface IScheduleStepView : IView
+    {
+    }
+
+    public interface ISchedulingView : IView
     {
     }
 
@@ -423,6 +431,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     }
 
     public class ScheduleStepView : UserControl, IScheduleStepView
+    {
+    }
+
+    /// <summary>The scheduling view's small content in its thumbnail.</summary>
+    public class SchedulingThumbnailView : UserControl
     {
     }
 
