@@ -401,6 +401,27 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
         private static IPythonHost _current = null;
         private static readonly object _lock = new object();
 
+        /// <summary>
+        /// A host of its own, as the aggregation module builds it: an empty container and no log.
+        /// </summary>
+        public PythonHost() : this(new UnityContainer(), null)
+        {
+        }
+
+        /// <summary>
+        /// The server client's data model and the aggregation module's environment, which the
+        /// aggregation module hands to its scripts once the server client's model is up.
+        /// </summary>
+        public static ALNEVIO.RSProduction.Framework.Data.Model.IDataModel LocalModel { get; set; }
+
+        public static IEnvironment CurrentEnvironment { get; set; }
+
+        /// <summary>
+        /// Entity types with new entities from the aggregation server, each queued once, waiting
+        /// for the scripts to take them over.
+        /// </summary>
+        public static Library.DataRepositoryShared.Syncronization.ThreadsafeGenericList<Guid> RemoteNewEntitiesPending { get; } = new Library.DataRepositoryShared.Syncronization.ThreadsafeGenericList<Guid>();
+
         public IScriptScope CreateEmptyScope()
         {
             // This is a dummy scope and can be used for ProcessPython in Execute

@@ -1,29 +1,20 @@
 using DataRepositoryShared;
 using DataRepositoryShared.Data;
 using DataRepositoryShared.Syncronization;
-using ALNEVIO.JaldaVia.Data.Client.Model;
-using ALNEVIO.JaldaVia.Framework;
-using ALNEVIO.JaldaVia.Framework.Actions;
-using ALNEVIO.JaldaVia.Framework.Data;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
-using ALNEVIO.JaldaVia.Framework.Infrastructure;
-using ALNEVIO.JaldaVia.Framework.Infrastructure.Threading;
-using ALNEVIO.JaldaVia.Framework.Reports;
-using ALNEVIO.JaldaVia.Framework.Reports.Data;
-using ALNEVIO.JaldaVia.Framework.Messaging;
-using ALNEVIO.JaldaVia.Framework.UI;
-using ALNEVIO.JaldaVia.Framework.UI.Data;
-using ALNEVIO.JaldaVia.Framework.UI.Model;
-using ALNEVIO.JaldaVia.Framework.UI.PreviewBarModel;
-using ALNEVIO.JaldaVia.Framework.UI.ViewModel;
-using ALNEVIO.JaldaVia.Framework.Workflow;
-using ALNEVIO.JaldaVia.Framework.Workflow.Activities;
-using ALNEVIO.JaldaVia.Framework.Workflow.ComponentModel;
-using ALNEVIO.JaldaVia.Framework.Workflow.Factories;
-using ALNEVIO.JaldaVia.Framework.Workflow.Templates;
-using ALNEVIO.JaldaVia.Framework.WPF;
-using ALNEVIO.JaldaVia.Modules.OfficeTools;
-using ALNEVIO.JaldaVia.Utils;
+using ALNEVIO.RSProduction.Data.Client.Model;
+using ALNEVIO.RSProduction.Framework;
+using ALNEVIO.RSProduction.Framework.Data;
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Framework.UI;
+using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.Model;
+using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Framework.Workflow;
+using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using ALNEVIO.RSProduction.Modules.OfficeTools;
+using ALNEVIO.RSProduction.Utils;
 using Library.Data;
 using Library.Data.Interfaces;
 using Library.Data.Storage.Local;
@@ -35,15 +26,14 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Threading;
-using Library.Data.Storage;
-using Library.DataStorage.Common;
 using Library.DataProxy.Helpers;
-using Library.DataProxy.ProxyHelpers;
 using Library.DataRepositoryShared.Syncronization;
 using Library.Syncronization.WCF;
 using System.Linq;
 using ALNEVIO.AggregationManager.Framework;
-using ALNEVIO.JaldaVia.Framework.Scripting;
+using ALNEVIO.RSProduction.Framework.Scripting;
+using Library.ServerClient.Data;
+using IComponent = Library.Data.IComponent;
 
 namespace Component.AggregationModule
 {
@@ -83,16 +73,16 @@ namespace Component.AggregationModule
         {
 
             Container.RegisterType<IPythonHost, PythonHost>();
-            Container.RegisterType<ITypeResolver, ALNEVIO.JaldaVia.Framework.TypeResolver>();
-            Container.RegisterType<ISerializeHelper, ALNEVIO.JaldaVia.Framework.SerializeHelper>();
-            Container.RegisterType<IDispatcherHelper, ALNEVIO.JaldaVia.Framework.DispatcherHelper>();
+            Container.RegisterType<ITypeResolver, ALNEVIO.RSProduction.Framework.TypeResolver>();
+            Container.RegisterType<ISerializeHelper, ALNEVIO.RSProduction.Framework.SerializeHelper>();
+            Container.RegisterType<IDispatcherHelper, ALNEVIO.RSProduction.Framework.DispatcherHelper>();
             Container.RegisterInstance<IPythonHost>(new PythonHost());
-            Container.RegisterInstance<IMessenger>(new ALNEVIO.JaldaVia.Framework.Messenger());
+            Container.RegisterInstance<IMessenger>(new ALNEVIO.RSProduction.Framework.Infrastructure.Messenger());
             ALNEVIO.AggregationManager.Framework.TypeResolver rs = new ALNEVIO.AggregationManager.Framework.TypeResolver();
             rs.NameSpace = "ALNEVIO.AggregationModule.ProxyTypes";
             Container.RegisterInstance<ITypeResolver>(rs);
-            Container.RegisterInstance<ISerializeHelper>(new ALNEVIO.JaldaVia.Framework.SerializeHelper());
-            Container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.JaldaVia.Framework.DispatcherHelper());
+            Container.RegisterInstance<ISerializeHelper>(new ALNEVIO.RSProduction.Framework.SerializeHelper());
+            Container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.RSProduction.Framework.DispatcherHelper());
             Container.RegisterType<IRSProxyItem, RSProxyItem>();
             Container.RegisterType<IRSItemDataProxy, RSItemDataProxyAggregation>();
 
@@ -487,7 +477,8 @@ namespace Component.AggregationModule
             Container.RegisterInstance<IDataStore>(store);
             RSPFrameworkModule module = new RSPFrameworkModule(Container);
             module.Initialize();
-            ALNEVIO.JaldaVia.Framework.UI.Model.Environment.Current.StartupModuleID = diagnosticModule;
+            Container.RegisterInstance<IRSProductionApplication>(new AggregationApplication(log));
+            ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.StartupModuleID = diagnosticModule;
             module.BootFramework(currentUser);
         }
 

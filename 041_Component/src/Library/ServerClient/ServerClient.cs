@@ -31,6 +31,8 @@ using System.Management;
 using System.Resources;
 using System.Windows;
 using System.Windows.Markup;
+using IComponent = Library.Data.IComponent;
+using Environment = System.Environment;
 
 namespace Library.ServerClient
 {

@@ -31,7 +31,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
         /// short Name matches, so Name must be unique per ID.
         /// </summary>
         private static List<TypeBuilder> typeBuilders = new List<TypeBuilder>();
-        private const string NAME_SPACE = "ALNEVIO.RSProduction.Framework.Data.ProxyTypes";
+        protected virtual string NAME_SPACE { get { return "ALNEVIO.RSProduction.Framework.Data.ProxyTypes"; } }
 
         /// <summary>
         /// Keyed by entity type ID. BuildTypeCache uses Add, so building the same IDs a second time

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Practices.Unity;
 using System.Windows;
-using ALNEVIO.JaldaVia.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.Data;
 
 namespace Library.ServerClient.Data
 {
@@ -363,7 +363,7 @@ namespace Library.ServerClient.Data
         /// This is an explicit interface implementation, so it can only be reached through an
         /// ILocalDataStore reference.
         /// </summary>
-        string ALNEVIO.JaldaVia.Framework.UI.Data.ILocalDataStore.LastMainWindowSavedState
+        string ALNEVIO.RSProduction.Framework.UI.Data.ILocalDataStore.LastMainWindowSavedState
         {
             get
             {

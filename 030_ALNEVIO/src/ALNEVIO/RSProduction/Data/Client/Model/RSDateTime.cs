@@ -16,12 +16,23 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         }
 
         /// <summary>
-        /// The machine's time moved by the server's clock difference (SyncDifference).
+        /// The machine's time moved by the server's clock difference (SyncDifference), given in
+        /// CurrentTimeZone.
         /// </summary>
         public static DateTime Now
         {
-            get { return DateTime.Now.AddSeconds(syncDifference); }
+            get
+            {
+                DateTime now = DateTime.Now.AddSeconds(syncDifference);
+                return ServerTimeZone == null ? now : TimeZoneInfo.ConvertTime(now, ServerTimeZone);
+            }
         }
+
+        /// <summary>
+        /// The zone the server client is set to work in (its ServerTimeZone setting); null keeps
+        /// the machine's local zone.
+        /// </summary>
+        public static TimeZoneInfo ServerTimeZone { get; set; }
 
         private static double syncDifference;
 
@@ -48,11 +59,11 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         public static DateTime LastCorrectionDate { get; private set; }
 
         /// <summary>
-        /// The zone RSDateTime.Now is given in: the machine's local zone.
+        /// The zone RSDateTime.Now is given in: ServerTimeZone when set, else the machine's local zone.
         /// </summary>
         public static TimeZoneInfo CurrentTimeZone
         {
-            get { return TimeZoneInfo.Local; }
+            get { return ServerTimeZone ?? TimeZoneInfo.Local; }
         }
     }
 }
