@@ -5,7 +5,9 @@ namespace ALNEVIO.RSProduction.Framework.Data
 {
     /// <summary>
     /// The aggregation module's proxy type builder: builds the proxy types of its own data model
-    /// under the module's proxy namespace (and assembly name), apart from the server client's.
+    /// under the module's proxy namespace (and assembly name), which its type resolver looks in
+    /// first. The built types are kept in RSItemDataProxy's caches, which the server client's
+    /// builder shares.
     /// </summary>
     public class RSItemDataProxyAggregation : RSItemDataProxy
     {
