@@ -11,7 +11,8 @@ namespace Library.Syncronization
 {
     /// <summary>
     /// The hub is the main hub of its clients: the sync engine's calls to a hub above it are
-    /// answered from the hub's own state, and there is nothing above it to send to.
+    /// answered from the hub's own state; its own changes it takes in as a client's, once it
+    /// takes changes in.
     /// </summary>
     public partial class RSWCFHub
     {
@@ -22,7 +23,7 @@ namespace Library.Syncronization
         public override Task GetZippedModelPackage(RSHubConnection Hub, int PacketNumber, int PacketSize, int LoadType, Guid LoadSessionID, Guid ModuleID, long NumberOfPackets, DateTime SessionStart, DateTime PacketStart) { return Task.FromResult(0); }
         public override long GetModelSize(RSHubConnection Hub, int LoadType, Guid LoadSessionID, Guid ModuleID) { return LoadType == 0 ? Entities.GetList().Count : 0; }
         public override CheckInMessage SendCheckInMessageToHub(RSHubConnection Hub, DateTime LastChangeUpdate, List<Guid> SeenChanges) { return null; }
-        public override bool SendNewChangeToHub(RSHubConnection Hub, List<ChangeBase> changes) { return true; }
+        public override bool SendNewChangeToHub(RSHubConnection Hub, List<ChangeBase> changes) { return RecieveChanges && AddNewChangeItems(changes, InstallationID); }
         public override bool SendChangeRecievedToHub(RSHubConnection Hub, Guid RecievedChangeID) { return true; }
         public override DateTime SendGetServerTimeMessageToHub(RSHubConnection Hub) { return ALNEVIO.RSProduction.Data.Client.Model.RSDateTime.Now; }
         public override void SendDisconnectMessageToHub(RSHubConnection Hub) { }

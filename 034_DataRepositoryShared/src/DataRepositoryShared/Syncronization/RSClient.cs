@@ -315,7 +315,7 @@ namespace DataRepositoryShared.Syncronization
         /// </summary>
         void SendChangesRound()
         {
-            if (!ConnectionActive || IsMainHub)
+            if (!ConnectionActive)
                 return;
             var now = RSDateTime.Now;
             var due = _pendingChanges.GetList()
