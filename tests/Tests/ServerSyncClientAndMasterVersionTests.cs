@@ -22,16 +22,60 @@ namespace Tests
         [Fact]
         public void MasterVersionCreatorZipsTheModelForAVersionWithoutFileAndMarksItCreated()
         {
-            var version = new Mock<IRSProxyItem>();
-            version.As<IVersionItem>().SetupAllProperties();
-            version.As<IVersionItem>().Setup(x => x.Name).Returns("v1");
-            var machine = Mock.Of<IRSProxyItem>(x => x.ID == Guid.NewGuid() && x.EntityTypeID == Guid.NewGuid() && x.MetaEntity == new RSMetaEntity());
+            var machine = Item();
+            var model = VersionModel(out var version, machine);
+
+            var zip = CreateVersion(model, new Mock<IPythonHost>().Object);
+
+            model.Verify(x => x.Save((IRSProxyItem)version));
+            Assert.True(version.FileCreated);
+            Assert.Equal(version.FileName + ".zip", Path.GetFileName(zip.Key));
+            Assert.Equal(version.CreateDate.Ticks.ToString(), version.FileName);
+            Assert.Contains(machine.ID.ToString(), zip.Value);
+        }
+
+        [Fact]
+        public void MasterVersionCreatorZipsWhatTheBeforeSerializationScriptReturnsInsteadOfTheWholeModel()
+        {
+            IRSProxyItem kept = Item(), left = Item();
+            var model = VersionModel(out var version, kept, left);
+            var script = new Mock<IRSProxyItem>();
+            script.As<ServerComponentsTests.IScriptItem>().Setup(x => x.Code).Returns(new ServerComponentsTests.ScriptCode { Value = "keep" });
+            model.Setup(x => x.GetItem(new Guid("46981567-3d4f-4767-a356-bc3818607c75"))).Returns(script.Object);
+            var python = new Mock<IPythonHost>();
+            python.Setup(x => x.ExecuteExpression("keep", It.IsAny<VersionCreator>())).Returns(new List<IRSProxyItem> { kept });
+
+            var zip = CreateVersion(model, python.Object);
+
+            Assert.Contains(kept.ID.ToString(), zip.Value);
+            Assert.DoesNotContain(left.ID.ToString(), zip.Value);
+        }
+
+        static IRSProxyItem Item() => Mock.Of<IRSProxyItem>(x => x.ID == Guid.NewGuid() && x.EntityTypeID == Guid.NewGuid() && x.MetaEntity == new RSMetaEntity());
+
+        // A data model holding one version without a file and the given items.
+        static Mock<IDataModel> VersionModel(out IVersionItem version, params IRSProxyItem[] items)
+        {
+            var item = new Mock<IRSProxyItem>();
+            item.As<IVersionItem>().SetupAllProperties();
+            item.As<IVersionItem>().Setup(x => x.Name).Returns("v1");
+            version = item.As<IVersionItem>().Object;
             var model = new Mock<IDataModel>();
-            model.Setup(x => x.GetItems(new Guid("d98b2420-a6b2-466f-9eeb-49468518b092"), true)).Returns(new List<IRSProxyItem> { version.Object });
-            model.Setup(x => x.GetAllItems()).Returns(new List<IRSProxyItem> { machine });
+            model.Setup(x => x.GetItems(new Guid("d98b2420-a6b2-466f-9eeb-49468518b092"), true)).Returns(new List<IRSProxyItem> { item.Object });
+            model.Setup(x => x.GetAllItems()).Returns(items.ToList());
+            return model;
+        }
+
+        // Starts the creator as the server does, its version folder pointed at a new temp folder;
+        // waits for it to save the version and gives back the zip it wrote and the zip's xml.
+        static KeyValuePair<string, string> CreateVersion(Mock<IDataModel> model, IPythonHost python)
+        {
             var saved = new ManualResetEventSlim();
-            model.Setup(x => x.Save(version.Object)).Callback(saved.Set);
-            var system = StartSystem(model.Object);
+            model.Setup(x => x.Save(It.IsAny<IRSProxyItem>())).Callback(saved.Set);
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(ServerStartTests.LayOutServer(true), 1);
+            system.Container.RegisterInstance(python);
+            system.InitializeComponents(new List<IComponent> { new TestServerClient(model.Object) });
             var folder = Path.Combine(Path.GetTempPath(), "versions-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(folder);
             var creator = new VersionCreator();
@@ -41,14 +85,10 @@ namespace Tests
             creator.InitializeComponent(system, settings, 1);
 
             Assert.True(saved.Wait(30000));
-            var item = version.As<IVersionItem>().Object;
-            Assert.True(item.FileCreated);
             var zip = Assert.Single(Directory.GetFiles(folder));
-            Assert.Equal(item.FileName + ".zip", Path.GetFileName(zip));
-            Assert.Equal(item.CreateDate.Ticks.ToString(), item.FileName);
             using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
             using (var reader = new StreamReader(Assert.Single(archive.Entries).Open()))
-                Assert.Contains(machine.ID.ToString(), reader.ReadToEnd());
+                return new KeyValuePair<string, string>(zip, reader.ReadToEnd());
         }
 
         [Fact]
@@ -86,17 +126,6 @@ namespace Tests
             var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
-        }
-
-        // The real system manager on a laid-out server folder (installation 1) with a server
-        // client that hands out the data model and a Python host in its container.
-        static ISystemManager StartSystem(IDataModel model)
-        {
-            var system = new RSSystemManager.SystemManager();
-            system.Initialize(ServerStartTests.LayOutServer(true), 1);
-            system.Container.RegisterInstance(new Mock<IPythonHost>().Object);
-            system.InitializeComponents(new List<IComponent> { new TestServerClient(model) });
-            return system;
         }
 
         class TestServerClient : IComponent, IServerClient
