@@ -41,7 +41,10 @@ namespace Telerik.Windows.Controls
 
     public class RadMenuItem : MenuItem { }
 
-    public class RadTreeView : TreeView { }
+    public class RadTreeView : System.Windows.Controls.TreeView
+    {
+        public bool IsDragDropEnabled { get; set; }
+    }
 
     public enum TabStripAlign { Left, Center, Right, Justify }
 

@@ -76,6 +76,11 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions.ViewModels
         public IEnumerable Items { get { return items; } }
         public IEnumerable<ILink> Links { get { foreach (var l in links) yield return l; } }
 
+        /// <summary>Called by the diagram for a shape drawn by the user; no default node is made.</summary>
+        public virtual object CreateNode(IShape shape) { return null; }
+        /// <summary>Called by the diagram for a connection drawn by the user; no default link is made.</summary>
+        public virtual ILink CreateLink(object source, object target) { return null; }
+
         public virtual void AddNode(TNode node) { items.Add(node); }
         public virtual void AddLink(TLink link) { links.Add(link); }
 
@@ -99,6 +104,18 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("GraphSource", typeof(IGraphSource), typeof(RadDiagram), new PropertyMetadata(null));
 
         public IGraphSource GraphSource { get { return (IGraphSource)GetValue(GraphSourceProperty); } set { SetValue(GraphSourceProperty, value); } }
+
+        private readonly List<object> selectedItems = new List<object>();
+        public object SelectedItem
+        {
+            get { return selectedItems.Count > 0 ? selectedItems[0] : null; }
+            set { selectedItems.Clear(); if (value != null) selectedItems.Add(value); }
+        }
+        public IEnumerable<object> SelectedItems { get { return selectedItems; } }
+        public Rect Viewport { get; set; }
+        public double Zoom { get; set; } = 1;
+        public event EventHandler<Diagrams.ShapeRoutedEventArgs> ShapeClicked;
+        public event EventHandler<Diagrams.DragRoutedEventArgs> PreviewDrag;
     }
 }
 
@@ -130,4 +147,6 @@ namespace Telerik.Windows.Controls.Diagrams
     {
         public IShape Shape { get; set; }
     }
+
+    public class DragRoutedEventArgs : RadRoutedEventArgs { }
 }

@@ -98,3 +98,12 @@ namespace Telerik.Windows.Controls.DragDrop
         public static void AddDropInfoHandler(DependencyObject element, EventHandler<DragDropEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
     }
 }
+
+namespace Telerik.Windows.Controls.TreeView
+{
+    public class TreeViewDragDropOptions
+    {
+        public const string Key = "TreeViewDragDropOptions";
+        public IEnumerable<object> DraggedItems { get; set; }
+    }
+}

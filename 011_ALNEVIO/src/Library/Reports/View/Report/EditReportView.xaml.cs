@@ -1,14 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using ALNEVIO.RSProduction.Library.Core.Report;
-using ALNEVIO.RSProduction.Library.Report;
-using ALNEVIO.RSProduction.Framework.BusinessObjects;
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 using System.Windows.Input;
 using ALNEVIO.RSProduction.Framework.UI.Controls;
-using Library.Reports.Report;
 
 namespace Library.Reports.View.Report
 {

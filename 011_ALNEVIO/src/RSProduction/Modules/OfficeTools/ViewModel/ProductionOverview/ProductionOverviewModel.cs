@@ -163,7 +163,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ProductionOverview
             }
             else
             {
-                foreach (var workgroup in _model.GetItems(RSEntityTypes.RSProducingUnit, true))
+                foreach (dynamic workgroup in _model.GetItems(RSEntityTypes.RSProducingUnit, true))
                 {
                     if (workgroup.Section == null)
                     {

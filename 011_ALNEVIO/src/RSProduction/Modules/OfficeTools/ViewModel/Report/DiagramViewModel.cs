@@ -5,6 +5,7 @@ using Telerik.Windows.Controls.Diagrams;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using ILink = Telerik.Windows.Diagrams.Core.ILink;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Diagrams.Extensions.ViewModels;

@@ -1,5 +1,5 @@
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Layout;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.TreeView;

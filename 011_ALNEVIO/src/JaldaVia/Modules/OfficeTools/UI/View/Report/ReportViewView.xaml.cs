@@ -1,4 +1,4 @@
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
