@@ -20,6 +20,8 @@ namespace Telerik.Windows.DragDrop
     {
         public IDataObject Data { get; set; }
         public DragDropEffects Effects { get; set; }
+        /// <summary>The drop point relative to the element; no drag runs here, so it is the element's origin.</summary>
+        public Point GetPosition(IInputElement relativeTo) { return new Point(0, 0); }
     }
 
     public static class DragDropManager

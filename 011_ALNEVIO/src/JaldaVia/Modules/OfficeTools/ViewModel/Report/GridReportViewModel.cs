@@ -92,7 +92,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 printableObjects.AddRange(localPrintObjects);
 
                 // dynamically load print outs for report collections
-                foreach (ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters.ReportCollectionFilterViewModel reportCollection in this.reportCollections)
+                foreach (ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters.ReportCollectionFilterViewModel reportCollection in this.reportCollections)
                 {
                     printableObjects.AddRange(reportCollection.PrintableObjects);
                 }

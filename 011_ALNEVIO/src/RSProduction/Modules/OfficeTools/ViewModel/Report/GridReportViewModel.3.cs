@@ -38,7 +38,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 {
                     // Only an existing report closes a tab. The tab closed is whichever one is
                     // selected in the active window.
-                    var mainVm = _container.Resolve<IOfficeToolsModule>().MainViewModel.ActiveWindow;
+                    var mainVm = ((dynamic)_container.Resolve<IOfficeToolsModule>().MainViewModel).ActiveWindow;
                     mainVm.TabbedWindowManager.CloseTab(mainVm.SelectedTab);
                 }
             }

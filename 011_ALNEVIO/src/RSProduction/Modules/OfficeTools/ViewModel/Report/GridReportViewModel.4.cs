@@ -18,7 +18,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
         {
             ((dynamic)reportItem).Name = reportMenu.Caption;
             //Save the report menu if it was created, refresh the module menu to view it in the menu as well:
-            var mainMenu = _environment.Model.GetItem(RSInstances.ReportsMainMenu);
+            dynamic mainMenu = _environment.Model.GetItem(RSInstances.ReportsMainMenu);
             // Adds the entry only when missing, so saving an existing report again leaves a single
             // menu entry.
             if (!mainMenu.ChildMenus.Contains(reportMenu))
@@ -45,7 +45,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 _reportItem = reportItem;
                 this.reportMenu = reportMenu;
                 this.BackendInstance = reportItem;
-                dynamic mainwindow = ((IOfficeToolsModule)_container.Resolve<IOfficeToolsModule>()).MainViewModel.ActiveWindow;
+                dynamic mainwindow = ((dynamic)((IOfficeToolsModule)_container.Resolve<IOfficeToolsModule>()).MainViewModel).ActiveWindow;
                 mainwindow.SelectedTab.Header = reportMenu.Caption;
                 // Raised so bindings re-read the flag after the view model is rebound to the saved
                 // report.

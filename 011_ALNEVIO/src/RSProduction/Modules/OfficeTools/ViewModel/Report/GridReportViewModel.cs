@@ -214,7 +214,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
         private IRSProxyItem reportMenu;
         private IRSProxyItem newMenu;
         private IRSProxyItem newReport;
-        private object _reportItem;
+        private dynamic _reportItem;
         public IRSProxyItem BackendInstance;
 
         private void GridReportViewModel_ViewLoaded(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Library.DataRepositoryShared;
+using DataRepositoryShared;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {

@@ -13,7 +13,7 @@ using ALNEVIO.RSProduction.Modules.OfficeTools.View.Report;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 {
-    public class ReportViewViewModel : ReportEditorViewModel
+    public partial class ReportViewViewModel : ReportEditorViewModel
     {
         #region Private Fields
 
