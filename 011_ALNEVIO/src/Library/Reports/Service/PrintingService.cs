@@ -603,7 +603,7 @@ namespace Library.Reports.Service {
             try {
                 // The layout script is read from the data store on every call, so edits take
                 // effect on the next print.
-                string script = _environment.Model.GetItem(new Guid("5ead0322-1b79-402e-92a3-368e70670921")).Code.Value;
+                string script = ((dynamic)_environment.Model.GetItem(new Guid("5ead0322-1b79-402e-92a3-368e70670921"))).Code.Value;
 
                 var headContent = printObject.PrintObjectProvider?.BuildHeaderContent();
 
@@ -639,7 +639,7 @@ namespace Library.Reports.Service {
             try {
                 //Figure out someway to keep Margin properties of all objects
                 //WRONG: Just look at smartPrintContainer to get the scripts that take this into consideration
-                string script = _environment.Model.GetItem(new Guid("a6a100b1-9aa8-4b9a-9237-5fdb919441ba")).Code.Value;
+                string script = ((dynamic)_environment.Model.GetItem(new Guid("a6a100b1-9aa8-4b9a-9237-5fdb919441ba"))).Code.Value;
 
                 PageContent pageContent = FormatWithPythonScript(printableFrameworkElement, null, pageOrientation, area, margin, script);
 

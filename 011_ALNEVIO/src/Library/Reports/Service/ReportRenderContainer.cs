@@ -36,7 +36,7 @@ namespace Library.Reports.Service
         }
 
         public Size Size { get; set; }
-        public Object Report { get; set; }
+        public ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem Report { get; set; }
         public Object Parameter { get; set; }
         public PageOrientation PageOrientation { get; set; }
         public GridReportViewModel ViewModel { get; set; }

@@ -127,7 +127,7 @@ namespace Library.Reports.Service
                             {
                                 if (gridFilter.View == null) return;
 
-                                var grid = gridFilter.View.grdGridView as RSGrid;
+                                var grid = ((dynamic)gridFilter.View).grdGridView as RSGrid;
                                 if (grid == null) return;
 
                                 var excelStream = ExcelExportHelper.ExportToStream(grid);
@@ -696,7 +696,7 @@ namespace Library.Reports.Service
 
                 // The layout script is read from the model item with this fixed id on every call.
                 // A missing item throws and is logged below.
-                string printLayout = _environment.Model.GetItem(new Guid("be12fe0a-3ad4-4801-b53d-49a9972ca462")).Code.Value;
+                string printLayout = ((dynamic)_environment.Model.GetItem(new Guid("be12fe0a-3ad4-4801-b53d-49a9972ca462"))).Code.Value;
 
                 FormatWithPythonScript(view, pageOrientation, size, margin, printLayout);
             }

@@ -17,6 +17,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             get { return IsLocalized && Text != null ? RSEnvironment.Current.GetLanguageString(Text) : Text; }
         }
 
+        /// <summary>The text as shown, so a name reads as a plain string.</summary>
+        public static explicit operator string(LocalizedText text)
+        {
+            return text == null ? null : text.DisplayText;
+        }
+
         public LocalizedText Copy()
         {
             return new LocalizedText { Text = Text, IsLocalized = IsLocalized };

@@ -11,7 +11,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
     [DataContract(IsReference = true)]
     public class DiffReportDataItem : ReportDataItem
     {
-        public enum DiffTypes { NoChange = 0, Added = 1, Updated = 2, Deleted = 3, notchanged = NoChange, added = Added, changed = Updated, deleted = Deleted, DifferentAttribute = 4 }
+        public enum DiffTypes { NoChange = 0, Added = 1, Updated = 2, Deleted = 3, notchanged = NoChange, added = Added, changed = Updated, deleted = Deleted, DifferentAttribute = 4, New = Added, Remove = Deleted, None = NoChange }
 
         public DiffReportDataItem()
         {

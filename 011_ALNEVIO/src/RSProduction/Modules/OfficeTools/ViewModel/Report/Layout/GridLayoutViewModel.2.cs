@@ -1,3 +1,4 @@
+using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using System;
 using System.Collections.Generic;
