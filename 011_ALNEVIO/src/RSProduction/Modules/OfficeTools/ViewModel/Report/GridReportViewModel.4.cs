@@ -62,7 +62,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             {
                 // Only the first collection's caption is used. With no collections, the method
                 // falls through and returns an empty string.
-                foreach (var item in reportTree.CurrentReport.ReportCollections)
+                foreach (var item in ((dynamic)reportTree.CurrentReport).ReportCollections)
                 {
                     return PrefixStringLanguageConverter.Convert(item.Caption, "MENU");
                 }
