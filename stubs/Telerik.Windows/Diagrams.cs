@@ -100,11 +100,6 @@ namespace Telerik.Windows.Controls
 {
     public class RadDiagram : ItemsControl
     {
-        public static readonly DependencyProperty GraphSourceProperty =
-            DependencyProperty.Register("GraphSource", typeof(IGraphSource), typeof(RadDiagram), new PropertyMetadata(null));
-
-        public IGraphSource GraphSource { get { return (IGraphSource)GetValue(GraphSourceProperty); } set { SetValue(GraphSourceProperty, value); } }
-
         private readonly List<object> selectedItems = new List<object>();
         public object SelectedItem
         {
@@ -116,6 +111,11 @@ namespace Telerik.Windows.Controls
         public double Zoom { get; set; } = 1;
         public event EventHandler<Diagrams.ShapeRoutedEventArgs> ShapeClicked;
         public event EventHandler<Diagrams.DragRoutedEventArgs> PreviewDrag;
+
+        public static readonly DependencyProperty GraphSourceProperty =
+            DependencyProperty.Register("GraphSource", typeof(IGraphSource), typeof(RadDiagram), new PropertyMetadata(null));
+
+        public IGraphSource GraphSource { get { return (IGraphSource)GetValue(GraphSourceProperty); } set { SetValue(GraphSourceProperty, value); } }
     }
 }
 
