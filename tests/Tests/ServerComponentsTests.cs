@@ -179,7 +179,7 @@ namespace Tests
         static string Field(string id, string value) => "<RSField FieldDefinitionId=\"" + id + "\" DataValue=\"" + value + "\" />";
         static string Reference(string id, Guid value) => "<RSField FieldDefinitionId=\"" + id + "\" IsReference=\"True\" DataValue=\"" + value + "\" />";
 
-        private class TestServerClient : IComponent, IServerClient
+        internal class TestServerClient : IComponent, IServerClient
         {
             private readonly object model;
             public TestServerClient(object model) { this.model = model; }

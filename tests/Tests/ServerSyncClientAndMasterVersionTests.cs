@@ -75,7 +75,7 @@ namespace Tests
             var system = new RSSystemManager.SystemManager();
             system.Initialize(ServerStartTests.LayOutServer(true), 1);
             system.Container.RegisterInstance(python);
-            system.InitializeComponents(new List<IComponent> { new TestServerClient(model.Object) });
+            system.InitializeComponents(new List<IComponent> { new ServerComponentsTests.TestServerClient(model.Object) });
             var folder = Path.Combine(Path.GetTempPath(), "versions-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(folder);
             var creator = new VersionCreator();
@@ -126,20 +126,6 @@ namespace Tests
             var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             return port;
-        }
-
-        class TestServerClient : IComponent, IServerClient
-        {
-            readonly object model;
-            public TestServerClient(object model) { this.model = model; }
-            public Guid ComponentId => new Guid("66ded596-fcee-4762-9258-09769d567a99");
-            public string ComponentCaption => "ServerClient";
-            public string ComponentDescription => "ServerClient";
-            public List<ComponentSetting> GetDefaultComponentSettings() => new List<ComponentSetting>();
-            public void InitializeComponent(ISystemManager system, List<ComponentSetting> settings, long installationID) { }
-            public IComponent Clone() => new TestServerClient(model);
-            public void Initialize(IDataStore store) { }
-            public object GetDataModel() => model;
         }
     }
 }
