@@ -79,6 +79,16 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             });
         }
         /// <summary>
+        /// The typed form of the expression overload, dispatched the same way.
+        /// </summary>
+        public virtual void NotifyPropertyChangedGUI<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        {
+            DispatcherHelper.Invoke(() =>
+            {
+                NotifyPropertyChanged(propertyExpression);
+            });
+        }
+        /// <summary>
         /// For now... simply dispatch the NotifyPropertyChanged from the property name... This is a simple wrapper around
         /// dispatching the call.
         /// </summary>

@@ -136,6 +136,23 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             set { if (cornerRadius != value) { cornerRadius = value; NotifyPropertyChangedGUI(() => CornerRadius); } }
         }
 
+        private System.Windows.Media.FontFamily fontFamily;
+        private double fontSize;
+
+        [FilterSetting(true)]
+        public System.Windows.Media.FontFamily FontFamily
+        {
+            get { return fontFamily; }
+            set { if (fontFamily != value) { fontFamily = value; NotifyPropertyChangedGUI(() => FontFamily); } }
+        }
+
+        [FilterSetting(true)]
+        public double FontSize
+        {
+            get { return fontSize; }
+            set { if (fontSize != value) { fontSize = value; NotifyPropertyChangedGUI(() => FontSize); } }
+        }
+
         /// <summary>
         /// The room inside the item's border and padding.
         /// </summary>

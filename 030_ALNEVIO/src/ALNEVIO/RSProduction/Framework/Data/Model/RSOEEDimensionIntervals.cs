@@ -211,7 +211,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
         /// <summary>
         /// If this interval groups on an entity, a reference to that entity is returned here
         /// </summary>
-        public object IntervalEntity
+        public dynamic IntervalEntity
         {
             get
             {

@@ -207,7 +207,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         public RelayCommand JumpForward { get; set; }
         public RelayCommand JumpBackward { get; set; }
 
-        [FilterSettingAttribute(true)]
+        [FilterSetting(true)]
         [System.ComponentModel.Category("Visuals")]
         public bool ShowRelativeIntervals
         {
@@ -228,7 +228,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             }
         }
 
-        [FilterSettingAttribute(true)]
+        [FilterSetting(true)]
         [System.ComponentModel.Browsable(false)]
         public string VisibleRelativeIntervalsSetting
         {
@@ -294,7 +294,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         }
 
 
-        [FilterSettingAttribute()]
+        [FilterSetting()]
         [System.ComponentModel.Category("Data")]
         [System.ComponentModel.Description("If true the filter will also include selected time that is in the future")]
         public bool IncludeTimeInFuture
@@ -303,7 +303,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             set;
         }
 
-        [FilterSettingAttribute()]
+        [FilterSetting()]
         [System.ComponentModel.Category("Data")]
         [System.ComponentModel.Description("If true the filter will use Day offset on returned intervals")]
         public bool UseDayOffset
@@ -322,7 +322,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             }
         }
 
-        [FilterSettingAttribute()]
+        [FilterSetting()]
         [Browsable(false)]
         public object TimeFilterSelection
         {
@@ -585,10 +585,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             return start.AddDays(n);
         }
 
-        [FilterSettingAttribute()]
+        [FilterSetting()]
         public string SelectedModelGuid { get; set; }
 
-        [FilterSettingAttribute()]
+        [FilterSetting()]
         [System.ComponentModel.Category("Data")]
         public bool IncludeActAndEnergyProducingUnits { get; set; }
 

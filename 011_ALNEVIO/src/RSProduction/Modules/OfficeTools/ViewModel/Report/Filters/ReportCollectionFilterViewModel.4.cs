@@ -67,7 +67,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             }
         }
 
-        private object FetchReportViewModel(CollectionInstance collectionInstance)
+        private GridReportViewModel FetchReportViewModel(CollectionInstance collectionInstance)
         {
             GridReportViewModel result = null;
             // A null entry counts as a miss and is rebuilt below.

@@ -178,7 +178,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
         private class CollectionInstance
         {
-            public object Collection;
+            public dynamic Collection;
             public bool BuildViewModel;
         }
 

@@ -145,7 +145,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
 		}
 
 		private IRSProxyItem _activeStreamOpCollection = null;
-		[FilterSettingAttribute(true)]
+		[FilterSetting(true)]
 		public IRSProxyItem ActiveStreamOperationCollection {
 			get {
 				return _activeStreamOpCollection;
