@@ -100,7 +100,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// <summary>
         /// Changed into PropertyExists - but might be used elsewhere
         /// </summary>
-        public static bool PropertyExist(object obj, string propertyName) {
+        public static bool PropertyExist(this object obj, string propertyName) {
             return PropertyExists(obj, propertyName);
         }
 

@@ -136,14 +136,24 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             set { if (cornerRadius != value) { cornerRadius = value; NotifyPropertyChangedGUI(() => CornerRadius); } }
         }
 
-        private System.Windows.Media.FontFamily fontFamily;
+        private string fontFamilyString;
         private double fontSize;
+        private System.Windows.Media.Color fontColor;
 
+        /// <summary>
+        /// The font's family name, the form the setting is saved in.
+        /// </summary>
         [FilterSetting(true)]
+        public string FontFamilyString
+        {
+            get { return fontFamilyString; }
+            set { if (fontFamilyString != value) { fontFamilyString = value; NotifyPropertyChangedGUI(() => FontFamilyString); NotifyPropertyChangedGUI(() => FontFamily); } }
+        }
+
         public System.Windows.Media.FontFamily FontFamily
         {
-            get { return fontFamily; }
-            set { if (fontFamily != value) { fontFamily = value; NotifyPropertyChangedGUI(() => FontFamily); } }
+            get { return string.IsNullOrEmpty(fontFamilyString) ? null : new System.Windows.Media.FontFamily(fontFamilyString); }
+            set { FontFamilyString = value == null ? null : value.Source; }
         }
 
         [FilterSetting(true)]
@@ -151,6 +161,13 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
         {
             get { return fontSize; }
             set { if (fontSize != value) { fontSize = value; NotifyPropertyChangedGUI(() => FontSize); } }
+        }
+
+        [FilterSetting(true)]
+        public System.Windows.Media.Color FontColor
+        {
+            get { return fontColor; }
+            set { if (fontColor != value) { fontColor = value; NotifyPropertyChangedGUI(() => FontColor); } }
         }
 
         /// <summary>

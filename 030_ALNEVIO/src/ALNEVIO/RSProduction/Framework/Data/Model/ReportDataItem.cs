@@ -348,7 +348,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
 
         }
 
-        public ConcurrentBag<object> AppliedFilters { get; set; }
+        public ConcurrentBag<dynamic> AppliedFilters { get; set; }
         public IEnumerable<DimensionInterval> DimensionIntervals { get; set; }
 
 

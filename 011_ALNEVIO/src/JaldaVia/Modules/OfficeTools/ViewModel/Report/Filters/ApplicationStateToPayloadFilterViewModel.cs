@@ -16,7 +16,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     {
         #region Fields
 
-        private ALNEVIO.JaldaVia.Framework.IApplicationState _appState;
+        private ALNEVIO.RSProduction.Framework.IApplicationState _appState;
 
         #endregion Fields
 
@@ -74,8 +74,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // to travel on.
             if (Source == null || Source.Count() == 0)
             {
-                List<ALNEVIO.JaldaVia.Framework.Data.Model.ReportDataItem> items = new List<ALNEVIO.JaldaVia.Framework.Data.Model.ReportDataItem>();
-                items.Add(new ALNEVIO.JaldaVia.Framework.Data.Model.ReportDataItem());
+                List<ALNEVIO.RSProduction.Framework.Data.Model.ReportDataItem> items = new List<ALNEVIO.RSProduction.Framework.Data.Model.ReportDataItem>();
+                items.Add(new ALNEVIO.RSProduction.Framework.Data.Model.ReportDataItem());
                 this.Source = items;
             }
 
@@ -83,7 +83,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 // Any failure to resolve leaves _appState null, so payloads are set to null
                 // instead of the filter throwing.
-                _appState = container.Resolve<ALNEVIO.JaldaVia.Framework.IApplicationState>();
+                _appState = container.Resolve<ALNEVIO.RSProduction.Framework.IApplicationState>();
             }
             catch
             {
@@ -92,7 +92,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
             if (this.Source.Count() == 0)
             {
-                this.Source.ToList().Add(new ALNEVIO.JaldaVia.Framework.Data.Model.ReportDataItem());
+                this.Source.ToList().Add(new ALNEVIO.RSProduction.Framework.Data.Model.ReportDataItem());
             }
 
 

@@ -6,7 +6,7 @@ using Library.DataProxy.Model;
 using Library.DataRepositoryShared.Syncronization;
 using Microsoft.Practices.Unity;
 using System.Windows.Controls;
-using ItemSyncedEvent = ALNEVIO.JaldaVia.Framework.Infrastructure.Event.ItemSyncedEvent;
+using ItemSyncedEvent = ALNEVIO.RSProduction.Framework.Infrastructure.Event.ItemSyncedEvent;
 using System;
 using System.ComponentModel;
 using System.Linq;

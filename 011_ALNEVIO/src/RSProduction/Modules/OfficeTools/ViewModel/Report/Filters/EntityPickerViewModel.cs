@@ -289,7 +289,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     NotifyPropertyChangedGUI(() => SelectedEntity);
                 }
 
-                ((FilteredSource as List<ReportDataItem>).Clear());
+                (FilteredSource as List<ReportDataItem>).Clear();
 
                 // One copy is made per upstream item, each carrying this filter's entity. For
                 // example, 3 upstream items give 3 copies with the same payload.

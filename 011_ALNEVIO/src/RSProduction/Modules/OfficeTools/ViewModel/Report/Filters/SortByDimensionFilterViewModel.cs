@@ -286,7 +286,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             if (Source != null)
             {
-                FilteredSource = SortRecursive(Source);
+                FilteredSource = SortRecursive(Source.ToList());
             }
             else
             {
