@@ -3,7 +3,7 @@ using System;
 
 namespace SLPropertyGrid
 {
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
     public sealed class BrowsableAttribute : Attribute
     {
         public BrowsableAttribute(bool browsable) { Browsable = browsable; }

@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using ALNEVIO.JaldaVia.Framework.UI.View;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters;
+using ALNEVIO.RSProduction.Framework.UI.View;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters;
 using Telerik.Windows.Controls;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters

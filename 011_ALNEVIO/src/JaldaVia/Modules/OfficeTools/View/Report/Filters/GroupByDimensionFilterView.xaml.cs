@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using ALNEVIO.JaldaVia.Framework.UI.View;
+using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 {
