@@ -37,7 +37,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         private void FetchAllInterruptCategoriesWithReworkReasons()
         {
             InterruptReasonCategories = new List<CategoryState>();
-            foreach (var category in model.GetItems(RSEntityTypes.RSInterruptReasonCategory, true))
+            foreach (dynamic category in model.GetItems(RSEntityTypes.RSInterruptReasonCategory, true))
             {
                 // Only categories with at least one rework reason are kept.
                 if ((category.InterruptReasons as IEnumerable<IRSProxyItem>).Count(x => x.EntityTypeID == RSEntityTypes.RSReworkReason) > 0)

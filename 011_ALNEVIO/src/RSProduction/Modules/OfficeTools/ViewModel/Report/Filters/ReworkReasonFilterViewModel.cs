@@ -16,30 +16,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 	{
 		private int _filterType = 0;
 
-		public bool HasChanges
-		{
-			get;
-			set;
-		}
-
-		public bool CanExecute
-		{
-			get;
-			set;
-		}
-
-		public RelayCommand ApplyReworkFilterChanges
-		{
-			get;
-			set;
-		}
-
-		public RelayCommand ClearReworkFilter
-		{
-			get;
-			set;
-		}
-
 		private List<ReworkTree> _allReworkReasons = new List<ReworkTree>();
 		private Dictionary<CategoryState, List<ReworkTree>> _categoryIndex = new Dictionary<CategoryState, List<ReworkTree>>();
 		private List<ReworkTree> _reworkTree;

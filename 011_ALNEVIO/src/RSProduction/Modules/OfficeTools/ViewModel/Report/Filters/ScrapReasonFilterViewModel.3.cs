@@ -10,15 +10,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
     public partial class ScrapReasonFilterViewModel : FilterViewModelBase
     {
 
-        #region properties
-
-        /// <summary>
-        /// All ScrapReason categories and their ScrapReasons in a list of a data structure
-        /// </summary>
-        public List<CategoryState> InterruptReasonCategories { get; set; }
-
-        #endregion
-
         private bool HasScrapReasonRecursive(dynamic scrapSchedule, List<Guid> checkedSchedules)
         {
             if ((scrapSchedule.ScrapReasons != null) && (scrapSchedule.ScrapReasons.Count > 0))
