@@ -6,16 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Documents.DocumentStructures;
-using ALNEVIO.JaldaVia.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters.FilterData;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report;
-using ALNEVIO.JaldaVia.Modules.OfficeTools.ViewModel.Report.Filters.FilterData.Grid;
+using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
     public partial class AndonReasonFilterViewModel : FilterViewModelBase
     {
-        public List<AndonReasonFilterViewModel.CategoryState> InterruptReasonCategories { get; set; }
 
 
         /// <summary>
