@@ -544,7 +544,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 if (View != null)
                 {
                     var result = new List<ColumnSetting>();
-                    var grid = (RSGrid)View.grdGridView;
+                    var grid = (RSGrid)((dynamic)View).grdGridView;
                     foreach (var column in grid.Columns)
                     {
                         var columnSetting = ColumnSettings.FirstOrDefault(x => x.ColumnName == column.UniqueName);
@@ -735,7 +735,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             if (View != null)
             {
-                var view = (RSGrid)View.grdGridView;
+                var view = (RSGrid)((dynamic)View).grdGridView;
                 UpdateColumnSettings(view);
             }
         }
@@ -775,7 +775,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         /// </summary>
         void GridFilterViewModel_Filtered(object sender, GridViewFilteredEventArgs e)
         {
-            var grid = (RSGrid)View.grdGridView;
+            var grid = (RSGrid)((dynamic)View).grdGridView;
             FilterDescriptors = grid.GenerateColumnFilters().ToList();
             NotifyPropertyChanged(() => FilterSettingsString);
         }
@@ -816,7 +816,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                         // set on the grid.
                         dispatcherHelper.InvokeSynchronized(() =>
                         {
-                            var rsGrid = (RSGrid)View.grdGridView;
+                            var rsGrid = (RSGrid)((dynamic)View).grdGridView;
                             rsGrid.SetColumnFilters(FilterDescriptors);
                         }, 60000);
                     }
@@ -824,7 +824,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     // These five handlers are detached again in Dispose.
                     dispatcherHelper.InvokeSynchronized(() =>
                     {
-                        var rsGrid = (RSGrid)View.grdGridView;
+                        var rsGrid = (RSGrid)((dynamic)View).grdGridView;
                         rsGrid.Filtered += GridFilterViewModel_Filtered;
                         rsGrid.Sorted += GridFilterViewModel_Sorted;
                         rsGrid.Grouped += GridFilterViewModel_Grouped;
@@ -879,7 +879,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             if (View != null)
             {
-                var view = (RSGrid)View.grdGridView;
+                var view = (RSGrid)((dynamic)View).grdGridView;
                 view.Filtered -= GridFilterViewModel_Filtered;
                 view.Sorted -= GridFilterViewModel_Sorted;
                 view.Grouped -= GridFilterViewModel_Grouped;
