@@ -13,7 +13,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.ScheduleView;
 using Telerik.Windows.Diagrams.Core;
-using Action = ALNEVIO.RSProduction.Client.Resource.Action;
 using GalaSoft.MvvmLight.Messaging;
 #endregion
 
