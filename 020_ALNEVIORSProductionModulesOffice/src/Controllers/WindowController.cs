@@ -354,7 +354,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers
         /// This always passes hasBorder: true; the window defaults to 800x600 and its view model is
         /// disposed when it closes.
         /// </summary>
-        public void ShowViewPopup(IViewModelBase viewModel, bool isModal = false, string title = "", Action afterCloseCallback = null, ContentControl owner = null, object icon = null, int width = 800, int height = 600, bool disposeOnClose = true, IRSProxyItem documentationItem = null, bool openInNewTab = false, bool fullScreen = false)
+        public void ShowViewPopup(IViewModelBase viewModel, bool isModal = false, string title = "", Action afterCloseCallback = null, ContentControl owner = null, object icon = null, int width = 800, int height = 600, bool disposeOnClose = true, IRSProxyItem documentationItem = null, bool openInNewTab = false, bool fullScreen = false, bool resizable = false)
         {
             windowService.ShowViewPopup(viewModel, isModal: isModal, title: title, afterCloseCallback: afterCloseCallback, maximized: fullScreen, owner: owner, disposeOnClose: disposeOnClose, hasBorder: true, icon: icon, width: width, height: height, documentationItem: documentationItem, openInNewTab: openInNewTab);
         }

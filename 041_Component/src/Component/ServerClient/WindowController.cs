@@ -31,7 +31,7 @@ namespace Component.ServerClient
         {
         }
 
-        public void ShowViewPopup(IViewModelBase viewModel, bool isModal = false, string title = "", System.Action afterCloseCallback = null, ContentControl owner = null, object icon = null, int width = 800, int height = 600, bool disposeOnClose = true, IRSProxyItem documentationItem = null, bool openInNewTab = false, bool fullScreen = false)
+        public void ShowViewPopup(IViewModelBase viewModel, bool isModal = false, string title = "", System.Action afterCloseCallback = null, ContentControl owner = null, object icon = null, int width = 800, int height = 600, bool disposeOnClose = true, IRSProxyItem documentationItem = null, bool openInNewTab = false, bool fullScreen = false, bool resizable = false)
         {
         }
     }

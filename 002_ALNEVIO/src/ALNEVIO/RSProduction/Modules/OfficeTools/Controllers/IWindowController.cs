@@ -20,7 +20,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers {
         void ShowViewPopup(IViewModelBase viewModel, Boolean isModal = false, String title = "",
             Action afterCloseCallback = null, ContentControl owner = null,
             Object icon = null, Int32 width = 798, Int32 height = 598,
-            Boolean disposeOnClose = true, IRSProxyItem documentationItem = null, Boolean openInNewTab = false, Boolean fullScreen = false);
+            Boolean disposeOnClose = true, IRSProxyItem documentationItem = null, Boolean openInNewTab = false, Boolean fullScreen = false, Boolean resizable = false);
         /// <summary>
         /// windowClosed receives an object-typed result when the edit window closes.
         /// </summary>
