@@ -22,7 +22,9 @@ namespace Telerik.Windows.Controls
         public EventHandler<WindowClosedEventArgs> Closed { get; set; }
     }
 
-    public class RadWindow : Window
+    public class WindowBase : Window { }
+
+    public class RadWindow : WindowBase
     {
         public static readonly DependencyProperty HeaderProperty =
             DependencyProperty.Register("Header", typeof(object), typeof(RadWindow), new PropertyMetadata(null, (d, e) => ((Window)d).Title = Convert.ToString(e.NewValue)));

@@ -5,7 +5,6 @@ using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Windows;
 using IView = ALNEVIO.RSProduction.Framework.UI.View.IView;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.Services
@@ -107,6 +106,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Services
         }
 
         public Action AfterCloseWindow { get; set; }
+
+        /// <summary>The window of the active tab that the popup is shown in.</summary>
+        public object Window => ModalPopup.TabbedWindowManager?.ActiveWindow?.View;
 
         /// <summary>
         /// The callback runs before the popup leaves the list, so it still sees this popup as open.

@@ -16,7 +16,6 @@ using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.ViewModel;
 using Microsoft.Practices.Unity;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Animation;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.Services
 {

@@ -2,7 +2,6 @@ using System;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Model;
 using Library.DataProxy;
-using Module.ClientFramework;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 

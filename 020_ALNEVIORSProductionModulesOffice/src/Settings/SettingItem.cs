@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Modules.RSValidation.MineData;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.Settings
 {

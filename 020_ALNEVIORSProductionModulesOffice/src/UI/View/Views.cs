@@ -313,6 +313,22 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public class BlogCardView : UserControl, ICardView
+    {
+    }
+
+    public class ConfigurationCardView : UserControl, ICardView
+    {
+    }
+
+    public class MostFrequentCardView : UserControl, ICardView
+    {
+    }
+
+    public class MostRecentCardView : UserControl, ICardView
+    {
+    }
+
     public class HTMLEditorView : UserControl, IHTMLEditorView
     {
     }

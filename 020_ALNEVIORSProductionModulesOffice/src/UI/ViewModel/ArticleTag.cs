@@ -1,7 +1,3 @@
-using ALNEVIO.RSProduction.Module.DataModels.Internals;
-using ALNEVIO.RSProduction.Modules.OfficeTools.DataModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.WorkArea.Tag;
-using ALNEVIO.RSProduction.Workflows.Production.Data.Model;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

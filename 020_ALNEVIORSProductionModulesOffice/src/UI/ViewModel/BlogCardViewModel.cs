@@ -1,11 +1,9 @@
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Data.Client.Model;
-using ALNEVIO.RSProduction.Framework.Client.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Converters;
-using ALNEVIO.RSProduction.Framework.UI.Interface;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
@@ -226,7 +224,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (Blog != null)
             {
                 // The post opens in a popup titled with the localized blog title.
-                container.Resolve<IMessenger>().Send(new NavigateMessage(){PopupName=Title,Destination = Blog.Link,URLType= NavigateMessage.eURLType.Popup});
+                container.Resolve<IMessenger>().Send(new NavigateMessage(){PopupName=Title,Destination = Blog.Link,URLType= (int)NavigateMessage.eURLType.Popup});
             }          
         }
 

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.UI.Services;
+using Library.Logic;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

@@ -7,7 +7,6 @@ using Microsoft.Practices.Unity;
 using Library.Logic;
 using ALNEVIO.RSProduction.Framework.UI;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.Service;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using System.Windows.Media;
 using ALNEVIO.RSProduction.Framework.UI.Converters;

@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Command;
-using ALNEVIO.RSProduction.Framework.Client.UI.ViewModel;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.UI.Interface;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;

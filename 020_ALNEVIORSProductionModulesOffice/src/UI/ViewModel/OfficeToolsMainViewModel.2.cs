@@ -16,19 +16,11 @@ using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using System.ComponentModel.Composition.Hosting;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
-using Telerik.Windows.Controls.Navigation;
 using Library.DataRepositoryShared;
 using Telerik.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.Data;
-using ALNEVIO.RSProduction.Framework.UI.Resources.Styles;
-using Telerik.Windows.Controls.LostFocus;
-using ALNEVIO.RSProduction.Modules.ClientFramework.UI.ViewModel;
 using Library.DataProxy;
-using Async;
-using Library.Reports.TreeView;
-using Library.Reports.PageUtil;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Modules.ClientFramework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

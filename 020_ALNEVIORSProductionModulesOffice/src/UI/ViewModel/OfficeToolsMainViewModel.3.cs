@@ -2,23 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Utils;
-using ALNEVIO.RSProduction.Framework.UI.Infrastructure.Interface;
 using System.Windows;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using System.Windows.Controls;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using DataRepositoryShared;
-using ALNEVIO.RSProduction.Framework.Security.Model;
-using ALNEVIO.RSProduction.Framework.Utils.IO;
 using GalaSoft.MvvmLight.Messaging;
 using Prism.Regions;
-using ALNEVIO.RSProduction.Framework.DataProxy.Infrastructure.Interface;
 using ALNEVIO.RSProduction.Framework;
-using ALNEVIO.RSProduction.Framework.Logic.BehaviorLogic;
-using EntityDesignPageLogic;
-using ALNEVIO.RSProduction.WPF.MessageBox;
 using ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report;
 
 

@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ALNEVIO.RSProduction.Framework.Communication;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Communication.Message;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Converters;
 using DataRepositoryShared;
 
 using Microsoft.Win32;
 
-using ALNEVIO.RSProduction.Framework.UI.Navigation;
-using ALNEVIO.RSProduction.Framework.Data.Account;
-using ALNEVIO.RSProduction.Framework.UI.Navigation.Menu;
 using System.Windows;
 
 using ALNEVIO.RSProduction.Utils;
@@ -22,7 +17,6 @@ using System.Runtime.InteropServices;
 
 using System.Windows.Markup;
 using System.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Data.Helper;
 using DataRepositoryShared.Data;
 
 

@@ -7,8 +7,6 @@ using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using Microsoft.Practices.Unity;
-using Module.ClientFramework.Event;
-using Module.ClientFramework.Helpers;
 using Module.WPFUI.Framework.Services;
 using System;
 using System.Collections.Generic;

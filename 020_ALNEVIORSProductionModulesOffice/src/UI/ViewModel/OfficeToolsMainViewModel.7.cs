@@ -3,26 +3,15 @@ using GalaSoft.MvvmLight.CommandWpf;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.BL;
-using ALNEVIO.RSProduction.Modules.OfficeTools.DataModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Options;
-using ALNEVIO.RSProduction.Modules.ORTools.BL;
 using ALNEVIO.RSProduction.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
-using static ALNEVIO.RSProduction.Modules.ORTools.UI.ViewModel.JarnaOttarSorteringViewModel;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Pages;
-using Telerik.Windows.Documents.Spreadsheet.History;
-using ALNEVIO.RSProduction.Modules.ORTools.UI.Pages;
-using ALNEVIO.RSProduction.Logic.Workflow;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel.ObjectPicker;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 {

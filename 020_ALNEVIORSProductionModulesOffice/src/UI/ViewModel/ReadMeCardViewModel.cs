@@ -3,7 +3,6 @@ using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
-using ALNEVIO.RSProduction.Framework.UI.Navigation;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using Microsoft.Practices.Unity;

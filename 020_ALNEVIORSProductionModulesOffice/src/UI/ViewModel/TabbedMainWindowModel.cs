@@ -17,7 +17,6 @@ using Library.Logic;
 using DataRepositoryShared;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Telerik.Windows.Controls;
-using ALNEVIO.RSProduction.Framework.Data.ProxyItem;
 using ALNEVIO.RSProduction.Utils;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using Module.WPFUI.Framework.Services;

@@ -26,7 +26,6 @@ using Module.WPFUI.Framework.Services;
 using Newtonsoft.Json;
 using Telerik.Windows.Controls;
 using UnManaged;
-using UXDesign = ALNEVIO.RSProduction.Framework.UI.Model.UXDesign;
 using ViewModelBase = ALNEVIO.RSProduction.Framework.UI.ViewModel.ViewModelBase;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel

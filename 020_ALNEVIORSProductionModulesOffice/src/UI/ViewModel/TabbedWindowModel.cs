@@ -8,8 +8,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Services;
-using ALNEVIO.RSProduction.Modules.OfficeTools.UI.Control;
-using Library.WPF.Utils;
 using Microsoft.Practices.Unity;
 using Module.WPFUI.Framework.Services;
 using Newtonsoft.Json;
@@ -401,6 +399,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
         public bool DisposeOnClose { get; set; }
 
         public Action AfterCloseWindow { get; set; }
+
+        /// <summary>The window of the active tab.</summary>
+        public object Window => TabbedWindowManager?.ActiveWindow?.View;
 
         /// <summary>
         /// The newest popup is the last one added; null when no popup is open.

@@ -1,14 +1,7 @@
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Events;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
-using ALNEVIO.RSProduction.Framework.Infrastructure.Utilities;
-using ALNEVIO.RSProduction.Framework.UI.Command;
-using ALNEVIO.RSProduction.Framework.UI.Utilities;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Logic.Dashboard;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.View;
-using ALNEVIO.RSProduction.Resources.Resx.OfficeTools;
-using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -18,7 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.ViewModel
 {

@@ -12,6 +12,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
     /// </summary>
     public enum PageType
     {
+        // the report pages that the new tab shortcuts open
+        Reports = 11,
         GridView = 1,
         ExceptionView = 2,
         EditView = 3,

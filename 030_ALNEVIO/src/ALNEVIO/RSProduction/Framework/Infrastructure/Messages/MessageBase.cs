@@ -36,6 +36,10 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
         /// Starts at -1 so a receiver can tell a URL type was never set from any real value.
         /// </summary>
         public int URLType { get;set; } = -1;
+        /// <summary>
+        /// The page types a URL opens as: a popup shows it as an external page (PageType.ExternalPageView).
+        /// </summary>
+        public enum eURLType { Popup = 14 }
         public string PopupName { get; set; }
         public bool OpenInBackground { get; set; }
         private Dictionary<string, object> _parameters = new Dictionary<string, object>(); 
