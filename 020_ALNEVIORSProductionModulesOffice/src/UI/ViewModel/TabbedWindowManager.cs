@@ -612,7 +612,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 {
                     // Falls back to the raw Guid when the model has no item, so an icon can still
                     // be looked up.
-                    var destination = (environment.Model.GetItem(msg.Destination) ?? msg.Destination);
+                    var destination = (environment.Model.GetItem((Guid)msg.Destination) ?? msg.Destination);
                     iconpath = IconHelper.GetRelevantIconPath(destination);
                 }
                 else if (msg.Destination != null && Guid.TryParse(msg.Destination.ToString(), out gdid))

@@ -95,7 +95,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
         /// <summary>
         /// Object to represent the menu item this view model is linked to
         /// </summary>
-        public object MenuItem { get; set; }
+        public dynamic MenuItem { get; set; }
 
 
         /// <summary>
