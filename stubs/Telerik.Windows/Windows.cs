@@ -22,7 +22,10 @@ namespace Telerik.Windows.Controls
         public EventHandler<WindowClosedEventArgs> Closed { get; set; }
     }
 
-    public class WindowBase : Window { }
+    public class WindowBase : Window
+    {
+        public bool IsActiveWindow { get { return IsActive; } }
+    }
 
     public class RadWindow : WindowBase
     {
@@ -30,33 +33,6 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("Header", typeof(object), typeof(RadWindow), new PropertyMetadata(null, (d, e) => ((Window)d).Title = Convert.ToString(e.NewValue)));
 
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
-
-        /// <summary>The control that owns the window; a non-window owner is taken by the window it sits in.</summary>
-        public new ContentControl Owner
-        {
-            get { return base.Owner; }
-            set { base.Owner = value as Window ?? (value == null ? null : Window.GetWindow(value)); }
-        }
-
-        /// <summary>The header icon: any content, an Image gives the window's own icon.</summary>
-        public new object Icon
-        {
-            get { return icon; }
-            set { icon = value; base.Icon = (value as Image)?.Source; }
-        }
-
-        private object icon;
-
-        public bool CanClose { get; set; } = true;
-
-        public bool IsTopmost { get { return Topmost; } set { Topmost = value; } }
-
-        public bool IsActiveWindow { get { return IsActive; } }
-
-        public void BringToFront()
-        {
-            Activate();
-        }
 
         public new event EventHandler<WindowClosedEventArgs> Closed;
 
@@ -105,37 +81,7 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadTabbedWindow : RadWindow
-    {
-        /// <summary>The tabs the window shows.</summary>
-        public System.Collections.IEnumerable ItemsSource { get; set; }
-    }
-
-    /// <summary>Switches a control's animations on or off (attached property).</summary>
-    public static class AnimationManager
-    {
-        public static readonly DependencyProperty IsAnimationEnabledProperty =
-            DependencyProperty.RegisterAttached("IsAnimationEnabled", typeof(bool), typeof(AnimationManager), new PropertyMetadata(true));
-
-        public static void SetIsAnimationEnabled(DependencyObject element, bool value)
-        {
-            element.SetValue(IsAnimationEnabledProperty, value);
-        }
-    }
-
-    public static class ParentOfTypeExtensions
-    {
-        /// <summary>The nearest visual or logical ancestor of the given type.</summary>
-        public static T ParentOfType<T>(this DependencyObject element) where T : DependencyObject
-        {
-            var parent = element == null ? null : (System.Windows.Media.VisualTreeHelper.GetParent(element) ?? LogicalTreeHelper.GetParent(element));
-            while (parent != null && !(parent is T))
-            {
-                parent = System.Windows.Media.VisualTreeHelper.GetParent(parent) ?? LogicalTreeHelper.GetParent(parent);
-            }
-            return parent as T;
-        }
-    }
+    public class RadTabbedWindow : RadWindow { }
 
     public enum AlertScreenPosition { TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
 
