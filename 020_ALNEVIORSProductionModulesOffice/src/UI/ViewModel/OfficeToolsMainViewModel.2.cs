@@ -117,7 +117,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             }
             else
             {
-                FrameworkInitializedAction(environment.FrameworkInitializedMessage);
+                FrameworkInitializedAction((FrameworkInitialized)environment.FrameworkInitializedMessage);
             }
 
             // A broken or unreachable start page is logged instead of thrown, so that Initialize

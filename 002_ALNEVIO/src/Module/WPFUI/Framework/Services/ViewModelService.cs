@@ -128,7 +128,7 @@ namespace Module.WPFUI.Framework.Services
                 // check must stay before the view type branches.
                 if (page.ID != Guid.Empty)
                 {
-                    var proxy = container.Resolve<IDataModel>().GetItem(Guid.Empty, page.ID);
+                    dynamic proxy = container.Resolve<IDataModel>().GetItem(Guid.Empty, page.ID);
                     if (proxy.EntityTypeID == RSEntityTypes.RSCustomPage) // page is a custom page
                     {
                         dynamic vm = (IRSViewModelProxyItem)proxy.ViewModel; //found a custom page, load viewmodel (using rs connected types in scripting view
@@ -233,7 +233,7 @@ namespace Module.WPFUI.Framework.Services
                     else
                     {
                         reportViewItem = environment.Model.GetItems(RSEntityTypes.RSReportView, true)
-                            .FirstOrDefault(x => (x.Name as string).Trim().ToUpper() == page.URL.Trim().ToUpper());
+                            .FirstOrDefault(x => (((dynamic)x).Name as string).Trim().ToUpper() == page.URL.Trim().ToUpper());
                     }
 
                     if (reportViewItem != null)
@@ -302,7 +302,7 @@ namespace Module.WPFUI.Framework.Services
                     // Every child menu becomes a tile. Child pages are built without toolbar and
                     // without cloning, and without parameters, view content or a menu id of their
                     // own.
-                    var menu = environment.Model.GetItem(RSEntityTypes.RSMenuItem, page.MenuID);
+                    dynamic menu = environment.Model.GetItem(RSEntityTypes.RSMenuItem, page.MenuID);
 
                     var items = new ObservableCollection<IViewModelBase>();
 

@@ -12,8 +12,21 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
     /// </summary>
     public enum PageType
     {
-        // the report pages that the new tab shortcuts open
+        // the names the office tools pages are opened under
         Reports = 11,
+        View = 1,
+        ExternalView = 14,
+        SimpleXaml = 4,
+        ReportView = 11,
+        WorkflowEditorView = 6,
+        InteractiveScriptingView = 13,
+        Thumbnail = 8,
+        SimpleXamlDocumentView = 12,
+        XAML = 12,
+        Module = 10,
+        PartsManagerView = 15,
+        CustomDialogView = 16,
+        PdfAttachementView = 17,
         GridView = 1,
         ExceptionView = 2,
         EditView = 3,

@@ -30,7 +30,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
 {
     public class NavigateMessage : INavigateMessage
     {
-        public object Destination { get; set; }
+        public dynamic Destination { get; set; }
         public bool Popup { get; set; }
         /// <summary>
         /// Starts at -1 so a receiver can tell a URL type was never set from any real value.
