@@ -5,7 +5,6 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Services;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Modules.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.View;
 using ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;

@@ -356,7 +356,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers
         /// </summary>
         public void ShowViewPopup(IViewModelBase viewModel, bool isModal = false, string title = "", Action afterCloseCallback = null, ContentControl owner = null, object icon = null, int width = 800, int height = 600, bool disposeOnClose = true, IRSProxyItem documentationItem = null, bool openInNewTab = false)
         {
-            windowService.ShowViewPopup(viewModel, isModal: isModal, title: title, afterCloseCallback: afterCloseCallback, owner: owner, disposeOnClose: disposeOnClose, hasBorder: true, icon: icon, width: width, height: height, documentationItem: documentationItem, openInNewTab: openInNewTab);
+            windowService.ShowViewPopup(viewModel, isModal: isModal, title: title, afterCloseWindowCallback: afterCloseCallback, owner: owner, disposeOnClose: disposeOnClose, icon: icon, width: width, height: height, documentationItem: documentationItem, openInNewTab: openInNewTab);
         }
 
         public void ShowEditViewPopup(IRSProxyItem item, Action<Object> windowClosed = null)
