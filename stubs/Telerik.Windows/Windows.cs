@@ -22,12 +22,7 @@ namespace Telerik.Windows.Controls
         public EventHandler<WindowClosedEventArgs> Closed { get; set; }
     }
 
-    public class WindowBase : Window
-    {
-        public bool IsActiveWindow { get { return IsActive; } }
-    }
-
-    public class RadWindow : WindowBase
+    public class RadWindow : Window
     {
         public static readonly DependencyProperty HeaderProperty =
             DependencyProperty.Register("Header", typeof(object), typeof(RadWindow), new PropertyMetadata(null, (d, e) => ((Window)d).Title = Convert.ToString(e.NewValue)));
@@ -35,6 +30,8 @@ namespace Telerik.Windows.Controls
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
 
         public new event EventHandler<WindowClosedEventArgs> Closed;
+
+        public bool IsActiveWindow { get { return IsActive; } }
 
         protected override void OnClosed(EventArgs e)
         {
