@@ -22,6 +22,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface ICompetenceMatrixViewOld : IView
+    {
+    }
+
     public interface IConfigureCardsView : IView
     {
     }
@@ -178,6 +182,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface ISchedulingView : IView
+    {
+    }
+
     public interface IScrapReasonStepView : IView
     {
     }
@@ -307,6 +315,13 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
 
     public class GridView : UserControl, IGridView
     {
+        public GridView()
+        {
+            Content = grdGridView;
+        }
+
+        /// <summary>The grid of the entities the view model lists.</summary>
+        public ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid grdGridView { get; } = new ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid();
     }
 
     public class GuidedTourCardView : UserControl, ICardView
@@ -435,6 +450,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    /// <summary>The scheduling view's small content in its thumbnail.</summary>
+    public class SchedulingThumbnailView : UserControl
+    {
+    }
+
     public class ScrapReasonStepView : UserControl, IScrapReasonStepView
     {
     }
@@ -507,8 +527,31 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    /// <summary>
+    /// The entity model view's layout (its XAML is not in the sources): the diagram of the view
+    /// model's graph source.
+    /// </summary>
+    public partial class EntityModelView
+    {
+        private Telerik.Windows.Controls.RadDiagram diagram;
+
+        private void InitializeComponent()
+        {
+            diagram = new Telerik.Windows.Controls.RadDiagram();
+            diagram.SetBinding(Telerik.Windows.Controls.RadDiagram.GraphSourceProperty, new System.Windows.Data.Binding("GraphSource"));
+            Content = diagram;
+        }
+    }
+
     public class WorkflowEditorView : UserControl, IWorkflowEditorView
     {
+        public WorkflowEditorView()
+        {
+            Content = Panes;
+        }
+
+        /// <summary>The pane group the editor docks one tab per open container into.</summary>
+        public Telerik.Windows.Controls.RadPaneGroup Panes { get; } = new Telerik.Windows.Controls.RadPaneGroup();
     }
 
     public class WorkflowObservationActionDetailsView : UserControl, IWorkflowObservationActionDetailsView

@@ -5,13 +5,9 @@ using CefSharp;
 using DataRepositoryShared.Syncronization;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Data.Model;
-using ALNEVIO.RSProduction.Framework.Data.Service.Server.Proxy;
-using ALNEVIO.RSProduction.Framework.Interface;
 using ALNEVIO.RSProduction.Framework.Services;
 using ALNEVIO.RSProduction.Framework.UI.Controls;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Library.Communication;
-using ALNEVIO.RSProduction.Library.WPF.Utils;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
@@ -23,7 +19,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     {
         public class LeftLinkObject
         {
-            public object Item { get; set; }
+            public dynamic Item { get; set; }
             public int SortNumber { get; set; }
             public bool IsPage { get; set; }
         }

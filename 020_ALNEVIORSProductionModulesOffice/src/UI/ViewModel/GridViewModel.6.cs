@@ -1,7 +1,5 @@
 using CefSharp;
 using CefSharp.Wpf;
-using Common.Module.Workflow.SimpleScriptEngine;
-using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Framework.Collections;
 using ALNEVIO.RSProduction.Framework.Data.Model;
@@ -12,22 +10,14 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Controllers;
 using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
-using ALNEVIO.RSProduction.Modules.OfficeTools.Utils;
 using ALNEVIO.RSProduction.Utils;
 using Library.DataProxy.Helpers;
-using Library.DataRepositoryShared.Filter;
-using Library.DataRepositoryShared.Model.ColumnDefinition;
-using Library.DataRepositoryShared.Service;
-using Library.DataRepositoryShared.SharedEnums;
 using Library.DataRepositoryShared.Xml;
-using Library.Logic.Script.Environments;
-using Library.Reports.Rendering;
 using Microsoft.Practices.Unity;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
-using Prism.Events;
 using Prism.Regions;
 using SLPropertyGrid;
 using System;
@@ -228,7 +218,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // Confirming the dialog is not enough; the checkbox on the popup's data item
                     // must also be set. Deletion is soft: the item is flagged Disabled and saved,
                     // not removed.
-                    if (e.DialogResult.Value && ((WindowController.DeleteEntityPopupItem)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
+                    if (e.DialogResult.Value && ((dynamic)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
                     {
                         // A new item has never been stored, so there is nothing to disable; it is
                         // left as is.
@@ -251,7 +241,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (e.DialogResult.HasValue)
             {
                  // Same rule as the single delete, applied to every selected row in one pass.
-                 if (e.DialogResult.Value && ((WindowController.DeleteEntitiesItem)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
+                 if (e.DialogResult.Value && ((dynamic)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
                 {
                     // ToList snapshots the selection, since saving a disabled item may change
                     // SelectedItems while iterating.
