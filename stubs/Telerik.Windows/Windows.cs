@@ -37,6 +37,9 @@ namespace Telerik.Windows.Controls
 
         public bool IsActiveWindow { get { return IsActive; } }
 
+        /// <summary>The tabs a tabbed window shows.</summary>
+        public System.Collections.IEnumerable ItemsSource { get; set; }
+
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);

@@ -28,6 +28,15 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
 }
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
 {
+    /// <summary>
+    /// What a navigation asks for besides a page type (NavigateMessage.URLType): New opens the
+    /// destination anew; it is below zero, so it is never read as a page type.
+    /// </summary>
+    public static class URLAction
+    {
+        public const int New = -2;
+    }
+
     public class NavigateMessage : INavigateMessage
     {
         public dynamic Destination { get; set; }
