@@ -20,6 +20,8 @@ namespace Telerik.Windows.DragDrop
     {
         public IDataObject Data { get; set; }
         public DragDropEffects Effects { get; set; }
+        /// <summary>The drop point relative to the element; no drag runs here, so it is the element's origin.</summary>
+        public Point GetPosition(IInputElement relativeTo) { return new Point(0, 0); }
     }
 
     public static class DragDropManager
@@ -135,5 +137,14 @@ namespace Telerik.Windows.Controls.DragDrop
         public static void AddDragInfoHandler(DependencyObject element, EventHandler<DragDropEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
         public static void AddDropQueryHandler(DependencyObject element, EventHandler<DragDropQueryEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
         public static void AddDropInfoHandler(DependencyObject element, EventHandler<DragDropEventArgs> handler) { handlers.GetOrCreateValue(element).Add(handler); }
+    }
+}
+
+namespace Telerik.Windows.Controls.TreeView
+{
+    public class TreeViewDragDropOptions
+    {
+        public const string Key = "TreeViewDragDropOptions";
+        public IEnumerable<object> DraggedItems { get; set; }
     }
 }
