@@ -35,6 +35,11 @@ namespace Telerik.Windows.Controls
 
         public new event EventHandler<WindowClosedEventArgs> Closed;
 
+        public bool IsActiveWindow { get { return IsActive; } }
+
+        /// <summary>The tabs a tabbed window shows.</summary>
+        public System.Collections.IEnumerable ItemsSource { get; set; }
+
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);

@@ -28,14 +28,27 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
 }
 namespace ALNEVIO.RSProduction.Framework.Infrastructure.Messages
 {
+    /// <summary>
+    /// What a navigation asks for besides a page type (NavigateMessage.URLType): New opens the
+    /// destination anew; it is below zero, so it is never read as a page type.
+    /// </summary>
+    public static class URLAction
+    {
+        public const int New = -2;
+    }
+
     public class NavigateMessage : INavigateMessage
     {
-        public object Destination { get; set; }
+        public dynamic Destination { get; set; }
         public bool Popup { get; set; }
         /// <summary>
         /// Starts at -1 so a receiver can tell a URL type was never set from any real value.
         /// </summary>
         public int URLType { get;set; } = -1;
+        /// <summary>
+        /// The page types a URL opens as: a popup shows it as an external page (PageType.ExternalPageView).
+        /// </summary>
+        public enum eURLType { Popup = 14 }
         public string PopupName { get; set; }
         public bool OpenInBackground { get; set; }
         private Dictionary<string, object> _parameters = new Dictionary<string, object>(); 
