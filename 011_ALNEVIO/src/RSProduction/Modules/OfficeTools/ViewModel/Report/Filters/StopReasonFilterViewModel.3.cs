@@ -46,7 +46,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             var stopTreeToReOrder = new Dictionary<CategoryState, List<StopTree>>();
             this.InterruptReasonCategories = new List<CategoryState>();
-            foreach (var dynCategory in model.GetItems(DataRepositoryShared.RSEntityTypes.RSInterruptReasonCategory, true))
+            foreach (dynamic dynCategory in model.GetItems(DataRepositoryShared.RSEntityTypes.RSInterruptReasonCategory, true))
             {
                 // Only stop reason entries count; categories holding only other interrupt reasons
                 // are skipped.
