@@ -39,7 +39,10 @@ namespace Telerik.Windows.Controls
 
     public class RadMenu : Menu { }
 
-    public class RadMenuItem : MenuItem { }
+    public class RadMenuItem : MenuItem
+    {
+        public bool IsSeparator { get; set; }
+    }
 
     public class RadTreeView : System.Windows.Controls.TreeView
     {

@@ -71,15 +71,17 @@ namespace Telerik.Windows.Controls
 
     public class DateSpan
     {
+        public DateSpan() { }
         public DateSpan(DateTime start, DateTime end) { Start = start; End = end; }
-        public DateTime Start { get; private set; }
-        public DateTime End { get; private set; }
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
     }
 
     public abstract class ViewDefinitionBase : DependencyObject
     {
         public int VisibleDays { get; set; } = 1;
         public string Title { get; set; }
+        public Orientation GetOrientation() { return (this as TimelineViewDefinition)?.Orientation ?? Orientation.Vertical; }
     }
 
     public class DayViewDefinition : ViewDefinitionBase { }
@@ -93,15 +95,24 @@ namespace Telerik.Windows.Controls
         public ITickProvider GroupTickLength { get; set; }
         public Orientation Orientation { get; set; }
         public DateTime? StretchGroupHeaders { get; set; }
+        public double MinTimeRulerExtent { get; set; }
     }
 
-    public class Slot
+    public enum TickType { Major, Minor }
+
+    public class TickData
+    {
+        public TickType Type { get; set; }
+        public DateTime DateTime { get; set; }
+    }
+
+    public class TimeRulerLine : Control { }
+
+    public class Slot : DateSpan
     {
         private readonly List<object> resources = new List<object>();
         public Slot() { }
-        public Slot(DateTime start, DateTime end) { Start = start; End = end; }
-        public DateTime Start { get; set; }
-        public DateTime End { get; set; }
+        public Slot(DateTime start, DateTime end) : base(start, end) { }
         public bool IsReadOnly { get; set; }
         public IList<object> Resources { get { return resources; } }
     }
@@ -171,7 +182,14 @@ namespace Telerik.Windows.Controls
         public event EventHandler<ShowDialogEventArgs> ShowDialog;
     }
 
-    public partial class RadScheduleView : ScheduleViewBase { }
+    public partial class RadScheduleView : ScheduleViewBase
+    {
+        /// <summary>Takes the appointment out of the bound appointments.</summary>
+        public void Remove(IAppointment appointment) { (AppointmentsSource as IList)?.Remove(appointment); }
+        /// <summary>An edit can begin on an appointment the view shows.</summary>
+        public bool BeginEdit(IAppointment appointment) { return AppointmentsSource != null && AppointmentsSource.Cast<object>().Contains(appointment); }
+        public bool Commit() { return true; }
+    }
 
     public class ScheduleViewDragDropBehavior
     {

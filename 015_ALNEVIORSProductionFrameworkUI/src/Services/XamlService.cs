@@ -215,6 +215,20 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
         }
 
         /// <summary>
+        /// Loads markup that is already a whole UserControl. The owner type names the source in
+        /// load errors when no source is given.
+        /// </summary>
+        public static UserControl CreateUserControl(Type owner, string xaml, bool fallback, string source = "")
+        {
+            return Load(xaml, fallback, string.IsNullOrEmpty(source) && owner != null ? owner.FullName : source) as UserControl;
+        }
+
+        public static UserControl CreateUserControl(Type owner, string xaml, string source = "")
+        {
+            return CreateUserControl(owner, xaml, true, source);
+        }
+
+        /// <summary>
         /// Wraps inner markup in a DataTemplate that declares the local prefix, which the reference
         /// combo box templates need. The UserControl wrappers do not declare local.
         /// </summary>

@@ -41,7 +41,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                 List<IRSProxyItem> results = new List<IRSProxyItem>();
 
-                foreach (IRSProxyItem copyItem in this.CopyItems)
+                foreach (IRSProxyItem copyItem in CopyItems)
                 {
                     var types = SelectedTypes.Select(x => x.ID).ToList();
                     Guid? type = null;

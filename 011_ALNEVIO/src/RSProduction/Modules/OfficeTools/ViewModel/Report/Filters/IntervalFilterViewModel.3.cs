@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         /// All four top-level entries are always added and start disabled. They are enabled below
         /// only when the selection or clipboard state allows it.
         /// </summary>
-        private void EditAndDeleteMenu(List<RadMenuItem> _contextMenu, List<IRSProxyItem> SelectedItems)
+        private void EditAndDeleteMenu(List<RadMenuItem> _contextMenu, List<dynamic> SelectedItems)
         {
             RadMenuItem edit = new RadMenuItem();
             edit.Header = env.GetLanguageString("OT_INTERVALFILTER_EDIT:sv-SE|Redigera|en-EN|Edit", true);
@@ -74,7 +74,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                 // The edit list leaves out items without a start and is ordered by start. The
                 // delete list below keeps every selected item in selection order.
-                foreach(IRSProxyItem item in SelectedItems.Where(x => x.IntervalStart != null).OrderBy(x => x.IntervalStart))
+                foreach(dynamic item in SelectedItems.Where(x => x.IntervalStart != null).OrderBy(x => x.IntervalStart))
                 {
                     //ADD EDIT IN MENU
 
@@ -101,7 +101,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 sepp.IsEnabled = false;
                 delete.Items.Add(sepp);
 
-                foreach(IRSProxyItem item in SelectedItems)
+                foreach(dynamic item in SelectedItems)
                 {
                     RadMenuItem subdelete = new RadMenuItem();
                     subdelete.Header = item.Caption + " " + (item.IntervalStart != null ? item.IntervalStart.ToString("ddd-d/M HH:mm") : "");

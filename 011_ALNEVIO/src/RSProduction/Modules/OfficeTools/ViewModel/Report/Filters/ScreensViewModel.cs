@@ -41,7 +41,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         private DateTime lastExternallyTriggeredCalculation = DateTime.MinValue;
 
         [Browsable(false)]
-        private IRSProxyItem _screenInstance;
+        private dynamic _screenInstance;
         private List<object> _clonedCells = new List<object>();
         public ScreensViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
             : base(container, dispatcherHelper, item, context, true)
@@ -66,7 +66,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             });
 
             // If this item is absent, XamlContent keeps its current value.
-            var drStored = env.Model.GetItem(new Guid("f1953ad7-5a68-4cbc-beeb-d7f40c33b47a"));
+            dynamic drStored = env.Model.GetItem(new Guid("f1953ad7-5a68-4cbc-beeb-d7f40c33b47a"));
             if (drStored != null)
             {
                 XamlContent = drStored.XAMLSource;
@@ -124,7 +124,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get
             {
                 // Re-queried on every read and sorted by title text.
-                return env.Model.GetItems(RSEntityTypes.RSScreen, true).OrderBy(x => x.Title.ToString()).ToList<object>();
+                return env.Model.GetItems(RSEntityTypes.RSScreen, true).OrderBy(x => ((dynamic)x).Title.ToString()).ToList<object>();
             }
         }
 		
