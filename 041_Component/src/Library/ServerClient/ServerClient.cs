@@ -22,6 +22,7 @@ using Library.DataProxy.Model;
 using Library.DataRepositoryShared;
 using Library.Reports;
 using Library.ServerClient.Data;
+using WindowController = Component.ServerClient.WindowController;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
