@@ -93,7 +93,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
 
         public void NavigateToPage(PageSettingItem parameter)
         {
-            var proxyitem = parameter.ProxyItem.Menu;
+            var proxyitem = ((dynamic)parameter.ProxyItem).Menu;
 
             var parameters = new Dictionary<string, Object>();
             // Each menu parameter is passed with its default value; a duplicate parameter name
@@ -193,13 +193,13 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
 
                 this.UpdateSettingItems(settingCategory, settingItemList, settingItemListAdvanced);
                 // SettingCategory is visible
-                var newcat = new SettingCategoryItem(typeof(SettingCategoryItem), settingCategory, settingItemList.OrderBy(x => ((dynamic)x).ProxyItem.SettingNumber).ToList());
+                var newcat = new SettingCategoryItem(settingCategory, settingItemList.OrderBy(x => ((dynamic)x).ProxyItem.SettingNumber).ToList());
                 // SettingCategory with no settings?
                 if (newcat.SettingItems.Count > 0)
                 {
                     tmp.Add(newcat);
                 }
-                var newcatAdvanced = new SettingCategoryItem(typeof(SettingCategoryItem), settingCategory, settingItemListAdvanced.OrderBy(x => ((dynamic)x).ProxyItem.SettingNumber).ToList());
+                var newcatAdvanced = new SettingCategoryItem(settingCategory, settingItemListAdvanced.OrderBy(x => ((dynamic)x).ProxyItem.SettingNumber).ToList());
                 // SettingCategory with no settings?
                 if (newcatAdvanced.SettingItems.Count > 0)
                 {
@@ -208,8 +208,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
             }
             // Categories are added in SettingNumber order; items inside each category were already
             // sorted by SettingNumber when the category was created.
-            SettingCategoryItems.AddRange(tmp.OrderBy(x => x.ProxyItem.SettingNumber));
-            SettingCategoryItemsAdvanced.AddRange(tmpAdvanced.OrderBy(x => x.ProxyItem.SettingNumber));
+            SettingCategoryItems.AddRange(tmp.OrderBy(x => ((dynamic)x.ProxyItem).SettingNumber));
+            SettingCategoryItemsAdvanced.AddRange(tmpAdvanced.OrderBy(x => ((dynamic)x.ProxyItem).SettingNumber));
 
             // SetAdvancedViewButton depends on SettingCategoryItemsAdvanced, so it is raised again
             // after each rebuild.
@@ -279,11 +279,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
         {
             if (TypeHelper.PropertyExist(settingItemProxy, "SettingValueType"))
             {
-                return new SettingItem(typeof(SettingItem), settingItemProxy);
+                return new SettingItem(settingItemProxy);
             }
             else
             {
-                return new PageSettingItem(typeof(PageSettingItem), settingItemProxy, windowController);
+                return new PageSettingItem(settingItemProxy, windowController);
             }
         }
         #endregion
