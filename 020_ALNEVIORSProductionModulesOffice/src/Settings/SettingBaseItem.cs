@@ -81,7 +81,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Settings
         public List<IRSProxyItem> GetProducingUnitsForDimension(dynamic dimension)
         {
             List<IRSProxyItem> units = this.UnitsOf(dimension);
-            foreach (SettingOverride o in this.Setting.Overrides.Where(x => x.DimensionItem != null && x.DimensionItem != dimension))
+            foreach (SettingOverride o in this.Setting.Overrides.Where(x => x.DimensionItem != null && (object)x.DimensionItem != (object)dimension))
             {
                 List<IRSProxyItem> other = this.UnitsOf(o.DimensionItem);
                 if (other.Count < units.Count)
