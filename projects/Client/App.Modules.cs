@@ -10,6 +10,8 @@ namespace Client
 {
     public partial class App
     {
+        partial void InitializeReports();
+
         /// <summary>
         /// The office tools module registers itself as IOfficeToolsModule and switches to its UI,
         /// whose main view model replaces the loading screen. The operator tools module registers
@@ -17,6 +19,7 @@ namespace Client
         /// </summary>
         partial void InitializeModules()
         {
+            InitializeReports();
             ((IModule)Container.Resolve<RSPOfficeToolsModule>()).Initialize();
             Container.Resolve<ModuleManager>().LoadModule("RSPOperatorToolsModule");
             IRSModule module = Container.Resolve<ILocalDataStore>().StartupModule == "RSPOperatorToolsModule"
