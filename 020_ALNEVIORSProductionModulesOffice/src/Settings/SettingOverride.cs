@@ -14,6 +14,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Settings
             this.DimensionItem = dimensionItem;
             this.DimensionType = dimensionType;
             this.ParentSettingItem = parentSettingItem;
+            // The many-reference popup reads the setting's definition from the item it edits.
+            this.SettingProxyItem = parentSettingItem?.SettingProxyItem;
         }
 
         public SettingItem ParentSettingItem { get; }
