@@ -150,7 +150,7 @@ namespace Tests
             }
         }
 
-        class NoDispatcher : IDispatcherHelper
+        internal class NoDispatcher : IDispatcherHelper
         {
             public void Invoke(Action action) => action();
             public void Invoke(Action action, System.Windows.Threading.DispatcherPriority priority) => action();

@@ -25,16 +25,6 @@ namespace Tests
     {
         static readonly DateTime Day = new DateTime(2024, 3, 4);
 
-        class Dispatcher : IDispatcherHelper
-        {
-            public void Invoke(Action action) => action();
-            public void Invoke(Action action, System.Windows.Threading.DispatcherPriority priority) => action();
-            public void InvokeSynchronized(Action action, int timeout = 60000) => action();
-            public void InvokeSynchronized(Action action, System.Windows.Threading.DispatcherPriority priority, int timeout = 60000) => action();
-            public bool RunningInGuiThread() => true;
-            public void InvokeLocked(Action action, string lockString, int timeout = 0, Action timedOut = null) => action();
-        }
-
         /// <summary>A filter's record in a report template, new in the editor.</summary>
         class FilterInstance : RSProxyItem { }
 
@@ -73,7 +63,7 @@ namespace Tests
             environment.Setup(x => x.GetLanguageString(It.IsAny<string>(), It.IsAny<bool>())).Returns((string text, bool add) => text);
 
             var container = new UnityContainer();
-            var dispatcher = new Dispatcher();
+            var dispatcher = new LocalStorageTests.NoDispatcher();
             container.RegisterInstance<IDispatcherHelper>(dispatcher);
             container.RegisterInstance(log.Object);
             container.RegisterInstance(model.Object);
