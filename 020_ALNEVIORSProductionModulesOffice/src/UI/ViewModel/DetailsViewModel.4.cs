@@ -97,7 +97,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 // The cast chain assumes the popup window's content is a RadConfirm whose inner
                 // UserControl is bound to a DeleteEntityPopupItem; a different popup layout throws
                 // InvalidCastException here.
-                if (e.DialogResult.Value && ((dynamic)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
+                if (e.DialogResult.Value && ((Modules.OfficeTools.Controllers.WindowController.DeleteEntityPopupItem)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
                 {
                     // A record that was never saved is not disabled or saved, and the window stays
                     // open.

@@ -218,7 +218,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // Confirming the dialog is not enough; the checkbox on the popup's data item
                     // must also be set. Deletion is soft: the item is flagged Disabled and saved,
                     // not removed.
-                    if (e.DialogResult.Value && ((dynamic)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
+                    if (e.DialogResult.Value && ((WindowController.DeleteEntityPopupItem)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
                     {
                         // A new item has never been stored, so there is nothing to disable; it is
                         // left as is.
@@ -241,7 +241,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if (e.DialogResult.HasValue)
             {
                  // Same rule as the single delete, applied to every selected row in one pass.
-                 if (e.DialogResult.Value && ((dynamic)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
+                 if (e.DialogResult.Value && ((WindowController.DeleteEntitiesItem)((UserControl)((RadConfirm)((RadWindow)sender).Content).Content).DataContext).Confirm)
                 {
                     // ToList snapshots the selection, since saving a disabled item may change
                     // SelectedItems while iterating.

@@ -6,10 +6,23 @@ using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 {
-    public class SinglePropertyFilterViewModel : FilterViewModelBase
+    public abstract class PassThroughFilterViewModel : FilterViewModelBase
+    {
+        protected PassThroughFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
+            : base(container, dispatcherHelper, item, context, true)
+        {
+        }
+
+        protected override void ApplyFilter()
+        {
+            FilteredSource = Source;
+        }
+    }
+
+    public class SinglePropertyFilterViewModel : PassThroughFilterViewModel
     {
         public SinglePropertyFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-            : base(container, dispatcherHelper, item, context, true)
+            : base(container, dispatcherHelper, item, context)
         {
         }
 
@@ -17,17 +30,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get { return "Single property"; }
         }
-
-        protected override void ApplyFilter()
-        {
-            FilteredSource = Source;
-        }
     }
 
-    public class PagerFilterViewModel : FilterViewModelBase
+    public class PagerFilterViewModel : PassThroughFilterViewModel
     {
         public PagerFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-            : base(container, dispatcherHelper, item, context, true)
+            : base(container, dispatcherHelper, item, context)
         {
         }
 
@@ -35,17 +43,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get { return "Pager"; }
         }
-
-        protected override void ApplyFilter()
-        {
-            FilteredSource = Source;
-        }
     }
 
-    public class PythonScriptFilterViewModel : FilterViewModelBase
+    public class PythonScriptFilterViewModel : PassThroughFilterViewModel
     {
         public PythonScriptFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-            : base(container, dispatcherHelper, item, context, true)
+            : base(container, dispatcherHelper, item, context)
         {
         }
 
@@ -53,17 +56,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get { return "Python script"; }
         }
-
-        protected override void ApplyFilter()
-        {
-            FilteredSource = Source;
-        }
     }
 
-    public class PayloadPropertyToPayloadViewFilterViewModel : FilterViewModelBase
+    public class PayloadPropertyToPayloadViewFilterViewModel : PassThroughFilterViewModel
     {
         public PayloadPropertyToPayloadViewFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-            : base(container, dispatcherHelper, item, context, true)
+            : base(container, dispatcherHelper, item, context)
         {
         }
 
@@ -71,17 +69,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get { return "Payload property to payload view"; }
         }
-
-        protected override void ApplyFilter()
-        {
-            FilteredSource = Source;
-        }
     }
 
-    public class DimensionFromPropertyTypeFilterViewModel : FilterViewModelBase
+    public class DimensionFromPropertyTypeFilterViewModel : PassThroughFilterViewModel
     {
         public DimensionFromPropertyTypeFilterViewModel(IUnityContainer container, IDispatcherHelper dispatcherHelper, IRSProxyItem item, RenderContext context)
-            : base(container, dispatcherHelper, item, context, true)
+            : base(container, dispatcherHelper, item, context)
         {
         }
 
@@ -90,10 +83,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get { return "Dimension from property type"; }
         }
 
-        protected override void ApplyFilter()
-        {
-            FilteredSource = Source;
-        }
     }
 
 }
