@@ -270,22 +270,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ColorTunerView : UserControl, IColorTunerView
-    {
-    }
-
     public class ConfigureCardsView : UserControl, IConfigureCardsView
-    {
-    }
-
-    public class DetailsView : UserControl, IDetailsView, IDisposable
-    {
-        public void Dispose()
-        {
-        }
-    }
-
-    public class EditLocalizedStringView : UserControl, IEditLocalizedStringView
     {
     }
 
@@ -293,78 +278,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class EditView : UserControl, IEditView
-    {
-    }
-
-    public class FactorySetupCompletedStepView : UserControl, IFactorySetupCompletedStepView
-    {
-    }
-
-    public class FeaturedShortcutsView : UserControl, IFeaturedShortcutsView
-    {
-    }
-
-    public class FormsStepView : UserControl, IFormsStepView
-    {
-    }
-
-    public class GeneratedSettingsView : UserControl, IGeneratedSettingsView
-    {
-    }
-
-    public class GridView : UserControl, IGridView
-    {
-        public GridView()
-        {
-            Content = grdGridView;
-        }
-
-        /// <summary>The grid of the entities the view model lists.</summary>
-        public ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid grdGridView { get; } = new ALNEVIO.RSProduction.Framework.UI.Controls.RSGrid();
-    }
-
-    public class GuidedTourCardView : UserControl, ICardView
-    {
-    }
-
-    public class BlogCardView : UserControl, ICardView
-    {
-    }
-
     public class ConfigurationCardView : UserControl, ICardView
-    {
-    }
-
-    public class MostFrequentCardView : UserControl, ICardView
-    {
-    }
-
-    public class MostRecentCardView : UserControl, ICardView
-    {
-    }
-
-    public class HTMLEditorView : UserControl, IHTMLEditorView
-    {
-    }
-
-    public class IOStepView : UserControl, IIOStepView
-    {
-    }
-
-    public class ImportArticlesView : UserControl, IImportArticlesView
-    {
-    }
-
-    public class InstallationInformationStepView : UserControl, IInstallationInformationStepView
-    {
-    }
-
-    public class InstallationInformationView : UserControl, IInstallationInformationView
-    {
-    }
-
-    public class InstanceSelectorView : UserControl, IInstanceSelectorView
     {
     }
 
@@ -372,45 +286,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ManyReferenceSelectorView : UserControl, IManyReferenceSelectorView
-    {
-        public Telerik.Windows.Controls.RadGridView grdSelectorGrid1 = new Telerik.Windows.Controls.RadGridView();
-        public Telerik.Windows.Controls.RadGridView grdSelectorGrid2 = new Telerik.Windows.Controls.RadGridView();
-    }
-
     public class MeasurePointStatusCardView : UserControl, ICardView
     {
     }
 
-    public class MeasurePointsStepView : UserControl, IMeasurePointsStepView
-    {
-    }
-
-    public class MenuView : UserControl, IMenuView
-    {
-    }
-
-    public class MessageInboxView : UserControl, IMessageInboxView
-    {
-    }
-
     public class MessageView : UserControl, IMessageView
-    {
-    }
-
-    public class ModernOperatorToolsView : UserControl, IModernOperatorToolsView
-    {
-    }
-
-    public class NPSView : UserControl, INPSView
-    {
-    }
-
-    public class NewTabView : UserControl, INewTabView
-    {
-    }
-
-    public class OfficeToolsMainView : UserControl, IOfficeToolsMainView
     {
     }
 
