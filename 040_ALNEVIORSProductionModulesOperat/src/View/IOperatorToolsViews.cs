@@ -31,8 +31,4 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools.View
     public class ScrapCategorizeHeaderView : UserControl, IScrapCategorizeHeaderView
     {
     }
-
-    public class OperatorToolsMainView : UserControl, IOperatorToolsMainView
-    {
-    }
 }

@@ -22,10 +22,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.View
     {
     }
 
-    public class TabPopupView : UserControl, ITabPopupView
-    {
-    }
-
     public class UserNewsContentView : UserControl, IUserNewsContentView
     {
     }

@@ -1,20 +1,10 @@
-// Views the office tools module registers and opens: code-only controls (no XAML) bound to
-// their view models through the DataContext, and the view interfaces they are registered under.
-using System;
-using System.Windows.Controls;
+// The view interface the office tools module registers the start and search views under (the
+// views are the XAML beside this file).
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Generic
 {
     public interface IRSStartView : IView
-    {
-    }
-
-    public class RSSearch : UserControl, IRSStartView
-    {
-    }
-
-    public class RSStartView : UserControl, IRSStartView
     {
     }
 }

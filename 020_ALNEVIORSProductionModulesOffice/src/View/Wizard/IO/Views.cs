@@ -1,7 +1,5 @@
-// Views the office tools module registers and opens: code-only controls (no XAML) bound to
-// their view models through the DataContext, and the view interfaces they are registered under.
-using System;
-using System.Windows.Controls;
+// The view interfaces the office tools module registers the IO wizard's views under (the views
+// are the XAML beside this file).
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Wizard.IO
@@ -43,46 +41,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Wizard.IO
     }
 
     public interface ISimulatedView : IView
-    {
-    }
-
-    public class BlackBoxInformationView : UserControl, IBlackBoxInformationView
-    {
-    }
-
-    public class BlackBoxView : UserControl, IBlackBoxView
-    {
-    }
-
-    public class HTTPInformationView : UserControl, IHTTPInformationView
-    {
-    }
-
-    public class HTTPView : UserControl, IHTTPView
-    {
-    }
-
-    public class ManualInformationView : UserControl, IManualInformationView
-    {
-    }
-
-    public class ManualView : UserControl, IManualView
-    {
-    }
-
-    public class OPCInformationView : UserControl, IOPCInformationView
-    {
-    }
-
-    public class OPCView : UserControl, IOPCView
-    {
-    }
-
-    public class SimulatedInformationView : UserControl, ISimulatedInformationView
-    {
-    }
-
-    public class SimulatedView : UserControl, ISimulatedView
     {
     }
 }

@@ -1,0 +1,23 @@
+using System.Windows.Controls;
+using ALNEVIO.RSProduction.Framework.UI.View;
+
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Wizard.IO
+{
+    public partial class OPCView : UserControl, IOPCView
+    {
+        public OPCView()
+        {
+            InitializeComponent();
+        }
+
+        #region IView Members
+
+        object IView.DataContext
+        {
+            get { return DataContext; }
+            set { DataContext = value; }
+        }
+
+        #endregion
+    }
+}
