@@ -414,18 +414,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class OperatorToolsView : UserControl, IOperatorToolsView
-    {
-    }
-
-    public class PartsManagerView : UserControl, IPartsManagerView
-    {
-    }
-
-    public class PopupView : UserControl, IPopupView
-    {
-    }
-
     public class PropertySelectorView : UserControl, IPropertySelectorView
     {
     }
@@ -434,36 +422,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ReferenceEditorView : UserControl, IReferenceEditorView
-    {
-    }
-
-    public class ReferenceSelectorView : UserControl, IReferenceSelectorView
-    {
-    }
-
     public class ReportsTabView : UserControl, IReportsTabView
     {
     }
 
-    public class ScheduleStepView : UserControl, IScheduleStepView
-    {
-    }
-
-    /// <summary>The scheduling view's small content in its thumbnail.</summary>
-    public class SchedulingThumbnailView : UserControl
-    {
-    }
-
     public class ScrapReasonStepView : UserControl, IScrapReasonStepView
-    {
-    }
-
-    public class SelectPrintJobView : UserControl, ISelectPrintJobView
-    {
-    }
-
-    public class SimpleXamlReportView : UserControl, ISimpleXamlReportView
     {
     }
 
@@ -475,18 +438,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class StopReasonStepView : UserControl, IStopReasonStepView
-    {
-    }
-
-    public class StringEditorView : UserControl, IStringEditorView
-    {
-    }
-
-    public class TabbedMainWindow : Telerik.Windows.Controls.RadTabbedWindow, ITabbedMainWindow
-    {
-    }
-
     public class TempoStepView : UserControl, ITempoStepView
     {
     }
@@ -495,15 +446,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ThumbnailView : UserControl, IView
-    {
-    }
-
     public class TileView : UserControl, ITileView
-    {
-    }
-
-    public class ToolView : UserControl, IToolView
     {
     }
 
@@ -512,18 +455,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     }
 
     public class UsageIndexView : UserControl, IUsageIndexView
-    {
-    }
-
-    public class WelcomeStepView : UserControl, IWelcomeStepView
-    {
-    }
-
-    public class WorkflowBindingDetailsView : UserControl, IWorkflowBindingDetailsView
-    {
-    }
-
-    public class WorkflowComponentEditorView : UserControl, IWorkflowComponentEditorView
     {
     }
 
@@ -541,33 +472,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
             diagram.SetBinding(Telerik.Windows.Controls.RadDiagram.GraphSourceProperty, new System.Windows.Data.Binding("GraphSource"));
             Content = diagram;
         }
-    }
-
-    public class WorkflowEditorView : UserControl, IWorkflowEditorView
-    {
-        public WorkflowEditorView()
-        {
-            Content = Panes;
-        }
-
-        /// <summary>The pane group the editor docks one tab per open container into.</summary>
-        public Telerik.Windows.Controls.RadPaneGroup Panes { get; } = new Telerik.Windows.Controls.RadPaneGroup();
-    }
-
-    public class WorkflowObservationActionDetailsView : UserControl, IWorkflowObservationActionDetailsView
-    {
-    }
-
-    public class WorkflowProductionFlowRuleDetailsView : UserControl, IWorkflowProductionFlowRuleDetailsView
-    {
-    }
-
-    public class WorkflowProductionFlowWeightDetailsView : UserControl, IWorkflowProductionFlowWeightDetailsView
-    {
-    }
-
-    public class XamlDocumentEditorView : UserControl, IXamlDocumentEditorView
-    {
     }
 
     public class XamlDocumentView : UserControl, IXamlDocumentView
