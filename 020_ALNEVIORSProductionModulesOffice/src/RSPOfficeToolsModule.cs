@@ -444,6 +444,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             Container.RegisterType<ITempoStepView, TempoStepView>();
             Container.RegisterType<IScheduleStepView, ScheduleStepView>();
             Container.RegisterType<IIOStepView, UI.View.IOStepView>();
+            Container.RegisterType<IWizardView, WizardView>();
 
             // IO
             Container.RegisterType<IBlackBoxView, BlackBoxView>();
@@ -525,6 +526,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             vml.Register<TempoStepViewModel, ITempoStepView>();
             vml.Register<ScheduleStepViewModel, IScheduleStepView>();
             vml.Register<IOStepViewModel, IIOStepView>();
+            vml.Register<WizardViewModel, IWizardView>();
             vml.Register<BlackBoxViewModel, IBlackBoxView>();
             vml.Register<ManualViewModel, IManualView>();
             vml.Register<SimulatedViewModel, ISimulatedView>();

@@ -238,6 +238,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface IWizardView : IView
+    {
+    }
+
     public interface IWorkflowBindingDetailsView : IView
     {
     }
@@ -418,19 +422,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ReadMeCardView : UserControl, ICardView
-    {
-    }
-
     public class ReportsTabView : UserControl, IReportsTabView
     {
     }
 
     public class ScrapReasonStepView : UserControl, IScrapReasonStepView
-    {
-    }
-
-    public class StartPageView : UserControl, IStartPageView
     {
     }
 

@@ -327,7 +327,7 @@ namespace Module.WPFUI.Framework.Services
                         }
                     }
                     return container.Resolve<IThumbnailViewModel>(
-                        new ParameterOverride("viewItems", items));
+                        new ParameterOverride("viewItems", new ObservableCollection<ViewModelBase>(items.Cast<ViewModelBase>())));
                 }
                 else if (page.ViewType == PageType.SimpleXamlDocumentView) //simple xaml document view
                 {
