@@ -238,6 +238,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
+    public interface IWizardView : IView
+    {
+    }
+
     public interface IWorkflowBindingDetailsView : IView
     {
     }
@@ -294,31 +298,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class OperatorToolsView : UserControl, IOperatorToolsView
-    {
-    }
-
-    public class PartsManagerView : UserControl, IPartsManagerView
-    {
-    }
-
-    public class PopupView : UserControl, IPopupView
-    {
-    }
-
     public class PropertySelectorView : UserControl, IPropertySelectorView
-    {
-    }
-
-    public class ReadMeCardView : UserControl, ICardView
-    {
-    }
-
-    public class ReferenceEditorView : UserControl, IReferenceEditorView
-    {
-    }
-
-    public class ReferenceSelectorView : UserControl, IReferenceSelectorView
     {
     }
 
@@ -326,44 +306,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ScheduleStepView : UserControl, IScheduleStepView
-    {
-    }
-
-    /// <summary>The scheduling view's small content in its thumbnail.</summary>
-    public class SchedulingThumbnailView : UserControl
-    {
-    }
-
     public class ScrapReasonStepView : UserControl, IScrapReasonStepView
     {
     }
 
-    public class SelectPrintJobView : UserControl, ISelectPrintJobView
-    {
-    }
-
-    public class SimpleXamlReportView : UserControl, ISimpleXamlReportView
-    {
-    }
-
-    public class StartPageView : UserControl, IStartPageView
-    {
-    }
-
     public class StatusMessageView : UserControl, IStatusMessageView
-    {
-    }
-
-    public class StopReasonStepView : UserControl, IStopReasonStepView
-    {
-    }
-
-    public class StringEditorView : UserControl, IStringEditorView
-    {
-    }
-
-    public class TabbedMainWindow : Telerik.Windows.Controls.RadTabbedWindow, ITabbedMainWindow
     {
     }
 
@@ -375,15 +322,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     {
     }
 
-    public class ThumbnailView : UserControl, IView
-    {
-    }
-
     public class TileView : UserControl, ITileView
-    {
-    }
-
-    public class ToolView : UserControl, IToolView
     {
     }
 
@@ -392,18 +331,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     }
 
     public class UsageIndexView : UserControl, IUsageIndexView
-    {
-    }
-
-    public class WelcomeStepView : UserControl, IWelcomeStepView
-    {
-    }
-
-    public class WorkflowBindingDetailsView : UserControl, IWorkflowBindingDetailsView
-    {
-    }
-
-    public class WorkflowComponentEditorView : UserControl, IWorkflowComponentEditorView
     {
     }
 
@@ -421,33 +348,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
             diagram.SetBinding(Telerik.Windows.Controls.RadDiagram.GraphSourceProperty, new System.Windows.Data.Binding("GraphSource"));
             Content = diagram;
         }
-    }
-
-    public class WorkflowEditorView : UserControl, IWorkflowEditorView
-    {
-        public WorkflowEditorView()
-        {
-            Content = Panes;
-        }
-
-        /// <summary>The pane group the editor docks one tab per open container into.</summary>
-        public Telerik.Windows.Controls.RadPaneGroup Panes { get; } = new Telerik.Windows.Controls.RadPaneGroup();
-    }
-
-    public class WorkflowObservationActionDetailsView : UserControl, IWorkflowObservationActionDetailsView
-    {
-    }
-
-    public class WorkflowProductionFlowRuleDetailsView : UserControl, IWorkflowProductionFlowRuleDetailsView
-    {
-    }
-
-    public class WorkflowProductionFlowWeightDetailsView : UserControl, IWorkflowProductionFlowWeightDetailsView
-    {
-    }
-
-    public class XamlDocumentEditorView : UserControl, IXamlDocumentEditorView
-    {
     }
 
     public class XamlDocumentView : UserControl, IXamlDocumentView
