@@ -258,6 +258,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                           endDate,
                           0,
                           false,
+                          true,
                           false,
                           false,
                           false);
