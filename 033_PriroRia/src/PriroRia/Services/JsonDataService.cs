@@ -163,7 +163,9 @@ namespace PriroRia.Services
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
 
-                return client.GetStringAsync(url).Result;
+                var response = client.GetAsync(url).Result;
+                CheckPermanentRedirect(url, response);
+                return response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
             }
         }
 
