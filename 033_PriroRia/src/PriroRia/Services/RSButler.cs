@@ -128,7 +128,7 @@ namespace PriroRia.Services
 
             if (!_container.IsRegistered<IPythonHost>())
             {
-                _container.RegisterInstance<IPythonHost>(new PythonHost(_container, _log));
+                _container.RegisterInstance<IPythonHost>(new PythonHost());
             }
 
             if (!_container.IsRegistered<ITypeResolver>())
