@@ -1,4 +1,7 @@
+using ALNEVIO.RSProduction.Framework.Data.Model;
+using DataRepositoryShared;
 using Library.MQTT;
+using Moq;
 using MQTTBroker;
 using System;
 using System.Collections.Generic;
@@ -93,20 +96,28 @@ namespace Tests
             }
         }
 
+        public class Tag : RSProxyItem { public string Topic { get; set; } public DateTime LastUpdated { get; set; } public string Value { get; set; } }
+        public class SystemSettings : RSProxyItem { public object MQTTSettings { get; } = new MqttSettings(); }
+        public class MqttSettings { public bool SyncMessagesInModel => true; }
+
         [Fact]
-        public void MessageAddedByTheProgramGoesToSubscribers()
+        public void MessageAddedByTheProgramGoesToSubscribersAndIsFiledUnderItsTopicTag()
         {
+            // an installation whose settings keep the messages in the model, and no tag yet
+            TestEnvironment.Model.Setup(m => m.GetItems(RSEntityTypes.MQTTDataTag, true)).Returns(new List<IRSProxyItem>());
+            TestEnvironment.Model.Setup(m => m.CreateNew(RSEntityTypes.MQTTDataTag)).Returns(() => new Tag());
+            TestEnvironment.Model.Setup(m => m.GetItem(RSInstances.RSSystemSettingsInstanceID)).Returns(new SystemSettings());
+            ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.Initialize();
             using (var subscriber = MqttTestClient.Connect(broker.Port, "device", MqttBrokerFixture.User, MqttBrokerFixture.Password, out _))
             {
                 subscriber.Subscribe("plant/device/command");
 
                 var message = new MQTTMessage { Topic = "plant/device/command", Payload = "{\"command\": \"restart\"}", MessageCreated = DateTime.Now };
-                // After sending, the broker files the message under its topic tag in the data
-                // model; the stand-in model has no tags, so that step throws here.
-                Record.Exception(() => MQTTManager.Current.AddMessage(message));
+                MQTTManager.Current.AddMessage(message);
 
                 Assert.Equal(("plant/device/command", "{\"command\": \"restart\"}"), subscriber.Receive());
                 Assert.True(message.Handled);
+                TestEnvironment.Model.Verify(m => m.Save(It.Is<IRSProxyItem>(t => t is Tag && ((Tag)t).Topic == message.Topic && ((Tag)t).Value == message.Payload)));
             }
         }
     }

@@ -49,13 +49,17 @@ namespace Tests
             var console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
+            Exception e;
             try
             {
                 // No data store component is laid out, so the data repository's initialisation
                 // stops the start after the components of installation 1 have been initialised.
-                Record.Exception(() => new RSProductionSystem(program));
+                e = Record.Exception(() => new RSProductionSystem(program));
             }
             finally { Console.SetOut(console); }
+            // it takes the data store from the initialised components, here none, and subscribes to it
+            Assert.IsType<NullReferenceException>(e);
+            Assert.Contains("Datarepository.InitializeDataRepository", e.StackTrace);
             Assert.Contains(" : 1 : RSProductionSystem : Initializing installation", output.ToString());
             Assert.Contains(" : 1 : PythonOrderIntegration : Initializing", output.ToString());
         }

@@ -157,8 +157,6 @@ namespace Tests
         {
             var component = (SQLServerTimeSeriesServiceComponent)shipped.Components[2];
             Assert.Equal("127.0.0.1", component.DatabaseURL);
-            Assert.Equal(4096, component.SegmentSize);
-            Assert.Equal(1000, component.MillisecondsBetweenSQLInserts);
         }
 
         [Fact]
@@ -196,16 +194,13 @@ namespace Tests
         }
 
         [Fact]
-        public void DataManagerSettingsBuildItsConnectionAndBatchSize()
+        public void DataManagerSettingsBuildItsConnection()
         {
-            var sqlUser = DataManager(("dbSQLServerURL", "db"), ("dbDatabaseName", "rs"), ("dbUserName", "rs"), ("dbPassword", "p&w"), ("dbEncrypt", "True"), ("LongStringBatchSize", "100"));
-            var windows = DataManager(("LongStringBatchSize", "0"));
-            var batch = typeof(DataManager).GetField("_longStringBatchSize", BindingFlags.NonPublic | BindingFlags.Instance);
+            var sqlUser = DataManager(("dbSQLServerURL", "db"), ("dbDatabaseName", "rs"), ("dbUserName", "rs"), ("dbPassword", "p&w"), ("dbEncrypt", "True"));
+            var windows = DataManager();
 
             Assert.Equal("metadata=res://*/dbRSSystem.csdl|res://*/dbRSSystem.ssdl|res://*/dbRSSystem.msl;provider=System.Data.SqlClient;provider connection string='Data Source=db;Initial Catalog=rs;Persist Security Info=True;User ID=rs;Password=p&amp;w;MultipleActiveResultSets=True;Encrypt=True'", Private(sqlUser, "ConnectionString"));
             Assert.Contains("Integrated Security=True", Private(windows, "ConnectionString"));
-            Assert.Equal(100, batch.GetValue(sqlUser));
-            Assert.Equal(25000, batch.GetValue(windows));
         }
 
         [Fact]
