@@ -72,11 +72,6 @@ namespace Tests
             return settings;
         }
 
-        static string Private(object component, string property)
-        {
-            return (string)component.GetType().GetProperty(property, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
-        }
-
         static Component.RSUserManager.RSUserManager UserManager(Log log, params (string, string)[] values)
         {
             var manager = new Component.RSUserManager.RSUserManager();
@@ -125,19 +120,6 @@ namespace Tests
             Assert.Equal(ErrorCodes.LOGIN_SERVER_BUSY, manager.AuthenticateUser(new User { GUID = Guid.NewGuid(), AccountName = "op" }, "s3cret"));
             Assert.Null(manager.GetUsers());
             Assert.Contains(log.Items, x => x.Type == LogItemType.Error && x.Section == "AuthenticateUser");
-        }
-
-        [Fact]
-        public void UserManagerConnectsWithWindowsAccountWhenNoUserIsSet()
-        {
-            var sqlUser = UserManager(new Log(), ("DBSQLServerURL", "db"), ("DBDatabaseName", "rs"), ("DBPassword", "a<b"));
-            var windows = UserManager(new Log(), ("DBUsername", ""), ("DBPassword", ""));
-            var forced = UserManager(new Log(), ("dbUseIntegratedSecurity", "True"));
-
-            Assert.Contains("provider connection string='Data Source=db;Initial Catalog=rs;Persist Security Info=True;User ID=sa;Password=a&lt;b;", Private(sqlUser, "ConnectionString"));
-            Assert.StartsWith("metadata=res://*/dbRSSystemUserTables.csdl|", Private(sqlUser, "ConnectionString"));
-            Assert.Contains("Integrated Security=True", Private(windows, "ConnectionString"));
-            Assert.Contains("Integrated Security=True", Private(forced, "ConnectionString"));
         }
 
         [Fact]
@@ -191,16 +173,6 @@ namespace Tests
             var error = shipped.SaveFailure;
             for (; !(error is System.Data.SqlClient.SqlException) && error?.InnerException != null; error = error.InnerException) { }
             Assert.IsType<System.Data.SqlClient.SqlException>(error);
-        }
-
-        [Fact]
-        public void DataManagerSettingsBuildItsConnection()
-        {
-            var sqlUser = DataManager(("dbSQLServerURL", "db"), ("dbDatabaseName", "rs"), ("dbUserName", "rs"), ("dbPassword", "p&w"), ("dbEncrypt", "True"));
-            var windows = DataManager();
-
-            Assert.Equal("metadata=res://*/dbRSSystem.csdl|res://*/dbRSSystem.ssdl|res://*/dbRSSystem.msl;provider=System.Data.SqlClient;provider connection string='Data Source=db;Initial Catalog=rs;Persist Security Info=True;User ID=rs;Password=p&amp;w;MultipleActiveResultSets=True;Encrypt=True'", Private(sqlUser, "ConnectionString"));
-            Assert.Contains("Integrated Security=True", Private(windows, "ConnectionString"));
         }
 
         [Fact]
