@@ -1,20 +1,18 @@
-using ALNEVIO.RSProduction.Framework;
 using Library.Reports;
-using Microsoft.Practices.Unity;
 
 namespace Client
 {
     public partial class App
     {
         /// <summary>
-        /// The report module (part 011) in a child container, as the server client starts it: the
-        /// office tools module finds it as IReportModule and hands it its window controller.
+        /// The report module (part 011) registers the reports in the client's container, where the
+        /// office tools (their view model service, from their child container) resolve the report
+        /// view models, and itself as the IReportModule that the office tools module hands its
+        /// window controller.
         /// </summary>
         partial void InitializeReports()
         {
-            var reports = new ReportModule(Container.CreateChildContainer());
-            reports.Initialize();
-            Container.RegisterInstance<IReportModule>(reports);
+            new ReportModule(Container).Initialize();
         }
     }
 }

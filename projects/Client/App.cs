@@ -4,10 +4,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.View;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.ClientStartup;
 using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
 using Microsoft.Practices.Unity;
 using Prism.Regions;
@@ -16,7 +19,7 @@ namespace Client
 {
     /// <summary>
     /// The client's start: builds the container, shows the shell with the start-up screens in its
-    /// region and initialises the framework and the modules.
+    /// region and, once a user has logged in and the framework is initialised, the modules.
     /// </summary>
     public partial class App : Application, IRSProductionApplication
     {
@@ -46,14 +49,38 @@ namespace Client
             MainWindow = shell;
             shell.Show();
 
-            // Until a terminal type is chosen the start-up asks for it; otherwise the framework
-            // loading screen stands while the modules start.
+            // Until a terminal type is chosen the start-up asks for the installation and the
+            // terminal type, otherwise for the log-in; the log-in boots the framework behind the
+            // loading screen, and the modules start once the framework is initialised.
+            var startup = Container.Resolve<RSPClientStartupModule>();
+            startup.RegisterViews();
+            var messenger = Container.Resolve<IMessenger>();
+            messenger.Register<FrameworkLoadingMessage>(this, OnFrameworkLoading);
+            messenger.Register<FrameworkInitialized>(this, OnFrameworkInitialized);
             if (!Container.Resolve<ILocalDataStore>().IsConfigured)
             {
-                ShowInShell(Container.Resolve<SelectTerminalTypeViewModel>());
+                startup.Show<InstallationSelectionViewModel>();
                 return;
             }
-            ShowInShell(Container.Resolve<FrameworkLoadingViewModel>());
+            startup.ShowAuthentication();
+        }
+
+        void OnFrameworkLoading(FrameworkLoadingMessage message)
+        {
+            Container.Resolve<RSPClientStartupModule>().Show<FrameworkLoadingViewModel>();
+        }
+
+        /// <summary>
+        /// Starts the modules on the initialised framework; a failed start (the definitions not
+        /// loaded) leaves the loading screen in its failed state, with its reload.
+        /// </summary>
+        void OnFrameworkInitialized(FrameworkInitialized message)
+        {
+            if (message.Error != null)
+            {
+                Container.Resolve<IMessenger>().Send(new FrameworkInitializeFailed { Message = message.Message, Error = message.Error });
+                return;
+            }
             InitializeModules();
         }
 

@@ -29,19 +29,21 @@ namespace Client
 
         /// <summary>
         /// The container with the services that the shell, the start-up screens and the modules
-        /// resolve; the framework module registers its types into it. The application that the
-        /// framework asks to prompt, close or restart is registered before it.
+        /// resolve; the framework module registers its types into it (with the IO metric client and
+        /// power calculator it leaves out once an application is there). The application that the
+        /// framework asks to prompt, close or restart is registered after it, as the aggregation
+        /// module does.
         /// </summary>
         public static IUnityContainer Create(IRSProductionApplication application)
         {
             var container = new UnityContainer();
-            container.RegisterInstance(application);
             container.RegisterInstance<ILog>(new Log());
             container.RegisterInstance<IPythonHost>(new PythonHost(container, container.Resolve<ILog>()));
             container.RegisterInstance<IMessenger>(new Messenger());
             container.RegisterInstance<ITypeResolver>(new TypeResolver());
             container.RegisterInstance<ISerializeHelper>(new SerializeHelper());
             container.RegisterType<IRSProxyItem, RSProxyItem>();
+            container.RegisterType<ALNEVIO.RSProduction.Framework.Data.IRSItemDataProxy, ALNEVIO.RSProduction.Framework.Data.RSItemDataProxy>();
             container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.RSProduction.Framework.Infrastructure.DispatcherHelper());
             container.RegisterType<ILocalDataStore, LocalDataFileStore>(new ContainerControlledLifetimeManager());
             container.RegisterType<IGuidedTourService, GuidedTourService>(new ContainerControlledLifetimeManager());
@@ -56,6 +58,7 @@ namespace Client
 
             new RSPClientStartupModule(container).Initialize();
             InitializeFramework(container);
+            container.RegisterInstance(application);
 
             // The modules that are loaded by name (the office tools' operator views load the operator tools).
             container.RegisterInstance(new ModuleManager(new Dictionary<string, Func<IModule>>

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Practices.Unity;
+using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 
 namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
@@ -12,6 +13,7 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
     {
         private InstallationItem selectedInstallation;
         private RelayCommand selectCommand;
+        private readonly IUnityContainer container;
 
         public InstallationItem SelectedInstallation
         {
@@ -55,6 +57,9 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
 
         public ObservableCollection<InstallationItem> Installations { get; set; }
 
+        /// <summary>The address of the installation's server (its hub), as the local store keeps it.</summary>
+        public string ServerAddress { get; set; }
+
         public ICommand SelectCommand
         {
             get
@@ -74,6 +79,7 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
         public InstallationSelectionViewModel(IUnityContainer container)
             : base(container)
         {
+            this.container = container;
             Installations = new ObservableCollection<InstallationItem>();
 
             SelectCommand = new RelayCommand(Select, () => SelectedInstallation != null);
@@ -81,8 +87,29 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
             CancelCommand = new RelayCommand(Cancel);
         }
 
+        /// <summary>
+        /// Keeps the server address and the chosen installation in the local store (the
+        /// installation first: the store's folder is named after it) and asks for the terminal type.
+        /// </summary>
         private void Select()
         {
+            var settings = this.container.Resolve<ILocalDataStore>();
+            settings.StoredInstallationID = this.SelectedInstallation.InstallationId;
+            settings.StoredInstallation = this.SelectedInstallation.Name;
+            settings.MetaServerAddress = this.ServerAddress;
+            this.container.Resolve<RSPClientStartupModule>().Show<SelectTerminalTypeViewModel>();
+        }
+
+        /// <summary>Offers the installation the local store keeps (to be edited or taken as it is) on the stored server.</summary>
+        protected override void WakingUp()
+        {
+            var settings = this.container.Resolve<ILocalDataStore>();
+            this.ServerAddress = settings.MetaServerAddress;
+            this.Installations.Clear();
+            this.Installations.Add(new InstallationItem { InstallationId = settings.StoredInstallationID, Name = settings.StoredInstallation });
+            this.SelectedInstallation = this.Installations[0];
+            this.NotifyPropertyChanged("ServerAddress");
+            base.WakingUp();
         }
 
         private void Cancel()
