@@ -568,6 +568,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             vml.Register<NPSViewModel, INPSView>();
             vml.Register<ToolViewModel, IToolView>();
 
+            // Views of pages opened by their view model's type (PageType.Module)
+            Container.RegisterType<ISchedulingViewModelData, SchedulingViewModelData>();
+            Container.RegisterType<ISchedulingView, SchedulingView>();
+            vml.Register<SchedulingViewModel, ISchedulingView>();
+            vml.Register<PowerAnalyzerViewModel, PowerAnalyzerView>();
+
             // Several rule types share one view model, and several weight types share another.
             // Each entity type still needs its own keyed entry to be found.
             vml.Register<IDetailsViewModel, WorkflowBindingViewModel, IWorkflowBindingDetailsView>(DataRepositoryShared.RSEntityTypes.RSSystemEventWorkflowBinding.ToString());
@@ -611,12 +617,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             vml.Register<DiagnosticsViewModel, IDiagnosticsView>();
             vml.Register<ConfigureCardsViewModel, IConfigureCardsView>();
                                   
-            Container.RegisterType<LogViewModel>();
-            Container.RegisterType<CommunicationDiagnosticsViewModel>();
-            Container.RegisterType<StringEditorViewModel>();
-            Container.RegisterType<EntityModelViewModel>();
             Container.RegisterType<PropertySelectorView>();
-            Container.RegisterType<WorkflowEditorViewModel>();
             vml.Register<PropertySelectorViewModel, PropertySelectorView>("");
 
             // This makes it available as IEnumerable<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>
@@ -690,6 +691,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
 
             // Base laptime for all user sessions of this deployment
             Container.Parent.RegisterInstance<ALNEVIO.RSProduction.Framework.UI.Model.ILaptime>(new ALNEVIO.RSProduction.Framework.UI.UIHelpers.BaseLaptime(Container));
+
+            // The wrapper view of custom pages and the service that opens them, also for the form UI
+            // (which resolves them from the environment's container)
+            Container.Parent.RegisterType<ICustomPageView, CustomPageView>();
+            Container.Parent.RegisterType<ICustomViewModelService, CustomViewModelService>();
 
             #region Tabbed window
 
