@@ -179,8 +179,9 @@ namespace Tests
             environment.CurrentUser = new Person();
             Assert.Equal(UIExperienceMode.ClassicMode, environment.CurrentUIExperienceMode);
 
+            // The advanced mode is the one the office tools module opens its tabbed UI in.
             environment.CurrentUser = new Person { Groups = { new RSProxyItem { ID = RSInstances.RSDeveloperGroup } } };
-            Assert.Equal(UIExperienceMode.AdvancedMode, environment.CurrentUIExperienceMode);
+            Assert.Equal(UIExperienceMode.Modern, environment.CurrentUIExperienceMode);
         }
 
         [Fact]
