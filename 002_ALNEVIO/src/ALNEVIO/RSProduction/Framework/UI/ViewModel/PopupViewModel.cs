@@ -17,11 +17,16 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             PopupService = this;
         }
 
-        public UserControl ContentView { get; set; }
+        private UserControl contentView;
+        private string title;
+        private string contextTitle;
 
-        public string Title { get; set; }
+        // Set after the popup view is bound to this view model: each change is announced.
+        public UserControl ContentView { get { return contentView; } set { contentView = value; NotifyPropertyChanged(); } }
 
-        public string ContextTitle { get; set; }
+        public string Title { get { return title; } set { title = value; NotifyPropertyChanged(); } }
+
+        public string ContextTitle { get { return contextTitle; } set { contextTitle = value; NotifyPropertyChanged(); } }
 
         public string Icon { get; set; }
 
