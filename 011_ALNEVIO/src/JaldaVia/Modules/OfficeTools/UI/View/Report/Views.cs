@@ -1,7 +1,5 @@
-// Views the report module registers: code-only controls (no XAML) bound to their view models
-// through the DataContext, and the view interfaces they and the XAML views are registered under.
-using System;
-using System.Windows.Controls;
+// The view interfaces the report module registers its report views under (markers with no
+// members; the views are XAML beside this file).
 using ALNEVIO.RSProduction.Framework.UI.View;
 
 namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report
@@ -27,22 +25,6 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report
     }
 
     public interface IDiagramView : IView
-    {
-    }
-
-    public class FilterView : UserControl, IFilterView
-    {
-    }
-
-    public class TimeFilterView : UserControl, ITimeFilterView
-    {
-    }
-
-    public class GridReportView : UserControl, IGridReportView
-    {
-    }
-
-    public class DiagramView : UserControl, IDiagramView
     {
     }
 }
