@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using ALNEVIO.RSProduction.Framework.UI.View;
+
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
+{
+    public partial class PayloadPropertyToPayloadViewFilterView : UserControl, IPayloadPropertyToPayloadViewFilterView
+    {
+        public PayloadPropertyToPayloadViewFilterView()
+        {
+            InitializeComponent();
+        }
+
+        object IView.DataContext
+        {
+            get { return DataContext; }
+            set { DataContext = value; }
+        }
+    }
+}
