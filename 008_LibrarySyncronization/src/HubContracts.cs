@@ -21,6 +21,16 @@ namespace Library.Syncronization
         [OperationContract] CheckInMessage ClientCheckIn(Guid ClientID, DateTime LastChangeUpdate, long InstallationID, List<Guid> SeenChanges);
         [OperationContract] CheckInMessageProto ClientCheckInProto(Guid ClientID, DateTime LastChangeUpdate, List<Guid> SeenChanges, string version);
         [OperationContract] bool DisconnectClient(Guid ClientID);
+        [OperationContract] SyncronizationSettings GetCurrentSettings(long InstallationID);
+        [OperationContract] List<RSMetaEntity> GetDefinitions(long InstallationID);
+        [OperationContract] List<RSProtoEntity> GetModelPackage(int PacketNumber, int PacketSize, int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID);
+        [OperationContract] int GetModelSize(int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID);
+        [OperationContract] string GetVersion(long installationID);
+        [OperationContract] DateTime GetServerTime();
+        [OperationContract] long GetInstallationNumber();
+        [OperationContract] byte[] GetZippedModelPackage(int PacketNumber, int PacketSize, int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID);
+        [OperationContract] byte[] GetZippedDefinitions(long InstallationID);
+        [OperationContract] int GetWebInterfaceVersion();
     }
 
     /// <summary>The policy files the hub hands to browser clients; the hub serves none here.</summary>

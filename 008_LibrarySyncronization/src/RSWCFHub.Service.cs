@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
@@ -13,6 +14,7 @@ using DataRepositoryShared.Syncronization;
 using Library.Data;
 using Library.Data.Interfaces;
 using Library.DataRepositoryShared.Syncronization.Changes;
+using Library.Syncronization.WCF;
 
 namespace Library.Syncronization
 {
@@ -77,6 +79,49 @@ namespace Library.Syncronization
         public long GetInstallationNumber()
         {
             return InstallationID;
+        }
+
+        // The other calls of the sync clients, answered as the hub answers its own sync engine;
+        // the calls for definitions, model sizes and packages each wait at their limit.
+        public SyncronizationSettings GetCurrentSettings(long InstallationID) { return GetCurrentSettingsFromHub(Hub, InstallationID); }
+        public List<RSMetaEntity> GetDefinitions(long InstallationID) { return Limited(definitionSemaphore, GetCurrentDefinitions); }
+        public string GetVersion(long installationID) { return GetVersion(Hub); }
+        public DateTime GetServerTime() { return SendGetServerTimeMessageToHub(Hub); }
+        public int GetWebInterfaceVersion() { return GetWebInterfaceVersion(Hub); }
+        public int GetModelSize(int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID) { return Limited(modelSizeRequestLimit, () => GutCurrentModelFromCache(LoadType, LoadSessionID, ModuleID).Count); }
+        public List<RSProtoEntity> GetModelPackage(int PacketNumber, int PacketSize, int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID) { return Limited(getModelPackage, () => ModelPackage(PacketNumber, PacketSize, LoadType, LoadSessionID, ModuleID)); }
+
+        /// <summary>The definitions as the clients read them back: each one's xml, one after the other, zipped.</summary>
+        public byte[] GetZippedDefinitions(long InstallationID)
+        {
+            return Limited(zippedDefinitionSemaphore, () => GZipHelpers.Zip(string.Concat(GetCurrentDefinitions().Select(x => x.ToXml()))));
+        }
+
+        /// <summary>A model package as the clients read it back: one slim entity's xml a line, zipped.</summary>
+        public byte[] GetZippedModelPackage(int PacketNumber, int PacketSize, int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID)
+        {
+            return Limited(getZippedModelPackage, () => GZipHelpers.Zip(string.Join("\n", ModelPackage(PacketNumber, PacketSize, LoadType, LoadSessionID, ModuleID)
+                .Select(x => new RSSlimEntity() { Id = x.Id, EntityTypeId = x.EntityTypeId, Values = x.Values, ReferenceValues = x.ReferenceValues }.ToXml()))));
+        }
+
+        /// <summary>One packet of the items a module gets in the load phase.</summary>
+        List<RSProtoEntity> ModelPackage(int packetNumber, int packetSize, int loadType, Guid loadSessionID, Guid moduleID)
+        {
+            var all = GutCurrentModelFromCache(loadType, loadSessionID, moduleID);
+            return ConvertToProtoEntities(all, all.Skip(packetNumber * packetSize).Take(packetSize).ToList(), false);
+        }
+
+        static T Limited<T>(Semaphore limit, Func<T> call)
+        {
+            limit.WaitOne();
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                limit.Release();
+            }
         }
 
         IDataModel GetDataModel()

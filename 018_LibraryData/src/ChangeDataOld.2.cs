@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using ProtoBuf;
 
 namespace Library.Data
@@ -7,6 +8,10 @@ namespace Library.Data
     /// Common header for change messages. Tags 1 to 3 are used here, and each subclass starts its
     /// own members at 4.
     /// </summary>
+    [KnownType(typeof(ChangeBaseProtoField))]
+    [KnownType(typeof(ChangeBaseProtoReference))]
+    [KnownType(typeof(ChangeBaseProtoDelete))]
+    [KnownType(typeof(ChangeBaseProtoNewEntity))]
     public class ChangeBaseProto
     {
         [ProtoMember(1)]

@@ -10,6 +10,7 @@ using Library.Data.Interfaces;
 using Component.RSPluginManager;
 using DataRepositoryShared.Data;
 using Library.Data.Definition;
+using Library.DataRepositoryShared;
 using Moq;
 using StandardOrderIntegration;
 using Unity;
@@ -171,6 +172,54 @@ namespace Tests
             var update = Assert.Single(hub.CreateCheckInMessage(source, DateTime.Now).ChangeUpdates);
             Assert.Equal(change.Id, update.ChangeID);
             Assert.Equal(1, update.EventType);
+            hub.Disconnect();
+        }
+
+        [Fact]
+        public void SyncHubAnswersTheProjectsWcfClient()
+        {
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(ServerStartTests.LayOutServer(true), 1);
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var hub = new Component.RSServerSyncClient();
+            var settings = hub.GetDefaultComponentSettings();
+            settings.Single(x => x.SettingName == "PortNumber").Value = port.ToString();
+            hub.InitializeComponent(system, settings, 1);
+            hub.RecieveChanges = true;
+            // The user manager and the data repository as the server hands them to the hub.
+            var user = new User { GUID = Guid.NewGuid(), AccountName = "op" };
+            var users = new Mock<IUserManager>();
+            users.Setup(x => x.GetUsers()).Returns(new List<User> { user });
+            users.Setup(x => x.AuthenticateUser(user, It.IsAny<string>())).Returns<User, string>((u, p) => p == "s3cret" ? u.GUID : ErrorCodes.LOGIN_UNAUTHORIZED);
+            ((ISyncClient)hub).UserManager = users.Object;
+            Guid machine = Guid.NewGuid(), name = Guid.NewGuid();
+            var manager = new Mock<IComponent>();
+            manager.As<IDataManager>().Setup(x => x.GetDefinitions()).Returns(new List<BaseDefinition>
+            {
+                new EntityDefinition { Id = machine, BaseTypeId = machine, Caption = "Machine", Published = true },
+                new FieldDefinition { Id = name, EntityTypeId = machine, Caption = "Name", Published = true },
+            });
+            new Datarepository().InitializeDataRepository(system, new List<IComponent> { manager.Object, hub }, 1);
+            var container = new UnityContainer();
+            container.RegisterInstance(Mock.Of<ALNEVIO.RSProduction.Framework.Infrastructure.IClientStatisticService>());
+            var client = new SyncClientWCF.WCFClient(container, null, new ALNEVIO.RSProduction.Framework.Infrastructure.Log());
+
+            // Connecting asks for the installation number, the settings and the version.
+            client.StartConnection(Guid.NewGuid(), 1, "127.0.0.1:" + port, null, 60000);
+
+            Assert.True(client.ConnectionActive);
+            Assert.Equal(ErrorCodes.LOGIN_UNAUTHORIZED, client.AuthenticateUser("op", "wrong"));
+            Assert.Equal("Name", client.GetDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
+            Assert.Equal("Name", client.GetZippedDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
+            // The first check-in finds that the hub answers both check-ins; the next one takes the
+            // hub's change in its wire form.
+            client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>());
+            hub.AddNewChangeItems(new List<ChangeBase> { new ChangeBase { Id = Guid.NewGuid(), SourceClientID = Guid.NewGuid(), EntityInstanceID = Guid.NewGuid(), FieldID = name, Value = "7" } }, 1);
+            Assert.Equal("7", Assert.Single(client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>()).NotSeenChanges).Value);
+            client.Disconnect();
             hub.Disconnect();
         }
 
