@@ -143,20 +143,27 @@ namespace Tests
             Assert.Equal(definition, Assert.Single(manager.GetAllDataItems().OfType<EntityData>()).Id);
         }
 
-        [Fact]
-        public void SyncHubHandsAChangeOnToTheOtherClientsAndReportsItsSaveToItsSource()
+        /// <summary>The sync hub started as the server's component, on a free port of this machine.</summary>
+        static Component.RSServerSyncClient StartHub(out RSSystemManager.SystemManager system, out int port)
         {
-            var system = new RSSystemManager.SystemManager();
+            system = new RSSystemManager.SystemManager();
             system.Initialize(ServerStartTests.LayOutServer(true), 1);
             var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             probe.Start();
-            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             var hub = new Component.RSServerSyncClient();
             var settings = hub.GetDefaultComponentSettings();
             settings.Single(x => x.SettingName == "PortNumber").Value = port.ToString();
             hub.InitializeComponent(system, settings, 1);
             hub.RecieveChanges = true;
+            return hub;
+        }
+
+        [Fact]
+        public void SyncHubHandsAChangeOnToTheOtherClientsAndReportsItsSaveToItsSource()
+        {
+            var hub = StartHub(out _, out _);
             var toSave = new List<ChangeBase>();
             hub.ChangeRecievedEvent += (sender, e) => toSave.Add(e.Change);
             Guid source = Guid.NewGuid(), other = Guid.NewGuid();
@@ -178,17 +185,7 @@ namespace Tests
         [Fact]
         public void SyncHubAnswersTheProjectsWcfClient()
         {
-            var system = new RSSystemManager.SystemManager();
-            system.Initialize(ServerStartTests.LayOutServer(true), 1);
-            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var hub = new Component.RSServerSyncClient();
-            var settings = hub.GetDefaultComponentSettings();
-            settings.Single(x => x.SettingName == "PortNumber").Value = port.ToString();
-            hub.InitializeComponent(system, settings, 1);
-            hub.RecieveChanges = true;
+            var hub = StartHub(out var system, out var port);
             // The user manager and the data repository as the server hands them to the hub.
             var user = new User { GUID = Guid.NewGuid(), AccountName = "op" };
             var users = new Mock<IUserManager>();
