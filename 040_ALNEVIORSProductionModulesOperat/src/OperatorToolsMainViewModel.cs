@@ -7,8 +7,6 @@ using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Services;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
-using DataRepositoryShared;
 using GalaSoft.MvvmLight.Command;
 using ALNEVIO.RSProduction.Modules.OperatorTools.View;
 using ALNEVIO.RSProduction.Utils;
@@ -20,8 +18,7 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools.ViewModel
     /// <summary>
     /// The operator panel: the producing units menu (a terminal's units, a list or one unit) and the
     /// unit chosen in it, which becomes the operator tools' producing unit; from it the operator
-    /// opens the module's popups: the rework manager and the hierarchy picker (the scrap
-    /// categorisation is the picker under its header).
+    /// opens the rework manager.
     /// </summary>
     public class OperatorToolsMainViewModel : ViewModelBase, IOperatorToolsMainViewModel
     {
@@ -42,29 +39,6 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools.ViewModel
         }
 
         public RelayCommand ShowReworkManager { get; private set; }
-
-        /// <summary>
-        /// Opens the hierarchy picker in a popup (which the picker closes once an item is picked):
-        /// the items of the given type under the given node with its folders to open, and the header
-        /// above them; the picked item goes to the callback.
-        /// </summary>
-        public void ShowHierarchyPicker(IRSProxyItem hierarchyItem, Type typeToSelect, IViewModelBase header, Action<object> callback)
-        {
-            var picker = container.Resolve<GenericHierarchyPickerViewModel>();
-            picker.HeaderViewModel = header;
-            picker.TypeToSelect = typeToSelect;
-            picker.HierarchyItem = hierarchyItem;
-            picker.Callback = callback;
-            picker.Wakeup();
-            ShowPopup(picker);
-        }
-
-        /// <summary>The scrap categorisation: the picker over a scrap reason schedule's reasons, under the scrap categorisation header.</summary>
-        public void CategorizeScrap(IRSProxyItem scrapReasonSchedule, Action<object> callback)
-        {
-            ShowHierarchyPicker(scrapReasonSchedule, container.Resolve<ITypeResolver>().Resolve(RSEntityTypes.RSScrapReason),
-                container.Resolve<ScrapCategorizeHeaderViewModel>(), callback);
-        }
 
         /// <summary>A modal popup of the office tools' window service, which the operator panel is shown in.</summary>
         private void ShowPopup(IViewModelBase viewModel)

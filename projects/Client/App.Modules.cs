@@ -1,10 +1,10 @@
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.UI.Data;
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
+using ALNEVIO.RSProduction.Modules.ClientStartup;
 using ALNEVIO.RSProduction.Modules.OfficeTools;
 using Microsoft.Practices.Unity;
 using Prism.Modularity;
-using Prism.Regions;
 
 namespace Client
 {
@@ -24,9 +24,7 @@ namespace Client
             Container.Resolve<ModuleManager>().LoadModule("RSPOperatorToolsModule");
             IRSModule module = Container.Resolve<ILocalDataStore>().StartupModule == "RSPOperatorToolsModule"
                 ? (IRSModule)Container.Resolve<IOperatorToolsModule>() : Container.Resolve<IOfficeToolsModule>();
-            var region = Container.Resolve<IRegionManager>().Regions[ShellRegion];
-            foreach (var view in new System.Collections.Generic.List<object>(region.Views)) region.Remove(view);
-            ShowInShell((ViewModelBase)module.MainViewModel);
+            Container.Resolve<RSPClientStartupModule>().Show((ViewModelBase)module.MainViewModel);
         }
     }
 }

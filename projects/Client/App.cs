@@ -84,13 +84,6 @@ namespace Client
             InitializeModules();
         }
 
-        /// <summary>Adds the view model's view (or the view model, without one) to the shell's region.</summary>
-        void ShowInShell(ViewModelBase viewModel)
-        {
-            viewModel.Wakeup();
-            Container.Resolve<IRegionManager>().AddToRegion(ShellRegion, (object)viewModel.View ?? viewModel);
-        }
-
         public void ShowMessagePrompt(string caption, string message)
         {
             Dispatcher.Invoke(() => MessageBox.Show(message, caption));

@@ -58,18 +58,20 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup
             vml.Register<FrameworkLoadingViewModel, IFrameworkLoadingView>();
         }
 
-        /// <summary>Shows the view model's view (or the view model, without one) alone in the shell's region.</summary>
+        /// <summary>Shows a view model of the given type alone in the shell's region, on the UI thread.</summary>
         public void Show<TViewModel>() where TViewModel : ViewModelBase
         {
-            _container.Resolve<IDispatcherHelper>().InvokeSynchronized(() =>
-            {
-                var viewModel = _container.Resolve<TViewModel>();
-                viewModel.Wakeup();
-                var regionManager = _container.Resolve<IRegionManager>();
-                var region = regionManager.Regions["ShellRegion"];
-                foreach (var view in new List<object>(region.Views)) region.Remove(view);
-                regionManager.AddToRegion("ShellRegion", (object)viewModel.View ?? viewModel);
-            });
+            _container.Resolve<IDispatcherHelper>().InvokeSynchronized(() => Show(_container.Resolve<TViewModel>()));
+        }
+
+        /// <summary>Shows the view model's view (or the view model, without one) alone in the shell's region.</summary>
+        public void Show(ViewModelBase viewModel)
+        {
+            viewModel.Wakeup();
+            var regionManager = _container.Resolve<IRegionManager>();
+            var region = regionManager.Regions["ShellRegion"];
+            foreach (var view in new List<object>(region.Views)) region.Remove(view);
+            regionManager.AddToRegion("ShellRegion", (object)viewModel.View ?? viewModel);
         }
 
         /// <summary>
