@@ -204,20 +204,26 @@ namespace Tests
             container.RegisterInstance(Mock.Of<ALNEVIO.RSProduction.Framework.Infrastructure.IClientStatisticService>());
             var client = new SyncClientWCF.WCFClient(container, null, new ALNEVIO.RSProduction.Framework.Infrastructure.Log());
 
-            // Connecting asks for the installation number, the settings and the version.
-            client.StartConnection(Guid.NewGuid(), 1, "127.0.0.1:" + port, null, 60000);
+            try
+            {
+                // Connecting asks for the installation number, the settings and the version.
+                client.StartConnection(Guid.NewGuid(), 1, "127.0.0.1:" + port, null, 60000);
 
-            Assert.True(client.ConnectionActive);
-            Assert.Equal(ErrorCodes.LOGIN_UNAUTHORIZED, client.AuthenticateUser("op", "wrong"));
-            Assert.Equal("Name", client.GetDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
-            Assert.Equal("Name", client.GetZippedDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
-            // The first check-in finds that the hub answers both check-ins; the next one takes the
-            // hub's change in its wire form.
-            client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>());
-            hub.AddNewChangeItems(new List<ChangeBase> { new ChangeBase { Id = Guid.NewGuid(), SourceClientID = Guid.NewGuid(), EntityInstanceID = Guid.NewGuid(), FieldID = name, Value = "7" } }, 1);
-            Assert.Equal("7", Assert.Single(client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>()).NotSeenChanges).Value);
-            client.Disconnect();
-            hub.Disconnect();
+                Assert.True(client.ConnectionActive);
+                Assert.Equal(ErrorCodes.LOGIN_UNAUTHORIZED, client.AuthenticateUser("op", "wrong"));
+                Assert.Equal("Name", client.GetDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
+                Assert.Equal("Name", client.GetZippedDefinitionsFromHub(client.Hub).Single(x => x.ID == machine).Columns[name].Caption);
+                // The first check-in finds that the hub answers both check-ins; the next one takes the
+                // hub's change in its wire form.
+                client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>());
+                hub.AddNewChangeItems(new List<ChangeBase> { new ChangeBase { Id = Guid.NewGuid(), SourceClientID = Guid.NewGuid(), EntityInstanceID = Guid.NewGuid(), FieldID = name, Value = "7" } }, 1);
+                Assert.Equal("7", Assert.Single(client.SendCheckInMessageToHub(client.Hub, DateTime.Now, new List<Guid>()).NotSeenChanges).Value);
+            }
+            finally
+            {
+                client.Disconnect();
+                hub.Disconnect();
+            }
         }
 
         static readonly Guid VersionId = Guid.NewGuid(), PartId = Guid.NewGuid();
