@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework;
@@ -21,6 +22,9 @@ using ALNEVIO.RSProduction.Modules.OperatorTools.ViewModel;
 using Module.WPFUI.Framework;
 using Prism.Modularity;
 using Client;
+using Library.Data;
+using Library.Data.Definition;
+using Library.Data.Interfaces;
 using Environment = ALNEVIO.RSProduction.Framework.UI.Model.Environment;
 using Moq;
 using Prism.Regions;
@@ -78,15 +82,30 @@ namespace Tests
         }
 
         /// <summary>
-        /// The log-in on a terminal started as operator tools, against the installation's data
-        /// store (here one that answers as the hub does): a wrong password shows the hub's error
-        /// code and boots nothing; the right one boots the framework for the user in the operator
-        /// tools' system module, and the framework loads the store's model until it is initialised.
+        /// The log-in on a terminal started as operator tools, against the installation's hub on
+        /// 127.0.0.1 through the sync client that the log-in connects: a wrong password shows the
+        /// hub's error code and boots nothing; the right one boots the framework for the user in
+        /// the operator tools' system module, which the framework loads from the hub until it is
+        /// initialised. (The modules started next hold WPF types, which Mono can't load.)
         /// </summary>
         [Fact]
         public void LogIn_RefusesAWrongPasswordAndBootsTheFrameworkForTheUser()
         {
             var previous = Environment.Current;
+            var hub = ServerComponentsTests.StartHub(out var system, out var port);
+            var user = new User { GUID = Guid.NewGuid(), AccountName = "operator" };
+            var users = new Mock<IUserManager>();
+            users.Setup(x => x.GetUsers()).Returns(new List<User> { user });
+            users.Setup(x => x.AuthenticateUser(user, It.IsAny<string>())).Returns<User, string>((u, p) => p == "secret" ? u.GUID : ErrorCodes.LOGIN_UNAUTHORIZED);
+            ((ISyncClient)hub).UserManager = users.Object;
+            var manager = new Mock<IComponent>();
+            manager.As<IDataManager>().Setup(x => x.GetDefinitions()).Returns(new List<BaseDefinition>());
+            new Datarepository().InitializeDataRepository(system, new List<IComponent> { manager.Object, hub }, 1);
+            // The server's framework model, which the hub hands out in load phases: empty here.
+            var model = new Mock<ALNEVIO.RSProduction.Framework.Data.Model.IDataModel>();
+            model.Setup(x => x.GetAllItems()).Returns(new List<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>());
+            model.Setup(x => x.GetItems(It.IsAny<Guid>(), true)).Returns(new List<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>());
+            system.InitializeComponents(new List<IComponent> { new ServerComponentsTests.TestServerClient(model.Object) });
             var container = ClientContainer.Create(new Mock<IRSProductionApplication>().Object);
             try
             {
@@ -94,33 +113,25 @@ namespace Tests
                 container.RegisterInstance<IDispatcherHelper>(new ALNEVIO.RSProduction.Framework.DispatcherHelper());
                 var settings = new Mock<ILocalDataStore>();
                 settings.SetupAllProperties();
+                settings.Setup(x => x.GetCurrentDataDirectory()).Returns(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
                 settings.Object.StartupModule = "RSPOperatorToolsModule";
+                settings.Object.MetaServerAddress = "127.0.0.1:" + port;
+                settings.Object.StoredInstallationID = 1;
                 container.RegisterInstance(settings.Object);
-                var user = Guid.NewGuid();
-                var store = new Mock<IDataStore>();
-                store.Setup(x => x.AuthenticateUser("operator", It.IsAny<string>())).Returns(ErrorCodes.LOGIN_UNAUTHORIZED);
-                store.Setup(x => x.AuthenticateUser("operator", "secret")).Returns(user);
-                store.SetupGet(x => x.CurrentSettings).Returns(new SyncronizationSettings());
-                store.Setup(x => x.GetCurrentDefinitions()).Returns(new List<RSMetaEntity>());
-                store.Setup(x => x.GetCurrentModel(RSEntityTypes.SystemModule_OperatorTools)).Callback(() =>
-                {
-                    store.Raise(x => x.PreInitLoadCompleteEvent += null, store.Object, new PreInitLoadCompleteEventArgs());
-                    store.Raise(x => x.PostInitLoadCompleteEvent += null, store.Object, new PostInitLoadCompleteEventArgs());
-                });
-                container.RegisterInstance(store.Object);
                 var login = container.Resolve<AuthenticationViewModel>();
                 login.UserName = "operator";
 
                 login.Password = "wrong";
                 login.LogIn();
                 Assert.Equal("LOGIN_UNAUTHORIZED", login.ErrorMessage);
+                Assert.True(container.Resolve<IDataStore>().ConnectionActive);
                 Assert.False(container.IsRegistered<ISecurityService>());
 
                 login.Password = "secret";
                 login.LogIn();
                 Assert.Null(login.ErrorMessage);
                 var environment = container.Resolve<IEnvironment>();
-                Assert.Equal(user, environment.CurrentUserID);
+                Assert.Equal(user.GUID, environment.CurrentUserID);
                 Assert.Equal(RSEntityTypes.SystemModule_OperatorTools, environment.StartupModuleID);
                 Assert.True(container.IsRegistered<ISecurityService>());
                 Assert.Equal("operator", settings.Object.StoredUserName);
@@ -131,6 +142,9 @@ namespace Tests
             }
             finally
             {
+                if (container.IsRegistered<IDataStore>())
+                    container.Resolve<IDataStore>().Disconnect();
+                hub.Disconnect();
                 typeof(Environment).GetProperty("Current").SetValue(null, previous);
             }
         }

@@ -144,7 +144,7 @@ namespace Tests
         }
 
         /// <summary>The sync hub started as the server's component, on a free port of this machine.</summary>
-        static Component.RSServerSyncClient StartHub(out RSSystemManager.SystemManager system, out int port)
+        internal static Component.RSServerSyncClient StartHub(out RSSystemManager.SystemManager system, out int port)
         {
             system = new RSSystemManager.SystemManager();
             system.Initialize(ServerStartTests.LayOutServer(true), 1);
