@@ -15,6 +15,7 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using Component.HTTPJsonAPI;
 using DataRepositoryShared.Syncronization;
 using Library.Data;
+using Library.Data.Api.Http;
 using Library.Data.Classes.System;
 using Library.DataProxy.Helpers;
 using Moq;
@@ -122,10 +123,11 @@ namespace Tests
     /// The HTTP API started by the real system manager on the shipped installation 1 (its address
     /// points at this machine), after the framework environment that the server client boots.
     /// </summary>
-    public class HttpApiFixture
+    public class HttpApiFixture : IDisposable
     {
         public static readonly Guid Machines = Guid.NewGuid(), Machine = Guid.NewGuid();
         public string Address { get; }
+        readonly HTTPAPIComponent component;
 
         public HttpApiFixture()
         {
@@ -149,8 +151,18 @@ namespace Tests
             container.RegisterInstance<IDataStore>(store);
             container.RegisterInstance<IEnvironment>(new ALNEVIO.RSProduction.Framework.UI.Model.Environment(container) { FrameworkInitialized = true });
 
-            var api = system.InitializeComponents(new List<IComponent> { new HTTPAPIComponent() }).OfType<HTTPAPIComponent>().Single();
-            Address = api.ServiceAddress;
+            component = system.InitializeComponents(new List<IComponent> { new HTTPAPIComponent() }).OfType<HTTPAPIComponent>().Single();
+            Address = component.ServiceAddress;
+        }
+
+        /// <summary>
+        /// The self-host keeps a hundred receive calls a core waiting, which under Mono hold as
+        /// many pool threads: as many as the pool has. Its service is stopped after its tests, so
+        /// that the tests after them get pool threads.
+        /// </summary>
+        public void Dispose()
+        {
+            ((HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component)).Stop();
         }
 
         static IRSProxyItem Setting(string value)
