@@ -109,7 +109,7 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup
             }
 
             var user = _container.Resolve<IDataStore>().AuthenticateUser(userName, password);
-            if (Refused(user))
+            if (Refusal(user) != null)
             {
                 return user;
             }
@@ -125,10 +125,14 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup
             return user;
         }
 
-        /// <summary>Whether the log-in's answer is no user: empty or one of the ErrorCodes.</summary>
-        public static bool Refused(Guid user)
+        /// <summary>
+        /// Why the log-in's answer is no user: the name of the ErrorCodes field it is, or
+        /// LOGIN_UNAUTHORIZED for an empty one; null for a user.
+        /// </summary>
+        public static string Refusal(Guid user)
         {
-            return user == Guid.Empty || typeof(ErrorCodes).GetFields().Any(x => user.Equals(x.GetValue(null)));
+            return user == Guid.Empty ? "LOGIN_UNAUTHORIZED"
+                : typeof(ErrorCodes).GetFields().Where(x => user.Equals(x.GetValue(null))).Select(x => x.Name).FirstOrDefault();
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
-using Library.DataRepositoryShared;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.UI.Data;
@@ -69,9 +67,10 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
                 return;
             }
 
-            if (RSPClientStartupModule.Refused(user))
+            var refusal = RSPClientStartupModule.Refusal(user);
+            if (refusal != null)
             {
-                ErrorMessage = typeof(ErrorCodes).GetFields().Where(x => user.Equals(x.GetValue(null))).Select(x => x.Name).FirstOrDefault() ?? "LOGIN_UNAUTHORIZED";
+                ErrorMessage = refusal;
                 return;
             }
 
