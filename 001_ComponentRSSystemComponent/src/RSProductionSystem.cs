@@ -85,7 +85,9 @@ namespace Component.RSSystemComponent
             Library.Data.Interfaces.IServerClient serverClient = InitializedComp.FirstOrDefault(x => x is Library.Data.Interfaces.IServerClient) as Library.Data.Interfaces.IServerClient;
             Library.Data.IUserManager userManager = InitializedComp.FirstOrDefault(x => x is Library.Data.IUserManager) as Library.Data.IUserManager;
             if (userManager != null)
-                currentsyncClient.UserManager = userManager;
+            {
+                if (currentsyncClient != null) currentsyncClient.UserManager = userManager;
+            }
             else
                 SystemManager?.Log?.Information("No UserManager loaded", nameof(InitializeInstallation));
 
@@ -117,9 +119,9 @@ namespace Component.RSSystemComponent
                     try
                     {
                         var DLL = System.Reflection.Assembly.LoadFile(currentFile);
-                        // Types of either interface are instantiated whatever type is asked for.
+                        // Only types assignable to the requested type are instantiated.
                         // The caller casts the result.
-                        var classlist = DLL.GetTypes().Where(t => typeof(Library.Data.IDataRepository).IsAssignableFrom(t) || typeof(Library.Data.ISystemManager).IsAssignableFrom(t)).ToArray();
+                        var classlist = DLL.GetTypes().Where(t => type.IsAssignableFrom(t)).ToArray();
                         foreach (var classfile in classlist)
                         {
                             try
