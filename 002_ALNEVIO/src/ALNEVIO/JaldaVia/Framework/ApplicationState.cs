@@ -13,14 +13,14 @@ namespace ALNEVIO.RSProduction.Framework
         private ApplicationType _appType;
         private object _preferedUIType;
         private bool _preferedUITypeSet;
+        private static readonly Lazy<ApplicationState> _instance = new Lazy<ApplicationState>(() => new ApplicationState());
 
         public static ApplicationState Instance
         {
             get
             {
-                // Each access returns a new ApplicationState, so nothing set on one Instance is
-                // visible through the next.
-                return new ApplicationState();
+                // Every access returns the same shared ApplicationState.
+                return _instance.Value;
             }
         }
 
