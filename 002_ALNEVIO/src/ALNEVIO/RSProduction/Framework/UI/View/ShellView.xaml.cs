@@ -80,7 +80,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.View
         private void Rectangle_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // DragMove only works while the left mouse button is held down.
-            Application.Current.MainWindow.DragMove(); 
+            if (e.ChangedButton == MouseButton.Left)
+                Application.Current.MainWindow.DragMove(); 
         }
 
         #endregion
