@@ -99,6 +99,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             CopyGuidCommand = new RelayCommand<object>((parameter) =>
             {
                 // Relies on Item exposing ID; the dynamic call is bound only at run time.
+                if (SelectedProperty?.Item == null) return;
                 Clipboard.SetText(SelectedProperty.Item.ID.ToString());
             });
 
