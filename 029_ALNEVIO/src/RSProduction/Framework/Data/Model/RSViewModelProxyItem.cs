@@ -69,7 +69,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
             {
                 // Page items are read dynamically, so they must expose PageParameters with Count()
                 // and items with Caption.
-                var pageParameters = ((dynamic)fromObj).PageParameters;
+                IEnumerable<dynamic> pageParameters = ((dynamic)fromObj).PageParameters;
                 if (pageParameters != null && pageParameters.Count() > 0)
                     foreach (var item in pageParameters)
                         Parameters.Add(item.Caption, item);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
@@ -349,7 +350,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
             // binder error.
             if (fromObj is IRSProxyItem && proxyItem.BaseTypeID == DataRepositoryShared.RSEntityTypes.RSPage)
             {
-                var pageParameters = proxyItem.PageParameters;
+                IEnumerable<dynamic> pageParameters = proxyItem.PageParameters;
 
                 if (pageParameters != null && pageParameters.Count() > 0)
                 {
