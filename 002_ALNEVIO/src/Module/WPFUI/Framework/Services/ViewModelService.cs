@@ -363,7 +363,7 @@ namespace Module.WPFUI.Framework.Services
                     IRSProxyItem dialogItem = environment.Model.GetItem(Guid.Empty, id);
 
                     // Without a caller item the dialog item itself picks the details view model by
-                    // its entity type, but the view model is always given the dialog item.
+                    // its entity type, and the view model is given the same item that picked it.
                     if(item == null)
                     {
                         item = dialogItem;
@@ -371,7 +371,7 @@ namespace Module.WPFUI.Framework.Services
 
                     var viewmodel = container.Resolve<IViewModelLocator>().Locate<IDetailsViewModel>(
                         item.EntityTypeID.ToString(),
-                        new ParameterOverride("item", dialogItem),
+                        new ParameterOverride("item", item),
                         new ParameterOverride("newItem", false));
 
                     return viewmodel;
