@@ -157,6 +157,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             // the form is just listed.
             if (this.Active == false)
             {
+                CloseSelectedForm();
                 SelectedProducingUnit = producingUnit;
                 OpenForm(formUi);
             }
