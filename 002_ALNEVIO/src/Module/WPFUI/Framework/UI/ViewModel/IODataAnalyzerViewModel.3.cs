@@ -84,7 +84,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
                 // Runs off the UI thread, so the setter returns before the session data is
                 // reloaded. Two quick changes can each start a reload, and nothing orders or
                 // cancels them.
-                Task.Run(() => { UpdateSessionData(); });
+                Task.Run(() => { ReloadSessionData(); });
 
                 NotifyPropertyChanged("CurrentSession");
             }
@@ -92,7 +92,21 @@ namespace Module.WPFUI.Framework.UI.ViewModel
 
         private void Session_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            Task.Run(() => { UpdateSessionData(); });
+            Task.Run(() => { ReloadSessionData(); });
+        }
+
+        private void ReloadSessionData()
+        {
+            try
+            {
+                UpdateSessionData();
+            }
+            catch (System.Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+                fetchingData = false;
+                NotifyPropertyChangedGUI("FetchingData");
+            }
         }
     }
 }
