@@ -75,11 +75,11 @@ namespace Module.WPFUI.Framework.UI.ViewModel
 
                 List<SampleDataValue> samples = new List<SampleDataValue>();
 
-                // Only the x-axis count drives the loop, so samples pair readings purely by list
-                // index, not by timestamp. Every other list must hold at least as many readings as
-                // the x-axis list, or indexing throws ArgumentOutOfRangeException. With 100 x
-                // readings and 98 z readings, the loop fails at i = 98.
-                for (int i = 0; i < xAxleDataListTrimmed.Count; i++)
+                // The shortest list's count drives the loop, so samples pair readings purely by list
+                // index, not by timestamp. Readings beyond the shortest list are not used. With 100 x
+                // readings and 98 z readings, the loop stops at i = 98.
+                int sampleCount = new[] { xAxleDataListTrimmed.Count, yAxleDataListTrimmed.Count, zAxleDataListTrimmed.Count, xFrequencyDataListTrimmed.Count, yFrequencyDataListTrimmed.Count, zFrequencyDataListTrimmed.Count }.Min();
+                for (int i = 0; i < sampleCount; i++)
                 {
                     // Position is the zero-based index within the trimmed, time-ordered x list,
                     // not a time value. The first reading in the window is always 0.
