@@ -48,6 +48,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
         private readonly BlurEffect blur = new BlurEffect() { Radius = 20 };
         private Effect detailsDisabledEffect;
         private int busyCount;
+        private IPowerCalculator activeCalculator;
 
         public List<TimePeriod> GroupByPeriods { get; set; }
 
@@ -382,6 +383,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
                 TotalWastekWh = 0;
                 TotalPower = 0;
                 var calculator = container.Resolve<IPowerCalculator>();
+                activeCalculator = calculator;
                 IsBusy = true;
                 // Both arguments are evaluated on the worker task, left to right. GetPeriod runs
                 // first and sets DetailsEnabled for the new range, so the flag passed next already
@@ -398,6 +400,9 @@ namespace Module.WPFUI.Framework.UI.ViewModel
         {
             dispatcherHelper.Invoke(() =>
             {
+                // Results of a load that a newer load has replaced are ignored.
+                if (!ReferenceEquals(calculator, activeCalculator))
+                    return;
                 try
                 {
                     loadTotalDate = DateTime.Now;
