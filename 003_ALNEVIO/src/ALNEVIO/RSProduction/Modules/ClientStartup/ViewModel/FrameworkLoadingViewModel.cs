@@ -209,6 +209,7 @@ namespace ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel
                     {
                         runProgressUpdater = true;
                         Thread t = new Thread(ProgressUpdater);
+                        t.IsBackground = true;
                         t.Start();
                     }
                 }
