@@ -850,13 +850,14 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                 {
                     // Each resolver gets the name cut at the first comma first, which drops
                     // assembly details from an assembly-qualified name. The full name is tried
-                    // only if that fails, and its result is checked by the next resolver or
-                    // returned from the last.
+                    // only if that fails, and a match there is returned at once.
                     dataType = resolver.Resolve(typeName.Split(',')[0]);
                     if (dataType != null)
                         return dataType;
 
                     dataType = resolver.Resolve(typeName);
+                    if (dataType != null)
+                        return dataType;
                 }
             }
             return dataType;
