@@ -141,7 +141,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow
 
         private void ExecuteComponent(IComponent component, object context, ITrace trace = null)
         {
-            trace?.Information($"Executing: {component.Name}");
+            trace?.Information($"Executing: {component?.Name}");
             trace?.Indent();
             if (component is IPrimitiveComponent primComp)
             {
