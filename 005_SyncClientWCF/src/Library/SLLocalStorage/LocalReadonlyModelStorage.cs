@@ -23,7 +23,7 @@ namespace Library.SLLocalStorage
         {
             get
             {
-                if (_metaData.CompensateTime)
+                if (_metaData != null && _metaData.CompensateTime)
                     return (DateTime.Now.Date - _metaData.CreateDate.Date).TotalDays;
                 else
                     return 0;
