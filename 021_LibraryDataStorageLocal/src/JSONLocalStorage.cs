@@ -98,7 +98,7 @@ namespace Library.Data.Storage.Local
 
             // When _saveOnlySaved is true nothing is written at all, so the Saved filter below
             // never drops anything.
-            if (changes == null || changes.Count == 0 || _saveOnlySaved)
+            if (changes == null || _saveOnlySaved)
                 return;
             
             try

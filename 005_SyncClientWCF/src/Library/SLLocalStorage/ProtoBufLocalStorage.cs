@@ -172,7 +172,7 @@ namespace Library.SLLocalStorage
         public void SaveNotSentChanges(List<ChangeBase> changes)
         {
 
-            if (changes == null || changes.Count == 0)
+            if (changes == null)
                 return;
 
             try
@@ -222,10 +222,11 @@ namespace Library.SLLocalStorage
                             {
                                 cs = ProtoBuf.Serializer.Deserialize<ChangeCollection>(fsi);  
                             }
+                            break;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            File.Delete(_changesFileName);
+                            _log.UnhandledException(ex, "LoadNotSaveChanges");
                         }
 
 
