@@ -570,7 +570,7 @@ namespace SyncClientWCF
             {
                 targetChange = new ChangeBaseProtoField();
                 (targetChange as ChangeBaseProtoField).FieldID = change.FieldID;
-                (targetChange as ChangeBaseProtoField).Value = change.Value.ToString();
+                (targetChange as ChangeBaseProtoField).Value = change.Value?.ToString();
 
             }
             else if (change.NewEntity == null)

@@ -549,7 +549,7 @@ namespace Library.Syncronization.WCF
                 m.EntityInstanceID = change.EntityInstanceID;
                 m.Id = change.Id;
                 m.FieldID = change.FieldID;
-                m.Value = change.Value.ToString();
+                m.Value = change.Value?.ToString();
                 return m;
             }
             else if (change.NewEntity == null)
