@@ -283,9 +283,12 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     Series<DateTime, double> workSer = source.Between(rsStopItem.IntervalStart, rsStopItem.IntervalEnd);
                     double kWhW = workSer.Sum();
                     // Series multiplication pairs values only at keys present in both series.
-                    // Unlike the cost figures above, the factor series is not forward-filled here.
-                    double CO2eW = (co2efactorsSerie[producingUnitPowerSourceData[i].EnergyType] * workSer).Sum();
-                    double costW = (priceSerie[producingUnitPowerSourceData[i].EnergyType] * workSer).Sum();
+                    // The factor and price series are aligned to the energy samples and
+                    // forward-filled first, like the cost figures above.
+                    Series<DateTime, double> co2eFactorW = Frame.FromColumns(new[] { workSer, co2efactorsSerie[producingUnitPowerSourceData[i].EnergyType] }).GetColumn<double>(1).FillMissing(Direction.Forward).FillMissing(0.0);
+                    Series<DateTime, double> priceW = Frame.FromColumns(new[] { workSer, priceSerie[producingUnitPowerSourceData[i].EnergyType] }).GetColumn<double>(1).FillMissing(Direction.Forward).FillMissing(0.0);
+                    double CO2eW = (co2eFactorW * workSer).Sum();
+                    double costW = (priceW * workSer).Sum();
 
                     // An empty or unmatched interval can sum to NaN, which is stored as 0 so it
                     // does not poison the running totals.
