@@ -52,8 +52,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                                         kilowattHourPortionSerieBetweenWorkTimes =
                                             new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(key, kWhRated) });
 
-                                        price = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(key, priceSerie[producingUnitData.EnergyType][key] * (intervalData.IntervalEnd - intervalData.IntervalStart).TotalSeconds / 60) });
-                                        co2e = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(key, co2efactorsSerie[producingUnitData.EnergyType][key] * (intervalData.IntervalEnd - intervalData.IntervalStart).TotalSeconds / 60) });
+                                        price = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(key, priceSerie[producingUnitData.EnergyType][key]) });
+                                        co2e = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(key, co2efactorsSerie[producingUnitData.EnergyType][key]) });
                                     }
 
                                     double kWhTotal = kilowattHourPortionSerieBetweenWorkTimes.Sum() * workTimePortion;
