@@ -103,9 +103,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                         DataLogResult lastPrice = this.LoadAndDeserializeData(queryLastPrice).FirstOrDefault();
                         if (lastPrice != null && lastPrice.Values.Count() > 0) {
-                            // The value is added to what the field already holds, not assigned, so
-                            // it builds up across calls.
-                            lastPriceBeforeWindow += lastPrice.Values.FirstOrDefault().Value;
+                            // The value replaces what the field already holds, so it always
+                            // reflects the latest price.
+                            lastPriceBeforeWindow = lastPrice.Values.FirstOrDefault().Value;
                         }
 
 
