@@ -44,7 +44,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                                         .Between(intervalData.IntervalStart, intervalData.IntervalEnd);
 
                                     //если значений нет - предоставим последнее из прошлого
-                                    if (kilowattHourPortionSerieBetweenWorkTimes.IsEmpty)
+                                    if (kilowattHourPortionSerieBetweenWorkTimes.IsEmpty && !kilowattHourPortionSerie.Before(intervalData.IntervalStart).IsEmpty)
                                     {
                                         DateTime key = kilowattHourPortionSerie.Before(intervalData.IntervalStart).LastKey();
                                         //перераспределим равномерно на прошедшее время

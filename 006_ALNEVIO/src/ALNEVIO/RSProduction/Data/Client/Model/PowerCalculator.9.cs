@@ -66,23 +66,21 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
 						// When no kWh sample falls inside the interval, the last sample before its
 						// start is scaled by the interval length in minutes; e.g. 2.0 at a 90 s
-						// interval gives 2.0 * 90 / 60 = 3.0. This throws if no sample exists
-						// before the start.
-						if (kwhIntervalData.IsEmpty)
+						// interval gives 2.0 * 90 / 60 = 3.0. The interval stays empty if no
+						// sample exists before the start.
+						if (kwhIntervalData.IsEmpty && !kwh.Before(interval.IntervalStart).IsEmpty)
 						{
 							var keyContainedInVal = kwh.Before(interval.IntervalStart).LastKey();
 
 							var tmp = (kwh[keyContainedInVal] * (interval.IntervalEnd - interval.IntervalStart).TotalSeconds) / 60;
 
 							kwhIntervalData = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(keyContainedInVal, tmp) });
-							// The CO2e factor and price are scaled by the same minutes, so the
-							// products below are taken against the already scaled kWh.
+							// The CO2e factor and price are taken unscaled, since the products
+							// below are taken against the already scaled kWh.
 							co2eIntervalData = new Series<DateTime, double>(new[] {
 
-								new KeyValuePair<DateTime, double>(keyContainedInVal, co2efactorsSerie[producingUnitData.EnergyType][keyContainedInVal]
-								    * (interval.IntervalEnd - interval.IntervalStart).TotalSeconds / 60)});
-							priceIntervalData = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(keyContainedInVal, priceSerie[producingUnitData.EnergyType][keyContainedInVal]
-								* (interval.IntervalEnd - interval.IntervalStart).TotalSeconds / 60)});
+								new KeyValuePair<DateTime, double>(keyContainedInVal, co2efactorsSerie[producingUnitData.EnergyType][keyContainedInVal])});
+							priceIntervalData = new Series<DateTime, double>(new[] { new KeyValuePair<DateTime, double>(keyContainedInVal, priceSerie[producingUnitData.EnergyType][keyContainedInVal])});
 						}
 
 						var sum = kwhIntervalData.Sum();
@@ -117,9 +115,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 								stopinterval.StopCodeName = environment.GetLanguageString("GENERAL_UNCATEGORIZED", true);
 							}
 
-							stopinterval.kWh = sum;
-							stopinterval.Cost = pricesum;
-							stopinterval.Emisson = co2esum;
+							stopinterval.kWh = double.IsNaN(sum) ? 0 : sum;
+							stopinterval.Cost = double.IsNaN(pricesum) ? 0 : pricesum;
+							stopinterval.Emisson = double.IsNaN(co2esum) ? 0 : co2esum;
 							intervalStops.Add(stopinterval);
 						}
 						else if (interval.HasWorkTime)
@@ -137,8 +135,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 						// The end is drawn 1 ms early so adjacent timeline intervals do not share
 						// an end point.
 						productionInterval2.End = interval.IntervalEnd.AddMilliseconds(-1);
-						// NaN sums are shown as zero on the timeline, while stop items keep the
-						// raw values.
+						// NaN sums are shown as zero on the timeline, as they are in stop items.
 						productionInterval2.kWh = double.IsNaN(sum) ? 0 : sum;
 						productionInterval2.Emisson = double.IsNaN(co2esum) ? 0 : co2esum;
 						productionInterval2.Cost = double.IsNaN(pricesum) ? 0 : pricesum;
