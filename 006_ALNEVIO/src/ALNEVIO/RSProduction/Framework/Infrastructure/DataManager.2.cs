@@ -166,12 +166,17 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
         /// <summary>
         /// Subscribes to the store events and then requests the model. The handlers must be
         /// attached before GetCurrentModel, or early packages and completion events could be
-        /// missed. LoadModel is also called on every FrameworkReloadMessage, and each call adds the
-        /// handlers again, so one event can reach a handler more than once.
+        /// missed. LoadModel is also called on every FrameworkReloadMessage, and each call removes the
+        /// handlers before adding them, so each handler stays attached only once.
         /// </summary>
         private void LoadModel()
         {
             SendAndLogInformationMessage("Downloading data");
+
+            _store.EntityPackageRecievedEvent -= new EntityPackageRecieved(_store_EntityPackageRecievedEvent);
+            _store.PreInitLoadCompleteEvent -= new PreInitLoadComplete(_store_PreInitLoadCompleteEvent);
+            _store.PostInitLoadCompleteEvent -= new PostInitLoadComplete(_store_PostInitLoadCompleteEvent);
+            _store.DataModelResetEvent -= new DataModelReset(_store_DataModelResetEvent);
 
             _store.EntityPackageRecievedEvent += new EntityPackageRecieved(_store_EntityPackageRecievedEvent);
             _store.PreInitLoadCompleteEvent += new PreInitLoadComplete(_store_PreInitLoadCompleteEvent);
