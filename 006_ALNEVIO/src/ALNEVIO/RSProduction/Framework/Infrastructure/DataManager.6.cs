@@ -80,7 +80,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 
             // Only proxies that have both a matching entity and a known type definition are
             // initialized and added to the report model; the rest stay in the model uninitialized.
-            var convertedItems = (from p in proxies
+            var convertedItems = (from p in proxies.Where(x => x != null)
                                   join e in entities on p.ID equals e.Id
                                   join m in _entityDefinitions.Values on p.EntityTypeID equals m.ID
                                   select new { proxy = p, entity = e, metaEntity = m }).ToList();
