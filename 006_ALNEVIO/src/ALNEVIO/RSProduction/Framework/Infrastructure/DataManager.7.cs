@@ -26,8 +26,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 	{
 		public void InitializePreInitProxyInstances(IEnumerable<IRSProxyItem> proxies, IEnumerable<RSEntity> entities)
 		{
-			// Null proxies are skipped here, but the joins below read p.ID on every proxy, so a
-			// null entry still throws there.
+			// Null proxies are skipped here and in the joins below.
 			foreach (var proxy in proxies)
 			{
 				if (proxy != null)
@@ -40,7 +39,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 			// Inner joins: a proxy with no entity of the same ID, or whose EntityTypeID has no
 			// definition, is left out of initialization and of the report model, though it was
 			// still added to _model above.
-			var proxiesAndEntities = proxies.Join(entities, p => p.ID, e => e.Id, (p, e) => new { p, e })
+			var proxiesAndEntities = proxies.Where(p => p != null).Join(entities, p => p.ID, e => e.Id, (p, e) => new { p, e })
 				.Join(_entityDefinitions.Values, a => a.p.EntityTypeID, m => m.ID, (a, m) => new {proxy = a.p, entity = a.e, metaEntity = m })
 				.ToList();
 			total = proxiesAndEntities.Count;
