@@ -135,10 +135,12 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure.Event {
 			} catch (Exception ex) {
 				this.HandleException(ex);
 			} finally {
-				// On cancellation no Sleep is queued, so IsCalculating is never cleared and every
-				// later BeginExecute call returns early.
+				// On cancellation no Sleep is queued, so IsCalculating is cleared here and a
+				// later BeginExecute call can start again.
 				if (!token.IsCancellationRequested) {
 					System.Threading.Tasks.Task.Factory.StartNew(this.Sleep);
+				} else {
+					this.IsCalculating = false;
 				}
 			}
 		}
