@@ -112,7 +112,7 @@ namespace ALNEVIO.RSProduction.Framework.Model
                         // Gives the scrap the share of the work time's production time that falls
                         // in this calculation. Quantity 30 over 120 minutes, with 40 minutes
                         // calculated, gives 10.
-                        scrappedValue = (scrapItem.Quantity / calculatedValue.WorkTime.OEE.ProductionTimeDuration_data) * calculatedValue.ProductionTimeDuration_data;
+                        scrappedValue = (scrappedValue / calculatedValue.WorkTime.OEE.ProductionTimeDuration_data) * calculatedValue.ProductionTimeDuration_data;
 
                         if (scrappedValue > 0)
                         {
