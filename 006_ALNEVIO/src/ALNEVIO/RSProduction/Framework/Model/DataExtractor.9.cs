@@ -29,8 +29,8 @@ namespace ALNEVIO.RSProduction.Framework.Model
                     {
                         // Caption and colour come from the first record of the group, because all
                         // records in a group share one ScrapReason.
-                        GroupCaption = g.FirstOrDefault().ScrapReason.Name,
-                        Color = g.FirstOrDefault().ScrapReason.Color,
+                        GroupCaption = g.FirstOrDefault().ScrapReason?.Name,
+                        Color = g.FirstOrDefault().ScrapReason?.Color,
                         DisplayPoint = producingUnit.DefaultUnitPrefix + g.Sum(x => (double)(x.ScrapReason != null && TypeHelper.PropertyExist(x.ScrapReason, "Factor") ? (x.Quantity + x.ScrapReason.Constant) * (x.ScrapReason.Factor == 0 ? 1 : x.ScrapReason.Factor) : x.Quantity)) + producingUnit.DefaultUnitSuffix,
                         DataPoint = g.Sum(x => (double)(x.ScrapReason != null && TypeHelper.PropertyExist(x.ScrapReason, "Factor") ? (x.Quantity + x.ScrapReason.Constant) * (x.ScrapReason.Factor == 0 ? 1 : x.ScrapReason.Factor) : x.Quantity)),
                         GroupSortKey = Convert.ToInt32(Math.Round(g.Sum(x => (double)(x.ScrapReason != null && TypeHelper.PropertyExist(x.ScrapReason, "Factor") ? (x.Quantity + x.ScrapReason.Constant) * (x.ScrapReason.Factor == 0 ? 1 : x.ScrapReason.Factor) : x.Quantity))))
