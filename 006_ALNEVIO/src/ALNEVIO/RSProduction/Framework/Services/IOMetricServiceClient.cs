@@ -132,7 +132,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
                 // Each value is tagged with its metric ID and this installation, the same tags the
                 // queries filter on.
                 tags.Add("Metric", metric.ID.ToString());
-                tags.Add("InstallationID", this.installationId);
+                tags.Add("InstallationID", this.installationId ?? environment.Installation?.ID.ToString());
                 var items = new List<SingleMetricValue> {new SingleMetricValue(time, value, physicalQuantity, tags) };
 
                 EnqueueItems(items);
