@@ -21,6 +21,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
 		string bucket;
 		string apiToken;
 		string organization;
+		readonly Lazy<HttpClient> sharedHttpClient;
 
 
 		public InfluxDBTimeSeriesService(string apiUrl, string apiToken, string bucket, string orgranization)
@@ -29,6 +30,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
 			this.bucket = bucket;
 			this.apiToken = apiToken;
 			this.organization = orgranization;
+			this.sharedHttpClient = new Lazy<HttpClient>(() => new HttpClient() { DefaultRequestHeaders = { { "Authorization", "Token " + this.apiToken } } });
 
 			// Sets the protocol process-wide, affecting every other HTTP connection in the
 			// process.
@@ -39,10 +41,8 @@ namespace ALNEVIO.RSProduction.Framework.Services
 
 		private HttpClient GetHTTPClient()
 		{
-			// A new client is built per request.
-			var httpClient = new HttpClient() { DefaultRequestHeaders = { { "Authorization", "Token " + apiToken } } };
-
-			return httpClient;
+			// One client is built on first use and shared by all requests.
+			return sharedHttpClient.Value;
 		}
 
 		
