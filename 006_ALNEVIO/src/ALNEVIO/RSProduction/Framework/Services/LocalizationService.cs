@@ -285,8 +285,8 @@ namespace ALNEVIO.RSProduction.Framework.Services
 
             if (langInstance != null)
             {
-                // Returns null unless the current and fallback languages are set;
-                // GetLanguageStringInstance dereferences both.
+                // Set only when the current or fallback language, if set, has a string for
+                // the key.
                 return langInstance;
             }
 
@@ -568,13 +568,15 @@ namespace ALNEVIO.RSProduction.Framework.Services
         public dynamic GetLanguageStringInstance(string key)
         {
             key = key.ToUpper();
-            if (this.languageDictionary.ContainsKey(this.currentLanguage.ID) &&
+            if (this.currentLanguage != null &&
+                this.languageDictionary.ContainsKey(this.currentLanguage.ID) &&
                 this.languageDictionary[this.currentLanguage.ID].ContainsKey(key))
             {
                 return this.languageDictionary[this.currentLanguage.ID][key];
             }
 
-            if (this.languageDictionary.ContainsKey(this.fallbackLanguage.ID) &&
+            if (this.fallbackLanguage != null &&
+                this.languageDictionary.ContainsKey(this.fallbackLanguage.ID) &&
                 this.languageDictionary[this.fallbackLanguage.ID].ContainsKey(key))
             {
                 return this.languageDictionary[this.fallbackLanguage.ID][key];
