@@ -342,8 +342,8 @@ namespace ALNEVIO.RSProduction.Framework.Services
             try
             {
                 var wr = (WebResult)e.UserState;
-                wr.Result = e.Result;
                 wr.Error = e.Error;
+                if (e.Error == null && !e.Cancelled) wr.Result = e.Result;
                 wr.ReadyFlag.Set();
             }
             catch (Exception ex)
