@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Framework
                 for (int i = 0; i < 4; i++) //4 weeks
                 {
                     //7 days from monday to sunday
-                    for (int j = 0; j < 7; j++) //7 days
+                    for (int j = 0; ; j = (j + 1) % 7) //7 days
                     {
                         // A week counts if any shift instance overlaps this day's 7-day window;
                         // DayOfWeek is 0 for Sunday, so the window is anchored on Monday of the
@@ -49,7 +49,7 @@ namespace ALNEVIO.RSProduction.Framework
 
                     // Each menu is added at most once per found week, so a count of 4 below means
                     // it appeared in all four weeks.
-                    foreach (var x in savedCriterias.Cast<dynamic>().Where(x => x.TimeStamp >= DateTime.Today.AddDays(((weeks+1) * -7) - ((int)DateTime.Today.DayOfWeek) + 1)  && x.TimeStamp <= DateTime.Today.AddDays((weeks* -7) - ((int)DateTime.Today.DayOfWeek) + 7)   && x.Menu != null && x.Menu.Page != null && x.Menu.Page.PageType == 11).Select(x => x.Menu).Distinct())
+                    foreach (var x in savedCriterias.Cast<dynamic>().Where(x => x.TimeStamp >= DateTime.Today.AddDays(((weeks+1) * -7) - ((int)DateTime.Today.DayOfWeek) + 1)  && x.TimeStamp < DateTime.Today.AddDays((weeks* -7) - ((int)DateTime.Today.DayOfWeek) + 1)   && x.Menu != null && x.Menu.Page != null && x.Menu.Page.PageType == 11).Select(x => x.Menu).Distinct())
                     {
                         weekly.Add(x); //just to add one per week
                     }
