@@ -155,6 +155,7 @@ namespace ALNEVIO.RSProduction.OfficeTools.Model
 		{
 			return new RSReference()
 			{
+				Caption = this.Caption,
 				ReferenceDataType = this.ReferenceDataType,
 				ReferenceRSItemID = this.ReferenceRSItemID,
 				ID = this.ID
