@@ -119,7 +119,7 @@ public class RSMetaReference : RSMetaProperty
     public List<long> ReferenceRSItemID { get; set; }
 
     /// <summary>
-    /// Throws when ReferenceRSItemID is null, since the list constructor needs a source. The ID
+    /// A null ReferenceRSItemID stays null on the clone. Otherwise the ID
     /// list is copied, so changing it on the clone leaves the original unchanged.
     /// </summary>
     public RSMetaReference Clone()
@@ -141,7 +141,7 @@ public class RSMetaReference : RSMetaProperty
             SecurityID = this.SecurityID,
             Unique = this.Unique,
             ValidationSettings = new List<RSValidation>(),
-            ReferenceRSItemID = new List<long>(this.ReferenceRSItemID)
+            ReferenceRSItemID = this.ReferenceRSItemID == null ? null : new List<long>(this.ReferenceRSItemID)
         };
     }
 }
