@@ -29,6 +29,7 @@ public class RSMetaProperty
     public bool Hide { get; set; }
 }
 
+[DataContract]
 public class RSMetaColumn : RSMetaProperty
 {
     [DataMember]
@@ -89,6 +90,7 @@ public class RSMetaColumn : RSMetaProperty
     }
 }
 
+[DataContract]
 public class RSMetaReference : RSMetaProperty
 {
     [DataMember]

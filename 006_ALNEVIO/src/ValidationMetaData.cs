@@ -13,10 +13,12 @@ public class RSValidation
     public string ErrorMessage { get; set; }
 }
 
+[DataContract]
 public class RSRequiredValidation : RSValidation
 {
 }
 
+[DataContract]
 public class RSStringLengthValidation : RSValidation
 {
     [DataMember]
@@ -29,6 +31,7 @@ public class RSStringLengthValidation : RSValidation
 /// <summary>
 /// MinValue and MaxValue take their range type from T, so each T is a separate contract type.
 /// </summary>
+[DataContract]
 public class RSRangeValidation<T> : RSValidation
 {
     [DataMember]
@@ -38,6 +41,7 @@ public class RSRangeValidation<T> : RSValidation
     public T MaxValue { get; set; }
 }
 
+[DataContract]
 public class RSRegularExpressionValidation : RSValidation
 {
     [DataMember]
