@@ -58,6 +58,7 @@ namespace Library.Syncronization
                         // Phase 2 recurses into phase 1, which recurses into phase 0, so all
                         // earlier phases are built and cached first.
                         priorItems.AddRange(GutCurrentModelFromCache(1, loadSessionID, moduleID));
+                        priorItems.AddRange(GutCurrentModelFromCache(0, loadSessionID, moduleID));
                         priorityType = RSEntityTypes.LoadPriority_BigObjects;
                     }
                     var types = ((List<IRSProxyItem>)((dynamic)cs.GetDataModel()).GetAllItems()).GroupBy(e => e.EntityTypeID).Select(g => g);
