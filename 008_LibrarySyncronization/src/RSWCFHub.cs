@@ -374,6 +374,7 @@ namespace Library.Syncronization
         public CheckInMessageProto ClientCheckInProto(Guid clientID, DateTime lastChangeUpdate, List<Guid> seenChanges, string version)
         {
             var msg = ClientCheckIn(clientID, lastChangeUpdate, GetInstallationNumber(), seenChanges);
+            if (msg == null) return null;
 
             var n = new CheckInMessageProto();
             n.IsNewClient = msg.IsNewClient;
