@@ -112,6 +112,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
         if( _jsonSettings != value )
         {
           _jsonSettings = value;
+          JsonObject = null;
         }
       }
     }
