@@ -270,7 +270,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
                                 scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
                             }
 
-                            scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
+                            if (!HorizontalScroll)
+                            {
+                                scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
+                            }
                             scrollViewer.Content = _builtHolder;
 
                             _builtHolder = new Grid();
@@ -506,6 +509,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
                 
                 var defaultCell = _container.Resolve<GridLayoutViewModel>(new ParameterOverride("editor", _editor));
                 defaultCell.CellPadding = this.CellPadding; //sets style correctly
+                defaultCell.Parent = this;
 
                 this.IsSingleCell = false;
 
@@ -760,7 +764,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
             {
                 result.Add(new PrintObject
                 {
-                    PrintName = CustomPrintName ? TabName.DisplayText : TabName.DisplayText,
+                    PrintName = CustomPrintName ? _printName.DisplayText : TabName.DisplayText,
                     PrintableObject = _builtHolder,
                     PrintObjectProvider = this
                 });
