@@ -60,9 +60,10 @@ namespace Library.Reports.Converters
                     {
                         // GridLength throws for negative, NaN or infinite values, so those bars
                         // and zero bars get no row.
-                        if (bar.Value > 0 && !double.IsInfinity(bar.Value) && !double.IsNaN(bar.Value))
+                        double barValue = bar.Value - interval.BarMin;
+                        if (barValue > 0 && !double.IsInfinity(barValue) && !double.IsNaN(barValue))
                         {
-                            g.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(bar.Value, GridUnitType.Star) });
+                            g.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(barValue, GridUnitType.Star) });
 
                             Rectangle rect = new Rectangle();
 
