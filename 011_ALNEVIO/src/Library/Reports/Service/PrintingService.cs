@@ -382,6 +382,7 @@ namespace Library.Reports.Service {
 
             // A cancelled dialog skips only the printing. The callback, the closing of windows,
             // the disposal and the queue release below still run.
+            try {
             if (dlg.PrintQueue != null && showDialog.HasValue && showDialog.Value == true) {
 
 	            //Get capabilities of the printer, and add pagemediasize
@@ -447,6 +448,7 @@ namespace Library.Reports.Service {
                 }else {
 
                     foreach (HandledPrintContainer printContainer in pageContents) {
+                        if (printContainer.PageContent == null) continue;
                         for (int i = 0; i < printContainer.PrintContainer.NumberOfCopies; i++) {
                                 // The same page content is added once per copy, so copies go out
                                 // in one job. A NumberOfCopies of zero or less adds no pages for
@@ -468,6 +470,9 @@ namespace Library.Reports.Service {
 
 
 
+            }
+            } catch (Exception ex) {
+                _environment.Log.Error("Error while printing", ex, "PrintLoadedReports");
             }
 
             if (reportsPrinted != null) {
