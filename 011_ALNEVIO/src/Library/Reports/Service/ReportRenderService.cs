@@ -212,6 +212,7 @@ namespace Library.Reports.Service
                 // that finished in the meantime has changed the session, so it is skipped.
                 await Task.Delay(TimeSpan.FromMinutes(11), token).ConfigureAwait(false);
                 if (token.IsCancellationRequested) return;
+                var release = false;
 
                 lock (RenderQueueLock)
                 {
@@ -245,9 +246,14 @@ namespace Library.Reports.Service
                         }
                     }
 
-                    // Releasing the session here starts the next queued batch while the original
-                    // call may still be running. When that call reaches its finally, it finds the
-                    // session changed and does not release again.
+                    release = true;
+                }
+
+                // Releasing the session here starts the next queued batch while the original
+                // call may still be running. When that call reaches its finally, it finds the
+                // session changed and does not release again.
+                if (release)
+                {
                     CompleteRenderSession(session);
                 }
             }
