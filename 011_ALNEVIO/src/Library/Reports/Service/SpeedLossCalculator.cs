@@ -62,6 +62,11 @@ namespace Library.Reports.Service
                 if (pl != null && pl.IntervalStart <= intvlBeg && pl.IntervalEnd > intvlBeg)
                 {
                     intvlBeg = pl.IntervalEnd;
+                    intvlBeg = new DateTime(intvlBeg.Year, intvlBeg.Month, intvlBeg.Day, intvlBeg.Hour, 0, 0);
+                    if (intvlBeg < pl.IntervalEnd)
+                    {
+                        intvlBeg = intvlBeg.AddHours(1);
+                    }
                     while (!startingHours.Contains(intvlBeg.Hour))
                     {
                         intvlBeg = intvlBeg.AddHours(1);
