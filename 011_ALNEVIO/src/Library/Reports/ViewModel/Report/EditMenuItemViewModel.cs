@@ -152,7 +152,9 @@ namespace Library.Reports.ViewModel.Report
             // duplicate.
             if (Tags.Any(x => x.Tag.Caption == this.newTagName))
             {
-                newTag = Tags.FirstOrDefault(x => x.Tag.Caption == this.newTagName).Tag;
+                Tags.First(x => x.Tag.Caption == this.newTagName).Selected = true;
+                NewTagName = String.Empty;
+                return;
             }
             else
             {
@@ -176,7 +178,7 @@ namespace Library.Reports.ViewModel.Report
                 ? new List<IRSProxyItem>()
                 : Users.Where(x => x.Selected).Select(x => x.User).ToList();
             var newTags = Tags.Where(x => x.Selected).Select(x => x.Tag).ToList();
-            foreach (dynamic user in menu.Users)
+            foreach (dynamic user in Enumerable.ToList(Enumerable.Cast<object>((System.Collections.IEnumerable) menu.Users)))
             {
                 if (!newUsers.Contains(user))
                 {
