@@ -134,7 +134,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.View.Report.Filters
 
                             Double res = 0;
 
-                            if (double.TryParse(TypesList[i].DataPoint, out res))
+                            if (double.TryParse(TypesList[i].ReportDataItems[j].DataPoint, out res))
                             {
 
                                 if (res >= treshold)
