@@ -167,7 +167,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ProductionOverview
                 {
                     if (workgroup.Section == null)
                     {
-                        Items.Add(new ProductionOverviewRow() { ProducingUnit = workgroup });
+                        Items.Add(new ProductionOverviewRow() { ProducingUnit = workgroup, HeaderText = workgroup.Name });
                         UpdateRowContent(Items[Items.Count - 1]);
                     }
                 }
@@ -176,6 +176,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ProductionOverview
             // Matches each interval to the selection. With a section chosen, its ID must be in the
             // interval's section list. With no section chosen, the interval must have no section
             // entry or an empty one.
+            List<DimensionInterval> filteredIntervals = new List<DimensionInterval>();
             foreach (var item in _reportModel.DimensionIntervals)
             {
                 bool addItem = false;
@@ -194,7 +195,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.ProductionOverview
                 {
                     addItem = true;
                 }
+                if (addItem)
+                {
+                    filteredIntervals.Add(item);
+                }
             }
+            FilteredDimensionIntervals = filteredIntervals;
         }
     }
 }
