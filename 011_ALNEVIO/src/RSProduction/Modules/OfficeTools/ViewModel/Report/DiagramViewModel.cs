@@ -267,7 +267,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
           if (value is RSNode)
             Source = value as RSNode;
 
-          if (Source == null)
+          if (value == null)
             Source = null;
         }
       }
@@ -282,7 +282,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
           if (value is RSNode)
             Target = value as RSNode;
 
-          if (Target == null)
+          if (value == null)
             Target = null;
         }
       }
@@ -404,7 +404,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 
       public override object CreateNode(IShape shape)
       {
-        var item = _environment.Model.CreateNew(RSEntityTypes.RSGraph);
+        var item = _environment.Model.CreateNew(RSEntityTypes.RSNode);
         ((dynamic)item).Parent = _graph;
         _environment.Model.Save(item);
 
