@@ -72,7 +72,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                         {
                             LocalizedText lt = (LocalizedText)val;
                             // The flag, then '~', then the text, e.g. "True~Title".
-                            tmpString += lt.IsLocalized.ToString(saveCulture) + "~" + lt.Text;
+                            tmpString += lt.IsLocalized.ToString(saveCulture) + "~" + HttpUtility.HtmlEncode(lt.Text);
                         }
                         else if (val is System.Windows.Point)
                         {
