@@ -27,6 +27,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
 
             if (oldSource != null && oldSource.Count > 0)
             {
+                newSource = newSource ?? new List<ReportDataItem>();
+
                 // Loop through all the items of the previous, compare to the next.
 
                 for (var i = 0; i < oldSource.Count; i++)
