@@ -70,7 +70,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
             set
             {
-                _interruptReasonCategories = new List<CategoryState>();
+                _interruptReasonCategories = value;
             }
         }
 
