@@ -34,7 +34,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     // getter reads the clock and formats it again on every read.
                     dispatcherHelper.Invoke(() => NotifyPropertyChanged(() => Now));
                 }
-            });
+            }) { IsBackground = true };
 
             // Set some defaults if this is a new element
             if (HasBackend && BackendInstance.IsNew) 
