@@ -272,7 +272,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // With more than one entity, the summary shows the dimension's language string and a
             // count. For example, dimension "Line" with 3 entities gives the text for
             // "ENTITY_LINE" followed by " (3 <pieces>)".
-            if(FilteredCount > 1)
+            if(FilteredCount > 1 && SelectedDimension != null)
             {
                 FilterSummary = env.GetLanguageString("ENTITY_" + SelectedDimension.Name.ToUpper()) + " (" + FilteredCount.ToString() + " " + env.GetLanguageString("GENERIC_PIECES_SHORT") + ")";
             }
