@@ -694,6 +694,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                                     // For articles and production orders, the work-time entries
                                     // are read from the clone before the lists are cleared, so the
                                     // matching ones can be attached again below.
+                                    if (myDi.ConnectedDimensions.ContainsKey(RSEntityTypes.RSProducingUnitWorkTime))
                                     foreach (
                                         Guid guid in
                                             myDi.ConnectedDimensions[RSEntityTypes.RSProducingUnitWorkTime]
