@@ -405,7 +405,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                             // The Source setter forwards only to the input present at that time,
                             // so the current source is pushed into the newly loaded report here.
-                            input.Source = Source;
+                            if (input != null)
+                            {
+                                input.Source = Source;
+                            }
 
                             // Also reapplied in PopupServiceAttached for a popup service attached
                             // after the report is loaded.
