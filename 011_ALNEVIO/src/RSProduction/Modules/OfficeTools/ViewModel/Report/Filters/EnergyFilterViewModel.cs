@@ -112,7 +112,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
             // Needs at least one applied time-interval filter. When several are applied, the
             // latest one sets the window.
-            dynamic lastTimeFilter = dataItem.AppliedFilters.LastOrDefault(x => timeIntervalFilters.Contains(x.Name)).TimeFilter;
+            var lastAppliedTimeFilter = dataItem.AppliedFilters.LastOrDefault(x => timeIntervalFilters.Contains(x.Name));
+            if (lastAppliedTimeFilter == null)
+                return;
+            dynamic lastTimeFilter = lastAppliedTimeFilter.TimeFilter;
             dynamic selStartDate = lastTimeFilter.SelectionStartDate;
             dynamic selEndDate = lastTimeFilter.SelectionEndDate;
 
