@@ -65,7 +65,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // The script must evaluate to IRSProxyItem objects. Ticks come from the selection held
             // at this point, matched by Equals, and the list is sorted by caption for display.
             AvailableGroupEntities = (ExecutePython(availableGroupEntitiesScript, null)
-                as IEnumerable<IRSProxyItem>)
+                as IEnumerable<IRSProxyItem> ?? Enumerable.Empty<IRSProxyItem>())
                 .Select(x => new SelectableListItem<IRSProxyItem>()
                 {
                     Item = x,
