@@ -193,6 +193,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 if (_selectedAmount != value || CustomAmount)
                 {
                     _selectedAmount = value;
+                    if (_amountsList != null)
+                    {
+                        _selectedIndex = _amountsList.IndexOf(value);
+                    }
                     CustomAmount = false;
 
                     dispatcherHelper.Invoke((System.Action)(() =>
