@@ -454,6 +454,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     GroupByFunction = GetGroupByFunction(SelectedTimeInterval.Type);
                 }
 
+                if (GroupByFunction == null && !(GroupByDimension && SelectedDimension != null))
+                    return;
+
                 // A fresh list is built on every run, so earlier results are not mutated.
                 FilteredSource = new List<ReportDataItem>();
 
@@ -577,7 +580,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     foreach (ReportDataItem child in rdi.ReportDataItems)
                     {
                         // Check if sub items of this child group has subgroups of its own
-                        if (!hasSubLevels && child.ReportDataItems.Count > 0)
+                        if (!hasSubLevels && child.ReportDataItems != null && child.ReportDataItems.Count > 0)
                         {
                             hasSubLevels = true;
                         }
@@ -633,6 +636,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 {
                     // A grouped item with no children is briefly treated as ungrouped so the leaf
                     // branch below adds its groups under it. The flag is restored afterwards.
+                    if (item.ReportDataItems == null)
+                        item.ReportDataItems = new List<ReportDataItem>();
                     item.IsGrouped = false;
                     GroupReportItem(item, GroupByFunction, selectedDimension);
                     item.IsGrouped = true;
