@@ -48,7 +48,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
             SelectionChanged = new RelayCommand(() => SelectionChangedAction());
 
-            AvailableGroupEntities = (ExecutePython(AvailableGroupEntitiesScript) as IEnumerable<IRSProxyItem>).Select(x => new SelectableListItem<IRSProxyItem>
+            AvailableGroupEntities = (ExecutePython(AvailableGroupEntitiesScript) as IEnumerable<IRSProxyItem> ?? Enumerable.Empty<IRSProxyItem>()).Select(x => new SelectableListItem<IRSProxyItem>
             {
                 Item = x,
                 Caption = x.ToString(),
