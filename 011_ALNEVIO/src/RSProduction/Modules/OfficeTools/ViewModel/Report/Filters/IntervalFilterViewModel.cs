@@ -81,7 +81,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     {
                         Header = env.GetLanguageString($"ENTITY_{type.Caption.ToUpper()}", true),
                         DataContext = type,
-                        Tag = SelectedSlot != null ? (object)SelectedSlot : ((dynamic)ResourceTypes[0].Resources.FirstOrDefault(x => x is RSReportItemResource)).Item as ReportDataItem,
+                        Tag = SelectedSlot != null ? (object)SelectedSlot : ((dynamic)ResourceTypes[0].Resources.FirstOrDefault(x => x is RSReportItemResource))?.Item as ReportDataItem,
                         Command = Create
                     };
                     mnuChildAdd.CommandParameter = mnuChildAdd;
