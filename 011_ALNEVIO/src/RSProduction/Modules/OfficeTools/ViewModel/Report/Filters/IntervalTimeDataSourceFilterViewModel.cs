@@ -234,10 +234,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get
             {
-                // "*" means every available type is selected. Otherwise the value is the selected
+                // "*" means every available type is selected, and is also returned when there is no
+                // selection. Otherwise the value is the selected
                 // IDs, each followed by ";", for example "id1;id2;". Only the counts are compared.
                 string setting = "*";
-                if (timeFilter != null)
+                if (timeFilter != null && timeFilter.SelectedTypes != null)
                 {
                     List<IRSProxyItem> available = model.GetItems(DataRepositoryShared.RSEntityTypes.RSTimeFilters, true).OrderBy(x => x.Caption).ToList();
 
