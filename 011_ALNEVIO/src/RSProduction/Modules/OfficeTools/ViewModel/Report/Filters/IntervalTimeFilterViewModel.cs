@@ -132,7 +132,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         if (_timeFilter != null)
         {
           var timetypes = model.GetItems(RSEntityTypes.RSTimeFilters).OrderBy(x => x.Caption);
-          if (_timeFilter.SelectedTypes.Count < timetypes.Count())
+          if (_timeFilter.SelectedTypes != null && _timeFilter.SelectedTypes.Count < timetypes.Count())
           {
             onlyVisibleTypes = "";
             foreach (var type in _timeFilter.SelectedTypes)
@@ -280,16 +280,18 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
       else
         FilteredSource = new List<ReportDataItem>();
 
+      var boundsChecked = false;
       foreach (var item in Source)
       {
         var intervals = new List<DimensionInterval>();
         if (item.DimensionIntervals != null)
         {
-          if (_lastStartDate == _timeFilter.SelectionStartDate && _lastEndDate == _timeFilter.SelectionEndDate && !sourceChangedSinceLastFiltering)
+          if (!boundsChecked && _lastStartDate == _timeFilter.SelectionStartDate && _lastEndDate == _timeFilter.SelectionEndDate && !sourceChangedSinceLastFiltering)
           {
             cancelExecution = true;
             return;
           }
+          boundsChecked = true;
           // For a relative selection, the time filter is refreshed even when its bounds match the
           // last run.
           if (_lastStartDate == _timeFilter.SelectionStartDate && _lastEndDate == _timeFilter.SelectionEndDate && !TimeFilter.IsAbsoluteTime)
@@ -313,7 +315,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             endDate = RSDateTime.Now;
 
           // The overlap test is strict, so an interval that only touches a bound is left out.
-          foreach (var interval in item.DimensionIntervals.Where(x => x.StartTime < _timeFilter.SelectionEndDate
+          foreach (var interval in item.DimensionIntervals.Where(x => x.StartTime < endDate
               && x.EndTime > _timeFilter.SelectionStartDate))
           {
             var lInterval = interval.Clone(false);
