@@ -194,10 +194,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 if (sourceList.Count > 0)
                 {
                     Grid grid = new Grid();
-                    // Star sizing shares the available space equally among rows or columns. Pixel
-                    // sizing takes the literal value of 1.
-                    GridUnitType heightType = StretchHeight ? GridUnitType.Star : GridUnitType.Pixel;
-                    GridUnitType widthType = StretchWidth ? GridUnitType.Star : GridUnitType.Pixel;
+                    // Star sizing shares the available space equally among rows or columns. Auto
+                    // sizing fits each row or column to its content.
+                    GridUnitType heightType = StretchHeight ? GridUnitType.Star : GridUnitType.Auto;
+                    GridUnitType widthType = StretchWidth ? GridUnitType.Star : GridUnitType.Auto;
                     // This first column and first row are the header slots, so data columns and
                     // rows are offset by one.
                     grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, widthType) });
@@ -311,7 +311,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                         {
                             Dictionary<string, ReportDataItem> col = new Dictionary<string, ReportDataItem>();
                             colCount.Add(col);
-                            for (int b = 0; b < sourceList[i].ReportDataItems.Count; b++)
+                            for (int b = 0; sourceList[i].ReportDataItems != null && b < sourceList[i].ReportDataItems.Count; b++)
                             {
                                 // Dictionary.Add throws on a repeated caption within one group and
                                 // on a null caption, so sub-captions must be unique and non-null
