@@ -39,6 +39,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 // Each caption is followed by a space, so "A" and "B" give "A B ".
                 item.GroupCaption = item.GroupCaption + group.GroupCaption + " ";
                 item.DataPoint = item.DataPoint + group.DataPoint;
+                item.DisplayPoint = item.DisplayPoint + group.DisplayPoint;
             }
             merged.Add(item);
             FilteredSource = merged;
