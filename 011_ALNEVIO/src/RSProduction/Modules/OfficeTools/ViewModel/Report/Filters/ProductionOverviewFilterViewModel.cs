@@ -310,7 +310,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     // Each bucket ends on an hour or midnight boundary, so the first one can be
                     // short. With 4-hour buckets from 10:30 it ends at 14:00, and with 48-hour day
                     // buckets from 10:30 it ends at midnight two days later.
-                    for (var currentTime = minPreciseTime; currentTime < maxPreciseTime;)
+                    var tNow = RSDateTime.Now;
+                    for (var currentTime = minPreciseTime; currentTime < maxPreciseTime && currentTime < tNow;)
                     {
                         var fromTime = currentTime;
                         var toTime = currentTime;
@@ -341,8 +342,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                         // Buckets are clipped to the item's span and to RSDateTime.Now, so the
                         // last bucket can end early.
-                        if (toTime > RSDateTime.Now)
-                            toTime = RSDateTime.Now;
+                        if (toTime > tNow)
+                            toTime = tNow;
 
 
                         var oeeDataItem = RSOEEDataItem.GetRSOEEDataItem(producingUnit, fromTime, toTime);
