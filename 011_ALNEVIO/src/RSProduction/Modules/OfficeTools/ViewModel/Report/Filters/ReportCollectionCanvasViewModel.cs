@@ -365,7 +365,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 	        }
 	        if (_currentInput != null)
 	        {
-	            _currentInput.Source = Source;
+	            _currentInput.Source = LastSource;
 	        }
 	    }
 
@@ -412,7 +412,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get
             {
                 var returnString = "<ReportCollectionSettings>";
-                if (Context != null || !Context.DesignTimeMode)
+                if (Context == null || !Context.DesignTimeMode)
                 {
                     var controlledReports = new List<Guid>();
 
