@@ -77,8 +77,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 if (item.Model != null)
                     item.Model.ShowBusyIndicatior = false;
 
-                (item.TabItem.Content as FrameworkElement).InvalidateMeasure();
-                (item.TabItem.Content as FrameworkElement).InvalidateArrange();
+                if (item.TabItem.Content is FrameworkElement)
+                {
+                    (item.TabItem.Content as FrameworkElement).InvalidateMeasure();
+                    (item.TabItem.Content as FrameworkElement).InvalidateArrange();
+                }
 
 
                 //Clean up
