@@ -68,7 +68,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     {
                         dynamic instance = CreateCollectionInstance(dynamicCategory, collectionInstance);
                         if (!(instance.Collection.Report == null &&
-                            !(instance.Collection.CollectionItems as IEnumerable<dynamic>).Any(x => env.ProductFeatureHandler.IsValid(x.Report))))
+                            (instance.Collection.CollectionItems == null || !(instance.Collection.CollectionItems as IEnumerable<dynamic>).Any(x => env.ProductFeatureHandler.IsValid(x.Report)))))
                         {
                             dynamic control = BuildContainer(instance);
                             RadTabItem tab = new RadTabItem() { Content = control, Tag = instance };
