@@ -98,7 +98,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     // subreportPropertyChanged.
                     result.ShowBusyIndicatior = false;
 
-                    _resolvedModels.Add(collectionInstance, result);
+                    _resolvedModels[collectionInstance] = result;
                     _modelDataStamps.Add(result, Guid.Empty);
 
                     // Only entries whose model is held by a single key count toward the cache
