@@ -29,7 +29,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                             // A clean collection keeps whatever entry is already stored for it,
                             // and that entry is still emitted below.
-                            if(collReportModel.IsDirty)
+                            if(collReportModel != null && collReportModel.IsDirty)
                             {
                                 if(_deviantSettings.ContainsKey( ggPair.Collection.ID ))
                                 {

@@ -140,9 +140,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // Iterates over a copy, since entries are removed inside the loop.
             foreach (var kvp in this._resolvedModels.ToList())
             {
-                kvp.Value.Dispose();
+                kvp.Value?.Dispose();
                 if (this._resolvedModels.ContainsKey(kvp.Key)) this._resolvedModels.Remove(kvp.Key);
-                if(this._modelDataStamps.ContainsKey(kvp.Value)) this._modelDataStamps.Remove(kvp.Value);
+                if(kvp.Value != null && this._modelDataStamps.ContainsKey(kvp.Value)) this._modelDataStamps.Remove(kvp.Value);
             }
         }
 
