@@ -82,8 +82,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                         // Each Collection element is stored twice as its full XML text. This
                         // dictionary is drained as layouts are applied, while _deviantSettings
                         // keeps every entry.
-                        _collectionSettingsToLoad.Add(g, el.ToString());
-                        _deviantSettings.Add(g, el.ToString());
+                        _collectionSettingsToLoad[g] = el.ToString();
+                        _deviantSettings[g] = el.ToString();
                     }
                 }
             }
