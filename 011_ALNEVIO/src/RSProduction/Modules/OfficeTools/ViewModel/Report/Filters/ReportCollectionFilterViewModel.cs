@@ -98,7 +98,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 
                 foreach (WindowModel model in this._externalWindows.Values)
                 {
-                    result.AddRange(model.Model.PrintableObjects);
+                    if (model.Model != null) result.AddRange(model.Model.PrintableObjects);
                 }
                 return result;
             }
