@@ -325,8 +325,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
             get
             {
-                if (input != null)
-                    return input.Source;
+                if (output != null)
+                    return output.FilteredSource;
                 return null;
             }
         }
