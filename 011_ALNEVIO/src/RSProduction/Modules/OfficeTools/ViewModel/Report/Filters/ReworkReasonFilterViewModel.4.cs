@@ -29,7 +29,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 foreach (var item in schedule.ReworkReasonScheduleChilds)
                 {
-                    if (!HasReworkReason(item))
+                    if (HasReworkReason(item))
                     {
                         if (!BuiltTree.ContainsKey(item.ID))
                         {

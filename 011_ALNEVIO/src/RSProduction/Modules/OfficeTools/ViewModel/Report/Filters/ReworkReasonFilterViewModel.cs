@@ -280,10 +280,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 			var rslist = model.GetItems(RSEntityTypes.RSReworkReasonSchedule, true);
 			ReworkReasonSchedule = new List<ReworkTree>();
 			foreach(dynamic item in rslist) {
-				// Schedule IDs already in schedules are skipped, and only root schedules without a
+				// Schedule IDs already in schedules are skipped, and only root schedules with a
 				// rework reason start a branch.
 				if(!schedules.ContainsKey(item.ID)) {
-					if(!HasReworkReason(item)) {
+					if(HasReworkReason(item)) {
 						if(item.ReworkReasonScheduleParent == null) //we only want to start with parents here!
 						{
 							var level = BuildScheduleBranch(schedules, item);
