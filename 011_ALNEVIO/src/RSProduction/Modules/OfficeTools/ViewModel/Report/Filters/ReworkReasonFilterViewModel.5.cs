@@ -289,7 +289,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             }
             set
             {
-                _interruptReasonCategories = new List<ReworkReasonFilterViewModel.CategoryState>();
+                _interruptReasonCategories = value;
             }
         }
 
