@@ -319,7 +319,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get { return _interruptReasonCategories; }
             set
             {
-                _interruptReasonCategories = new List<CategoryState>();
+                _interruptReasonCategories = value;
             }
         }
 
