@@ -100,7 +100,7 @@ from ALNEVIO.RSProduction.Framework.Data.Model import *	#ReportDataItem etc
 selectedReportDataItems = List[ReportDataItem]()
 
 if item.SelectedReportDataItem == None: 
-    selectedReportDataItems.AddRange(item.Source.FirstOrDefault())
+    selectedReportDataItems.AddRange(item.Source.Take(1))
 else: 
     selectedReportDataItems.AddRange(item.Source.Where(lambda x: x.GroupEntity == item.SelectedReportDataItem.GroupEntity))
 
