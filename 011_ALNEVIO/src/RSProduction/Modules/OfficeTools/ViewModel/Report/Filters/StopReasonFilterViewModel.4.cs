@@ -27,7 +27,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 foreach (var child in schedule.StopReasonScheduleChilds)
                 {
-                    if (!HasStopReason(child))
+                    if (HasStopReason(child))
                     {
                         if (!BuiltTree.ContainsKey(child.ID))
                         {
