@@ -293,6 +293,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters {
 							temp.Add(((ReportDataItem)itemResult));
 							anyChanges = true;
 						}
+						else if (itemResult == null)
+						{
+							temp.Add(child);
+						}
 					}
 
 					if (anyChanges)
