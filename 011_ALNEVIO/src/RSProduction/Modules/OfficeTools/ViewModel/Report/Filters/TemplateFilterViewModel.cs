@@ -130,7 +130,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 // Reuse the built view only while the selected template's XAML still matches the
                 // markup it was built from; any edit to the markup forces a rebuild.
-                if (_selectedTemplate != null && _resolvedUserControl != null && _resolvedUserControlXAML == _selectedTemplate.XAMLSource.Value)
+                if (_selectedTemplate != null && _resolvedUserControl != null && _resolvedUserControlXAML == _selectedTemplate.XAMLSource.Value
+                    && ((this.Source != null && this.Source.Count() > 0) || this.DisableIfSourceIsNull == false))
                 {
                     return _resolvedUserControl;
                 }
