@@ -90,8 +90,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // disabled.
             if (_taskID != Guid.Empty)
             {
-                _eventDispatcher.DisableContinuousGuiTask(_taskID, false);
-                _eventDispatcher.EnableContinuousGuiTask(_taskID, true);
+                UnregisterTask();
+                RegisterTask();
             }
         }
 
