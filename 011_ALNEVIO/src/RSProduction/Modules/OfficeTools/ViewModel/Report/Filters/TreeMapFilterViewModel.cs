@@ -231,6 +231,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             else
             {
                 // With no levels and no Source, the previous level stays in place.
+                _currentPath = "";
                 if (Source != null)
                     _currentLevel = Source.ToList();
             }
