@@ -830,6 +830,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
             // Existing content moves into cell [0][0], so converting a filled single cell keeps
             // its filter.
             Cells[0][0].CellContent = this.CellContent;
+            if (Cells[0][0].CellContent != null)
+            {
+                Cells[0][0].CellContent.LayoutInstance = Cells[0][0];
+                Cells[0][0].CellContent.Layout = Cells[0][0].LayoutGuid;
+            }
             Cells[0][0].Parent = this;
             CellContent = null;
             IsSingleCell = false;
