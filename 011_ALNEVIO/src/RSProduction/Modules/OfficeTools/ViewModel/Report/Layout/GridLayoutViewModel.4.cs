@@ -161,11 +161,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
             // $TIMESPAN and $FILTER. Otherwise those shorter tokens would match inside the longer
             // ones and leave "VISIBILITY" in the XAML.
             return XamlService.CreateUserControl(((RSStringValueBase)_printingHeaderXAML).Value.ToString()
-                .Replace("$PRINTNAME", (string)TabName)
+                .Replace("$PRINTNAME", System.Security.SecurityElement.Escape((string)TabName))
                 .Replace("$TIMESPANVISIBILITY", enabledTimespan)
-                .Replace("$TIMESPAN", viewCollapsed)
+                .Replace("$TIMESPAN", System.Security.SecurityElement.Escape(viewCollapsed))
                 .Replace("$FILTERVISIBILITY", enabledDimensionfilter)
-                .Replace("$FILTER", viewDimensionCollapsed)
+                .Replace("$FILTER", System.Security.SecurityElement.Escape(viewDimensionCollapsed))
                 .Replace("$HEADERTIMESPAN", headerTimespan)
                 .Replace("$HEADERFILTER", headerFilter)
                 .Replace("$HEADERPRINTTIME", headerPrintTime)
