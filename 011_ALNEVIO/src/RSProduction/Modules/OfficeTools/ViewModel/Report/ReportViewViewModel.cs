@@ -54,7 +54,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 {
                     // A filter goes to the save popup if it changed or is already stored with the
                     // report, so saving keeps stored filters even when unchanged.
-                    if (filter.IsDirty || Owner.reportItem.FilterSettings.Contains(filter.BackendInstance))
+                    if (filter.IsDirty || ((IEnumerable<dynamic>)Owner.reportItem.FilterSettings).Any(s => new FilterMatcher { setting = s }.MatchesFilterSetting(filter)))
                         filters.Add(filter);
                 }
 
