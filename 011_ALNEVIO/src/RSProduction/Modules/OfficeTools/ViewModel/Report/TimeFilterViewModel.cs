@@ -296,7 +296,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report {
                     // The range is always 7 days, and amount picks how many weeks back it lies. On
                     // a Wednesday (DayOfWeek 3) with amount 1 it starts 3 - 1 + 7 = 9 days back,
                     // on the Monday of the previous week, and ends on this Monday.
-                    newStartTime = newEndTime.AddDays(-(int)RSDateTime.Now.DayOfWeek + 1 - (amount) * 7);
+                    newStartTime = newEndTime.AddDays(-(((int)RSDateTime.Now.DayOfWeek + 6) % 7) - (amount) * 7);
                     newEndTime = newStartTime.AddDays(7);
                     break;
                 case TimeFilterTicks.Month:
