@@ -45,8 +45,8 @@ namespace Component.RSUserManager
                 if (this._dbUseIntegratedSecurity)
                     xParams = "Data Source=" + this.dbSQLServerURL + ";Initial Catalog=" + this.dbDatabaseName + ";Integrated Security=True;Persist Security Info=True;MultipleActiveResultSets=True";
                 else
-                    xParams = "Data Source=" + this.dbSQLServerURL + ";Initial Catalog=" + this.dbDatabaseName + ";Persist Security Info=True;User ID=" + this.dbUserName + ";Password=" +
-                        System.Security.SecurityElement.Escape(this.dbPassword) + ";MultipleActiveResultSets=True";
+                    xParams = "Data Source=" + this.dbSQLServerURL + ";Initial Catalog=" + this.dbDatabaseName + ";Persist Security Info=True;User ID=" + this.dbUserName + ";" +
+                        new System.Data.SqlClient.SqlConnectionStringBuilder { Password = this.dbPassword ?? "" }.ConnectionString + ";MultipleActiveResultSets=True";
 
                 // Add encryption and trust server certificate options
                 if (this._dbEncrypt)
@@ -55,8 +55,12 @@ namespace Component.RSUserManager
                 if (this._dbTrustServerCertificate)
                     xParams += ";TrustServerCertificate=True";
 
-                string connectionString = "metadata=res://*/dbRSSystemUserTables.csdl|res://*/dbRSSystemUserTables.ssdl|res://*/dbRSSystemUserTables.msl;provider=System.Data.SqlClient;provider connection string='"
-                        + xParams + "'";
+                string connectionString = new System.Data.EntityClient.EntityConnectionStringBuilder
+                {
+                    Metadata = "res://*/dbRSSystemUserTables.csdl|res://*/dbRSSystemUserTables.ssdl|res://*/dbRSSystemUserTables.msl",
+                    Provider = "System.Data.SqlClient",
+                    ProviderConnectionString = xParams
+                }.ConnectionString;
                 return connectionString;
             }
         }

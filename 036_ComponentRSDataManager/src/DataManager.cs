@@ -136,7 +136,7 @@ namespace Component.RSDataManager
                 else
                 {
                     // Use SQL Authentication with username and password
-                    connectionString = "Data Source=" + dbSQLServerURL + ";Initial Catalog=" + dbDatabaseName + ";Persist Security Info=True;User ID=" + dbUserName + ";Password=" + System.Security.SecurityElement.Escape(dbPassword)  + ";MultipleActiveResultSets=True";
+                    connectionString = "Data Source=" + dbSQLServerURL + ";Initial Catalog=" + dbDatabaseName + ";Persist Security Info=True;User ID=" + dbUserName + ";" + new System.Data.SqlClient.SqlConnectionStringBuilder { Password = dbPassword ?? "" }.ConnectionString + ";MultipleActiveResultSets=True";
                 }
                 
                 // Add optional settings
@@ -152,7 +152,7 @@ namespace Component.RSDataManager
 
                 // The SQL Server string is wrapped into an Entity Framework connection string that
                 // points at the dbRSSystem model resources in the assembly.
-                return "metadata=res://*/dbRSSystem.csdl|res://*/dbRSSystem.ssdl|res://*/dbRSSystem.msl;provider=System.Data.SqlClient;provider connection string='" + connectionString + "'";
+                return new System.Data.Entity.Core.EntityClient.EntityConnectionStringBuilder { Metadata = "res://*/dbRSSystem.csdl|res://*/dbRSSystem.ssdl|res://*/dbRSSystem.msl", Provider = "System.Data.SqlClient", ProviderConnectionString = connectionString }.ConnectionString;
             }
         }
 
