@@ -459,13 +459,25 @@ namespace ALNEVIO.RSProduction.Framework.UI.Data
         {
             XmlSerializer s = new XmlSerializer(typeof(T));
             
-            using (FileStream fs = File.Create(path))
+            string tempPath = Path.Combine(Path.GetDirectoryName(path), "tmp-" + Path.GetFileName(path));
+            try
             {
-                s.Serialize(fs, obj);
+                using (FileStream fs = File.Create(tempPath))
+                {
+                    s.Serialize(fs, obj);
+                }
+                // The file is written and encrypted under a temporary name, and only then
+                // replaces the settings file.
+                encryptionHelper.EncryptXml(tempPath, "StoredPassword");
+                File.Copy(tempPath, path, true);
             }
-            // The file is written in plain text first and then encrypted in place, so for a moment
-            // the password exists unencrypted on disk.
-            encryptionHelper.EncryptXml(path, "StoredPassword");
+            finally
+            {
+                if (File.Exists(tempPath))
+                {
+                    File.Delete(tempPath);
+                }
+            }
         }
 
         private T Deserialize<T>(string path) where T : class
