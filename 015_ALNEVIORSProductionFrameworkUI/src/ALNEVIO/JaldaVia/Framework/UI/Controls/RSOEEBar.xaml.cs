@@ -72,7 +72,7 @@ namespace ALNEVIO.JaldaVia.Framework.UI.Controls
 
             // Star lengths share the width in proportion, so 80 gives 80* goal and 20* remainder.
             GoalValue = new GridLength(percent, GridUnitType.Star);
-            NonGoalValue = new GridLength(100 - percent, GridUnitType.Star);
+            NonGoalValue = new GridLength(System.Math.Max(0, 100 - percent), GridUnitType.Star);
 
             OnPropertyChanged("GoalValue");
             OnPropertyChanged("NonGoalValue");
