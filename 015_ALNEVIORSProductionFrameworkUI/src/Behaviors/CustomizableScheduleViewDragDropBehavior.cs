@@ -47,9 +47,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Behaviors
                 }
             }
             
-            // A null state, or a slot with no shift resource, is accepted without consulting the
-            // base rules.
-            return true;
+            // A null state is accepted; a slot with no shift resource is judged by the base rules.
+            return state == null || base.CanDrop(state);
         }
 
         /// <summary>
@@ -140,8 +139,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Behaviors
         /// <copydocfrom cref="ScheduleViewDragDropBehavior.ConvertDraggedData(object)" />
         public override IEnumerable<IOccurrence> ConvertDraggedData(object data)
         {
-            // The custom conversion below runs only when no delegate is set, and a set delegate is
-            // never invoked here, so with one set the base conversion always runs.
+            // A set delegate alone decides the conversion; otherwise the custom conversion below runs.
+            if (this.ConvertDraggedDataFunction != null)
+                return this.ConvertDraggedDataFunction(data) as IEnumerable<IOccurrence>;
             if (this.ConvertDraggedDataFunction == null)
             {
                 // The object format is tried first, so IRSProxyItem data that also answers to
