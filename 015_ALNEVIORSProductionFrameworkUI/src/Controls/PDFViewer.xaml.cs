@@ -63,7 +63,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
             PDFViewer SenderPDFViewer = (dependencyObject as PDFViewer);
             if (SenderPDFViewer != null)
             {
-                string botInsertValue = eventArgs.NewValue.ToString();
+                string botInsertValue = eventArgs.NewValue as string;
 
                 SenderPDFViewer.PdfPathChanged(botInsertValue);
 
