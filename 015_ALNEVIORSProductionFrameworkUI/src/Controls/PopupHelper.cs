@@ -66,6 +66,8 @@ public class PopupHelper
     private static Canvas GetBlocker(Popup pop)
     {
         var child = pop.Child as FrameworkElement;
+        if (VisualTreeHelper.GetChildrenCount(child) == 0)
+            return null;
         var wrapper = VisualTreeHelper.GetChild(child, 0) as FrameworkElement;
         Canvas blocker;
         // The first child counts as the blocker only if it is a Canvas tagged
@@ -134,7 +136,7 @@ public class PopupHelper
             return;
 
         // Calculate the correct transform matrix to transform back from erroneously transformed coordinate space.
-        var tform = popup.TransformToVisual(null);
+        var tform = popup.TransformToVisual(Application.Current.MainWindow);
         // Mapping the unit points to root space gives the popup's affine transform. An unscaled
         // popup at (100,40) maps them to (100,40), (101,40), (100,41): M11=M22=1, offset (100,40).
         var pt00 = new Point(0, 0);
