@@ -131,7 +131,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 			if(rsDocumentation.Item != null)
 			{
 				// Stale documents are cleared before reloading. The field branch of ItemChanged
-				// only assigns Documents on a match.
+				// also clears Documents when nothing matches.
 				rsDocumentation.Documents = null;
 				ItemChanged(d, e);
 			}
@@ -326,8 +326,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 				}
 				else
 				{
-					// The field path never resets Documents, so it depends on PropertyNameChanged
-					// having set it to null first.
+					// The field path clears Documents when no documentation is found for the field.
 					var fieldDefinition = GetFieldDefinition(environment.Model.GetItem((Guid)item.EntityTypeID), property);
 
 					if (fieldDefinition != null)
@@ -347,7 +346,11 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 								}
 							};
 						}
+						else
+							rsDocumentation.Documents = null;
 					}
+					else
+						rsDocumentation.Documents = null;
 				}
 			}
 			catch(Exception ex)
