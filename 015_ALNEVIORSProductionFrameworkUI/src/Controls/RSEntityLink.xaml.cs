@@ -66,7 +66,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls {
 		/// or Guid.Empty), so ancestor handlers must check both.
 		/// </summary>
 		private void txtContent_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
-			var item = (IRSProxyItem)Entity;
+			var item = Entity as IRSProxyItem;
 			RaiseEvent(new EntityLinkEventArgs(ShowDetailsEvent, this) {
 				Item = item,
 				ItemGuid = (Guid)EntityGuid
