@@ -161,6 +161,25 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         {
             this.IsBusy = false;
             this.DataLoadMode = Telerik.Windows.Controls.GridView.DataLoadMode.Synchronous;
+
+            this.Unloaded -= RSGrid_Unloaded;
+            this.Unloaded += RSGrid_Unloaded;
+            this.DataLoading -= RSGrid_DataLoading;
+            this.DataLoading += RSGrid_DataLoading;
+            this.DataLoaded -= RSGrid_DataLoaded;
+            this.DataLoaded += RSGrid_DataLoaded;
+            this.AutoGeneratingColumn -= grdGridView_AutoGeneratingColumn;
+            this.AutoGeneratingColumn += grdGridView_AutoGeneratingColumn;
+            this.FilterOperatorsLoading -= OnRadGridViewFilterOperatorsLoading;
+            this.FilterOperatorsLoading += OnRadGridViewFilterOperatorsLoading;
+            this.MouseRightButtonDown -= RadGridView_MouseRightButtonDown;
+            this.MouseRightButtonDown += RadGridView_MouseRightButtonDown;
+            this.RowEditEnded -= RSGrid_RowEditEnded;
+            this.RowEditEnded += RSGrid_RowEditEnded;
+            this.AddingNewDataItem -= RSGrid_AddingNewDataItem;
+            this.AddingNewDataItem += RSGrid_AddingNewDataItem;
+            this.LayoutUpdated -= RSGrid_LayoutUpdated;
+            this.LayoutUpdated += RSGrid_LayoutUpdated;
         }
 
         private void RSGrid_LayoutUpdated(object sender, EventArgs e)
@@ -225,9 +244,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
 
         /// <summary>
-        /// All handlers are removed when the control unloads, and the constructor alone adds them.
-        /// A grid that is unloaded and then loaded again no longer saves rows or regenerates
-        /// columns on data load.
+        /// All handlers except Loaded are removed when the control unloads, and Loaded adds them
+        /// back when the grid is loaded again.
         /// </summary>
         private void RSGrid_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -239,7 +257,6 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
             this.MouseRightButtonDown -= RadGridView_MouseRightButtonDown;
             this.RowEditEnded -= RSGrid_RowEditEnded;
             this.AddingNewDataItem -= RSGrid_AddingNewDataItem;
-            this.Loaded -= RSGrid_Loaded;
             this.LayoutUpdated -= RSGrid_LayoutUpdated;
         }
 
