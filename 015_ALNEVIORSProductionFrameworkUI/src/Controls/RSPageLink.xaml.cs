@@ -42,7 +42,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
             OpenPageArgs args = new OpenPageArgs(OpenPageEvent, this);
             args.Page = Page as IRSProxyItem;
             args.Popup = IsPopupLink;
-            args.PopupName = LinkName.ToString();
+            args.PopupName = LinkName == null ? null : LinkName.ToString();
             this.RaiseEvent(args);
         }
 
