@@ -161,9 +161,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                                     // gives hour 14, minute 30.
                                     if (value.Length == 5)
                                     {
-                                        string[] hh = value.Split(':');
-                                        this.Hour = int.Parse(hh[0]);
-                                        this.Minute = int.Parse(hh[1]);
+                                        string hh = r2.Match(value).Value.Replace(":", "");
+                                        this.Hour = int.Parse(hh.Substring(0, 2));
+                                        this.Minute = int.Parse(hh.Substring(2, 2));
                                         this._input = value;
                                     }
                                 }
