@@ -232,6 +232,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
     {
       Unloaded -= RSSearchBox_Unloaded;
       KeyUp -= RSSearchBox_KeyUp;
+      Loaded += RSSearchBox_Loaded;
     }
 
     void RSSearchBox_KeyUp(object sender, System.Windows.Input.KeyEventArgs e)
