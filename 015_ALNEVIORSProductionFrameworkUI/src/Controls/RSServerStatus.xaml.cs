@@ -11,8 +11,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                 new PropertyMetadata());
 
         /// <summary>
-        /// Foreground thread that polls the station; it ends only after Stop is set, up to 3.5 s
-        /// after unload.
+        /// Background thread that polls the station; it ends after Stop is set, up to 3.5 s
+        /// after unload, or when the process exits.
         /// </summary>
         System.Threading.Thread loop;
 
@@ -53,6 +53,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                     );
                 }
             });
+            loop.IsBackground = true;
             loop.Start();
         }
 
@@ -190,11 +191,11 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                     // Clearing and restoring Station changes the dependency property twice, so
                     // bindings on Station re-evaluate even though it ends with the same value.
                     var store = Station;
-                    Station = null;
+                    SetCurrentValue(StationProperty, null);
                     // This pause runs on the UI thread, so the window does not respond for its 0.5
                     // s.
                     System.Threading.Thread.Sleep(500);
-                    Station = store;
+                    SetCurrentValue(StationProperty, store);
                     if (Station != null)
                     {
                         CountText = ((dynamic)Station).CurrentPulseCount.ToString();
