@@ -279,7 +279,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         {
             // The first new item becomes the selection when nothing is selected yet, for example
             // after the last tab was removed and SelectedTab fell back to null.
-            if (Tabs.Count > 0 && SelectedTab == null)
+            if (Tabs.Count > 0 && SelectedTab == null && e.NewItems != null && e.NewItems.Count > 0)
             {
                 SelectedTab = e.NewItems[0];
             }
@@ -306,6 +306,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                     ThrowEvent(RSTabEvent.EventType.Removed, tab);
                 UpdateNextButton();
             }
+
+            UpdateTabVisibility(this, new DependencyPropertyChangedEventArgs());
         }
 
         /// <summary>
@@ -513,7 +515,14 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Backing field for the NextButton property.
         /// </summary>
-        public static readonly DependencyProperty NextButtonProperty = DependencyProperty.Register("NextButton", typeof(bool), typeof(RSTabControl), new FrameworkPropertyMetadata(false));
+        public static readonly DependencyProperty NextButtonProperty = DependencyProperty.Register("NextButton", typeof(bool), typeof(RSTabControl), new FrameworkPropertyMetadata(false, NextButtonChanged));
+
+        private static void NextButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var md = d as RSTabControl;
+            md.UpdateNextButton();
+            UpdateTabVisibility(d, e);
+        }
 
         /// <summary>
         /// Gets or sets whether to show the Next button
