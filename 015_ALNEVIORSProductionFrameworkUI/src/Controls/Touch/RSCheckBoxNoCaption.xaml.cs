@@ -22,7 +22,12 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
             set { SetValue(IsCheckedProperty, value); }
         }
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(RSCheckboxNoCaption), new PropertyMetadata(null));
+            DependencyProperty.Register("IsChecked", typeof(bool), typeof(RSCheckboxNoCaption), new PropertyMetadata(OnIsCheckedChanged));
+
+        private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RSCheckboxNoCaption)d).SetColor();
+        }
 
 
 
@@ -53,7 +58,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
 
         private void Image_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // A tap flips IsChecked only; it does not repaint the rectangle.
+            // A tap flips IsChecked; the IsChecked change callback repaints the rectangle.
             IsChecked = !IsChecked;
         }
     }
