@@ -46,6 +46,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
             UIHelpers.DependencyPropertyHelper.RegisterForNotification("KeyboardType", this, KeyboardTypeChanged);
             UIHelpers.DependencyPropertyHelper.RegisterForNotification("KeyboardLanguage", this, KeyboardTypeChanged);
             this.Unloaded += RSOnScreenKeyboard_Unloaded;
+            this.Loaded += RSOnScreenKeyboard_Loaded;
 
             // KeyboardText is set before KeyboardType. A type change triggers GenerateLayout,
             // which leaves the text unchanged. A message carrying the current type causes no
@@ -72,6 +73,29 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
             // Unregistering stops the messenger from holding and updating an unloaded control.
             Messenger.Default.Unregister(this);
             this.Unloaded -= RSOnScreenKeyboard_Unloaded;
+        }
+
+        void RSOnScreenKeyboard_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (keyboard != null)
+            {
+                foreach (var item in keyboard.Buttons)
+                {
+                    if (item != null)
+                    {
+                        item.Click -= keyboard_Click;
+                        item.Click += keyboard_Click;
+                    }
+                }
+            }
+            Messenger.Default.Unregister(this);
+            Messenger.Default.Register<KeyboardMessage>(this, message =>
+                                                              {
+                                                                  KeyboardText = message.Text;
+                                                                  KeyboardType = message.KeyboardType;
+                                                              });
+            this.Unloaded -= RSOnScreenKeyboard_Unloaded;
+            this.Unloaded += RSOnScreenKeyboard_Unloaded;
         }
 
         #endregion
