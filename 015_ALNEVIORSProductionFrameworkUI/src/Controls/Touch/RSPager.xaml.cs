@@ -297,7 +297,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
         public void RSPager_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             Source = sender as IEnumerable<object>;
-            UpdateStuff();
+            UpdatePager(this, new DependencyPropertyChangedEventArgs());
         }
 
         //Handling of pager navigation below:
