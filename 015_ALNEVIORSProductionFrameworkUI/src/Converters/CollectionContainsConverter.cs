@@ -12,12 +12,12 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // The first non-null value that implements IEnumerable is taken as the collection,
-            // whatever its position in the values array. A string implements IEnumerable, so it is
-            // picked as the collection too.
-            var enumerable = values.Where(x => x != null && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
-            // The first non-null value that does not implement IEnumerable is the value being
+            // whatever its position in the values array. A string implements IEnumerable, but it is
+            // not picked as the collection.
+            var enumerable = values.Where(x => x != null && !(x is string) && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
+            // The first non-null value that is a string or does not implement IEnumerable is the value being
             // looked for. If there is none, it stays null and nothing matches.
-            var value = values.Where(x => x != null && !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault();
+            var value = values.Where(x => x != null && (x is string || !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)))).FirstOrDefault();
 
             if (enumerable != null)
             {
@@ -44,8 +44,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             // Same collection and value selection as CollectionContainsConverter; this converter
             // returns Visible when the value is found and Collapsed otherwise.
-            var enumerable = values.Where(x => x != null && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
-            var value = values.Where(x => x != null && !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault();
+            var enumerable = values.Where(x => x != null && !(x is string) && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
+            var value = values.Where(x => x != null && (x is string || !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)))).FirstOrDefault();
 
             if (enumerable != null)
             {
@@ -71,8 +71,8 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             // Inverse of CollectionContainsToVisiblityConverter: a missing collection or an
             // unmatched value leaves the element visible.
-            var enumerable = values.Where(x => x != null && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
-            var value = values.Where(x => x != null && !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault();
+            var enumerable = values.Where(x => x != null && !(x is string) && x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).FirstOrDefault() as IEnumerable;
+            var value = values.Where(x => x != null && (x is string || !x.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)))).FirstOrDefault();
 
             if (enumerable != null)
             {
