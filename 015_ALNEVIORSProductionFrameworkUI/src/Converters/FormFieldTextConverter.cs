@@ -36,7 +36,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
                         // referenced item's name is shown in place of the raw identifier.
                         if (System.Guid.TryParse(jvalue.Value.ToString(), out temp))
                         {
-                            return model.GetItem(temp).ToString();
+                            var item = model.GetItem(temp);
+                            if (item != null)
+                                return item.ToString();
                         }
                     }
                 }
