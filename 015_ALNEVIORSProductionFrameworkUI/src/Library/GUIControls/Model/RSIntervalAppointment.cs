@@ -25,9 +25,14 @@ namespace Library.GUIControls.Model
 
         public RSIntervalAppointment()
         {
+            base.PropertyChanged += (sender, e) =>
+            {
+                var handler = PropertyChanged;
+                if (handler != null) handler(this, e);
+            };
         }
 
-        public RSIntervalAppointment(dynamic item)
+        public RSIntervalAppointment(dynamic item) : this()
         {
             Item = item;
         }
