@@ -127,7 +127,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
                             _sb.Append("xmlns:clr='clr-namespace:System;assembly=mscorlib' ");
                             _sb.Append("xmlns:telerik='http://schemas.telerik.com/2008/xaml/presentation' ");
                             _sb.Append("xmlns:gs='http://schemas.alritro.se/2011/xaml/presentation'>");
-                            _sb.Append("<TextBlock  Width=\"500\" TextWrapping=\"Wrap\" Text=\"" + ex3.Message + "\"/>");
+                            _sb.Append("<TextBlock  Width=\"500\" TextWrapping=\"Wrap\" Text=\"" + System.Security.SecurityElement.Escape(ex3.Message) + "\"/>");
                             _sb.Append("</UserControl>");
 
                             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
@@ -151,7 +151,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
                     sb.Append("xmlns:clr='clr-namespace:System;assembly=mscorlib' ");
                     sb.Append("xmlns:telerik='http://schemas.telerik.com/2008/xaml/presentation' ");
                     sb.Append("xmlns:gs='http://schemas.alritro.se/2011/xaml/presentation'>");
-                    sb.Append("<TextBlock Width=\"500\" TextWrapping=\"Wrap\" Text=\"" + ex.Message + "\"/>");
+                    sb.Append("<TextBlock Width=\"500\" TextWrapping=\"Wrap\" Text=\"" + System.Security.SecurityElement.Escape(ex.Message) + "\"/>");
                     sb.Append("</UserControl>");
 
                     System.IO.MemoryStream exmemoryStream = new System.IO.MemoryStream();
@@ -207,6 +207,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
             _sb.Append("xmlns:mvvmToolkit='clr-namespace:GalaSoft.MvvmLight.Command;assembly=GalaSoft.MvvmLight.Platform' ");
             _sb.Append("xmlns:clr='clr-namespace:System;assembly=mscorlib' ");
             _sb.Append("xmlns:telerik='http://schemas.telerik.com/2008/xaml/presentation' ");
+            _sb.Append("xmlns:local='clr-namespace:ALNEVIO.RSProduction.Modules.OfficeTools;assembly=RSPOfficeTools' ");
             _sb.Append("xmlns:gs='http://schemas.alritro.se/2011/xaml/presentation'>");
             _sb.Append(innerXAML);
             _sb.Append("</UserControl>");
@@ -230,7 +231,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
 
         /// <summary>
         /// Wraps inner markup in a DataTemplate that declares the local prefix, which the reference
-        /// combo box templates need. The UserControl wrappers do not declare local.
+        /// combo box templates need. The UserControl wrapper with a DataContext expression does not declare local.
         /// </summary>
         internal static DataTemplate CreateDataTemplate(string innerXAML, string source = "")
         {
@@ -640,9 +641,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
 
         internal static DataTemplate CreateCheckbox(string itemProperty, bool readOnly = false, bool isNullable = false)
         {
-            // The key holds only the property name. The first call for a property decides readOnly
-            // and isNullable for every later call with that property.
-            return GetDataTemplate("CB." + itemProperty, GetCheckboxTemplate(itemProperty, readOnly, isNullable));
+            // The key holds the property name and both flags, so each variant is cached
+            // separately.
+            return GetDataTemplate("CB." + itemProperty + "." + readOnly + "." + isNullable, GetCheckboxTemplate(itemProperty, readOnly, isNullable));
         }
 
 
