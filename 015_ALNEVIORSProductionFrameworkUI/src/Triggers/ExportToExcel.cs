@@ -4,6 +4,7 @@ using Library.GUIControls.Helpers;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Windows.Interactivity;
 using ALNEVIO.RSProduction.Utils.Automation;
@@ -149,7 +150,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Triggers
                             var legacyCell = worksheet.Cells.GetCellSelection(exportRow, c);
                             var cell = worksheet.Cells.GetCellSelection(exportRow, c + 1).GetValue().Value;
                             double timespanValue;
-                            if (Double.TryParse(cell.RawValue, out timespanValue))
+                            if (Double.TryParse(cell.RawValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out timespanValue))
                             {
                                 sum += timespanValue;
 
