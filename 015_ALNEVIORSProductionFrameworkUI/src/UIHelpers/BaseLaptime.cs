@@ -80,12 +80,14 @@ namespace ALNEVIO.RSProduction.Framework.UI.UIHelpers
             laptime.User = _environment.CurrentUser;
             laptime.ClientVersion = TypeHelper.GetAssemblyVersion();
 
+            bool subLapsSuccessful = true;
             foreach (dynamic subLap in lap.Laps)
             {
                // Nested laps run depth first. The first failing nested lap stops the remaining
                // nested laps, but this lap's own pages still run.
                laptime.Successful =  RunLap(subLap);
-                if (!laptime.Successful) break;
+                subLapsSuccessful = laptime.Successful;
+                if (!subLapsSuccessful) break;
             }
 
             try
@@ -99,7 +101,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.UIHelpers
                         pageLaptime.Laptime = laptime;
                     }
                 }
-                laptime.Successful = true;
+                laptime.Successful = subLapsSuccessful;
             }
             catch(Exception)
             {
