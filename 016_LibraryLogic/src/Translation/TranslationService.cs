@@ -427,6 +427,10 @@ namespace Library.Logic.Translation
         /// </summary>
         public void SaveLanguageToXlsx(string folderPath, ILanguage to, ILanguage from, IEnumerable<object> parts = null, bool includeTranslated = false)
         {
+            // Build fieldLookup and entityLookup when this method runs on its own; with no target languages nothing is written.
+            if (fieldLookup == null || entityLookup == null)
+                SaveLanguagesToXlsx(folderPath, Enumerable.Empty<ILanguage>(), from, parts, includeTranslated);
+
             XSSFWorkbook xssfwb = new XSSFWorkbook();
             ISheet sheet = xssfwb.CreateSheet("Translation");
             var row = sheet.CreateRow(0);
