@@ -458,9 +458,9 @@ namespace Component.VeltaRix
                     GuiEditor = (string)data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_GuiEditor).Select(x => x.DataValue).FirstOrDefault() ?? "",
                     DefaultValue = (string)data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_DefaultValue).Select(x => x.DataValue).FirstOrDefault() ?? "",
                     Description = (string)data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_Description).Select(x => x.DataValue).FirstOrDefault() ?? "",
-                    ExecutionType = int.Parse((data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_ExecutionType).Select(x => x.DataValue).FirstOrDefault()).ToString() ?? "0"),
+                    ExecutionType = int.Parse((data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_ExecutionType).Select(x => x.DataValue).FirstOrDefault() ?? "0").ToString()),
                     AutoGenerateFieldEndPoint = bool.Parse((data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_AutoGenerateFieldEndPoint).Select(x => x.DataValue).FirstOrDefault()).ToString()),
-                    Order = long.Parse((data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_Order).Select(x => x.DataValue).FirstOrDefault()).ToString() ?? "0"),
+                    Order = long.Parse((data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_Order).Select(x => x.DataValue).FirstOrDefault() ?? "0").ToString()),
                     EndPointId =
                           data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_EndpointId).Select(x => x.DataValue).FirstOrDefault() != null && data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_EndpointId).Select(x => x.DataValue).FirstOrDefault().ToString() != "" ?
                             new Guid(data.Where(x => x.FieldDefinitionId == RSEntityTypes.RSFieldDefinition_EndpointId).Select(x => x.DataValue).FirstOrDefault().ToString()) : Guid.Empty,
