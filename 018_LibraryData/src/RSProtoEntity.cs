@@ -7,6 +7,7 @@ namespace Library.Data
     /// Wire form of an entity. The ProtoMember numbers are the protobuf field tags, so renumbering
     /// them breaks data already serialised.
     /// </summary>
+    [ProtoContract]
     public class RSProtoEntity
     {
         [ProtoMember(1)]
