@@ -251,7 +251,7 @@ namespace MQTTBroker
                     return;
                 }
 
-                if (MQTTUser != "" && MQTTPassword != "" && context.Username == MQTTUser && context.Password == MQTTPassword)
+                if (!string.IsNullOrEmpty(MQTTUser) && !string.IsNullOrEmpty(MQTTPassword) && context.Username == MQTTUser && context.Password == MQTTPassword)
                 {
                     context.ReasonCode = MqttConnectReasonCode.Success; // Success
                     Environment.Log.Information($"MQTT local set user {context.ClientId} connected successfully.", "MQTTBrokerComponent");
