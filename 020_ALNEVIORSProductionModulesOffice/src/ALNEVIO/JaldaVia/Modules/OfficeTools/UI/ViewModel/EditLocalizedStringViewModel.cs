@@ -67,7 +67,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                             addItem.Value = sssh[1];
                         }
                     }
-                    else if (!ss.Contains("§") && !ss.Contains("|"))
+                    else if (Value == null || (!Value.Contains("§") && !Value.Contains("|")))
                     {
                         addItem.Value = Value;
                     }
