@@ -25,6 +25,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel {
                 // created for them.
                 if (!string.IsNullOrEmpty(oMeasurePointContainer.Name)) {
                     dynamic newOP = null;
+                    bool isNewMeasurePoint = oMeasurePointContainer.MeasurePoint == null;
 
                     // Only points without a unit yet get a new unit, configuration and inputs.
                     // Existing units keep their settings and only get menus and report flags
@@ -124,13 +125,15 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel {
                     oMeasurePointContainer.MeasurePoint.Name = oMeasurePointContainer.Name;
                     model.Save(oMeasurePointContainer.MeasurePoint);
                     model.Save(newOP);
-                    // Every named point gets a one-minute stop ending at now, including points
-                    // that already existed, so each pass through this step adds one more stop.
-                    dynamic newStop = model.CreateNew(RSEntityTypes.RSCategorizedStop);
-                    newStop.IntervalStart = now.AddMinutes(-1);
-                    newStop.IntervalEnd = now;
-                    newStop.ProducingUnit = oMeasurePointContainer.MeasurePoint;
-                    model.Save(newStop);
+                    // Every newly created point gets a one-minute initial stop ending at now;
+                    // points that already existed get none.
+                    if (isNewMeasurePoint) {
+                        dynamic newStop = model.CreateNew(RSEntityTypes.RSCategorizedStop);
+                        newStop.IntervalStart = now.AddMinutes(-1);
+                        newStop.IntervalEnd = now;
+                        newStop.ProducingUnit = oMeasurePointContainer.MeasurePoint;
+                        model.Save(newStop);
+                    }
                 }
             }
             
