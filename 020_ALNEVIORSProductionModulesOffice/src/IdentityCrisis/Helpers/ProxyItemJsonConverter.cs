@@ -34,7 +34,7 @@ namespace IdentityCrisis.Helpers
             Guid guid;
             // Only a string token that parses as a Guid is looked up. Other tokens, and ids the
             // model does not know, fall through.
-            if (reader.Value != null && reader.ValueType == typeof(string) && Guid.TryParse(reader.Value as string, out guid))
+            if (objectType != typeof(string) && reader.Value != null && reader.ValueType == typeof(string) && Guid.TryParse(reader.Value as string, out guid))
             {
                 IRSProxyItem item = environment.Model.GetItem(guid);
                 if (item != null)
