@@ -211,7 +211,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.JALVOLIA.ViewModel
             }
 
 
-            ((System.Collections.Generic.IDictionary<String, Object>)expando).Add(RemoveIllegalChars(property), value);
+            ((System.Collections.Generic.IDictionary<String, Object>)expando)[RemoveIllegalChars(property)] = value;
 
 
         }
@@ -223,7 +223,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.JALVOLIA.ViewModel
 
         /// <summary>
         /// Strips characters unusable in a bound column name, e.g. "Temp (C.)" becomes "Temp C".
-        /// Two names that collapse to the same key make the expando Add throw.
+        /// Two names that collapse to the same key share one expando entry, the later value replacing the earlier.
         /// </summary>
         public string RemoveIllegalChars(string p)
         {
