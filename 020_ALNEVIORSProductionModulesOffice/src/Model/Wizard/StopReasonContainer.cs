@@ -30,7 +30,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard
             StopReason = stopReason;
 
             dynamic sr = stopReason as dynamic;
-            Name = sr.ReasonName;
+            name = sr.ReasonName;
+            NotifyPropertyChanged("Name");
             Color = sr.Color;
 
 
@@ -65,8 +66,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Model.Wizard
             get { return name; }
             set
             {
-                // Because the field starts null, the first load also counts as a change and can
-                // clear the categories.
+                // Loading a reason sets the field directly, so only later edits count as a change
+                // and can clear the categories.
                 if (name != value)
                 {
                     name = value;
