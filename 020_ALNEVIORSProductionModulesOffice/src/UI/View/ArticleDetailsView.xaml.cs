@@ -59,6 +59,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View {
                     }
                 }
                 catch (Exception) {
+                    this.LayoutUpdated -= new EventHandler(DetailsView_Loaded);
+                    _initialized = true;
                 }
             }
         }
