@@ -17,6 +17,9 @@ namespace CefSharp.Wpf
         public string Address { get; private set; }
         public string Html { get; private set; }
         public bool IsLoading { get; private set; }
+        /// <summary>Without an engine there is nothing to create: the browser counts as created at once.</summary>
+        public bool IsBrowserInitialized { get { return true; } }
+        public event System.Windows.DependencyPropertyChangedEventHandler IsBrowserInitializedChanged;
 
         public IBrowser GetBrowser() { return this; }
 

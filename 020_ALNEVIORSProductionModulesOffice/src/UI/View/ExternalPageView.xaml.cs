@@ -20,6 +20,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
     public partial class ExternalPageView : UserControl, IExternalPageView
     {
         private bool loadingState = false;
+        private bool waitingForBrowser = false;
 
         /// <summary>
         /// Static, so the last applied proxy setting is shared by every instance of this view and a
@@ -74,6 +75,15 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
 
         private void webBrowser_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!webBrowser.IsBrowserInitialized)
+            {
+                if (!waitingForBrowser)
+                {
+                    waitingForBrowser = true;
+                    webBrowser.IsBrowserInitializedChanged += (s, a) => { if (webBrowser.IsBrowserInitialized) webBrowser_Loaded(s, null); };
+                }
+                return;
+            }
 
             var ds = Environment.Current.Container.Resolve<ILocalDataStore>();
 
