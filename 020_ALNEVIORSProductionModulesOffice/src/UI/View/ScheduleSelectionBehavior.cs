@@ -63,7 +63,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View
                         ShiftInstance target_itemInstance = (state.CurrentSelected as ShiftInstance) ??
                             state.CurrentSelectedAppointments.FirstOrDefault() as ShiftInstance;
 
-                        if (target_itemInstance.Schedule != null && target_itemInstance != null)
+                        if (target_itemInstance != null && target_itemInstance.Schedule != null)
                         {
                             // A click on another schedule, or on the same schedule while it is not
                             // marked selected, selects that whole schedule.
