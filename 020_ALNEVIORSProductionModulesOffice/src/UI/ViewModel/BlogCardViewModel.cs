@@ -11,6 +11,7 @@ using ALNEVIO.RSProduction.Modules.OfficeTools.UI.View;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -206,7 +207,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     {
                         Title = (string)x.Element("title"),
                         Link = (string)x.Element("link"),
-                        PublishedDate = (DateTime)x.Element("pubDate"),
+                        PublishedDate = DateTime.Parse((string)x.Element("pubDate"), CultureInfo.InvariantCulture),
                         ImageSrc = x.Element("description") != null ? Regex.Match(x.Element("description").Value, "<img.+?src=[\"'](.+?)[\"'].*?>", RegexOptions.IgnoreCase).Groups[1].Value : @"/RSPResource;component/Images/gs-chaos-net.png",
                         Priority = 100 - RSSFeedOffset++,
                     })
