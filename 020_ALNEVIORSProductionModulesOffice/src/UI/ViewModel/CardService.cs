@@ -488,9 +488,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 }
 
                 if (shownCard.Scope != null &&
-                    !cardInstances.Any(x => x.Scope.Equals(shownCard.Scope) && x.TypeName == shownCard.TypeName))
+                    !cardInstances.Any(x => !ReferenceEquals(x, shownCard) && x.Scope.Equals(shownCard.Scope) && x.TypeName == shownCard.TypeName))
                 {
-                    cardInstances.Add(shownCard);
+                    if (!cardInstances.Contains(shownCard))
+                    {
+                        cardInstances.Add(shownCard);
+                    }
                     if (triggerAutosave)
                     {
                         saveCardsOffThread = true;
