@@ -154,6 +154,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 // its new shifts in one call.
                 scheduleTemplate = _model.CreateNew(RSEntityTypes.RSScheduleTemplate);
                 items.Add(scheduleTemplate);
+                CurrentScheduleTemplateCreation.RSBaseItem = scheduleTemplate;
+                isNew = false;
             }
             else
             {
@@ -182,6 +184,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                         shiftItem.Schedule = scheduleTemplate;
                         shiftItem.ShiftType = shift.ShiftBase.RSBaseItem;
                         items.Add(shiftItem);
+                        shift.RSBaseItem = shiftItem;
                         changed = true;
                     }
                     
@@ -190,6 +193,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     TypeHelper.CopyProperties(typeof(ShiftInstance), shift,shiftItem);
                     shiftItem.IntervalStart = ((AppointmentBase)shift).Start;
                     shiftItem.IntervalEnd = ((AppointmentBase)shift).End;
+                    (shift as AppointmentBase).Start = (shift as AppointmentBase).Start.AddYears(1001);
+                    (shift as AppointmentBase).End = (shift as AppointmentBase).End.AddYears(1001);
                     // Existing shifts are saved one by one, immediately. New shifts wait for the
                     // batch save at the end.
                     if (!changed)
