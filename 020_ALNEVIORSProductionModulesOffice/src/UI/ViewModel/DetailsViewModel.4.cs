@@ -30,7 +30,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             {
                 string tab = item.Tab;
                 // Fields with an empty tab name are grouped under "1General".
-                if (tab == "")
+                if (string.IsNullOrEmpty(tab))
                 { tab = "1General"; }
                 if (!CategorizedFields.ContainsKey(tab))
                 { CategorizedFields.Add(tab, new List<object>()); }
