@@ -85,10 +85,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
         public override bool IsConfigured()
         {
-            // A count is never negative, so this check always returns true, even when there are no
-            // forms.
+            // The step counts as configured only when at least one form exists.
             int count = model.GetItems(RSEntityTypes.RSForm, true).Count;            
-            return count >= 0;
+            return count > 0;
         }
 
         #endregion
