@@ -93,25 +93,28 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             {
                 var dataColumn = AllColumns
                    .FirstOrDefault(x => x.FieldDefinition.Caption.RemoveIllegalChars() == sortingColumn.UniqueName);
-                // The view keeps at most one sort rule in use: the first existing one is
-                // overwritten and others are left as they are.
-                dynamic sortSetting = ((RSReferenceCollectionBase)settings.SortSettings).FirstOrDefault();
-                if (sortSetting == null)
+                if (dataColumn != null)
                 {
-                    sortSetting = _environment.Model.CreateNew(new Guid("abae35e5-f09a-4084-abdf-f223aaa1fd68"));
-                    sortSetting.ViewSettings.Add(settings);
+                    // The view keeps at most one sort rule in use: the first existing one is
+                    // overwritten and others are left as they are.
+                    dynamic sortSetting = ((RSReferenceCollectionBase)settings.SortSettings).FirstOrDefault();
+                    if (sortSetting == null)
+                    {
+                        sortSetting = _environment.Model.CreateNew(new Guid("abae35e5-f09a-4084-abdf-f223aaa1fd68"));
+                        sortSetting.ViewSettings.Add(settings);
+                    }
+                    var field = _environment.Model.GetItems(RSEntityTypes.RSFieldDefinition, true).FirstOrDefault(x => x.ID == dataColumn.FieldDefinition.ID || x.ID == dataColumn.FieldDefinition.ReferenceEndpointID);
+                    sortSetting.FieldDefinition = field;
+                    if (sortingColumn.SortingState == SortingState.Descending)
+                    {
+                        sortSetting.Descending = true;
+                    }
+                    else
+                    {
+                        sortSetting.Descending = false;
+                    }
+                    _environment.Model.Save(sortSetting);
                 }
-                var field = _environment.Model.GetItems(RSEntityTypes.RSFieldDefinition, true).FirstOrDefault(x => x.ID == dataColumn.FieldDefinition.ID || x.ID == dataColumn.FieldDefinition.ReferenceEndpointID);
-                sortSetting.FieldDefinition = field;
-                if (sortingColumn.SortingState == SortingState.Descending)
-                {
-                    sortSetting.Descending = true;
-                }
-                else
-                {
-                    sortSetting.Descending = false;
-                }
-                _environment.Model.Save(sortSetting);
             }
             else
             {
