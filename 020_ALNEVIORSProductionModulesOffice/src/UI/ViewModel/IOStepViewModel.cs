@@ -188,10 +188,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 				try
 				{
 					dynamic configuration = container.MeasurePoint.ProducingUnitConfiguration;
-					// The null-conditional yields null when there is no configuration, and a null
-					// condition on a dynamic if throws at run time. The catch below handles this
-					// and skips the remaining checks for that measure point.
-					if (configuration?.FooterMenuItems.Contains(model.GetItem(DataRepositoryShared.RSInstances.OPMenuStops)))
+					// A missing configuration is checked first, so the menu lookup is skipped and
+					// the remaining checks for that measure point still run.
+					if (configuration != null && configuration.FooterMenuItems.Contains(model.GetItem(DataRepositoryShared.RSInstances.OPMenuStops)))
 					{
 						container.IOInterfaceConfigured = true;
 					}
@@ -200,7 +199,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 					// so any exception stops the rest for this container and leaves its later
 					// flags false.
 					configuration = container.MeasurePoint.ProducingUnitConfiguration;
-					if (configuration?.FooterMenuItems.Contains(model.GetItem(DataRepositoryShared.RSInstances.OPMenuManualStopRegistration)))
+					if (configuration != null && configuration.FooterMenuItems.Contains(model.GetItem(DataRepositoryShared.RSInstances.OPMenuManualStopRegistration)))
 					{
 						container.ManualConfigured = true;
 					}
