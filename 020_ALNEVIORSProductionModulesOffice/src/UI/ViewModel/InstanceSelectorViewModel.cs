@@ -84,9 +84,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 // Return with nothing selected picks the first filtered entry, so typing a filter
                 // and pressing Return chooses the top match. If the filtered list is empty or
                 // unset, the callback runs with no selection.
-                if (!this.AvailableEntities.Any(x => x.IsSelected == true))
+                if (this.AvailableEntities?.Any(x => x.IsSelected == true) != true)
                 {
-                    object firstAvailableEntity = this.FilteredAvailableEntities.FirstOrDefault();
+                    object firstAvailableEntity = this.FilteredAvailableEntities?.FirstOrDefault();
                     if (firstAvailableEntity != null)
                     {
                         (firstAvailableEntity as SelectableEntity).IsSelected = true;
@@ -216,7 +216,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 }
                 else 
                 {
-                    this.selectionComplete?.Invoke(selectedEntities.FirstOrDefault());
+                    this.selectionComplete?.Invoke(selectedEntities?.FirstOrDefault());
                 }
 
             }
