@@ -262,7 +262,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     entitySource.Items.Add(newEntityItem);
                     //get inner entities and build node, if the value is an entity instead of a collection
                     var reference = prop.GetValue(check.Content, null);
-                    var previousItems = (entitySource.Tag as List<Guid>) ?? new List<Guid>();
+                    var previousItems = new List<Guid>((entitySource.Tag as List<Guid>) ?? new List<Guid>());
                     // Adds the current entity to the path so its descendants can detect a loop
                     // back to it.
                     previousItems.Add(((IRSProxyItem)check.Content).ID);
