@@ -222,8 +222,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
       lock (locker)
       {
         Searching = true;
-        if (cancelTaskToken == null)
-          cancelTaskToken = new CancellationTokenSource();
+        if (cancelTaskToken != null)
+          cancelTaskToken.Cancel();
+        cancelTaskToken = new CancellationTokenSource();
 
         CancellationToken ct = cancelTaskToken.Token;
         // Scripts always receive the term lower-cased and trimmed. The stored searchTerm keeps its
@@ -247,6 +248,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // cancelled run leaves it set.
             dispatch.Invoke(() =>
             {
+              if (ct.IsCancellationRequested)
+                return;
               NotifyPropertyChanged(() => ActiveStartSections);
               if (ActiveStartSections.Count == 0)
               {
