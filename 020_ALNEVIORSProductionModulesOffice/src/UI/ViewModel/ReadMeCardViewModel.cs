@@ -56,7 +56,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // A read-me item whose page is the web I/O integration page yields no card unless web
             // I/O is not configured yet; once any producing unit uses a web-service I/O gateway
             // input, the hint is dropped by returning null.
-            if (scope != null && ((dynamic)scope).Page.ID == RSInstances.IntegrateWithWebIO && !IsWebIOConfigured())
+            if (scope != null && ((dynamic)scope).Page.ID == RSInstances.IntegrateWithWebIO && IsWebIOConfigured())
                 return result;
             result = this.ResolveWithoutView<ReadMeCardViewModel>();
             result.Scope = scope;
