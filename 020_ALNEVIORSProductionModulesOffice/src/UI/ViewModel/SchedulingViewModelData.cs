@@ -204,7 +204,13 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                                 if (!section.ShiftInstances.Contains(shift))
                                 {
                                     obj2.Section = section.RSBaseItem;
+                                    obj2.ProducingUnit = null;
                                 }
+                            }
+                            else if (!section.ShiftInstances.Contains(shift))
+                            {
+                                obj2.Section = null;
+                                obj2.ProducingUnit = null;
                             }
                         }
                         else if (resource is Measurement)
