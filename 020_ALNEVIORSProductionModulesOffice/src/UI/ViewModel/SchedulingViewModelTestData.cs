@@ -216,7 +216,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     }
 
                     // Duration is 0 to 4 whole days. An end on Sunday goes back one day and an end
-                    // on Monday goes back two days, to Saturday.
+                    // on Monday after a weekend goes back two days, to Saturday.
                     var ts = TimeSpan.FromDays(rnd.Next(5));
                     var endTime = date.Add(ts);
                     switch (endTime.DayOfWeek)
@@ -228,7 +228,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                             }
                         case DayOfWeek.Monday:
                             {
-                                endTime = endTime.AddDays(-2);
+                                if (ts.Days > 0)
+                                    endTime = endTime.AddDays(-2);
                                 break;
                             }
                     }
