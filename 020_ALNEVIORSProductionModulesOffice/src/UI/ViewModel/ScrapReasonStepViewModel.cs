@@ -181,9 +181,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                         //Just update
                         else
                         {
-                            // Only the name is copied back for an existing reason; a changed color
-                            // is not written to it.
+                            // The name and color are copied back for an existing reason.
                             sr.ScrapReason.ReasonName = sr.Name;
+                            sr.ScrapReason.Color = sr.Color;
                         }
                         model.Save(sr.ScrapReason);
                     }

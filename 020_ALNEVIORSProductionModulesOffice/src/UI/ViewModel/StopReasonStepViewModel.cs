@@ -225,9 +225,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                         }
                         else
                         {
-                            // Only the name is written back for existing reasons. Colour changes
-                            // on the container are not copied.
+                            // The name and colour are written back for existing reasons.
                             item.StopReason.ReasonName = item.Name;
+                            item.StopReason.Color = item.Color;
                         }
 
                         this.model.Save(item.StopReason);
