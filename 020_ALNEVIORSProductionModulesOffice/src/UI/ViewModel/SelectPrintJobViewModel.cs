@@ -219,11 +219,14 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
         protected override void Dispose(bool disposing)
         {
-            // Reports is created in WakingUp, so disposing an instance that never woke up throws
-            // here on a null collection.
-            foreach (ViewModelBase viewModelBase in Reports)
+            // Reports is created in WakingUp, so an instance that never woke up has no
+            // collection to walk here.
+            if (Reports != null)
             {
-                viewModelBase.Dispose();
+                foreach (ViewModelBase viewModelBase in Reports)
+                {
+                    viewModelBase.Dispose();
+                }
             }
             base.Dispose(disposing);
         }
