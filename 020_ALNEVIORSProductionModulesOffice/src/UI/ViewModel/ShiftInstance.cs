@@ -51,8 +51,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             
             // An open interval with no IntervalEnd ends at the current time.
             this.End = (System.DateTime)(((dynamic)RSBaseItem).IntervalEnd ?? ALNEVIO.RSProduction.Data.Client.Model.RSDateTime.Now);
-            // The Start and End setters above mark the instance dirty, so the flag is cleared last
-            // to load clean.
+            // The Start and End setters above mark the instance dirty and moved, so the flags are
+            // cleared last to load clean.
+            ShiftMoved = false;
             IsDirty = false;
         }
 
