@@ -82,5 +82,18 @@ namespace Tests
             Assert.Equal(new[] { 0 }, whole.Select(x => x.IntervalStart.Value.Hour));
             Assert.Equal(new[] { Day.AddHours(6), Day.AddHours(4) }, partial.Select(x => x.IntervalEnd.Value));
         }
+
+        [Fact]
+        public void SpeedLossCalculatorStartsTheBlocksAfterACategorizedBlockEndingMidHourOnTheGrid()
+        {
+            var oee = new Oee { ProductionTimeDuration_data = 3600, PerformanceLoss_data = 20 };
+            var unit = Unit(new Dictionary<int, Oee> { [4] = oee, [12] = oee, [16] = oee });
+            unit.CategorizedSpeedLosses.Add(new SpeedLossBlock { IntervalStart = Day.AddHours(8), IntervalEnd = Day.AddHours(10.5) });
+
+            var losses = SpeedLossCalculator.GetSpeedLossInPeriod(unit, Day.AddHours(6), Day.AddHours(20), onlyNotCategorized: true).Cast<SpeedLossBlock>();
+
+            // After the block ending 10:30 the next ones start at the 4-hour grid's 12:00 and 16:00.
+            Assert.Equal(new[] { Day.AddHours(16), Day.AddHours(12), Day.AddHours(4) }, losses.Select(x => x.IntervalStart.Value));
+        }
     }
 }
