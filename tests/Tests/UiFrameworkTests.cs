@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
+using ALNEVIO.RSProduction.Framework.Infrastructure.Messages;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
+using ALNEVIO.RSProduction.Framework.Scripting;
 using ALNEVIO.RSProduction.Framework.UI.Data;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Framework.UI.Services;
+using ALNEVIO.RSProduction.Framework.UI.UIHelpers;
 using ALNEVIO.RSProduction.Modules.ClientStartup;
 using ALNEVIO.RSProduction.Modules.ClientStartup.ViewModel;
 using DataRepositoryShared;
@@ -107,6 +113,55 @@ namespace Tests
             var header = new Telerik.Windows.Controls.GridView.GridViewElementExportingToDocumentEventArgs(Telerik.Windows.Controls.GridView.ExportElement.HeaderCell, double.NaN);
             Library.GUIControls.Helpers.ExcelExportHelper.HandleElementExportingToDocument(null, header);
             Assert.Equal(double.NaN, header.Value);
+        }
+
+        public class Lap
+        {
+            public List<object> Laps { get; set; } = new List<object>();
+            public List<object> Pages { get; set; } = new List<object>();
+            public int LapRuns { get; set; } = 1;
+        }
+
+        public class LapTime : RSProxyItem
+        {
+            public DateTime IntervalStart { get; set; }
+            public DateTime IntervalEnd { get; set; }
+            public object Lap { get; set; }
+            public bool Successful { get; set; }
+            public object User { get; set; }
+            public string ClientVersion { get; set; }
+            public int Duration { get; set; }
+            public int ExecutedOrder { get; set; }
+            public object EntityReference { get; set; }
+            public object Laptime { get; set; }
+        }
+
+        [Fact]
+        public void Laptime_ALapWhoseNestedLapFailsIsSavedAndReturnedAsFailed()
+        {
+            var good = new RSProxyItem { ID = Guid.NewGuid() };
+            var broken = new RSProxyItem { ID = Guid.NewGuid() };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.CreateNew(It.IsAny<Guid>())).Returns(() => new LapTime());
+            var saved = new List<LapTime>();
+            model.Setup(m => m.Save(It.IsAny<IRSProxyItem>())).Callback<IRSProxyItem>(i => saved.Add((LapTime)i));
+            // A page reports loaded through the message's callback; the broken page fails to open.
+            var messenger = new Mock<IMessenger>();
+            messenger.Setup(m => m.Send(It.IsAny<NavigateMessage>())).Callback<NavigateMessage>(msg =>
+            {
+                if ((Guid)msg.Destination == broken.ID) throw new InvalidOperationException("page does not open");
+                ((LaptimeNavigateMessage)msg).callBack();
+            });
+            var container = Container();
+            container.RegisterInstance(Mock.Of<IEnvironment>(e => e.Model == model.Object));
+            container.RegisterInstance(messenger.Object);
+            container.RegisterInstance(new Mock<IPythonHost>().Object);
+
+            var nested = new Lap { Pages = { broken } };
+            var lap = new Lap { Laps = { nested }, Pages = { good } };
+            Assert.False(new BaseLaptime(container).RunLap(lap));
+            Assert.Equal(new[] { nested, lap }, saved.Where(s => s.Lap != null).Select(s => s.Lap));
+            Assert.All(saved.Where(s => s.Lap != null), s => Assert.False(s.Successful));
         }
     }
 }
