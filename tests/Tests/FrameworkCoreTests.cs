@@ -233,5 +233,27 @@ namespace Tests
             Assert.IsType(new TypeResolver().Resolve("ALNEVIO.RSProduction.Framework.Data.ProxyTypes." + machineID), machine);
             Assert.Equal(42, machine.GetType().GetMethod("Scaled").Invoke(machine, new object[] { 14 }));
         }
+
+        public class LanguageString { public string Key { get; set; } public string Value { get; set; } }
+        public class LanguageItem : RSProxyItem { public List<LanguageString> LanguageStrings { get; } = new List<LanguageString>(); }
+        public class Definition : RSProxyItem
+        {
+            public string Name { get; set; }
+            public override string Caption => Name;
+            public Definition EntityType { get; set; }
+        }
+
+        // Before any language is chosen, a field's text comes from the fallback language.
+        [Fact]
+        public void FieldTranslationBeforeALanguageIsSetComesFromTheFallbackLanguage()
+        {
+            var english = new LanguageItem { ID = Guid.NewGuid(), LanguageStrings = { new LanguageString { Key = "FIELD_MACHINE_NAME", Value = "Machine name" } } };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.GetItems(RSEntityTypes.RSLanguage, true)).Returns(new List<IRSProxyItem> { english });
+            // The client library has a class of the same name, so the framework's is taken from its assembly.
+            dynamic localization = Activator.CreateInstance(typeof(ILocalizationService).Assembly.GetType("ALNEVIO.RSProduction.Framework.Services.LocalizationService"), model.Object, new Log(), null);
+
+            Assert.Equal("Machine name", (string)localization.GetFieldTranslation(new Definition { Name = "Name", EntityType = new Definition { Name = "Machine" } }));
+        }
     }
 }

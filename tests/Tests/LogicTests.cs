@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
+using System.IO;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.License;
 using ALNEVIO.RSProduction.Framework.Services;
 using DataRepositoryShared;
 using Library.Logic;
+using Library.Logic.Translation;
 using Moq;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace Tests
@@ -70,6 +73,47 @@ namespace Tests
             Assert.Equal(new IRSProxyItem[] { a, b }, service.GetMostRecentlyVisited(user, 2));
             Assert.Equal(new IRSProxyItem[] { c }, service.GetFrequentlyVisited(user, 2));
             Assert.Equal(new IRSProxyItem[] { a, b }, service.GetFrequentlyVisited(user, 2, true));
+        }
+
+        public class Definition : RSProxyItem
+        {
+            public string Name { get; set; }
+            public override string Caption => Name;
+            public Definition EntityType { get; set; }
+            public bool IsReference { get; set; }
+            public string DestinationCaption { get; set; }
+            public List<object> Parts { get; set; } = new List<object>();
+        }
+
+        // The export of one language on its own, limited to a part, keeps the field text of that part.
+        [Fact]
+        public void OneLanguageExportedOnItsOwnKeepsTheFieldsOfThePart()
+        {
+            var part = new object();
+            var machine = new Definition { Name = "Machine", Parts = { part } };
+            var field = new Definition { Name = "Name", EntityType = machine, Parts = { part } };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.GetItems(RSEntityTypes.RSEntityDefinition, true)).Returns(new List<IRSProxyItem> { machine });
+            model.Setup(m => m.GetItems(RSEntityTypes.RSFieldDefinition, true)).Returns(new List<IRSProxyItem> { field });
+            var english = new Language { ID = Guid.NewGuid(), Name = "English", Translations = { new Translation { Key = "FIELD_MACHINE_NAME", Value = "Name" } } };
+            var swedish = new Language { ID = Guid.NewGuid(), Name = "Swedish" };
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                new TranslationService(model.Object, null).SaveLanguageToXlsx(folder, swedish, english, new List<object> { part });
+
+                using (var file = File.OpenRead(Path.Combine(folder, "Swedish.xlsx")))
+                {
+                    var row = new XSSFWorkbook(file).GetSheet("Translation").GetRow(2);
+                    Assert.Equal("Name", row.GetCell(1).StringCellValue);
+                    Assert.Equal("FIELD_MACHINE_NAME", row.GetCell(3).StringCellValue);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
