@@ -62,5 +62,39 @@ namespace Tests
             Assert.Single(vm.Forms);
             Assert.Equal(30, vm.FormsCollections[unitB].FormsDisplayTime);
         }
+
+        public class FormViewModel
+        {
+            public object FormData { get; set; }
+            public bool Awake { get; private set; }
+            public void Wakeup() { Awake = true; }
+            public void Sleep() { Awake = false; }
+        }
+
+        [Fact]
+        public void FormAddedForAnotherUnitWhileInactivePutsTheOpenFormToSleep()
+        {
+            var unitA = new Unit { ID = Guid.NewGuid() };
+            var unitB = new Unit { ID = Guid.NewGuid() };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.GetItems(RSEntityTypes.RSProducingUnit, true)).Returns(new List<IRSProxyItem> { unitA, unitB });
+            model.Setup(m => m.GetItems(RSEntityTypes.RSFormData, true)).Returns(new List<IRSProxyItem>());
+            var environment = new Mock<IEnvironment>();
+            environment.Setup(e => e.Model).Returns(model.Object);
+            environment.Setup(e => e.Terminal).Returns(new object());
+            var container = new UnityContainer();
+            container.RegisterInstance(new Mock<IDispatcherHelper>().Object);
+            container.RegisterInstance(new Mock<ILog>().Object);
+            var vm = new FormsCollectionViewModel(container, new Mock<ILog>().Object, environment.Object);
+            var first = new FormViewModel();
+            var second = new FormViewModel();
+
+            vm.AddForm(first, unitA);
+            vm.AddForm(second, unitB);
+
+            Assert.Same(unitB, vm.SelectedProducingUnit);
+            Assert.False(first.Awake);
+            Assert.True(second.Awake);
+        }
     }
 }

@@ -84,6 +84,24 @@ namespace Tests
             Assert.Empty(machine.WorkOrders);
         }
 
+        public class Page : RSProxyItem
+        {
+            public RSReferenceCollectionBase PageParameters { get; set; } = new RSReferenceCollectionBase();
+        }
+
+        [Fact]
+        public void ViewModelTakesThePageParametersByCaption()
+        {
+            var machine = new Machine();
+            var page = new Page { BaseTypeID = RSEntityTypes.RSPage };
+            page.PageParameters.InternalAdd(machine);
+            var viewModel = new RSViewModelProxyItem();
+
+            viewModel.TrySetParameters(page);
+
+            Assert.Same(machine, viewModel.Parameters["Machine"]);
+        }
+
         public class Competence
         {
             public int Minstakompetens { get; set; }

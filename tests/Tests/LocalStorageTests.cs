@@ -79,6 +79,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ProtoBufStorageForgetsChangesOnceAllAreSent()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IDispatcherHelper>(new NoDispatcher());
+            container.RegisterInstance<ISerializeHelper>(new NoSerializer());
+            var storage = new ProtoBufLocalStorage(new Log(), container, _dir, "Office", 7);
+            storage.SaveNotSentChanges(NewEntityChange());
+
+            storage.SaveNotSentChanges(new List<ChangeBase>());
+
+            Assert.Empty(new ProtoBufLocalStorage(new Log(), container, _dir, "Office", 7).LoadNotSaveChanges());
+        }
+
+        [Fact]
         public void XmlStorageKeepsChangeWithNewEntityInProgramFolder()
         {
             // The XML storage writes beside the program, so it runs in a domain whose program folder is the temp dir.

@@ -4,6 +4,7 @@ using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Workflow;
 using ALNEVIO.RSProduction.Framework.Workflow.Actions;
 using ALNEVIO.RSProduction.Framework.Workflow.ComponentModel;
+using Moq;
 using Unity;
 using Xunit;
 
@@ -103,6 +104,23 @@ namespace Tests
             var result = executor.Execute(workflow);
 
             Assert.IsType<InvalidOperationException>(result.UnhandledException);
+        }
+
+        [Fact]
+        public void StepTypeKnownOnlyByItsFullNameIsFoundAheadOfAnotherResolver()
+        {
+            var fullName = typeof(DoubleAction).AssemblyQualifiedName;
+            var first = new Mock<ITypeResolver>();
+            first.Setup(r => r.Resolve(fullName)).Returns(typeof(DoubleAction));
+            var container = new UnityContainer();
+            container.RegisterInstance<ILog>(new Log());
+            container.RegisterInstance(first.Object);
+            var factory = new ComponentFactory(container);
+            factory._typeResolvers.Add(new Mock<ITypeResolver>().Object);
+
+            var step = factory.CreatePrimitiveComponent("double", fullName);
+
+            Assert.Equal(typeof(DoubleAction).FullName, step.Description);
         }
     }
 }
