@@ -399,6 +399,18 @@ namespace Library.Logic.Translation
         /// </summary>
         public void SaveLanguagesToXlsx(string folderPath, IEnumerable<ILanguage> to, ILanguage from, IEnumerable<object> parts = null, bool includeTranslated = false)
         {
+            // Loop through each target language provided
+            foreach (var target in to)
+            {
+                SaveLanguageToXlsx(folderPath, target, from, parts, includeTranslated);
+            }
+        }
+
+        /// <summary>
+        /// Save translations of a language to an Excel file named after the language.
+        /// </summary>
+        public void SaveLanguageToXlsx(string folderPath, ILanguage to, ILanguage from, IEnumerable<object> parts = null, bool includeTranslated = false)
+        {
             // Ensure fieldLookup and entityLookup are not null
             if (fieldLookup == null || entityLookup == null)
             {
@@ -414,22 +426,6 @@ namespace Library.Logic.Translation
                     fieldLookup.Add(item.Key, item.Value);
                 }
             }
-
-            // Loop through each target language provided
-            foreach (var target in to)
-            {
-                SaveLanguageToXlsx(folderPath, target, from, parts, includeTranslated);
-            }
-        }
-
-        /// <summary>
-        /// Save translations of a language to an Excel file named after the language.
-        /// </summary>
-        public void SaveLanguageToXlsx(string folderPath, ILanguage to, ILanguage from, IEnumerable<object> parts = null, bool includeTranslated = false)
-        {
-            // Build fieldLookup and entityLookup when this method runs on its own; with no target languages nothing is written.
-            if (fieldLookup == null || entityLookup == null)
-                SaveLanguagesToXlsx(folderPath, Enumerable.Empty<ILanguage>(), from, parts, includeTranslated);
 
             XSSFWorkbook xssfwb = new XSSFWorkbook();
             ISheet sheet = xssfwb.CreateSheet("Translation");

@@ -51,11 +51,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
             // KeyboardText is set before KeyboardType. A type change triggers GenerateLayout,
             // which leaves the text unchanged. A message carrying the current type causes no
             // rebuild, because a dependency property reports only real changes.
-            Messenger.Default.Register<KeyboardMessage>(this, message =>
-                                                              {
-                                                                  KeyboardText = message.Text;
-                                                                  KeyboardType = message.KeyboardType;
-                                                              });
+            Messenger.Default.Register<KeyboardMessage>(this, OnKeyboardMessage);
+        }
+
+        void OnKeyboardMessage(KeyboardMessage message)
+        {
+            KeyboardText = message.Text;
+            KeyboardType = message.KeyboardType;
         }
 
         void RSOnScreenKeyboard_Unloaded(object sender, RoutedEventArgs e)
@@ -89,11 +91,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
                 }
             }
             Messenger.Default.Unregister(this);
-            Messenger.Default.Register<KeyboardMessage>(this, message =>
-                                                              {
-                                                                  KeyboardText = message.Text;
-                                                                  KeyboardType = message.KeyboardType;
-                                                              });
+            Messenger.Default.Register<KeyboardMessage>(this, OnKeyboardMessage);
             this.Unloaded -= RSOnScreenKeyboard_Unloaded;
             this.Unloaded += RSOnScreenKeyboard_Unloaded;
         }

@@ -57,7 +57,7 @@ namespace ALNEVIO.RSProduction.Framework.Model
                 lResult.AddRange(items.Where(x => x.Category == null).Where(x => x.IsMicroStop).GroupBy(stop => stop.IsMicroStop).Select((g) =>
                 {
                     ReportDataItem item2 = new ReportDataItem();
-                    item2.GroupCaption = "Microstops";
+                    item2.GroupCaption = g.FirstOrDefault().StopReasonCaption;
                     item2.Color = "#CDCDCD";
                     item2.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
                     item2.Field1 = g.Count(); // cnt
@@ -77,7 +77,7 @@ namespace ALNEVIO.RSProduction.Framework.Model
                 lResult.AddRange(items.Where(x => x.Category == null).Where(x => !x.IsMicroStop).GroupBy(stop => stop.IsMicroStop).Select((g) =>
                 {
                     ReportDataItem item2 = new ReportDataItem();
-                    item2.GroupCaption = "Uncategorized";
+                    item2.GroupCaption = g.FirstOrDefault().StopReasonCaption;
                     item2.Color = "#FF0000";
                     item2.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
                     item2.Field1 = g.Count(); // cnt

@@ -103,7 +103,7 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             }
             catch (System.Exception ex)
             {
-                System.Diagnostics.Trace.TraceError(ex.ToString());
+                environment.Log.Error("Failed to load the session data.", ex, "IODataAnalyzer");
                 fetchingData = false;
                 NotifyPropertyChangedGUI("FetchingData");
             }
