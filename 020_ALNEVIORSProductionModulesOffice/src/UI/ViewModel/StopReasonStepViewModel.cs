@@ -163,9 +163,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             IEnumerable<dynamic> reasonSchedules = this.model.GetItems(RSEntityTypes.RSStopReasonSchedule, true).Cast<dynamic>();
 
             List<StopReasonContainer> containers = new List<StopReasonContainer>();
-            // Reads the first schedule's reasons ordered by SortOrder. This assumes at least one
-            // schedule exists; with none, First() throws.
-            foreach (IRSProxyItem item in (reasonSchedules.First().StopReasons as IEnumerable<IRSProxyItem>).OrderBy(x => ((dynamic)x).SortOrder))
+            // Reads the first schedule's reasons ordered by SortOrder. With no schedule, the list
+            // stays empty.
+            foreach (IRSProxyItem item in (reasonSchedules.Any() ? reasonSchedules.First().StopReasons as IEnumerable<IRSProxyItem> : Enumerable.Empty<IRSProxyItem>()).OrderBy(x => ((dynamic)x).SortOrder))
             {
                 containers.Add(new StopReasonContainer(item));
             }
