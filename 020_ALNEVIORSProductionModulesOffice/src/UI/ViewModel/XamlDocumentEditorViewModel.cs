@@ -25,6 +25,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
     public class XamlDocumentEditorViewModel : ViewModelBase, IDetailsViewModel
     {
         dynamic _backendInstance;
+        private bool _saveFailed;
         public string Caption { get { return Item.Caption; } }
         private IUnityContainer _container;
         
@@ -84,6 +85,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 try
                 {
                     
+                    _saveFailed = false;
                     // The content is replaced with a new wrapper built from the edited text.
                     _backendInstance.Content = new DataRepositoryShared.RSXAMLString { Value = Xaml };
                     _container.Resolve<IDataModel>().Save(_backendInstance);
@@ -98,13 +100,19 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // A failure is logged and swallowed, so the window stays open and NewItem
                     // stays unchanged.
                     _container.Resolve<ILog>().UnhandledException(ex, ".ctor");
+                    _saveFailed = true;
                 }
             });
             SaveAndClose = new RelayCommand(() =>
             {
-                // The window closes even when the save failed, because Save catches its own
-                // exceptions.
+                // The window stays open and the user is told when the save failed, because
+                // Save catches its own exceptions.
                 Save.Execute(null);
+                if (_saveFailed)
+                {
+                    MessageBox.Show("The document could not be saved.");
+                    return;
+                }
                 CloseWindow();
             });
 
