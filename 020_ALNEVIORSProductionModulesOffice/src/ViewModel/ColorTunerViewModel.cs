@@ -62,25 +62,25 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
                 // Each string is in WPF's "#AARRGGBB" form, with the first two hex digits giving
                 // opacity. ConvertFromString throws on a malformed string, and the cast to Color
                 // assumes a plain colour result, so any edited value must keep this exact form.
-                Telerik.Windows.Controls.MaterialPalette.Palette.AccentNormalColor = (Color)ColorConverter.ConvertFromString("#FFCAC6C6");
-                Telerik.Windows.Controls.MaterialPalette.Palette.AccentHoverColor = (Color)ColorConverter.ConvertFromString("#81E85F43");
-                Telerik.Windows.Controls.MaterialPalette.Palette.AccentPressedColor = (Color)ColorConverter.ConvertFromString("#FFE85F43");
-                Telerik.Windows.Controls.MaterialPalette.Palette.DividerColor = (Color)ColorConverter.ConvertFromString("#15000000");
-                Telerik.Windows.Controls.MaterialPalette.Palette.IconColor = (Color)ColorConverter.ConvertFromString("#FF1E1E1E");
-                Telerik.Windows.Controls.MaterialPalette.Palette.MainColor = (Color)ColorConverter.ConvertFromString("#FFFAFAFA");
-                Telerik.Windows.Controls.MaterialPalette.Palette.MarkerColor = (Color)ColorConverter.ConvertFromString("#FF111111");
-                Telerik.Windows.Controls.MaterialPalette.Palette.ValidationColor = (Color)ColorConverter.ConvertFromString("#FFD50000");
-                Telerik.Windows.Controls.MaterialPalette.Palette.ComplementaryColor = (Color)ColorConverter.ConvertFromString("#FFE0E0E0");
-                Telerik.Windows.Controls.MaterialPalette.Palette.AlternativeColor = (Color)ColorConverter.ConvertFromString("#FFF5F5F5");
-                Telerik.Windows.Controls.MaterialPalette.Palette.MarkerInvertedColor = (Color)ColorConverter.ConvertFromString("#FF1E1E1E");
-                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryColor = (Color)ColorConverter.ConvertFromString("#FFFAFAFA");
-                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryNormalColor = (Color)ColorConverter.ConvertFromString("#FFCDCDCD");
-                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryFocusColor = (Color)ColorConverter.ConvertFromString("#66E85F43");
-                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryHoverColor = (Color)ColorConverter.ConvertFromString("#25ACACAC");
-                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryPressedColor = (Color)ColorConverter.ConvertFromString("#FFACACAC");
-                Telerik.Windows.Controls.MaterialPalette.Palette.RippleColor = (Color)ColorConverter.ConvertFromString("#FFFFFFFF");
-                Telerik.Windows.Controls.MaterialPalette.Palette.ReadOnlyBackgroundColor = (Color)ColorConverter.ConvertFromString("#00FFFFFF");
-                Telerik.Windows.Controls.MaterialPalette.Palette.ReadOnlyBorderColor = (Color)ColorConverter.ConvertFromString("#FFABABAB");
+                Telerik.Windows.Controls.MaterialPalette.Palette.AccentNormalColor = accentNormalColor = (Color)ColorConverter.ConvertFromString("#FFCAC6C6");
+                Telerik.Windows.Controls.MaterialPalette.Palette.AccentHoverColor = accentHoverColor = (Color)ColorConverter.ConvertFromString("#81E85F43");
+                Telerik.Windows.Controls.MaterialPalette.Palette.AccentPressedColor = accentPressedColor = (Color)ColorConverter.ConvertFromString("#FFE85F43");
+                Telerik.Windows.Controls.MaterialPalette.Palette.DividerColor = dividerColor = (Color)ColorConverter.ConvertFromString("#15000000");
+                Telerik.Windows.Controls.MaterialPalette.Palette.IconColor = iconColor = (Color)ColorConverter.ConvertFromString("#FF1E1E1E");
+                Telerik.Windows.Controls.MaterialPalette.Palette.MainColor = mainColor = (Color)ColorConverter.ConvertFromString("#FFFAFAFA");
+                Telerik.Windows.Controls.MaterialPalette.Palette.MarkerColor = markerColor = (Color)ColorConverter.ConvertFromString("#FF111111");
+                Telerik.Windows.Controls.MaterialPalette.Palette.ValidationColor = validationColor = (Color)ColorConverter.ConvertFromString("#FFD50000");
+                Telerik.Windows.Controls.MaterialPalette.Palette.ComplementaryColor = complementaryColor = (Color)ColorConverter.ConvertFromString("#FFE0E0E0");
+                Telerik.Windows.Controls.MaterialPalette.Palette.AlternativeColor = alternativeColor = (Color)ColorConverter.ConvertFromString("#FFF5F5F5");
+                Telerik.Windows.Controls.MaterialPalette.Palette.MarkerInvertedColor = markerInvertedColor = (Color)ColorConverter.ConvertFromString("#FF1E1E1E");
+                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryColor = primaryColor = (Color)ColorConverter.ConvertFromString("#FFFAFAFA");
+                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryNormalColor = primaryNormalColor = (Color)ColorConverter.ConvertFromString("#FFCDCDCD");
+                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryFocusColor = primaryFocusColor = (Color)ColorConverter.ConvertFromString("#66E85F43");
+                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryHoverColor = primaryHoverColor = (Color)ColorConverter.ConvertFromString("#25ACACAC");
+                Telerik.Windows.Controls.MaterialPalette.Palette.PrimaryPressedColor = primaryPressedColor = (Color)ColorConverter.ConvertFromString("#FFACACAC");
+                Telerik.Windows.Controls.MaterialPalette.Palette.RippleColor = rippleColor = (Color)ColorConverter.ConvertFromString("#FFFFFFFF");
+                Telerik.Windows.Controls.MaterialPalette.Palette.ReadOnlyBackgroundColor = readOnlyBackgroundColor = (Color)ColorConverter.ConvertFromString("#00FFFFFF");
+                Telerik.Windows.Controls.MaterialPalette.Palette.ReadOnlyBorderColor = readOnlyBorderColor = (Color)ColorConverter.ConvertFromString("#FFABABAB");
 
                 // The names passed here must match the property names exactly. A misspelt name
                 // raises no error; the matching editor simply stays unrefreshed.
