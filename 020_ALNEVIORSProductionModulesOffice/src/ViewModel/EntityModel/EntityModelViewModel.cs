@@ -67,6 +67,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.EntityModel
 
         private void BuildGraph()
         {
+            _items = new EntityModelGraph();
+            NotifyPropertyChanged(() => GraphSource);
+
             // No graph is built until a part is chosen, so the constructor call leaves the graph
             // empty.
             if (CurrentPart != null)
