@@ -152,6 +152,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
 
             // Build the settings view
             settingMenues = environment.Model.GetItems(RSEntityTypes.SettingMenu, true);
+            SettingCategoryItems.Clear();
+            SettingCategoryItemsAdvanced.Clear();
             // Only the categories of the menu item this view belongs to are shown on wake-up.
             this.UpdateSettingCategoryItems(base.MenuItem.SettingCategories);
         }
