@@ -219,9 +219,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
                     for (int rowIndex = 1; rowIndex <= sheet.LastRowNum; ++rowIndex)
                     {
                         int index = 0;
-                        // A row that was never written comes back null here. The resulting
-                        // exception becomes the import message.
+                        // A row that was never written comes back null here and is skipped.
                         IRow row = sheet.GetRow(rowIndex);
+                        if (row == null)
+                        {
+                            continue;
+                        }
                         RawImportData data = new RawImportData();
                         data.RowNumber = rowIndex;
 
@@ -462,7 +465,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel
                 catch (Exception e)
                 {
                     this.environment.Log.Error(e.Message, "Export");
-                    this.UpdateImportMessage(e.Message, true);
+                    this.ImportMessage = e.Message;
+                    this.ImportMessageColor = Brushes.Red;
+                    NotifyPropertyChanged("ImportMessage");
+                    NotifyPropertyChanged("ImportMessageColor");
+                    return;
                 }
 
                 // Opening the saved file first tries the Office helper and falls back to the
