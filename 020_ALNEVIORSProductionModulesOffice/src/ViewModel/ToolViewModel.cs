@@ -56,7 +56,7 @@ public class ToolViewModel : ViewModelBase
 			if (flag.HasValue && flag == true)
 			{
 				// The export runs off the UI thread, so the command returns before the file is
-				// written and an exception thrown there surfaces only through the unobserved task.
+				// written; a failure is reported to the user back on the UI thread.
 				Task.Factory.StartNew(delegate
 				{
 					// CompensateTime is read when the task runs, not when the dialog closed, so
@@ -66,7 +66,13 @@ public class ToolViewModel : ViewModelBase
 						CreateDate = RSDateTime.Now,
 						CompensateTime = CompensateTime
 					});
-				});
+				}).ContinueWith(delegate(Task t)
+				{
+					if (t.IsFaulted)
+					{
+						System.Windows.MessageBox.Show("Export failed: " + t.Exception.GetBaseException().Message, "Export", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+					}
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 		});
 		SwitchUI = new RelayCommand(delegate
