@@ -121,7 +121,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Wizard.IO
                 DateTime.UtcNow.AddMinutes(-30).ToString("o", CultureInfo.InvariantCulture),
                 DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture),
                 this.measurePointContainer.MeasurePoint.ID,
-                dataModel.GetItems(RSEntityTypes.RSStopReason, true).FirstOrDefault().ID);
+                dataModel.GetItems(RSEntityTypes.RSStopReason, true).FirstOrDefault()?.ID);
 
             CycleSignalApiPayload = string.Format("{{\r\n    webhookId: '0b5645bb-d1b2-4b64-aa45-86eaf4ac38a7', \r\n    numberOfCycles: '10', \r\n    timestamp: '{0}', \r\n    inputID: '{1}'\r\n}}",
                 DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture),
