@@ -116,15 +116,16 @@ namespace Library.Data.Storage.Local
                 {
                     // On first run this creates an empty file, ReadObject then throws, and the
                     // empty list below is returned.
-                    var fileStream = new FileStream(path + ChangesFileName, FileMode.OpenOrCreate);
+                    using (var fileStream = new FileStream(path + ChangesFileName, FileMode.OpenOrCreate))
+                    {
+                        var Deserializer = new DataContractSerializer(typeof(ChangeCollection));
+                        var oLoaded = (ChangeCollection)Deserializer.ReadObject(fileStream);
 
-                    var Deserializer = new DataContractSerializer(typeof(ChangeCollection));
-                    var oLoaded = (ChangeCollection)Deserializer.ReadObject(fileStream);
-
-                    fileStream.Flush();
-                    fileStream.Close();
-                    // May return null if the file held a collection with no list.
-                    return oLoaded.Changes;
+                        fileStream.Flush();
+                        fileStream.Close();
+                        // May return null if the file held a collection with no list.
+                        return oLoaded.Changes;
+                    }
                 }
             }
             catch (Exception ex)
