@@ -346,7 +346,7 @@ namespace Library.Data
                 }).Select(c => new
                 {
                     c,
-                    baseTypeId = c.fields.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue).FirstOrDefault()).FirstOrDefault()
+                    baseTypeId = c.fields.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue)?.FirstOrDefault()).FirstOrDefault() ?? Guid.Empty
                 }).Select(c => new
                 {
                     c,

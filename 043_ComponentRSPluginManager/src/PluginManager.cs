@@ -647,8 +647,8 @@ namespace Component.RSPluginManager
 					v = d,
 					baseTypeId =
 						d.field.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId)
-							.Select(x => ((List<Guid>)x.DataValue).FirstOrDefault())
-							.FirstOrDefault()
+							.Select(x => ((List<Guid>)x.DataValue)?.FirstOrDefault())
+							.FirstOrDefault() ?? Guid.Empty
 				})
 				.Select(d =>
 					new EntityDefinition

@@ -193,14 +193,13 @@ namespace Component.DefinitionDataManager
                     select new
                     {
                         // Takes the first Guid of the first BaseTypeId field; a missing field
-                        // gives Guid.Empty. An empty list also gives Guid.Empty, but a null value
-                        // makes the cast throw.
+                        // gives Guid.Empty. An empty list or a null value also gives Guid.Empty.
                         r = b,
                         baseTypeId = b.field.Where(x =>
                                 x.FieldDefinitionId ==
                                 RSEntityTypes.RSEntityDefinition_BaseTypeId)
-                            .Select(x => ((List<Guid>)x.DataValue).FirstOrDefault())
-                            .FirstOrDefault()
+                            .Select(x => ((List<Guid>)x.DataValue)?.FirstOrDefault())
+                            .FirstOrDefault() ?? Guid.Empty
                     }
                     into b
                     select new EntityDefinition

@@ -412,7 +412,7 @@ namespace Component.VeltaRix
                                 new
                                 {
                                     e = d,
-                                    baseTypeId = d.field.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue).FirstOrDefault()).FirstOrDefault()
+                                    baseTypeId = d.field.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue)?.FirstOrDefault()).FirstOrDefault() ?? Guid.Empty
                                 }).Select(d => new EntityDefinition
                                 {
                                     Id = d.e.e.Id,

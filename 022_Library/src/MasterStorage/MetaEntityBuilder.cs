@@ -17,9 +17,10 @@ namespace Library.MasterStorage
             var result = new List<RSMetaEntity>();
 
             var baseTypeCollection = new Dictionary<Guid, List<Guid>>();
-            // Duplicate entity ids are collapsed to the first one in list order before base types
-            // are resolved.
-            entityDefinitions = entityDefinitions.GroupBy(e => e.Id).Select(g => g.FirstOrDefault()).ToList();
+            // Duplicate entity ids are collapsed, preferring a copy that is not plugin defined,
+            // before base types are resolved. The full list is kept for the final grouping.
+            var allEntityDefinitions = entityDefinitions;
+            entityDefinitions = entityDefinitions.GroupBy(e => e.Id).Select(g => g.FirstOrDefault(x => x.PluginDefined == false) ?? g.FirstOrDefault()).ToList();
 
             foreach (var entity in entityDefinitions)
             {
@@ -59,7 +60,7 @@ namespace Library.MasterStorage
             // or an ancestor. Within each set, fields with the same Id are merged, preferring a
             // copy that is not plugin defined, and the plugin dependencies of all copies are
             // combined.
-            return entityDefinitions.GroupBy(x => x.Id).Select(entity =>
+            return allEntityDefinitions.GroupBy(x => x.Id).Select(entity =>
             new {
                 groupedEntity = entity,
                 CurrentEntity = entity.FirstOrDefault(x => x.PluginDefined == false) ?? entity.FirstOrDefault()
@@ -331,7 +332,7 @@ namespace Library.MasterStorage
               {
                   e.e,
                   e.fields,
-                  baseTypeId = e.fields.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue).FirstOrDefault()).FirstOrDefault()
+                  baseTypeId = e.fields.Where(x => x.FieldDefinitionId == RSEntityTypes.RSEntityDefinition_BaseTypeId).Select(x => ((List<Guid>)x.DataValue)?.FirstOrDefault()).FirstOrDefault() ?? Guid.Empty
               })
               .Select(e => new
               {
