@@ -99,7 +99,7 @@ namespace Library.SLLocalStorage
             string hashedPassword = Xcrypt(password);
 
             if (user != null && user.FieldData[passwordField].DataValue != null) {
-                if (user.FieldData[passwordField].DataValue.ToString() == hashedPassword || user.FieldData[passwordField].DataValue.ToString() == password) {
+                if (user.FieldData[passwordField].DataValue.ToString() == hashedPassword) {
                     return user.Id;
                 }
             }
@@ -740,7 +740,7 @@ namespace Library.SLLocalStorage
             if (item.EntityTypeID == RSEntityTypes.RSEntityDefinition) {
                 //Check if the entityDefnition has changed name and update the directory path name accordingly
                 var directory = Directory.GetDirectories(entitiesPath).Where(x => x.Contains(item.ID.ToString().ToLower())).FirstOrDefault();
-                var correctDirectoryPath = Path.Combine(entitiesPath, item.ID.ToString().ToLower() + "_" + item.Caption);
+                var correctDirectoryPath = Path.Combine(entitiesPath, item.ID.ToString().ToLower() + "_" + TypeHelper.RemoveIllegalChars(item.Caption));
 
                 if (directory != null && directory != correctDirectoryPath) {
                     Directory.Move(directory, correctDirectoryPath);
