@@ -138,16 +138,15 @@ namespace Library.Data
                     // Pairs are recorded only when the entity has more than one field record.
                     if(currentDataFields.Count()>1)
                     {
-                        // This filter keeps null or Guid values, yet the cast below treats each
-                        // value as List<Guid>, so a null or single Guid here cannot be cast that
-                        // way.
+                        // This filter keeps null or Guid values; a null value gives an empty
+                        // instance ID.
                         var onlyreferences = currentDataFields.Where(x => x.DataValue == null || x.DataValue is Guid).ToList();
 
                         foreach(var reference in onlyreferences)
                         {
                             ReferencePair ReferencePair = new ReferencePair()
                             {
-                                InstanceID = (Guid)((List<Guid>)reference.DataValue).FirstOrDefault(),
+                                InstanceID = reference.DataValue is Guid ? (Guid)reference.DataValue : Guid.Empty,
                                 ReferenceID = CurrentEntityID
                             };
 
@@ -179,10 +178,9 @@ namespace Library.Data
                         removedguids = ReplacedReferences[field.ID].Where(x => x.ReferenceID == CurrentEntityID).Select(xs => xs.InstanceID).ToList();
                     }
 
-                    // Every field record of the entity is read here, not only this column's. A
-                    // record whose value is not a List<Guid> gives null to SelectMany, which
-                    // throws.
-                    List<Guid> guids = currentDataFields.SelectMany(x => x.DataValue as List<Guid>).Distinct().ToList();
+                    // Only this column's field records are read. A record whose value is not a
+                    // List<Guid> adds nothing.
+                    List<Guid> guids = currentDataFields.Where(x => x.FieldDefinitionId == field.ID).SelectMany(x => x.DataValue as List<Guid> ?? new List<Guid>()).Distinct().ToList();
 
                     if(removedguids.Count > 0)
                     {
