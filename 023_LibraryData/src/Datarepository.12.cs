@@ -26,11 +26,12 @@ namespace Library.Data
 
             var baseTypeCollection = new Dictionary<Guid, List<Guid>>();
 
-            // Definitions sharing an Id are collapsed to the first one before base types are
-            // resolved, because baseTypeCollection.Add throws on a duplicate key. This also means
-            // the later GroupBy over the same list sees one entity per Id, so the non-plugin
-            // preference and the PluginDependencies merge there only ever see a single entry.
-            entityDefinitions = entityDefinitions.GroupBy(e => e.Id).Select(g => g.FirstOrDefault()).ToList();
+            // Definitions sharing an Id are collapsed to one (non-plugin preferred) before base types are
+            // resolved, because baseTypeCollection.Add throws on a duplicate key. The later GroupBy
+            // uses the full list, so the non-plugin preference and the PluginDependencies merge
+            // there see every definition with that Id.
+            var allEntityDefinitions = entityDefinitions;
+            entityDefinitions = entityDefinitions.GroupBy(e => e.Id).Select(g => g.Where(x => !x.PluginDefined).FirstOrDefault() ?? g.FirstOrDefault()).ToList();
 
             foreach (var entity in entityDefinitions)
             {
@@ -70,7 +71,7 @@ namespace Library.Data
             // definitions exist, the non-plugin one wins, and the plugin dependencies of every
             // definition with that Id are merged.
             definitionTypes =
-                entityDefinitions.GroupBy(entity => entity.Id).Select(groupedEntity => new {GroupedEntity = groupedEntity})
+                allEntityDefinitions.GroupBy(entity => entity.Id).Select(groupedEntity => new {GroupedEntity = groupedEntity})
                     // get current entity (eliminate pluginDefined entities, if all are pluginDefined return first)
                     .Select(
                         c =>
