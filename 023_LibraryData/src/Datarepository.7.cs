@@ -194,9 +194,9 @@ namespace Library.Data
             var SaveOvveride = helpItems.Select(x => new { key = x.FieldData.Where(y => y.Key == new Guid("CABC956E-29E5-4616-B224-25CCC336FB4D")).Select(y => ((List<Guid>)y.Value.DataValue).FirstOrDefault()).FirstOrDefault(), component = x.FieldData.Where(y => y.Key == new Guid("FDB738ED-247C-4C59-8F3E-DA372E67426F")).Select(y => ((List<Guid>)y.Value.DataValue).FirstOrDefault()).FirstOrDefault() });
 
             var defaultD = _dataManagers.Where(x => x.ComponentId == RSEntityTypes.RSDefinitionDataManager);
-            if (_dataManagers.Count > 1 && defaultD != null)
+            if (_dataManagers.Count > 1 && defaultD.Any())
             {
-                var helpws = _dataManagers.Where(d => !d.ReadOnlyDataManager()).Select(d => new { id = d.ComponentId, Default = d.ComponentId == d.ComponentId });
+                var helpws = _dataManagers.Where(d => !d.ReadOnlyDataManager()).Select(d => new { id = d.ComponentId, Default = d.ComponentId == _systemManager.GetSystemConfiguration().DefaultDataManager });
                 DefaultManagerGuid = helpws.Where(x => x.Default).Select(x => x.id).FirstOrDefault();
             }
             else
