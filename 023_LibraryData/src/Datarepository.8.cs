@@ -22,7 +22,7 @@ namespace Library.Data
 
             // Only keyless entities count as new, so an entity with a key that matches no user is
             // neither added nor removed.
-            var newUsers = userEntities.Where(x => string.IsNullOrEmpty(x.EntityKey)).Except(previousUsers).ToList();
+            var newUsers = userEntities.Where(x => string.IsNullOrEmpty(x.EntityKey) && x.EntityTypeId != global::DataRepositoryShared.RSEntityTypes.RSUserRole).Except(previousUsers).ToList();
 
             // Add new users to system
             foreach (var newUser in newUsers)
@@ -103,7 +103,7 @@ namespace Library.Data
 
             // Add User roles
             var previousUserRoles = userEntities.Where(x => !string.IsNullOrEmpty(x.EntityKey)).Join(_userManager.GetUserRoles(), x => x.Id, x => x.GUID, (s, i) => s).ToList();
-            var newUserRoles = userEntities.Where(x => string.IsNullOrEmpty(x.EntityKey)).Except(previousUserRoles).ToList();
+            var newUserRoles = userEntities.Where(x => string.IsNullOrEmpty(x.EntityKey) && x.EntityTypeId == global::DataRepositoryShared.RSEntityTypes.RSUserRole).Except(previousUserRoles).ToList();
 
             foreach (var userRole in newUserRoles)
             {
