@@ -119,6 +119,7 @@ namespace Library.Data.Api.Http
                 catch (Exception e)
                 {
                     _log.UnhandledException(e, "Get");
+                    throw new HttpResponseException(HttpStatusCode.InternalServerError);
                 }
 
                 return new List<IRSProxyItem>();
@@ -239,6 +240,7 @@ namespace Library.Data.Api.Http
                 catch (Exception ex)
                 {
                     _log.UnhandledException(ex, "Get");
+                    throw new HttpResponseException(HttpStatusCode.InternalServerError);
                 }
 
                 return new List<IRSProxyItem>();
