@@ -43,6 +43,7 @@ namespace Library.Data.Api.Http
         {
             _serviceAddress = serviceAddress;
             _CertificateThumbprint = CertificateThumbprint;
+            _log = resolver.GetService(typeof(ILog)) as ILog;
             if (serviceAddress.ToLower().Contains("https://"))
             {
                 _config = new HttpsSelfHostConfiguration(_serviceAddress);
@@ -64,7 +65,7 @@ namespace Library.Data.Api.Http
                         }
                         catch (Exception ex2)
                         {
-                            // _log is assigned further down, so it is still null at this point.
+                            // _log is resolved at the start of the constructor, so it is set here.
                             _log.Write(LogItemType.Error, ex2.Message, "StartHttpsApiService");
                         }
                         // The certificate counts as found even when the binding fails.
@@ -126,9 +127,9 @@ namespace Library.Data.Api.Http
                 // Only hex digits are kept, so spaces or invisible characters pasted with the
                 // thumbprint are dropped. For example, "ab cd 12" becomes "abcd12".
                 string certHash = new string(_CertificateThumbprint.Where(Uri.IsHexDigit).ToArray());
-                // Port 443 is fixed whatever the URL says. Every call registers a fresh random
+                // The port is taken from the URL. Every call registers a fresh random
                 // appid.
-                p.StartInfo.Arguments = string.Format("http add sslcert ipport=0.0.0.0:{0} certhash={1} appid={{{2}}}", 443, certHash, Guid.NewGuid());
+                p.StartInfo.Arguments = string.Format("http add sslcert ipport=0.0.0.0:{0} certhash={1} appid={{{2}}}", new Uri(url).Port, certHash, Guid.NewGuid());
                 p.Start();
                 p.WaitForExit();
                 // The expiry watcher starts only after netsh has exited, and only on this binding
@@ -196,8 +197,8 @@ namespace Library.Data.Api.Http
         public void Start ()
         {                
             _server = new HttpSelfHostServer(_config);
-            // Not awaited, so a failure to open surfaces only through the returned task.
-            _server.OpenAsync();
+            // Blocks until the server is open, so a failure to open is thrown from Start.
+            _server.OpenAsync().Wait();
         }
 
         public void Stop ()
