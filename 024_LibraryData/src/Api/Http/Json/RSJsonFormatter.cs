@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Threading.Tasks;
 using ALNEVIO.RSProduction.Data.Client.Model;
 using ALNEVIO.RSProduction.Framework.Data.Model;
@@ -38,8 +39,8 @@ namespace Library.Data.Api.Http.Json
 
             return Task.Run(async () =>
             {
-                // Disposing the writer also closes the response stream.
-                using (StreamWriter writer = new StreamWriter(writeStream))
+                // Disposing the writer flushes it and leaves the response stream open.
+                using (StreamWriter writer = new StreamWriter(writeStream, new UTF8Encoding(false), 1024, true))
                 {
                     string json = _serializer.Serialize(value);
                     await writer.WriteAsync(json);

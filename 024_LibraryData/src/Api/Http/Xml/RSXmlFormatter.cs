@@ -163,11 +163,11 @@ namespace Library.Data.Api.Http.Xml
 
             return Task.Run (() => 
             {
-                using (StreamWriter writer = new StreamWriter(writeStream))
+                using (StreamWriter writer = new StreamWriter(writeStream, new UTF8Encoding(false), 1024, true))
                 {
                     string xml = _serializer.Serialize(value);
                     writer.Write(xml);
-                    // Flushes before disposal; disposing the writer closes the response stream.
+                    // Flushes before disposal; disposing the writer leaves the response stream open.
                     writer.Flush();
 
                 }
