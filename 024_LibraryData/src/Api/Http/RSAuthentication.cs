@@ -54,7 +54,7 @@ namespace Library.Data.Api.Http
             log = environment.Log;
             bool pushToInflux;
             dynamic pushToInfluxSetting = environment.Model.GetItem(PUSH_TO_INFLUX_GUID);
-            if (!bool.TryParse(pushToInfluxSetting.Value, out pushToInflux)) InfluxEnabled = false;
+            if ((object)pushToInfluxSetting == null || !bool.TryParse((string)pushToInfluxSetting.Value, out pushToInflux)) InfluxEnabled = false;
             else InfluxEnabled = pushToInflux;
             dynamic ds = environment.Container.Resolve<global::DataRepositoryShared.Syncronization.IDataStore>();
             if (ds != null)
