@@ -63,6 +63,10 @@ namespace Library.Data.Api.Http
 
                     result.Result = _python.ExecuteExpression(webhook.Code.Value, scope);
                 }
+                catch (HttpResponseException)
+                {
+                    throw;
+                }
                 catch (Exception ex)
                 {
                     result.Exeption = ex;
