@@ -124,6 +124,10 @@ namespace Library.Data.Api.Http.Xml
                 {
                     entries.Add(SerializeValue(((IRSProxyItem)o).ID));
                 }
+                else if (o is string || o is bool || IsNumeric(o))
+                {
+                    entries.Add(SerializeValue(o));
+                }
                 else
                 {
                     entries.Add(SerializeObject(o));
