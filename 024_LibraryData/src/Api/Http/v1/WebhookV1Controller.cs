@@ -70,6 +70,10 @@ namespace Library.Data.Api.Http.v1
 
                     result.Result = _python.ExecuteExpression(webhook.Value.Code, scope);
                 }
+                catch (HttpResponseException)
+                {
+                    throw;
+                }
                 catch (Exception ex)
                 {
                     result.Exception = ex;
