@@ -218,7 +218,8 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
         {
             try
             {
-                // This runs at most once. After that, counts come only from gateway messages.
+                // This runs once after each gateway initialization. After that, counts come only
+                // from gateway messages.
                 if (!isInitialized && IOInterfaceInstance != null)
                 {
                     for (int i = 0; i < NumberOfInputs; i++)
@@ -319,6 +320,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             inputDownLastEvent = new DateTime[NumberOfInputs];
             inputUpLastEvent = new DateTime[NumberOfInputs];
             analogInputValue = new string[NumberOfAnalogInputs];
+            isInitialized = false;
 
             HookUpEvents(eventInfos);
             ((dynamic)AnyBusInstance).StartCommunication();
@@ -419,11 +421,11 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                                 if (input != null)
                                     input.UpEventsCounter = newCount;
 
-                                // A trigger is raised only when the counter grows by exactly one.
-                                // Going from 5 to 6 raises one trigger, while 5 to 8, or any
-                                // decrease, only updates the stored count. In all cases the stored
+                                // A trigger is raised for each step the counter grows. Going from
+                                // 5 to 6 raises one trigger and 5 to 8 raises three, while any
+                                // decrease only updates the stored count. In all cases the stored
                                 // UpEventsCounter follows the gateway value.
-                                if (difference == 1)
+                                if (difference > 0)
                                 {
                                     for (int j = 0; j < difference; j++)
                                     {
