@@ -56,9 +56,9 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                         RSReferenceCollectionBase inputs = (RSReferenceCollectionBase)IOInterfaceInstance.Inputs;
                         dynamic inputItem = inputs.FirstOrDefault(x => { return (((dynamic)x).IdNumber == i); });
                         // A change is detected if the value differs from either the cached state
-                        // or the stored item's status. inputItem is read here before the null
-                        // check below.
-                        if (inputStatus[i] != t || inputItem.Status != t)
+                        // or the stored item's status. The stored status is only read when an
+                        // item exists.
+                        if (inputStatus[i] != t || (inputItem != null && inputItem.Status != t))
                         {
                             // Counter inputs are skipped, so no event is raised for them.
                             if (inputItem != null && !inputItem.IsCounterInput)
