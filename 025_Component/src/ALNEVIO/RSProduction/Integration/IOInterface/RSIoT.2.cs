@@ -124,21 +124,18 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             // Check for update
             if (lastMessageRecieved.AddSeconds(30) > RSDateTime.Now)
             {
-                if ((IOInterfaceInstance as dynamic).Update)
+                if (IOInterfaceInstance != null && (bool)(IOInterfaceInstance as dynamic).Update)
                 {
                     SendUpdateMessage();
                 }
-                // Returning here skips the calibration check, so calibration is only sent when no
-                // message has arrived within the last 30 seconds.
+                // The request flag is reset before sending, so one request produces one
+                // calibration message, sent while the device is communicating.
+                if (IOInterfaceInstance != null && (bool)(IOInterfaceInstance as dynamic).TriggerCalibration)
+                {
+                    (IOInterfaceInstance as dynamic).TriggerCalibration = false;
+                    SendCalibrationMessage();
+                }
                 return true;
-            }
-
-            // The request flag is reset before sending, so one request produces one calibration
-            // message.
-            if ((IOInterfaceInstance as dynamic).TriggerCalibration)
-            {
-                (IOInterfaceInstance as dynamic).TriggerCalibration = false;
-                SendCalibrationMessage();
             }
 
             return false;
