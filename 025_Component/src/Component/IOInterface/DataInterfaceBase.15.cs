@@ -82,7 +82,7 @@ namespace Component.IOInterface
                         List<DataInterfaceInputItem> readList = dataInterfaceInputItems.GetList().Where(x =>
                                 x.CurrentSubscription == null &&
                                 ((!x.InError && x.LastChecked.AddMilliseconds(x.Refreshrate) < now) ||
-                                (x.InError && x.LastReadDateAttempt.AddSeconds(5) > now))).ToList();
+                                (x.InError && x.LastReadDateAttempt.AddSeconds(5) < now))).ToList();
 
                         if (readList.Count > 0)
                         {
@@ -97,7 +97,7 @@ namespace Component.IOInterface
                         foreach (var dataInterfaceInputItem in dataInterfaceInputItems.GetList().Where(x =>
                             x.CurrentSubscription != null &&
                              ((!x.InError && x.LastChecked.AddMilliseconds(x.Refreshrate) < now) ||
-                                (x.InError && x.LastReadDateAttempt.AddSeconds(5) > now))).ToList())
+                                (x.InError && x.LastReadDateAttempt.AddSeconds(5) < now))).ToList())
                         {
                             dataInterfaceInputItem.LastChecked = RSDateTime.Now;
                         }
