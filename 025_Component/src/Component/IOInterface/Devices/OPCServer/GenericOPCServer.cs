@@ -47,9 +47,9 @@ public class GenericOPCServer : LegacyOPCBase
 
                 ((dynamic)tag).WriteValue = newStateTyped.ToString();
             }
-            // The untyped newState is written, not newStateTyped; the converted value only reaches
-            // the tag's WriteValue property.
-            OPCClient.WriteItemValue(OPCTagFolderName, OPCServerName, adress, newState);
+            // The converted newStateTyped is written; the converted value also reaches the tag's
+            // WriteValue property.
+            OPCClient.WriteItemValue(OPCTagFolderName, OPCServerName, adress, newStateTyped);
             // The returned string is a fresh read of the server value after the write, not an echo
             // of the input.
             return OPCClient.GetPropertyValue((string)CurrentOPCServer.ServerAdress, (string)CurrentOPCServer.Name, adress, DAPropertyId.Value).ToString();
@@ -147,7 +147,7 @@ public class GenericOPCServer : LegacyOPCBase
             tagoutput = ((dynamic)OPCInput).CurrentValue;
         }
 
-        return tagoutput.ToString();
+        return tagoutput?.ToString();
     }
 
     private void AddSubscription(dynamic OPCInput, string OPCAdress)
