@@ -72,11 +72,10 @@ namespace Component.IOInterface
                     List<dynamic> outputs = ((ALNEVIO.RSProduction.Framework.Data.Model.RSReferenceCollectionBase)(CurrentDataInterfaceEntity.Outputs)).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolOutput).ToList<dynamic>();
                     for (int i = 0; i < numberOfOutputs; i++)
                     {
-                        // Slot i takes the BoolOutput whose OutputNumber equals i; numbers are
-                        // expected to run 0 to count-1, since a missing number leaves output null
-                        // and reading Name on it throws at runtime.
+                        // Slot i takes the BoolOutput whose OutputNumber equals i; if no output
+                        // has number i, the slot stays null.
                         dynamic output = outputs.FirstOrDefault(x => x.OutputNumber == i);
-                        array[i] = output.Name;
+                        array[i] = output?.Name;
                     }
                     return array;
                 }

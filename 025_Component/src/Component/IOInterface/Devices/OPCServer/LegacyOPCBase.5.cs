@@ -84,7 +84,7 @@ namespace Component.IOInterface.Devices.OPCServer
                         // Slot i holds the name of the output whose OutputNumber is i, so names
                         // run from output 0 to size - 1.
                         dynamic outputItem = outputProxies.FirstOrDefault(x => x.OutputNumber == i);
-                        names[i] = outputItem.Name;
+                        names[i] = outputItem?.Name;
                     }
 
                     return names;

@@ -84,9 +84,12 @@ namespace Component.IOInterface.Devices.OPCServer
                     for (int i = 0; i < numberOfOutputs; i++)
                     {
                         // Names are placed by OutputNumber, not by list order; if no output has
-                        // number i, output is null and reading Name throws.
+                        // number i, the entry stays null.
                         var output = outputs.FirstOrDefault(x => x.OutputNumber == i);
-                        outputNames[i] = output.Name;
+                        if (output != null)
+                        {
+                            outputNames[i] = output.Name;
+                        }
                     }
 
                     return outputNames;
