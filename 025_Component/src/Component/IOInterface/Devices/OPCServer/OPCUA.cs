@@ -324,6 +324,8 @@ namespace Component.IOInterface.Devices.OPCServer
 
 		private void SubscriptionToUse_StatusChanged(Subscription subscription, SubscriptionStatusChangedEventArgs e)
 		{
+			if (subscription.ConnectionStatus == SubscriptionConnectionStatus.Suspended || subscription.ConnectionStatus == SubscriptionConnectionStatus.Disposed)
+				this.activeSubscriptions.Remove(subscription);
 			if (e.Error.IsBad())
 			{
 				LogException("Subscription " + subscription.SubscriptionId + " changed status from " + e.OldStatus + " to " + e.CurrentStatus + " ", new Exception(e.Error.ToString()));

@@ -418,6 +418,7 @@ namespace Component.IOInterface.Devices.OPCServer
         {
             if(subscription.ConnectionStatus == SubscriptionConnectionStatus.Suspended || subscription.ConnectionStatus == SubscriptionConnectionStatus.Disposed)
             {
+                activeSubscriptions.Remove(subscription);
                 var itemsInBadState = oPCInputItems.GetList().Where(x => x.CurrentSubscription == subscription).ToList();
                 foreach(var item in itemsInBadState)
                 {
