@@ -45,6 +45,7 @@ namespace Component.IOInterface
         public void InitializeComponent(ISystemManager system, List<ComponentSetting> settings, long InstallationID)
         {
             InitializeThread = new Thread(new ThreadStart(WaitForServerStart));
+            InitializeThread.IsBackground = true;
             _system = system;
             InitializeThread.Start();
         }
