@@ -28,7 +28,7 @@ namespace Module.IOInterface.Code
             {
                 // Time between the previous cycle's LastTimeStamp and this timestamp, split over
                 // the pieces, e.g. 30 s over 3 events gives 10 s per piece.
-                var cycleTime = (currentCycleItem.GetItem(Action.ProducingUnit.ID).LastTimeStamp - EventArgs.timeStamp).TotalSeconds / EventArgs.NumberOfEvents;
+                var cycleTime = (EventArgs.timeStamp - currentCycleItem.GetItem(Action.ProducingUnit.ID).LastTimeStamp).TotalSeconds / EventArgs.NumberOfEvents;
                 // Min and max are set only for a positive time below the unit's longest cycle
                 // time.
                 if (cycleTime < currentLongestCycleTime.GetItem(Action.ProducingUnit.ID) && cycleTime > 0)
