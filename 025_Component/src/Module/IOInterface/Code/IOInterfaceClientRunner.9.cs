@@ -56,7 +56,8 @@ namespace Module.IOInterface.Code
             }
             // This checks only the hour of day, so a cycle at 09:59 and a trigger at 10:00 force a
             // refresh. Cycles exactly one day apart in the same hour do not.
-            if (lastCycleObjectCache.GetItem(producingUnit.ID).TimeStamp.Hour != eventArgs.timeStamp.Hour)
+            var lastCycle = lastCycleObjectCache.GetItem(producingUnit.ID);
+            if (lastCycle != null && lastCycle.TimeStamp.Hour != eventArgs.timeStamp.Hour)
             {
                 refreshFuncs = true;
             }
