@@ -161,11 +161,11 @@ namespace Component.HTTPJsonAPI
 
             if (!ServiceAddress.EndsWith(@"/" + InstallationID.ToString() + @"/"))
             {
-                ServiceAddress = @"http://localhost/" + InstallationID.ToString() + @"/";
+                ServiceAddress = (ServiceAddress == "" ? @"http://localhost" : ServiceAddress.TrimEnd('/')) + @"/" + InstallationID.ToString() + @"/";
             }
             if (!ServiceAddressHttps.EndsWith(@"/" + InstallationID.ToString() + @"/"))
             {
-                ServiceAddressHttps = @"https://localhost/" + InstallationID.ToString() + @"/";
+                ServiceAddressHttps = (ServiceAddressHttps == "" ? @"https://localhost" : ServiceAddressHttps.TrimEnd('/')) + @"/" + InstallationID.ToString() + @"/";
             }
 
             UnityResolver depResolve = new UnityResolver(system.Container);
@@ -200,6 +200,10 @@ namespace Component.HTTPJsonAPI
                     {
                         httpsServiceStarted = false;
                     }
+                }
+                else
+                {
+                    httpsServiceStarted = false;
                 }
             }
             catch (Exception)
