@@ -985,7 +985,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
                                 generator.Emit(OpCodes.Ldloc_1);
                                 generator.Emit(OpCodes.Ldc_I4_0);
                                 generator.Emit(OpCodes.Ceq);
-                                generator.Emit(OpCodes.Brtrue_S, end);
+                                generator.Emit(OpCodes.Brtrue_S, skipLabel);
                                 generator.Emit(OpCodes.Newobj, constructor);
                                 generator.Emit(OpCodes.Stloc_S, 5);
                                 generator.Emit(OpCodes.Ldarg_0);
@@ -995,7 +995,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
                                 generator.Emit(OpCodes.Ldloc_1);
                                 generator.Emit(OpCodes.Ldc_I4_0);
                                 generator.Emit(OpCodes.Ceq);
-                                generator.Emit(OpCodes.Brtrue_S, skipLabel);
+                                generator.Emit(OpCodes.Brtrue_S, end);
                                 // The counter is decremented before indexing, so IDs are read from
                                 // the last index down to 0. For a count of 3 that is indices 2, 1,
                                 // 0, and items are added in reverse list order.
@@ -1406,7 +1406,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
 
             var type = typeResolver.GetCLRType(col.DataType);
             generator.DeclareLocal(type);
-            var label = new Label();
+            var label = generator.DefineLabel();
 
             generator.Emit(OpCodes.Nop);
 
@@ -1427,6 +1427,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
             }
             generator.Emit(OpCodes.Stloc_0);
             generator.Emit(OpCodes.Br_S, label);
+            generator.MarkLabel(label);
             generator.Emit(OpCodes.Ldloc_0);
             generator.Emit(OpCodes.Ret);
         }
@@ -1439,7 +1440,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
 
             var type = typeResolver.GetCLRType(col.DataType);
             generator.DeclareLocal(type);
-            var label = new Label();
+            var label = generator.DefineLabel();
 
             generator.Emit(OpCodes.Nop);
 
@@ -1460,6 +1461,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
             }
             generator.Emit(OpCodes.Stloc_0);
             generator.Emit(OpCodes.Br_S, label);
+            generator.MarkLabel(label);
             generator.Emit(OpCodes.Ldloc_0);
             generator.Emit(OpCodes.Ret);
         }
