@@ -20,10 +20,10 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             if (this.Last().TimeStamp < IntervalStart)
             {
                 // All points are before the interval; a negative offset selects one point counted
-                // back from the end, e.g. offset -1 with 10 points gives index 8.
-                if (StartIndexOffset < 0 && StartIndexOffset + this.Count - 1 > 0)
+                // back from the end, e.g. offset -1 with 10 points gives index 9.
+                if (StartIndexOffset < 0 && StartIndexOffset + this.Count >= 0)
                 {
-                    return new List<PreparedDateItem>() { this[StartIndexOffset + Count - 1] };
+                    return new List<PreparedDateItem>() { this[StartIndexOffset + Count] };
                 }
                 return new List<PreparedDateItem>();
             }
@@ -82,8 +82,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             }
             else
             {
-                // No point lies inside the interval, so the point found is returned as it stands.
-                return this[StartIndex];
+                // No point lies inside the interval, so the point before the one found is returned.
+                return this[StartIndex - 1];
             }
         }
         /// <summary>
