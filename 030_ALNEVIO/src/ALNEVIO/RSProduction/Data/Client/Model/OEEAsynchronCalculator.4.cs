@@ -74,18 +74,18 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                         tmpWt.ProducedUnits_Scheduled_data = data.Cycles_Scheduled_data * workTime.ProductionData.UnitsPerCycle;
                         tmpWt.ProducedUnits_Total_data = data.Cycles_Total_data * workTime.ProductionData.UnitsPerCycle;
 
-                        // The goal and maximum values divide by OptimalCycleTime without the guard
-                        // used for the optimal units. Example: 3600 s scheduled, 30 s cycle, 2
+                        // The goal and maximum values divide by OptimalCycleTime with the same guard
+                        // as the optimal units. Example: 3600 s scheduled, 30 s cycle, 2
                         // units per cycle and a goal OEE of 85 give 3600 / 30 * 2 * 0.85 = 204
                         // goal units and 240 maximum units.
-                        tmpWt.ProducedUnitsGoalValue_data = data.ScheduledDuration_data
+                        tmpWt.ProducedUnitsGoalValue_data = workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data
                             / workTime.ProductionData.OptimalCycleTime
                             * workTime.ProductionData.UnitsPerCycle
-                            * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100);
+                            * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100) : 0;
 
-                        tmpWt.ProducedUnitsMaxValue_data = data.ScheduledDuration_data
+                        tmpWt.ProducedUnitsMaxValue_data = workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data
                             / workTime.ProductionData.OptimalCycleTime
-                            * workTime.ProductionData.UnitsPerCycle;
+                            * workTime.ProductionData.UnitsPerCycle : 0;
 
                         tmpWt.ReworkedUnits_Scheduled_data = rawData.ReworkedUnits_Scheduled_data;
                         tmpWt.ReworkedUnits_Total_data = rawData.ReworkedUnits_Total_data;
@@ -173,12 +173,12 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                         wt.ProducedUnits_Total_data += data.Cycles_Total_data
                             * workTime.ProductionData.UnitsPerCycle;
 
-                        wt.ProducedUnitsGoalValue_data += data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime
+                        wt.ProducedUnitsGoalValue_data += workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime
                             * workTime.ProductionData.UnitsPerCycle
-                            * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100);
+                            * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100) : 0;
 
-                        wt.ProducedUnitsMaxValue_data += data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime
-                            * workTime.ProductionData.UnitsPerCycle;
+                        wt.ProducedUnitsMaxValue_data += workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime
+                            * workTime.ProductionData.UnitsPerCycle : 0;
 
                         wt.ReworkedUnits_Scheduled_data += rawData.ReworkedUnits_Scheduled_data;
                         wt.ReworkedUnits_Total_data += rawData.ReworkedUnits_Total_data;
