@@ -34,11 +34,11 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     tmp.OptimalProducedUnits_data += workTime.ProductionData.OptimalCycleTime > 0 ? (data.ScheduledDuration_data - data.StopDuration_data) / workTime.ProductionData.OptimalCycleTime * workTime.ProductionData.UnitsPerCycle : 0;
                     tmp.ProducedUnits_Scheduled_data += data.Cycles_Scheduled_data * workTime.ProductionData.UnitsPerCycle;
                     tmp.ProducedUnits_Total_data += data.Cycles_Total_data * workTime.ProductionData.UnitsPerCycle;
-                    // Unlike the optimal figure, this has no cycle-time guard, so a zero cycle
-                    // time gives an infinite or NaN total. The interval goal percentage wins when
+                    // Like the optimal figure, a zero cycle time adds 0 instead of dividing. The
+                    // interval goal percentage wins when
                     // positive, else ProductionData's is used, e.g. 85 becomes 0.85.
-                    tmp.ProducedUnitsGoalValue_data += data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime * workTime.ProductionData.UnitsPerCycle * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100);
-                    tmp.ProducedUnitsMaxValue_data += data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime * workTime.ProductionData.UnitsPerCycle;
+                    tmp.ProducedUnitsGoalValue_data += workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime * workTime.ProductionData.UnitsPerCycle * ((OEEInterval.GoalValueOEE > 0 ? OEEInterval.GoalValueOEE : ProductionData.GoalValueOEE) / 100) : 0;
+                    tmp.ProducedUnitsMaxValue_data += workTime.ProductionData.OptimalCycleTime > 0 ? data.ScheduledDuration_data / workTime.ProductionData.OptimalCycleTime * workTime.ProductionData.UnitsPerCycle : 0;
 
                     // Reworked and scrapped units come from rawData, while the other figures come
                     // from data.
