@@ -114,7 +114,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 			// starts, are not equal and fall through to the ordering below.
 			if (other.IntervalStart < this.IntervalEnd && other.IntervalEnd > this.IntervalStart)
 				return 0;
-			if (other.IntervalStart > this.IntervalEnd)
+			if (other.IntervalStart >= this.IntervalEnd)
 				return 1;
 			return -1;
 		}
