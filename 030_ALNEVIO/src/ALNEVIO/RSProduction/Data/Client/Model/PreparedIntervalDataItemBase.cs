@@ -23,7 +23,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 		{
 			if (other.IntervalStart < this.IntervalEnd && other.IntervalEnd > this.IntervalStart)
 				return 0;
-			if (other.IntervalStart > this.IntervalEnd)
+			if (other.IntervalStart >= this.IntervalEnd)
 				return 1;
 			return -1;
 		}
