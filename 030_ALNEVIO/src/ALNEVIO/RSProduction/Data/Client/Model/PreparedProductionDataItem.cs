@@ -124,12 +124,18 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     foreach (var item in manualData)
                     {
                         dataModel.DataPackagingService.EnsureDataPackageLoaded(producingUnit, item.IntervalStart, item.IntervalEnd);
-                        if (workTimeProductionCache == null) workTimeProductionCache = new Dictionary<Guid, WorkTimeCache>();
+                        WorkTimeCache cached;
+                        bool cacheHit;
                         // A cached time is used only while its expiry is not earlier than the
                         // "now" taken at the start of preparation.
-                        if (workTimeProductionCache.ContainsKey(item.WorkTimeID) && workTimeProductionCache[item.WorkTimeID].ExpirationDate >= now)
+                        lock (lockString)
                         {
-                            item.WorkTimeProductionTime = workTimeProductionCache[item.WorkTimeID].Time;
+                            if (workTimeProductionCache == null) workTimeProductionCache = new Dictionary<Guid, WorkTimeCache>();
+                            cacheHit = workTimeProductionCache.TryGetValue(item.WorkTimeID, out cached) && cached.ExpirationDate >= now;
+                        }
+                        if (cacheHit)
+                        {
+                            item.WorkTimeProductionTime = cached.Time;
                         }
                         else
                         {
