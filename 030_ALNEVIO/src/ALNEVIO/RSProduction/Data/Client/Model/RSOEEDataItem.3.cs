@@ -74,9 +74,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         /// <summary>
         /// Per-entity cached lookup. On first use, the item is built from the stitched intervals
         /// and stored under EntityID. On later calls, the stored item's intervals are replaced with
-        /// the unstitched list passed in. It is recalculated only when the previous calculation is
-        /// more than 10 seconds old. Any exception results in an empty item with no calculated
-        /// values.
+        /// the unstitched list passed in. When the stored item was calculated more than 10 seconds
+        /// ago, a fresh item is built from the stitched intervals and stored in its place. Any
+        /// exception results in an empty item with no calculated values.
         /// </summary>
         public static RSOEEDataItem GetRSOEEDataItem(Guid EntityID, List<ProductionDataInterval> Intervals, bool DisableCache=false)
         {
@@ -92,12 +92,12 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 {
                     var rSOEEDataItem = items[EntityID];
                     rSOEEDataItem.ProductionIntervals = Intervals;
-                    // CalculatedDate is set only when the field is initialised, and Calculate does
-                    // not update it. So once an item is 10 seconds old, every call recalculates
-                    // it.
+                    // CalculatedDate is set when an item is created. Once the stored item is 10
+                    // seconds old, a fresh item with new totals replaces it.
                     if (rSOEEDataItem.CalculatedDate < RSDateTime.Now.AddSeconds(-10))
                     {
-                        rSOEEDataItem.Calculate(false,DisableCache);
+                        rSOEEDataItem = new RSOEEDataItem(Intervals, true, DisableCache);
+                        items[EntityID] = rSOEEDataItem;
                     }
                     return rSOEEDataItem;
                 }
