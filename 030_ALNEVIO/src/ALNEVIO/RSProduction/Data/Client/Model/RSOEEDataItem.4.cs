@@ -36,13 +36,16 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 							}
 						};
 						RSOEEDataItem.Calculate(true, false);
-						// Net running time; if it is zero, the rates come out as infinity or NaN
-						// and pass into the sum. Example: 3600 scheduled, 600 stopped and 0 setup
+						// Net running time; if it is not positive, a zero rate is kept for this
+						// item. Example: 3600 scheduled, 600 stopped and 0 setup
 						// leave 3000, so 1500 units give 0.5 per second.
 						double Time = RSOEEDataItem.ScheduledDuration_data - RSOEEDataItem.StopDuration_data - RSOEEDataItem.SetupStopDuration_data;
-						WTMPR.ProducedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeProducedUnits).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
-						WTMPR.ReworkedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeReworks).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
-						WTMPR.ScrappedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeScraps).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+						if (Time > 0)
+						{
+							WTMPR.ProducedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeProducedUnits).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+							WTMPR.ReworkedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeReworks).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+							WTMPR.ScrappedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeScraps).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+						}
 						ProductionRates.Add(iRSProxyItem.ID, WTMPR);
 					}
 					else
