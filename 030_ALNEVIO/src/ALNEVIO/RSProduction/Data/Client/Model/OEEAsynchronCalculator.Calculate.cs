@@ -82,6 +82,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             }
             // Setup, excluded and unscheduled stop time; leaves the scheduled other stops.
             AddCompressedAttributes(data, OEEInterval, new CalculatedOEEDataItem(), ref stops, ref setupTimeDuration);
+            // Excluded stops count as excluded time only, not as stop time too.
+            stops = stops.Where(x => x.Category == null || !x.Category.ExcludeFromOEE).ToList();
 
             var noWorkTimeStops = stops.Where(x => x.IsNoWorkTimeStop).ToList();
             var productionStops = stops.Where(x => !x.IsNoWorkTimeStop).ToList();
@@ -115,7 +117,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             data.ReworkedUnits_Scheduled_data = rawData.ReworkedUnits_Scheduled_data;
 
             // Manually reported quantities come as rates per second of production time.
-            double runTime = data.ScheduledDuration_data - data.StopDuration_data - data.SetupStopDuration_data - data.NoWorkTimeStopDuration_data;
+            double runTime = data.ScheduledDuration_data - data.ExcludedDuration_data - data.StopDuration_data - data.SetupStopDuration_data - data.NoWorkTimeStopDuration_data;
             if (calculateManualProduction && runTime > 0)
             {
                 data.ProducedUnits_Scheduled_data += OEEInterval.ManualProducedUnits * runTime;

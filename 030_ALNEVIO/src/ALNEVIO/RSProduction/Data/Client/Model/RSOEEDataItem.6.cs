@@ -405,10 +405,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // guards against division by zero and negative bases.
                 if ((ScheduledDuration_data - ExcludedDuration_data) > 0)
                 {
-                    // The numerator subtracts stop times but not the excluded time, while the
-                    // denominator does exclude it. Example: (480 - 40 - 20 - 10) / (480 - 30) *
-                    // 100 ≈ 91.1%.
-                    doutMalOEE = ((ScheduledDuration_data - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data + MS_Duration) / (ScheduledDuration_data - ExcludedDuration_data)) * 100;
+                    // Both numerator and denominator exclude the excluded time. Example:
+                    // (480 - 30 - 40 - 20 - 10) / (480 - 30) * 100 ≈ 84.4%.
+                    doutMalOEE = ((ScheduledDuration_data - ExcludedDuration_data - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data + MS_Duration) / (ScheduledDuration_data - ExcludedDuration_data)) * 100;
                 }
                 else
                 {
@@ -570,8 +569,13 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 }
 
                 // The performance shortfall is weighted by the share of net available time that
-                // production used, so the losses stack with availability loss toward 100. There is
-                // no guard here: scheduled time equal to excluded time divides by zero.
+                // production used, so the losses stack with availability loss toward 100. Without
+                // net available time the loss is 0, as availability loss is then already 100.
+                if ((ScheduledDuration_data - ExcludedDuration_data) <= 0)
+                {
+                    return 0;
+                }
+
                 if (MicrostopAsPerformanceLoss && !ReworkAsQualityLoss)
                 {
                     // Micro stops add to the time base, and rework time is taken out because
