@@ -147,15 +147,15 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 {
                     // For periods with work time the smallest non-zero threshold wins, because
                     // zero means unset. The goal value keeps the largest instead.
-                    if (TimeSpan.LongestCycleTime == 0 || TimeSpan.LongestCycleTime > timeSpanItem.LongestCycleTime)
+                    if (timeSpanItem.LongestCycleTime != 0 && (TimeSpan.LongestCycleTime == 0 || TimeSpan.LongestCycleTime > timeSpanItem.LongestCycleTime))
                         TimeSpan.LongestCycleTime = timeSpanItem.LongestCycleTime;
-                    if (TimeSpan.ProductionStopThreshold == 0 || TimeSpan.ProductionStopThreshold > timeSpanItem.ProductionStopThreshold)
+                    if (timeSpanItem.ProductionStopThreshold != 0 && (TimeSpan.ProductionStopThreshold == 0 || TimeSpan.ProductionStopThreshold > timeSpanItem.ProductionStopThreshold))
                         TimeSpan.ProductionStopThreshold = timeSpanItem.ProductionStopThreshold;
-                    if (TimeSpan.ShortestStopToDisplay == 0 || TimeSpan.ShortestStopToDisplay > timeSpanItem.ShortestStopToDisplay)
+                    if (timeSpanItem.ShortestStopToDisplay != 0 && (TimeSpan.ShortestStopToDisplay == 0 || TimeSpan.ShortestStopToDisplay > timeSpanItem.ShortestStopToDisplay))
                         TimeSpan.ShortestStopToDisplay = timeSpanItem.ShortestStopToDisplay;
-                    if (TimeSpan.OptimalCycleTime == 0 || TimeSpan.OptimalCycleTime > timeSpanItem.OptimalCycleTime)
+                    if (timeSpanItem.OptimalCycleTime != 0 && (TimeSpan.OptimalCycleTime == 0 || TimeSpan.OptimalCycleTime > timeSpanItem.OptimalCycleTime))
                         TimeSpan.OptimalCycleTime = timeSpanItem.OptimalCycleTime;
-                    if (TimeSpan.AssignedTime == 0 || TimeSpan.AssignedTime > timeSpanItem.AssignedTime)
+                    if (timeSpanItem.AssignedTime != 0 && (TimeSpan.AssignedTime == 0 || TimeSpan.AssignedTime > timeSpanItem.AssignedTime))
                         TimeSpan.AssignedTime = timeSpanItem.AssignedTime;
                     if (TimeSpan.GoalValueOEE == 0 || TimeSpan.GoalValueOEE < timeSpanItem.GoalValueOEE)
                         TimeSpan.GoalValueOEE = timeSpanItem.GoalValueOEE;
