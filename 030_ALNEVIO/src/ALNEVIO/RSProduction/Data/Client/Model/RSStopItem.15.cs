@@ -83,17 +83,23 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
               // A reason or station id of 0, or one not found in the cache, leaves the property
               // unset.
               int s = int.Parse(stopParams[2]);
-              if (s != 0 && stopReasonCache.ContainsKey(s))
+              lock (stopReasonCache)
               {
-                this.StopReason = stopReasonCache[s];
+                if (s != 0 && stopReasonCache.ContainsKey(s))
+                {
+                  this.StopReason = stopReasonCache[s];
+                }
               }
             }
             if (stopParams.Length > 3)
             {
               int c = int.Parse(stopParams[3]);
-              if (c != 0 && stationCache.ContainsKey(c))
+              lock (stopReasonCache)
               {
-                this.Station = stationCache[c];
+                if (c != 0 && stationCache.ContainsKey(c))
+                {
+                  this.Station = stationCache[c];
+                }
               }
             }
 
