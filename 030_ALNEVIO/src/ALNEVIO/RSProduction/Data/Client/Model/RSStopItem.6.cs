@@ -51,6 +51,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 this.Model.Save(Stop);
                 CreateStop(stopStart, splitTime, Category, Station, Comment, start);
                 SetCategory(Stop, splittedStopUncategorized ? Category : null, splittedStopUncategorized ? Station : null, splittedStopUncategorized ? Comment : null);
+                this.Model.Save(Stop);
                 return true;
             }
             // A closed stop keeps the earlier part. For example, 10:00–11:00 split at 10:20
