@@ -26,9 +26,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
             if (this._CategorizedStop is RSStopItem.CompressedStop)
             {
-                ChangeCompressedStop(category ?? this._CategorizedStop.StopReason,
-                    station ?? this._CategorizedStop.Station,
-                    comment ?? this._CategorizedStop.Comment);
+                ChangeCompressedStop(newCategory,
+                    newStation,
+                    newComment);
             }
             else
             {
@@ -158,16 +158,19 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     }
                     else
                     {
-                        // The recorded stop starts at or after this interval, so it is cut back to
-                        // end with the interval and recategorized. The remaining time up to its
-                        // old end becomes a separate stop.
-                        SetIntervalEnd(overlappingProducingUnitStop, this.IntervalEnd);
-                        this.Model.Save(overlappingProducingUnitStop);
+                        // The recorded stop starts at or after this interval and is recategorized.
+                        // If it ends after the interval, it is cut back to end with the interval
+                        // and the remaining time up to its old end becomes a separate stop.
+                        if (endTime > this.IntervalEnd)
+                        {
+                            SetIntervalEnd(overlappingProducingUnitStop, this.IntervalEnd);
+                            this.Model.Save(overlappingProducingUnitStop);
 
-                        CreateStop(this.IntervalEnd, (DateTime?)endTime,
-                            this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.StopReason,
-                            this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.Station,
-                            this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.Comment);
+                            CreateStop(this.IntervalEnd, (DateTime?)endTime,
+                                this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.StopReason,
+                                this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.Station,
+                                this.ProducingUnit.ProducingUnitConfiguration.SetNoCategoryOnStopsAfterIntervalBreaks ? null : overlappingProducingUnitStop.Comment);
+                        }
 
                         SetCategory(overlappingProducingUnitStop, newCategory, newStation, newComment);
                         this.Model.Save(overlappingProducingUnitStop);
