@@ -57,11 +57,17 @@ namespace ALNEVIO.RSProduction.Framework.Collections
         {
 			lock (_lock)
 			{
-				// Values in time order go into the current array; older values go into the stored
-				// segment whose range holds their time.
-				if (_count == 0 || _values[_count] == null || _values[_count].Time <= value.Time)
+				// Values no older than the first current value go into the current array in time
+				// order; older values go into the stored segment whose range holds their time, or
+				// the nearest one.
+				if (_count == 0 || _segments.Count == 0 || _values[0].Time <= value.Time)
 				{
-					_values[_count] = value;
+					int n = _count;
+					for (; n > 0 && _values[n - 1].Time > value.Time; n--)
+					{
+						_values[n] = _values[n - 1];
+					}
+					_values[n] = value;
 					_count++;
 					// With 10000 samples per segment, value number 10000 closes the segment, and
 					// the next value goes to index 0 under a new id.
@@ -73,7 +79,9 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 				}
 				else
 				{
-					DataLogSegment segment = _segments.FirstOrDefault(x => x.Start <= value.Time && value.Time <= x.End); //skulle ikke returnere null siden vi allerede er før current
+					DataLogSegment segment = _segments.FirstOrDefault(x => x.Start <= value.Time && value.Time <= x.End) //skulle ikke returnere null siden vi allerede er før current
+						?? _segments.Where(x => x.End < value.Time).OrderBy(x => x.End).LastOrDefault()
+						?? _segments.OrderBy(x => x.Start).First();
 					List<DataLogValue> l = new List<DataLogValue>();
 					byte[] d = Decompress(segment.Blob);
 					l.AddRange(FromByteArray(d));
@@ -141,9 +149,12 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 
 		public void UpdateLatest(DataLogValue value)
 		{
-			// Replaces the slot after the last counted value without taking the lock and without
+			// Replaces the slot after the last counted value under the lock and without
 			// raising the count.
-			_values[_count] = value;
+			lock (_lock)
+			{
+				_values[_count] = value;
+			}
 		}
 
 		public byte[] Compress(byte[] bytes)
@@ -168,6 +179,7 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 			{
 				lock(_lock)
 				{
+					if (_count == 0) return default(DateTime);
 					return _values[0].Time;
 				}
 			}
@@ -179,6 +191,7 @@ namespace ALNEVIO.RSProduction.Framework.Collections
             {
 				lock(_lock)
 				{
+					if (_count == 0) return default(DateTime);
 					return _values[_count - 1].Time;
 				}
             }
@@ -317,7 +330,7 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 		internal bool IntersectsList(IList<DataLogValue> lst, DateTime start, DateTime end)
         {
 			int startIndex = FindIndex(lst, start);
-			if (startIndex >= 0)
+			if (startIndex >= 0 && startIndex < lst.Count && lst[startIndex].Time >= start && lst[startIndex].Time <= end)
 			{
                 return true;
 			}
