@@ -23,7 +23,7 @@ namespace ALNEVIO.RSProduction.Framework.Collections
 
         private Dictionary<K, ValuePair<V>> _cache = new Dictionary<K, ValuePair<V>>();
         private Func<K, V> _updateQuery;
-        readonly string synclock = "";
+        readonly object synclock = new object();
         DateTime _lastCacheUpdate = DateTime.MinValue;
         private TimeSpan _timeout = new TimeSpan(0, 0, 10);
 
