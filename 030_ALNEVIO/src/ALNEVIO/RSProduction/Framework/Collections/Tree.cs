@@ -67,7 +67,7 @@ namespace ALNEVIO.RSProduction.Framework.Collections
             Tree<T> newParent;
             if (child != null)
             {
-                newParent = this.Get(parent);
+                newParent = parent == null ? this : this.Get(parent);
                 if (newParent == null)
                 {
                     newParent = this.Add(parent, null);
