@@ -9,11 +9,18 @@ namespace ALNEVIO.RSProduction.Utils
             Type[] generic_type_args, Type[] param_types,
             bool complain = true)
         {
-            // Matches by name and parameter count only, not parameter types, and returns the first
-            // hit. MakeGenericMethod throws if that method is not a generic method definition.
+            // Matches by name, generic argument count and parameter types, and returns the first
+            // hit. Generic method definitions whose constraints reject the type arguments are skipped.
             foreach(MethodInfo method in type.GetMethods()){
-                if(method.Name  == name && method.GetParameters().Length == param_types.Length)
-                    return method.MakeGenericMethod(generic_type_args);
+                if(method.Name  == name && method.IsGenericMethodDefinition
+                    && method.GetGenericArguments().Length == generic_type_args.Length
+                    && method.GetParameters().Length == param_types.Length){
+                    MethodInfo candidate;
+                    try { candidate = method.MakeGenericMethod(generic_type_args); }
+                    catch (ArgumentException) { continue; }
+                    if (candidate.GetParameters().Select(p => p.ParameterType).SequenceEqual(param_types))
+                        return candidate;
+                }
             }
                     
             // When complain is false, no match returns null instead of throwing.
