@@ -347,7 +347,7 @@ namespace ALNEVIO.RSProduction.Utils
         /// </summary>
         public static T Clone<T>(T source) where T : new() {
             T retval = new T();
-            var properties = source.GetType().GetProperties();
+            var properties = typeof(T).GetProperties();
             foreach (var prop in properties) {
                 if (prop.PropertyType.IsValueType || prop.PropertyType == typeof(string)) {
                     SetProperty(retval, prop.Name, GetProperty<object>(source, prop.Name));
