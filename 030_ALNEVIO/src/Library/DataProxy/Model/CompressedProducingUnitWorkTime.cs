@@ -905,8 +905,8 @@ namespace Library.DataProxy.Model
 		private static bool IsScrapItem(IRSProxyItem item)
 		{
 			// A scrap item is recognised by its own entity type or base type, or by the plain
-			// producing-unit scrap type. The produced-unit check further down has no such third
-			// alternative.
+			// producing-unit scrap type. The produced-unit check further down has a matching
+			// third alternative.
 			return item.EntityTypeID == RSEntityTypes.RSProducingUnitWorkTimeScrap
 				|| item.BaseTypeID == RSEntityTypes.RSProducingUnitWorkTimeScrap
 				|| item.EntityTypeID == RSEntityTypes.RSProducingUnitScrap;
@@ -922,7 +922,8 @@ namespace Library.DataProxy.Model
 		private static bool IsProducedUnitItem(IRSProxyItem item)
 		{
 			return item.EntityTypeID == RSEntityTypes.RSProducingUnitWorkTimeProducedUnit
-				|| item.BaseTypeID == RSEntityTypes.RSProducingUnitWorkTimeProducedUnit;
+				|| item.BaseTypeID == RSEntityTypes.RSProducingUnitWorkTimeProducedUnit
+				|| item.EntityTypeID == RSEntityTypes.RSProducingUnitCycle;
 		}
 
 		/// <summary>
