@@ -173,8 +173,9 @@ namespace Library.DataProxy.Model
                     }
                 }
 
-                // Runs after package processing in every branch; a failure here is logged only, so
-                // a package rewrite that already succeeded is still reported.
+                // Runs after package processing in every branch; a failure here is logged and the
+                // entity no longer counts as refreshed, so a package rewrite that already succeeded
+                // is still reported.
                 try
                 {
                     UpdateLoadedInMemoryEntities(change, true);
@@ -186,6 +187,7 @@ namespace Library.DataProxy.Model
                         "EntityTypeID=" + change.EntityTypeID + ", EntityInstanceID=" + change.EntityInstanceID,
                         ex,
                         nameof(ApplyCompressedEntityChange));
+                    entityLoadedInMemory = false;
                 }
             });
 
