@@ -110,9 +110,9 @@ namespace Library.DataProxy.Model
             }
             if (string.IsNullOrEmpty(foundLanguage))
             {
-                // The "debug" code shows the English text in upper case with a "DEBUG:" prefix.
+                // The "debug" code shows the English text, or else the first text, in upper case with a "DEBUG:" prefix.
                 if(languageCode == "debug")
-                    return "DEBUG:" + fallback.ToUpper();
+                    return "DEBUG:" + (fallback ?? first).ToUpper();
                 if (!string.IsNullOrEmpty(fallback))
                     return fallback;
                 else
