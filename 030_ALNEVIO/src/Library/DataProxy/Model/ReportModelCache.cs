@@ -18,6 +18,7 @@ namespace Library.DataProxy.Model
         #region Class Variables
 
         Task currentBulkTask;
+        private readonly object bulkTaskLock = new object();
 
         private ThreadsafeGenericList<IRSProxyItem> bulkList = new ThreadsafeGenericList<IRSProxyItem>();
         private ThreadsafeGenericList<object> deferredItemsToRemove = new ThreadsafeGenericList<object>();
@@ -237,11 +238,11 @@ namespace Library.DataProxy.Model
         {
             this.bulkList.AddItems(items);
            
-            // A new bulk job starts only when none is running; if one is, it drains these items in
-            // its own loop, because it keeps taking batches until the bulk list is empty.
-            if (currentBulkTask == null || currentBulkTask.Status != TaskStatus.Running)
+            // Each call queues a bulk job behind the previous one, so jobs never run side by side
+            // and every added item has a job after it that drains the bulk list until it is empty.
+            lock (bulkTaskLock)
             {
-                currentBulkTask = Task.Factory.StartNew(new Action(() => {
+                Action drain = new Action(() => {
                     try
                     {
                         // Items added while a batch is being processed land in the bulk list
@@ -266,7 +267,8 @@ namespace Library.DataProxy.Model
                     catch
                     {
                     }
-                }));
+                });
+                currentBulkTask = currentBulkTask == null ? Task.Factory.StartNew(drain) : currentBulkTask.ContinueWith(t => drain());
             }
         }
        
