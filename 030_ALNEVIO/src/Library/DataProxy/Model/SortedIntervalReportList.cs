@@ -31,6 +31,7 @@ namespace Library.DataProxy.Model
 		{
 			// Items are read through dynamic, so T must expose a Guid ID member or the call throws
 			// at run time.
+			lock (lockItem)
 			if (allItems.ContainsKey(((dynamic)item).ID))
 			{
 				var dict = indexerDataDictionary.GetItem(indexer);
@@ -54,6 +55,7 @@ namespace Library.DataProxy.Model
 					if (ret.Start != emptyItem.Start && ret.End != emptyItem.End)
 					{
 						dict.Delete(ret, item);
+						allItems.RemoveItem(((dynamic)item).ID);
 						return;
 					}
 				}
@@ -74,6 +76,7 @@ namespace Library.DataProxy.Model
 			if (item == null)
 				return;
 
+			lock (lockItem)
 			if (allItems.ContainsKey(((dynamic)item).ID))
 			{
 
