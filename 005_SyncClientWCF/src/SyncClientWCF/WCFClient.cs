@@ -139,6 +139,7 @@ namespace SyncClientWCF
                 lock (connectLock) // Makes sure that there is always at most one thread using RSProductionSystemServiceClient.state
                 {
 
+                    if (Client != null && Client.State == CommunicationState.Opened && lastConnectionAttemptSuccesfull) return true;
                     if (Client == null || Client.State != CommunicationState.Opened)
                     {
                         if (lastSucessfulConnection < RSDateTime.Now.AddMinutes(-10))

@@ -60,6 +60,7 @@ namespace Library.Syncronization.WCF
             {
                 lock (connectLock)
                 {
+                    if (Client != null && Client.State == CommunicationState.Opened) return true;
                     if (Client == null || Client.State != CommunicationState.Opened)
                     {
                         if (Client != null) Client.Abort();
