@@ -194,6 +194,8 @@ namespace RSWebProxyService
 		{
 			var urlKey = url.Trim().ToLower();
 
+			lock (cacheLock)
+			{
 			if (cachedData.ContainsKey(urlKey))
 			{
 				if (cachedData[urlKey].expires >= DateTime.Now)
@@ -208,6 +210,7 @@ namespace RSWebProxyService
 						}
 					}
 				}
+			}
 			}
 
 			return null;
