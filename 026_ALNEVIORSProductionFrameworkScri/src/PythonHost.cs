@@ -244,8 +244,6 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
 
         public object ExecuteStatements(string expression)
         {
-            // The argument is replaced by the fixed _script.
-            expression = _script;
             var engine = _python;
             var scope = engine.CreateScope();
             ScriptSource source = engine.CreateScriptSourceFromString(expression);

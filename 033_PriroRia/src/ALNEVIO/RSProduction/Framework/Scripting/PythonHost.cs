@@ -76,7 +76,6 @@ dir()
 
         public object ExecuteStatements(string expression)
         {
-            expression = _script;
             var scope = _python.CreateScope();
             return _python.CreateScriptSourceFromString(expression).Execute(scope);
         }
