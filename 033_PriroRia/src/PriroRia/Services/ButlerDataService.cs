@@ -118,8 +118,11 @@ namespace PriroRia.Services
             {
                 dynamic response = re.Result;
                 // The description is built only when the response has an ID and an Activity. A
-                // null Result makes the dynamic member access throw.
-                record = new JobDescription(new Guid(response.Result.ID.Value), response.Result.Activity.Value);
+                // null Result yields no description.
+                if (response.Result != null)
+                {
+                    record = new JobDescription(new Guid(response.Result.ID.Value), response.Result.Activity.Value);
+                }
             }
             return record;
         }
