@@ -58,9 +58,8 @@ namespace PriroRia.Services
       
         private string Jsonify(string name, dynamic value)
         {
-            // Values go in unescaped and always as strings, e.g. ("count", 5) gives "count":"5". A
-            // quote or backslash in the name or value produces invalid JSON.
-            return String.Format( "\"{0}\":\"{1}\"", name, value);
+            // Values go in escaped and always as strings, e.g. ("count", 5) gives "count":"5".
+            return JsonConvert.ToString(name ?? "") + ":" + JsonConvert.ToString(Convert.ToString((object)value));
         }
 
         public async Task<dynamic> ExecuteWebhook(string body)
