@@ -136,7 +136,7 @@ namespace PriroRia.Services
                 _container.RegisterInstance<ITypeResolver>(new TypeResolver());
             }
 
-            if (!_container.IsRegistered<IButlerDataService>())
+            if (!_container.IsRegistered<IComponentFactory>())
             {
                 _container.RegisterInstance<IComponentFactory>(new ComponentFactory(_container));
             }
