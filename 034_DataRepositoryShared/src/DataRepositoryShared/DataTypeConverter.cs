@@ -44,6 +44,8 @@ namespace DataRepositoryShared {
         public static Guid ConvertLongToGuid(long value, string GuidString) {
            
 
+            if (value > 9999999999999999L)
+                return new Guid(value.ToString("00000000-0000-0000-0000") + GuidString.Substring(23));
             if (value > Math.Pow(10, 12) - 1)
                 return new Guid(value.ToString("00000000-0000-0000") + GuidString.Substring(18));
             if (value > Math.Pow(10, 8) - 1)
