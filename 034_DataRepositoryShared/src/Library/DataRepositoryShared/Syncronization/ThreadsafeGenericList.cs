@@ -161,7 +161,7 @@ namespace Library.DataRepositoryShared.Syncronization
             IEnumerable<T> retval;
             lock (LockVariable)
             {
-                retval = InstanceOfList.Take(amount);
+                retval = InstanceOfList.Take(amount).ToList();
             }
             return retval;
         }
@@ -171,7 +171,7 @@ namespace Library.DataRepositoryShared.Syncronization
             IEnumerable<T> retval;
             lock (LockVariable)
             {
-                retval = InstanceOfList.Skip(amount);
+                retval = InstanceOfList.Skip(amount).ToList();
             }
             return retval;
         }
