@@ -127,15 +127,15 @@ namespace Library.DataRepositoryShared.Syncronization {
         }
 
         /// <summary>
-        /// Take and Skip return lazy queries over the live list, so they are enumerated after the
-        /// lock is released and can fail if another thread changes the list meanwhile.
+        /// Take and Skip return copies made under the lock, so callers can enumerate them while
+        /// other threads keep adding or removing.
         /// </summary>
         public IEnumerable<object> Take(int amount) {
 
             IEnumerable<object> result;
 
             lock (LockVariable) {
-                result = InstanceOfList.Take(amount);
+                result = InstanceOfList.Take(amount).ToList();
             }
 
             return result;
@@ -146,7 +146,7 @@ namespace Library.DataRepositoryShared.Syncronization {
             IEnumerable<object> result;
 
             lock (LockVariable) {
-                result = InstanceOfList.Skip(amount);
+                result = InstanceOfList.Skip(amount).ToList();
             }
 
             return result;
