@@ -64,17 +64,17 @@ namespace ALNEVIO.RSProduction.Framework
             if (timeout == 0 ? mut.WaitOne() : mut.WaitOne(timeout))
             {
 
-                // Exceptions from the action are discarded so ReleaseMutex still runs on the
-                // acquiring thread, which a mutex requires.
+                // ReleaseMutex runs in finally so it still happens on the acquiring thread,
+                // which a mutex requires, even when the action throws.
                 try
                 {
                     action();
                 }
 
-                catch
+                finally
                 {
+                    mut.ReleaseMutex();
                 }
-                mut.ReleaseMutex();
 
             }
             else

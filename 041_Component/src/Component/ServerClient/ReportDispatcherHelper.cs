@@ -145,12 +145,13 @@ namespace Component.ServerClient
             {
                 try
                 {
-                    // Exceptions from the action are swallowed so the mutex is always released
-                    // afterwards.
                     action();
                 }
-                catch { }
-                mut.ReleaseMutex();
+                finally
+                {
+                    // Released even when the action throws; the exception reaches the caller.
+                    mut.ReleaseMutex();
+                }
             }
             else
             {

@@ -42,8 +42,8 @@ namespace ALNEVIO.RSProduction.Framework
 
         /// <summary>
         /// Serializes work across processes through a named system mutex per lock string. A timeout
-        /// of 0 waits without limit. Exceptions from the action are swallowed, so the mutex is
-        /// still released afterwards.
+        /// of 0 waits without limit. The mutex is released in finally, so it is released even when
+        /// the action throws, and the exception reaches the caller.
         /// </summary>
         public void InvokeLocked(Action action, string lockString, int timeout = 0, Action timedOut = null)
         {
@@ -69,9 +69,10 @@ namespace ALNEVIO.RSProduction.Framework
                 {
                     action();
                 }
-                catch { }
-
-                mutex.ReleaseMutex();
+                finally
+                {
+                    mutex.ReleaseMutex();
+                }
                 return;
             }
             else if (timedOut != null)

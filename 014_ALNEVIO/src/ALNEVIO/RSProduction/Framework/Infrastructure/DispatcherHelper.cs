@@ -122,9 +122,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 		    bool captured = timeout == 0 ? mutex.WaitOne() : mutex.WaitOne(timeout);
 
 		    if (captured) {
-				// Exceptions thrown by the action are swallowed, and the mutex is still released.
+				// The mutex is still released when the action throws; the exception reaches the caller.
 				try { action.Invoke(); }
-				catch { }
 				finally { mutex.ReleaseMutex(); }
 		    } else {
 			    if (timedOut != null) {
