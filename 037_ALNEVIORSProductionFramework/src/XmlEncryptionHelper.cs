@@ -201,9 +201,8 @@ namespace ALNEVIO.RSProduction.Framework
                 XmlDocument xmlDocument = this.GetXmlDocument(filePath);                
 
                 var nodeList = xmlDocument.GetElementsByTagName(parentElement).Cast<XmlNode>().ToList();
-                // A parent that has no conditionElement child throws a NullReferenceException,
-                // which stops the whole file from being encrypted and saved.
-                var childNodeList = nodeList.Where(x => x[conditionElement].InnerText.Contains(conditionElementValue));
+                // A parent that has no conditionElement child is skipped.
+                var childNodeList = nodeList.Where(x => x[conditionElement] != null && x[conditionElement].InnerText.Contains(conditionElementValue));
                 foreach (XmlElement element in childNodeList)
                 {
                     // Only the first matching descendant under each selected parent is encrypted.
@@ -280,9 +279,10 @@ namespace ALNEVIO.RSProduction.Framework
             }
             catch (Exception ex)
             {
-                // Failures are only logged, so the caller still saves the file with this element
-                // left unencrypted.
+                // Failures are logged and rethrown, so the caller does not save the file with this
+                // element left unencrypted.
                 this.log.Error(string.Format("Encryption of {0} with keyname: {1} failed: {2}", value, keyName, ex), "XmlEncryptionHelper");
+                throw;
             }
         }        
     }
