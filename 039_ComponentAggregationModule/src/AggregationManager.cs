@@ -145,6 +145,7 @@ namespace Component.AggregationModule
             localClient.ChangeRecievedEvent += LocalClient_ChangeRecievedEvent;
             Initialize(localClient);
             getLocalData = new System.Threading.Thread(HookUpLocalData);
+            getLocalData.IsBackground = true;
             getLocalData.Start();
         }
 
@@ -175,10 +176,13 @@ namespace Component.AggregationModule
                         PythonHost.LocalModel = localDataModel;
                         PythonHost.CurrentEnvironment = Container.Resolve<IEnvironment>();
 
-                        // This subscribes the handler a second time. After initialization each
-                        // local change raises Datastore_ChangeRecievedEvent twice and is queued
-                        // twice.
-                        systemManager.DataRepository.DataStore.ChangeRecievedEvent += Datastore_ChangeRecievedEvent;
+                        // The handler is subscribed here only if the earlier subscription has not
+                        // happened yet, so each local change is queued once.
+                        if (!listenerHookedUp)
+                        {
+                            systemManager.DataRepository.DataStore.ChangeRecievedEvent += Datastore_ChangeRecievedEvent;
+                            listenerHookedUp = true;
+                        }
                         initialized = true;
 
                     }
@@ -267,7 +271,7 @@ namespace Component.AggregationModule
                     {
                         // Only plain stored columns are compared, matched by Caption. Calculated
                         // and reference columns are skipped.
-                        var items = diagnosticItem.MetaEntity.Columns.Where(x => x.Value.IsCalculated == false && x.Value.IsReference == false).Select(x => x.Value.Caption).ToList();
+                        var items = diagnosticItem.MetaEntity.Columns.Where(x => x.Value.IsCalculated == false && x.Value.IsReference == false).Select(x => TypeHelper.RemoveIllegalChars(x.Value.Caption)).ToList();
 
 
                         foreach (var item in items)
