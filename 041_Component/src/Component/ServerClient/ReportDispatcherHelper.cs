@@ -16,6 +16,8 @@ namespace Component.ServerClient
     {
         private static Dispatcher _disp;
 
+        private static readonly ManualResetEventSlim _dispReady = new ManualResetEventSlim(false);
+
         private ILog _log;
 
         public ReportDispatcherHelper(ILog iLog)
@@ -34,14 +36,15 @@ namespace Component.ServerClient
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
             }
+            _dispReady.Wait();
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         private void ThreadStart()
         {
-            // Set before the loop, so calls to Invoke that arrive before the thread has started
-            // find _disp null.
+            // Set before the loop and signalled, so constructors wait until _disp is available.
             _disp = Dispatcher.CurrentDispatcher;
+            _dispReady.Set();
 
             // The dispatcher loop is restarted after any exception so that one failing work item
             // cannot end the shared thread; the sleep keeps a repeated failure from spinning the
@@ -117,7 +120,7 @@ namespace Component.ServerClient
         {
             // Checks the WPF application's dispatcher, not the one this class owns, so it can
             // return false even on the STA thread started here.
-            return System.Windows.Application.Current.Dispatcher.CheckAccess();
+            return System.Windows.Application.Current?.Dispatcher.CheckAccess() == true;
         }
 
         private static Dictionary<string, Mutex> _lockDict = new Dictionary<string, Mutex>();
