@@ -44,8 +44,8 @@ namespace Library.ServerClient.Data
 
         private static readonly object _thelock = new object();
 
-        private Settings _localSettings;
-        private GlobalSettings _globalSettings;
+        private Settings _localSettings = new Settings();
+        private GlobalSettings _globalSettings = new GlobalSettings();
 
         public LocalDataStore(IUnityContainer container)
         {
