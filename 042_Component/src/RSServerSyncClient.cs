@@ -102,7 +102,7 @@ namespace Component
             this.ForceSetSystemClock = bool.Parse(settings.Where(x => x.Id == _ForceSetSystemTimeSetting).Select(x => x.Value).FirstOrDefault() ?? "False");
             this.TimeServerURL = settings.Where(x => x.Id == _TimeServerURLSetting).Select(x => x.Value).FirstOrDefault() ?? "ntp1.mmo.netnod.se";
 
-            this.IsMainHub = true;
+            this.IsMainHub = isMainHub;
             this.SaveChangeData = true;
             this.DisableHTTPFallback = (settings.Where(x => x.Id == _DisableHttpPSetting).Select(x => x.Value).FirstOrDefault() ?? "").ToLower() == "true";
             this.CertificateThumbprint = settings.Where(x => x.Id == _CertificateThumbprintSetting).Select(x => x.Value).FirstOrDefault() ?? "";
