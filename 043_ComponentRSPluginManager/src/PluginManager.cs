@@ -174,6 +174,10 @@ namespace Component.RSPluginManager
                     {
                         Log("Could not establish connection with masterserver " + MasterServerUri + " : " + MasterServerInstallationID, LogItemType.Error);
                         ReadMasterData();
+                        if (_disableMasterFile)
+                        {
+                            _entityData = _masterData;
+                        }
                         GetDataFromRSEntity();
                         _client.RecieveChanges = true;
                     }
