@@ -555,7 +555,7 @@ namespace Component.RSPluginManager
 						.ToDictionary(x => x.Id, x => x);
 
 					var fieldDefinitionsEndPoints = Definitions.OfType<FieldDefinition>()
-						.Where(x => x.IsReference)
+						.Where(x => x.IsReference && x.EndPointId != Guid.Empty)
 						.ToDictionary(x => x.EndPointId, x => x);
 
 					try

@@ -448,11 +448,11 @@ namespace Component.DefinitionDataManager
 
 
                 // This is keyed by EndPointId instead of Id, so a field can be found through the
-                // definition whose endpoint it is. ToDictionary throws ArgumentException if two
-                // reference definitions share an EndPointId, including two that both have an empty
-                // one. That exception is raised outside the try below.
+                // definition whose endpoint it is. Definitions without an EndPointId are left out.
+                // ToDictionary throws ArgumentException if two reference definitions share a
+                // non-empty EndPointId. That exception is raised outside the try below.
                 var manyRefDef =
-                    Definitions.OfType<FieldDefinition>().Where(x => x.IsReference).ToDictionary(x => x.EndPointId,
+                    Definitions.OfType<FieldDefinition>().Where(x => x.IsReference && x.EndPointId != Guid.Empty).ToDictionary(x => x.EndPointId,
                         x => x);
 
                 try
