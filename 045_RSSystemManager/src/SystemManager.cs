@@ -157,9 +157,9 @@ namespace RSSystemManager
                 using (FileStream writer = new FileStream(installationFileName, FileMode.Create))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(SystemConfiguration));
-                    // Serializes currentSettings, not the argument; calls from this class pass
-                    // currentSettings anyway.
-                    serializer.Serialize(writer, this.currentSettings);
+                    // Serializes the configuration passed in; calls from this class pass
+                    // currentSettings.
+                    serializer.Serialize(writer, configuration);
                 }
             }
             catch
