@@ -68,8 +68,12 @@ namespace Component.MasterVersion
             _log = system.Log;
             this.MasterVersionLocation = settings.Where(x => x.Id == new System.Guid("c9ebc224-c7cf-46fa-bd0e-f13cd139c02d")).Select(x => x.Value).FirstOrDefault();
             this.PythonScriptGuidString = settings.Where(x => x.Id == new System.Guid("93262000-cf3e-4721-80c1-daa4835dbc33")).Select(x => x.Value).FirstOrDefault();
-            this.WorkerThread = new Thread(new ThreadStart(this.DoWork));
-            WorkerThread.Start();
+            if (this.WorkerThread == null || !this.WorkerThread.IsAlive)
+            {
+                this.WorkerThread = new Thread(new ThreadStart(this.DoWork));
+                this.WorkerThread.IsBackground = true;
+                WorkerThread.Start();
+            }
         }
         #endregion
         
