@@ -243,6 +243,7 @@ namespace Component.SQLServerTimeSeriesService
         {
             // Queueing and the in-memory update share the lock so the worker never splits a batch
             // mid-add.
+            timestamp = timestamp.ToLocalTime();
             lock (_addvalueLock)
             {
                 _queuedValues.Enqueue(new QueuedValue { Value = new DataLogValue(timestamp, value), Dimensions = dimensions });
