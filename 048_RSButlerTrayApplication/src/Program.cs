@@ -79,7 +79,7 @@ namespace RSButlerTrayApplication
 
             // ensures single instance of the application:
             bool _needCleanup = false;
-            string appGuid = Assembly.GetExecutingAssembly().GetType().GUID.ToString();
+            string appGuid = typeof(Program).GUID.ToString();
 
             // The third argument reports whether this call created the mutex; if another copy
             // already holds the name, this copy exits quietly.
