@@ -62,5 +62,27 @@ namespace Tests
             vm.ModelFilter = "ORD";
             Assert.Equal(new[] { false, true }, boxes.Select(b => b.Highlight));
         }
+
+        [Fact]
+        public void EntityModel_ChoosingAnotherPartDrawsOnlyThatPartsEntities()
+        {
+            var first = new RSProxyItem { ID = Guid.NewGuid() };
+            var second = new RSProxyItem { ID = Guid.NewGuid() };
+            var model = new Mock<IDataModel>();
+            model.Setup(m => m.GetItems(RSEntityTypes.RSEntityDefinition, true)).Returns(new List<IRSProxyItem>
+            {
+                new EntityDefinition { ID = Guid.NewGuid(), Name = "Customer", Parts = { first } },
+                new EntityDefinition { ID = Guid.NewGuid(), Name = "Machine", Parts = { second } }
+            });
+            var container = new UnityContainer();
+            container.RegisterInstance(new Mock<IDispatcherHelper>().Object);
+            container.RegisterInstance(new Mock<ILog>().Object);
+            var vm = new EntityModelViewModel(container, model.Object);
+
+            vm.CurrentPart = first;
+            vm.CurrentPart = second;
+
+            Assert.Equal(new[] { "Machine" }, ((EntityModelGraph)vm.GraphSource).Items.Select(b => b.Name));
+        }
     }
 }
