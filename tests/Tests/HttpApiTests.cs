@@ -26,7 +26,7 @@ namespace Tests
     public class HttpApiTests
     {
         /// <summary>The part of the system manager that components use: its log and container.</summary>
-        class TestSystemManager : ISystemManager
+        internal class TestSystemManager : ISystemManager
         {
             public ILog Log { get; } = new Log();
             public IUnityContainer Container { get; } = new UnityContainer();
@@ -222,6 +222,29 @@ namespace Tests
 
             Assert.StartsWith("HTTP/1.1 200", answer);
             Assert.EndsWith("[{\n\"Id\":\"" + HttpApiFixture.Machine + "\",\n\"Name\":\"Saw 1\"}]", answer);
+        }
+
+        [Fact]
+        public void HttpApiKeepsTheConfiguredHostAndPortAndAddsTheInstallation()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var component = new HTTPAPIComponent();
+            var settings = component.GetDefaultComponentSettings();
+            settings.Single(x => x.SettingName == "ServiceAddress").Value = "http://127.0.0.1:" + port;
+
+            component.InitializeComponent(new HttpApiTests.TestSystemManager(), settings, 1);
+            try
+            {
+                Assert.Equal("http://127.0.0.1:" + port + "/1/", component.ServiceAddress);
+                new TcpClient("127.0.0.1", port).Close();
+            }
+            finally
+            {
+                ((HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component)).Stop();
+            }
         }
 
         [Fact(Skip = "Under Mono the self-host hands the caller's address to a posted message only some of the time: alone this passes, after the whole suite the address is missing and the filter lets the call through")]
