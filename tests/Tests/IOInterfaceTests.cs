@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
+using ALNEVIO.RSProduction.Integration.IOInterface;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Event;
@@ -10,6 +12,7 @@ using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;
 using ALNEVIO.RSProduction.Framework.UI.Model;
 using Component.IOInterface.Devices.FileRowCounter;
 using DataRepositoryShared;
+using Library.MQTT;
 using Module.IOInterface.Code;
 using Moq;
 using Xunit;
@@ -96,6 +99,89 @@ namespace Tests
 
             Assert.Equal(2, raised.Count);
             Assert.All(raised, e => Assert.Same(input, Assert.IsType<IOInterfaceInputUpFlankChangeEvent>(e).IOInterfaceInput));
+        }
+
+        public class IoTRecord : RSProxyItem
+        {
+            public RSReferenceCollectionBase Inputs { get; } = new RSReferenceCollectionBase();
+            public RSReferenceCollectionBase DataSampleIntervals { get; } = new RSReferenceCollectionBase();
+            public DateTime LastContact { get; set; }
+            public DateTime LastKnownCommunication { get; set; }
+            public bool Update { get; set; }
+            public bool TriggerCalibration { get; set; }
+        }
+
+        public class IoTInput : RSProxyItem
+        {
+            public long IdNumber { get; set; }
+            public bool Status { get; set; }
+        }
+
+        public class CycleSignalActionRecord : RSProxyItem
+        {
+            public IRSProxyItem ProducingUnit { get; set; }
+        }
+
+        public class ProducingUnitRecord : RSProxyItem
+        {
+            public bool DisableCycleSignalStopHandling { get; set; }
+            public double DefaultLongestCycleTime { get; set; } = 3600;
+            public double DefaultShortestCycleTime { get; set; }
+        }
+
+        public class CycleRecord : RSProxyItem
+        {
+            public DateTime TimeStamp { get; set; }
+            public DateTime LastTimeStamp { get; set; }
+            public IRSProxyItem ProducingUnit { get; set; }
+            public long Quantity { get; set; }
+            public double? MinCycleTime { get; set; }
+            public double? MaxCycleTime { get; set; }
+        }
+
+        [Fact]
+        public void RsIotStatusMessagePublishesTheStatusWhenAnInputNumberHasNoRecord()
+        {
+            _ = TestEnvironment.System;
+            // A device record with input 0 only, and a status message from the device stored on
+            // its topic before the unit's first connection pass.
+            var device = new IoTRecord();
+            device.Inputs.Add(new IoTInput { IdNumber = 0 });
+            var unit = new RSIoT(new Log()) { CurrentPort = "port" + Guid.NewGuid().ToString("N"), IOInterfaceInstance = device };
+            MQTTManager.Current.ActiveMessages.AddItem(new MQTTMessage { Topic = "rsproduction/rsiot/" + TestEnvironment.InstallationID + "/" + unit.CurrentPort + "/Status", Payload = "{\"io\": 0}", MessageCreated = DateTime.Now, ExternalMessage = true });
+            var published = new List<IOInterfaceInputStatusEventArgs>();
+            unit.StatusTrigger += (s, e) => published.Add(e);
+
+            Assert.True(unit.doConnection());
+
+            Assert.Single(published);
+        }
+
+        [Fact]
+        public void CycleSignalsRecordTheTimeBetweenTwoCyclesOfAUnit()
+        {
+            _ = TestEnvironment.System;
+            // The data model's proxy of a cycle signal action: a type named by its entity type id.
+            var module = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("CycleSignalActionProxy"), AssemblyBuilderAccess.Run).DefineDynamicModule("CycleSignalActionProxy");
+            var action = (CycleSignalActionRecord)Activator.CreateInstance(module.DefineType(RSEntityTypes.RSCycleSignalAction.ToString(), TypeAttributes.Public, typeof(CycleSignalActionRecord)).CreateType());
+            action.ProducingUnit = new ProducingUnitRecord { ID = Guid.NewGuid() };
+            var input = new InputRecord { IdNumber = 3, IOInterface = new IOInterfaceRecord { IdNumber = 9 }, IOInterfaceInputAction = action };
+            var saved = new List<CycleRecord>();
+            TestEnvironment.Model.Setup(x => x.GetItems(RSEntityTypes.RSIOInterfaceInput, true)).Returns(new List<IRSProxyItem> { input });
+            TestEnvironment.Model.Setup(x => x.GetItems(RSEntityTypes.RSProducingUnitWorkTime, true)).Returns(new List<IRSProxyItem>());
+            TestEnvironment.Model.Setup(x => x.CreateNew(RSEntityTypes.RSProducingUnitCycle)).Returns(() => new CycleRecord());
+            TestEnvironment.Model.Setup(x => x.Save(It.IsAny<CycleRecord>())).Callback<IRSProxyItem>(x => saved.Add((CycleRecord)x));
+            var runner = new IOInterfaceClientRunner(ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current, TestEnvironment.Model.Object, new Log(), new Mock<IEventDispatcher>().Object, new Mock<IDispatcherHelper>().Object);
+            var trigger = (IOInterfaceInputTriggerEvent)Delegate.CreateDelegate(typeof(IOInterfaceInputTriggerEvent), runner,
+                typeof(IOInterfaceClientRunner).GetMethod("ExecuteIOInterfaceInputTrigger", BindingFlags.Instance | BindingFlags.NonPublic));
+
+            var first = new DateTime(2026, 3, 2, 10, 0, 0);
+            foreach (var time in new[] { first, first.AddSeconds(30) })
+                trigger(null, new IOInterfaceInputTriggerEventArgs { InputNumber = 3, IOInterfaceID = 9, Data = true, timeStamp = time, LastTimeStamp = time, NumberOfEvents = 1 });
+
+            Assert.Equal(2, saved.Count);
+            Assert.Equal(30, saved[1].MinCycleTime);
+            Assert.Equal(30, saved[1].MaxCycleTime);
         }
     }
 }
