@@ -109,5 +109,27 @@ namespace Tests
             Assert.Equal(70, result.LongestMeasuredCycleTime_data, 3);
             Assert.Equal(40, result.ShortestMeasuredCycleTime_data, 3);
         }
+
+        [Fact]
+        public void WorkTimeWithoutOptimalCycleTimeHasNoGoalOrMaximumUnits()
+        {
+            var day = new DateTime(2024, 3, 4);
+            RSOEEDataItem.DisableForcedStoppageWhenNoOrder = true;
+            RSOEEDataItem.CalculateManualScrapInTime = false;
+            var unit = Expando(("ID", Guid.NewGuid()), ("Model", null), ("DisableCycleSignalStopHandling", true));
+            var workTime = Expando(("ID", Guid.NewGuid()), ("ProductionData", Expando(("OptimalCycleTime", 0.0), ("UnitsPerCycle", 1.0))));
+            var data = new PreparedProductionDataItem { ProducingUnit = unit, DefaultOptimalCycleTime = 50, DefaultUnitsPerCycle = 1 };
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(8), IntervalEnd = day.AddHours(10), HasSchedule = true, ScheduleInstances = new List<dynamic>() });
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(8), IntervalEnd = day.AddHours(10), HasWorkTime = true, DisableCycleSignalStopHandling = true, WorkTimes = { workTime } });
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(9), IntervalEnd = day.AddHours(9.25), HasBreak = true });
+
+            var result = new OEEAsynchronCalculator(data).Calculate(new List<PreparedIntervalDataItem> { Item(8, 10) });
+
+            // The work time's entry is made in the first period and added to in the later ones.
+            var figures = result.WorkTimes[workTime.ID];
+            Assert.Equal(6300, figures.ScheduledDuration_data, 3);
+            Assert.Equal(0, figures.ProducedUnitsGoalValue_data);
+            Assert.Equal(0, figures.ProducedUnitsMaxValue_data);
+        }
     }
 }
