@@ -131,5 +131,20 @@ namespace Tests
             Assert.Equal(0, figures.ProducedUnitsGoalValue_data);
             Assert.Equal(0, figures.ProducedUnitsMaxValue_data);
         }
+
+        [Fact]
+        public void OverlappingWorkTimeWithUnsetThresholdsKeepsTheOtherWorkTimesValues()
+        {
+            var day = new DateTime(2024, 3, 4);
+            var data = new PreparedProductionDataItem();
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(8), IntervalEnd = day.AddHours(10), HasWorkTime = true, LongestCycleTime = 70, ProductionStopThreshold = 120, OptimalCycleTime = 50 });
+            data.PreparedCalculationIntervals.Add(new PreparedIntervalDataItem { IntervalStart = day.AddHours(8), IntervalEnd = day.AddHours(10), HasWorkTime = true });
+
+            var segment = RSOEEIntervalGenerator.GenerateOEEIntervals(data, day.AddHours(8), day.AddHours(10)).Single();
+
+            Assert.Equal(70, segment.LongestCycleTime);
+            Assert.Equal(120, segment.ProductionStopThreshold);
+            Assert.Equal(50, segment.OptimalCycleTime);
+        }
     }
 }
