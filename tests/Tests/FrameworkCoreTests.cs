@@ -252,6 +252,29 @@ namespace Tests
             Assert.Equal(42, machine.GetType().GetMethod("Scaled").Invoke(machine, new object[] { 14 }));
         }
 
+        [Fact]
+        public void ProxyTypeWithACalculatedFieldIsBuiltAndReadsItsQuery()
+        {
+            Guid pressID = Guid.NewGuid(), fieldID = Guid.NewGuid();
+            var definition = new RSMetaEntity
+            {
+                ID = pressID, BaseTypeID = RSEntityTypes.RSDataProxyItem, Caption = "Press",
+                Columns = { { fieldID, new RSMetaField { ID = fieldID, Caption = "Doubled", DataType = RSEntityTypes.RSInt, IsCalculated = true, CalculationQuery = "21 * 2" } } }
+            };
+            var dataTypes = new Mock<ITypeResolver>();
+            dataTypes.Setup(r => r.GetCLRType(RSEntityTypes.RSInt, It.IsAny<bool>())).Returns(typeof(int));
+            var proxy = new RSItemDataProxy(dataTypes.Object, new Log());
+
+            proxy.BuildTypeCache(new List<RSMetaEntity> { definition });
+            var press = (RSProxyItem)proxy.CreateInstance(new RSEntity { Id = Guid.NewGuid(), EntityTypeId = pressID, BaseTypeId = RSEntityTypes.RSDataProxyItem });
+            press.MetaEntity = definition;
+            var python = new Mock<IPythonHost>();
+            python.Setup(p => p.ExecuteExpression("21 * 2", press)).Returns(42);
+            press.Python = python.Object;
+
+            Assert.Equal(42, press.GetType().GetProperty("Doubled").GetValue(press));
+        }
+
         public class LanguageString { public string Key { get; set; } public string Value { get; set; } }
         public class LanguageItem : RSProxyItem { public List<LanguageString> LanguageStrings { get; } = new List<LanguageString>(); }
         public class Definition : RSProxyItem
