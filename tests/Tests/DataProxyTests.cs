@@ -146,5 +146,28 @@ namespace Tests
             Assert.Equal(120, segment.ProductionStopThreshold);
             Assert.Equal(50, segment.OptimalCycleTime);
         }
+
+        [Fact]
+        public void TimeSeriesLogKeepsALateValueOfItsFirstSegmentInTheSegmentsRange()
+        {
+            var log = new RSLogService(4);
+            var start = new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Local);
+            // The late value at minute 0 is the fourth, so it closes the first segment.
+            foreach (var minute in new[] { 1, 2, 3, 0 })
+                log.AddValue(start.AddMinutes(minute), minute, "line1");
+
+            Assert.Contains(2.0, log.GetValues(start.AddMinutes(2), start.AddMinutes(3), "line1").Select(x => x.Value));
+        }
+
+        [Fact]
+        public void TimeSeriesLogTakesALateValueOlderThanItsStoredSegments()
+        {
+            var log = new RSLogService(4);
+            var start = new DateTime(2026, 3, 2, 8, 0, 0, DateTimeKind.Local);
+            foreach (var minute in new[] { 1, 2, 3, 4, 10, 0 })
+                log.AddValue(start.AddMinutes(minute), minute, "line1");
+
+            Assert.Equal(new[] { 0.0, 1.0, 2.0 }, log.GetValues(start, start.AddMinutes(2), "line1").Select(x => x.Value));
+        }
     }
 }
