@@ -251,6 +251,34 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void WcfClientsConnectedToTheHubReportTheConnectionWhenAskedToConnectAgain()
+        {
+            var hub = StartHub(out _, out var port);
+            var container = new UnityContainer();
+            container.RegisterInstance(Mock.Of<ALNEVIO.RSProduction.Framework.Infrastructure.IClientStatisticService>());
+            var clients = new RSClient[]
+            {
+                new SyncClientWCF.WCFClient(container, null, new ALNEVIO.RSProduction.Framework.Infrastructure.Log()),
+                new Library.Syncronization.WCF.WCFClient(null, new ALNEVIO.RSProduction.Framework.Infrastructure.Log(), false),
+            };
+            try
+            {
+                foreach (var client in clients)
+                {
+                    client.StartConnection(Guid.NewGuid(), 1, "127.0.0.1:" + port, null, 60000);
+                    // The channel opened by the start is kept and reported as connected.
+                    Assert.True(client.ConnectToHub(client.Hub));
+                }
+            }
+            finally
+            {
+                foreach (var client in clients)
+                    client.Disconnect();
+                hub.Disconnect();
+            }
+        }
+
         static readonly Guid VersionId = Guid.NewGuid(), PartId = Guid.NewGuid();
         static string Entity(Guid id, string type, params string[] fields) => "<RSEntity Id=\"" + id + "\" EntityTypeId=\"" + type + "\"><FieldData>" + string.Concat(fields) + "</FieldData></RSEntity>";
         static string Field(string id, string value) => "<RSField FieldDefinitionId=\"" + id + "\" DataValue=\"" + value + "\" />";
