@@ -55,6 +55,12 @@ namespace Tests
         }
 
         [Fact]
+        public void LocalizedText_TheDebugLanguageShowsTheFirstTextWhenThereIsNoEnglishOne()
+        {
+            Assert.Equal("DEBUG:SKRUV", new RSLocalizedString("sv-SE|Skruv").GetStringForLanguage("debug"));
+        }
+
+        [Fact]
         public void Shift_ReadFromItsStoredIntervalIsNeitherChangedNorMoved()
         {
             var stored = new StoredShift { IntervalStart = new DateTime(2024, 3, 4, 6, 0, 0), IntervalEnd = new DateTime(2024, 3, 4, 14, 0, 0) };
