@@ -23,6 +23,8 @@ namespace Tests
         private readonly HttpListener _listener = new HttpListener();
         private readonly BlockingCollection<(string Method, string Path, JObject Body)> _requests = new BlockingCollection<(string, string, JObject)>();
         private readonly Guid _butlerId = Guid.NewGuid(), _jobId = Guid.NewGuid(), _descriptionId = Guid.NewGuid();
+        private readonly Guid _goneJobId = Guid.NewGuid(), _goneDescriptionId = Guid.NewGuid();
+        private bool _withGoneJob;
         private readonly string _url;
 
         public ButlerTests()
@@ -55,6 +57,11 @@ namespace Tests
                     answer = new JObject { ["Result"] = new JArray(new JObject { ["ID"] = _jobId.ToString(), ["JobDescription"] = _descriptionId.ToString(), ["Parameters"] = new JObject { ["Path"] = Path.Combine(_dir, "out.txt") }.ToString() }) }.ToString();
                 else if (path == "/api/webhook/" && (string)body["webhookId"] == "8b323179-6a25-4333-8a38-3044abc1fc10")
                     answer = new JObject { ["Result"] = new JObject { ["ID"] = _descriptionId.ToString(), ["Activity"] = Workflow } }.ToString();
+                // A job ahead of the others whose description the server no longer has: that description is answered with no result.
+                if (_withGoneJob && (string)body["webhookId"] == "ffb78dec-028a-4e81-bb4e-eca45e1a2d88")
+                    answer = new JObject { ["Result"] = new JArray(new JObject { ["ID"] = _goneJobId.ToString(), ["JobDescription"] = _goneDescriptionId.ToString(), ["Parameters"] = "" }, JObject.Parse(answer)["Result"][0]) }.ToString();
+                else if ((string)body["id"] == _goneDescriptionId.ToString())
+                    answer = "{\"Exeption\":null,\"Result\":null}";
                 var bytes = Encoding.UTF8.GetBytes(answer);
                 ctx.Response.ContentType = "application/json";
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -121,6 +128,33 @@ namespace Tests
                 butler.Stop();
             }
             Assert.Equal(ButlerState.Initialized, butler.State);
+        }
+
+        [Fact]
+        public void ButlerRunsTheOtherJobsWhenAJobsDescriptionIsGone()
+        {
+            _withGoneJob = true;
+            var settingsPath = Path.Combine(_dir, "settings.xml");
+            File.WriteAllText(settingsPath,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><ButlerSettings><JobServerUrl>" + _url + "api/data</JobServerUrl>" +
+                "<Installation>7</Installation><TimeBetweenAliveMessages>0</TimeBetweenAliveMessages><CheckForJobDelay>0</CheckForJobDelay></ButlerSettings>");
+            var container = new UnityContainer();
+            var log = new Log();
+            container.RegisterInstance<ILog>(log);
+            var butler = new RSButler(container, log, ButlerSettings.Load(settingsPath));
+            butler.Initialize();
+            butler.Start();
+            try
+            {
+                var deadline = DateTime.Now.AddSeconds(60);
+                (string Method, string Path, JObject Body) r;
+                do Assert.True(_requests.TryTake(out r, deadline - DateTime.Now), "job not completed; log: " + string.Join("\n", log.Items.Select(i => i.Message)));
+                while (!(r.Method == "PUT" && (string)r.Body["ID"] == _jobId.ToString() && (string)r.Body["Status"] == "16"));
+            }
+            finally
+            {
+                butler.Stop();
+            }
         }
     }
 }
