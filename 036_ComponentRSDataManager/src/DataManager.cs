@@ -237,8 +237,8 @@ where id in (" + ids + ")";
                     foreach (var change in DetectChanges(variousRefs.Select(x => x.referenceInstanceId).ToList(), (List<Guid>)reference.DataValue))
                     {
                         // AddedReferences prevents the same entity, field and target link from
-                        // being added twice within one chunk. It is cleared only after SaveChanges
-                        // succeeds.
+                        // being added twice within one chunk. It is cleared before each chunk is
+                        // staged and after SaveChanges succeeds.
                         if (change.added && !AddedReferences.Any(x => x.entityInstanceId == reference.EntityId
                                                      && x.fieldDefinitionId == reference.FieldDefinitionId
                                                      && x.referenceInstanceId == change.RefID))
@@ -361,7 +361,7 @@ where id in (" + ids + ")";
                     entities.dbFieldValuesNVarChar512s.Attach(x.n);
                     // The row is attached unchanged first, so only this assignment marks it as
                     // modified.
-                    x.n.value = serializer.SerializeObject(x.f.DataValue);
+                    x.n.value = x.f.DataValue is string ? (string)x.f.DataValue : serializer.SerializeObject(x.f.DataValue);
                 });
             }
         }
@@ -419,6 +419,8 @@ where id in (" + ids + ")";
                         fieldDefinitionId = x.FieldDefinitionId,
                         value = serializer.SerializeObject(x.DataValue)
                     })
+                    .GroupBy(x => new { entityInstanceId = x.entityInstanceId, fieldDefinitionId = x.fieldDefinitionId })
+                    .Select(x => x.FirstOrDefault())
                     .ToList().ForEach(x =>
                     {
                         // Insert new fields
@@ -848,6 +850,7 @@ where id in (" + ids + ")";
                     var entitiesToDelete = chunk.OfType<Library.Data.EntityData>().Where(x => x.Disabled);
                     DeleteEntities(entitiesToDelete.Select(x => x.Id).ToList(), entities);
 
+                    AddedReferences.Clear();
                     SaveFieldValuesReference(fieldValuesReference, entities);
 
                     // This is switched back on before the value helpers run, because they rely on
