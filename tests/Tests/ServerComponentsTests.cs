@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Scripting;
+using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using Library.Data;
 using Library.Data.Interfaces;
@@ -168,26 +169,57 @@ namespace Tests
         [Fact]
         public void DefinitionDataManagerTakesADefinitionWhoseBaseTypeHoldsNoValueAsItsOwnBase()
         {
-            var program = ServerStartTests.LayOutServer(true);
-            var repository = Path.Combine(program, "Definitions");
             var definition = Guid.NewGuid();
-            var folder = Path.Combine(repository, "Definition", "RSEntities", "71071d70-ab27-40a9-8690-f32ce6a6bc6b_Entity");
-            Directory.CreateDirectory(folder);
-            Directory.CreateDirectory(Path.Combine(program, "MasterVersion"));
-            File.WriteAllText(Path.Combine(program, "MasterVersion", "DefinitionModel"), "{\"fileRepositoryPath\": \"" + repository + "\"}");
-            File.WriteAllText(Path.Combine(folder, definition + ".json"), "{\"" + definition + "\": {\"Id\": \"" + definition + "\", \"EntityTypeId\": \"71071d70-ab27-40a9-8690-f32ce6a6bc6b\", \"FieldData\": {" +
+            var manager = DefinitionDataManagerReading("71071d70-ab27-40a9-8690-f32ce6a6bc6b_Entity", folder =>
+                File.WriteAllText(Path.Combine(folder, definition + ".json"), "{\"" + definition + "\": {\"Id\": \"" + definition + "\", \"EntityTypeId\": \"71071d70-ab27-40a9-8690-f32ce6a6bc6b\", \"FieldData\": {" +
                 "\"a97e7739-0841-4373-85af-9a9b0972d581\": {\"FieldDefinitionId\": \"a97e7739-0841-4373-85af-9a9b0972d581\", \"DataValue\": \"Shift\"}," +
                 "\"15905af6-0360-4735-825f-aaa042f06126\": {\"FieldDefinitionId\": \"15905af6-0360-4735-825f-aaa042f06126\", \"DataValue\": null}," +
                 "\"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\": {\"FieldDefinitionId\": \"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\", \"DataValue\": \"True\"}," +
                 "\"8a226685-59ce-496f-a213-c4fe59bc89be\": {\"FieldDefinitionId\": \"8a226685-59ce-496f-a213-c4fe59bc89be\", \"DataValue\": \"False\"}," +
-                "\"cebf364d-a260-4bcb-b819-94e9a5b386f5\": {\"FieldDefinitionId\": \"cebf364d-a260-4bcb-b819-94e9a5b386f5\", \"DataValue\": \"False\"}}}}");
-            var system = new RSSystemManager.SystemManager();
-            system.Initialize(program, 1);
-
-            var manager = (Component.DefinitionDataManager.DefinitionDataManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.DefinitionDataManager.DefinitionDataManager() }));
+                "\"cebf364d-a260-4bcb-b819-94e9a5b386f5\": {\"FieldDefinitionId\": \"cebf364d-a260-4bcb-b819-94e9a5b386f5\", \"DataValue\": \"False\"}}}}"));
 
             var read = Assert.IsType<EntityDefinition>(Assert.Single(manager.GetDefinitions()));
             Assert.Equal(definition, read.BaseTypeId);
+        }
+
+        [Fact]
+        public void DefinitionDataManagerServesTwoReferenceFieldDefinitionsWithoutEndpoints()
+        {
+            // The bundled definition model holds two plain reference field definitions, neither
+            // with an endpoint id.
+            var flags = new[] { RSEntityTypes.RSFieldDefinition_Published, RSEntityTypes.RSFieldDefinition_IsManyReference, RSEntityTypes.RSFieldDefinition_IsCaption,
+                RSEntityTypes.RSFieldDefinition_IsRequired, RSEntityTypes.RSFieldDefinition_IsUnique, RSEntityTypes.RSFieldDefinition_IsAction, RSEntityTypes.RSFieldDefinition_IsWorkFlow,
+                RSEntityTypes.RSFieldDefinition_IsCalculatedField, RSEntityTypes.RSFieldDefinition_AutoGenerateField, RSEntityTypes.RSFieldDefinition_IsManyReferenceEndPoint,
+                RSEntityTypes.RSFieldDefinition_IsReadOnly, RSEntityTypes.RSFieldDefinition_AutoGenerateFieldEndPoint };
+            var manager = DefinitionDataManagerReading(RSEntityTypes.RSFieldDefinition + "_FieldDefinition", folder =>
+            {
+                for (var i = 0; i < 2; i++)
+                {
+                    var field = new RSEntity { Id = Guid.NewGuid(), EntityTypeId = RSEntityTypes.RSFieldDefinition, FieldData = flags.ToDictionary(x => x, x => new RSField { FieldDefinitionId = x, DataValue = "False" }) };
+                    field.FieldData[RSEntityTypes.RSFieldDefinition_IsReference] = new RSField { FieldDefinitionId = RSEntityTypes.RSFieldDefinition_IsReference, DataValue = "True" };
+                    field.FieldData[RSEntityTypes.RSFieldDefinition_EntityTypeId] = new RSField { FieldDefinitionId = RSEntityTypes.RSFieldDefinition_EntityTypeId, DataValue = new List<Guid> { Guid.NewGuid() } };
+                    field.FieldData[RSEntityTypes.RSFieldDefinition_DataTypeId] = new RSField { FieldDefinitionId = RSEntityTypes.RSFieldDefinition_DataTypeId, DataValue = new List<Guid> { RSEntityTypes.RSReference } };
+                    File.WriteAllText(Path.Combine(folder, field.Id + ".json"), Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<Guid, RSEntity> { { field.Id, field } },
+                        new Newtonsoft.Json.JsonSerializerSettings { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Arrays }));
+                }
+            });
+
+            Assert.Equal(2, manager.GetDefinitions().OfType<FieldDefinition>().Count(x => x.IsReference && x.EndPointId == Guid.Empty));
+        }
+
+        /// <summary>The definition data manager initialised as the server does, on a definition repository whose entity folder <paramref name="write"/> fills.</summary>
+        static Component.DefinitionDataManager.DefinitionDataManager DefinitionDataManagerReading(string entityFolder, Action<string> write)
+        {
+            var program = ServerStartTests.LayOutServer(true);
+            var repository = Path.Combine(program, "Definitions");
+            var folder = Path.Combine(repository, "Definition", "RSEntities", entityFolder);
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Path.Combine(program, "MasterVersion"));
+            File.WriteAllText(Path.Combine(program, "MasterVersion", "DefinitionModel"), "{\"fileRepositoryPath\": \"" + repository + "\"}");
+            write(folder);
+            var system = new RSSystemManager.SystemManager();
+            system.Initialize(program, 1);
+            return (Component.DefinitionDataManager.DefinitionDataManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.DefinitionDataManager.DefinitionDataManager() }));
         }
 
         /// <summary>The sync hub started as the server's component, on a free port of this machine.</summary>
