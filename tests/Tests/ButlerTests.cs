@@ -87,15 +87,7 @@ namespace Tests
         public void ButlerLoadsItsSettingsRegistersAndRunsTheServersJob()
         {
             var settingsPath = Path.Combine(_dir, "settings.xml");
-            File.WriteAllText(settingsPath,
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><ButlerSettings><JobServerUrl>" + _url + "api/data</JobServerUrl>" +
-                "<Installation>7</Installation><TimeBetweenAliveMessages>0</TimeBetweenAliveMessages><CheckForJobDelay>0</CheckForJobDelay></ButlerSettings>");
-
-            // As the tray application's context creates and starts the butler.
-            var container = new UnityContainer();
-            var log = new Log();
-            container.RegisterInstance<ILog>(log);
-            var butler = new RSButler(container, log, ButlerSettings.Load(settingsPath));
+            var butler = NewButler(settingsPath, out var log);
             var states = new List<ButlerState>();
             butler.OnStateChange += () => { lock (states) states.Add(butler.State); };
             butler.Initialize();
@@ -134,14 +126,7 @@ namespace Tests
         public void ButlerRunsTheOtherJobsWhenAJobsDescriptionIsGone()
         {
             _withGoneJob = true;
-            var settingsPath = Path.Combine(_dir, "settings.xml");
-            File.WriteAllText(settingsPath,
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><ButlerSettings><JobServerUrl>" + _url + "api/data</JobServerUrl>" +
-                "<Installation>7</Installation><TimeBetweenAliveMessages>0</TimeBetweenAliveMessages><CheckForJobDelay>0</CheckForJobDelay></ButlerSettings>");
-            var container = new UnityContainer();
-            var log = new Log();
-            container.RegisterInstance<ILog>(log);
-            var butler = new RSButler(container, log, ButlerSettings.Load(settingsPath));
+            var butler = NewButler(Path.Combine(_dir, "settings.xml"), out var log);
             butler.Initialize();
             butler.Start();
             try
@@ -155,6 +140,18 @@ namespace Tests
             {
                 butler.Stop();
             }
+        }
+
+        /// <summary>The butler on a settings file that names the test's job server, created as the tray application's context creates it.</summary>
+        RSButler NewButler(string settingsPath, out Log log)
+        {
+            File.WriteAllText(settingsPath,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><ButlerSettings><JobServerUrl>" + _url + "api/data</JobServerUrl>" +
+                "<Installation>7</Installation><TimeBetweenAliveMessages>0</TimeBetweenAliveMessages><CheckForJobDelay>0</CheckForJobDelay></ButlerSettings>");
+            var container = new UnityContainer();
+            log = new Log();
+            container.RegisterInstance<ILog>(log);
+            return new RSButler(container, log, ButlerSettings.Load(settingsPath));
         }
     }
 }

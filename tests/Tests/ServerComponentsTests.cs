@@ -142,22 +142,13 @@ namespace Tests
         {
             // MasterVersion/DefinitionModel names the file repository; its definition folder
             // holds one entity definition as JSON.
-            var program = ServerStartTests.LayOutServer(true);
-            var repository = Path.Combine(program, "Definitions");
             var definition = Guid.NewGuid();
-            var folder = Path.Combine(repository, "Definition", "RSEntities", "71071d70-ab27-40a9-8690-f32ce6a6bc6b_Entity");
-            Directory.CreateDirectory(folder);
-            Directory.CreateDirectory(Path.Combine(program, "MasterVersion"));
-            File.WriteAllText(Path.Combine(program, "MasterVersion", "DefinitionModel"), "{\"fileRepositoryPath\": \"" + repository + "\"}");
-            File.WriteAllText(Path.Combine(folder, definition + ".json"), "{\"" + definition + "\": {\"Id\": \"" + definition + "\", \"EntityTypeId\": \"71071d70-ab27-40a9-8690-f32ce6a6bc6b\", \"FieldData\": {" +
+            var manager = DefinitionDataManagerReading("71071d70-ab27-40a9-8690-f32ce6a6bc6b_Entity", folder =>
+                File.WriteAllText(Path.Combine(folder, definition + ".json"), "{\"" + definition + "\": {\"Id\": \"" + definition + "\", \"EntityTypeId\": \"71071d70-ab27-40a9-8690-f32ce6a6bc6b\", \"FieldData\": {" +
                 "\"a97e7739-0841-4373-85af-9a9b0972d581\": {\"FieldDefinitionId\": \"a97e7739-0841-4373-85af-9a9b0972d581\", \"DataValue\": \"Shift\"}," +
                 "\"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\": {\"FieldDefinitionId\": \"3a79a7b2-7583-41d8-964b-53e1d1d2a4a2\", \"DataValue\": \"True\"}," +
                 "\"8a226685-59ce-496f-a213-c4fe59bc89be\": {\"FieldDefinitionId\": \"8a226685-59ce-496f-a213-c4fe59bc89be\", \"DataValue\": \"True\"}," +
-                "\"cebf364d-a260-4bcb-b819-94e9a5b386f5\": {\"FieldDefinitionId\": \"cebf364d-a260-4bcb-b819-94e9a5b386f5\", \"DataValue\": \"False\"}}}}");
-            var system = new RSSystemManager.SystemManager();
-            system.Initialize(program, 1);
-
-            var manager = (Component.DefinitionDataManager.DefinitionDataManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.DefinitionDataManager.DefinitionDataManager() }));
+                "\"cebf364d-a260-4bcb-b819-94e9a5b386f5\": {\"FieldDefinitionId\": \"cebf364d-a260-4bcb-b819-94e9a5b386f5\", \"DataValue\": \"False\"}}}}"));
 
             var read = Assert.IsType<EntityDefinition>(Assert.Single(manager.GetDefinitions()));
             Assert.Equal(definition, read.Id);
