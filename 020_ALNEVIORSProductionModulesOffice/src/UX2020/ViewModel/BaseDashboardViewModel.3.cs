@@ -1,8 +1,0 @@
-using ALNEVIO.RSProduction.Framework.UI.ViewModel;
-
-namespace ALNEVIO.RSProduction.Modules.OfficeTools.UX2020.ViewModel
-{
-    public abstract partial class BaseDashboardViewModel : ViewModelBase
-    {
-    }
-}
