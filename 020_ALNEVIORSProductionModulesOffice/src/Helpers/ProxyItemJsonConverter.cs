@@ -4,7 +4,7 @@ using ALNEVIO.RSProduction.Framework.UI.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace IdentityCrisis.Helpers
+namespace ALNEVIO.RSProduction.Modules.OfficeTools.Helpers
 {
     /// <summary>
     /// Text on IRSProxyItems are stored as an unique identifier, this class finds the proxy item the id belongs to and returns that.
