@@ -128,7 +128,7 @@ namespace Tests
             var system = new RSSystemManager.SystemManager();
             system.Initialize(program, 1);
 
-            var manager = (Component.VeltaRix.DefinitionManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.VeltaRix.DefinitionManager() }));
+            var manager = (Component.DefinitionManager.DefinitionManager)Assert.Single(system.InitializeComponents(new List<IComponent> { new Component.DefinitionManager.DefinitionManager() }));
 
             var read = Assert.IsType<EntityDefinition>(Assert.Single(manager.GetDefinitions()));
             Assert.Equal(definition, read.Id);

@@ -24,7 +24,7 @@ using System.Threading;
 using System.Xml;
 using JaldaViaSystemServiceClient = SyncClientWCF.RSProductionServer.RSProductionSystemServiceClient;
 
-namespace Component.VeltaRix
+namespace Component.DefinitionManager
 {
     public class DefinitionManager : IDataManager, IComponent
     {
