@@ -149,11 +149,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 // Holds the previous effective value, which is compared with the new raw value to
                 // decide whether to notify.
-                var neew = HasInformationToForward;
+                var previous = HasInformationToForward;
 
                 _hasInformationToForward = value;
 
-                if (neew != value)
+                if (previous != value)
                 {
                     dispatcherHelper.Invoke(() =>
                     {
