@@ -31,12 +31,12 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
                     // The expression gets the bound item and all items of the referenced type, the
                     // second argument to GetItems being true here as below.
                     dynamic res = ri.Python.ExecuteExpression(exp, ri, new ObservableCollection<IRSProxyItem>(ri.Model.GetItems(referenceInfo.ReferenceDataType, true)));
-                    ObservableCollection<IRSProxyItem> golbresulist = new ObservableCollection<IRSProxyItem>();
+                    ObservableCollection<IRSProxyItem> resultList = new ObservableCollection<IRSProxyItem>();
                     foreach (var item in res)
                     {
-                        golbresulist.Add(item);
+                        resultList.Add(item);
                     }
-                    return golbresulist;
+                    return resultList;
                 }
                 else
                 return new ObservableCollection<IRSProxyItem>(ri.Model.GetItems(referenceInfo.ReferenceDataType, true).OrderBy(x => x.Caption));
