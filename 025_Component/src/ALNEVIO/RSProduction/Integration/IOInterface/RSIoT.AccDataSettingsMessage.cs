@@ -14,34 +14,34 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
         private void ExecuteAccDataSettingsMessage(MQTTMessage message)
         {
             dynamic payloadObject = JsonService.ParseToExpando(message.Payload);
-			var Settings = ((RSReferenceCollectionBase)IOInterfaceInstance.Inputs).FirstOrDefault<dynamic>(x => x.IdNumber == payloadObject.inputNumber);
+			var input = ((RSReferenceCollectionBase)IOInterfaceInstance.Inputs).FirstOrDefault<dynamic>(x => x.IdNumber == payloadObject.inputNumber);
 
-            if (Settings != null)
+            if (input != null)
             {
                 // The flag is raised only while the input is saved and is cleared before
                 // SetInputSettings, so the settings are still pushed to the device afterwards.
                 disableSendAccSettings = true;
-                Settings.LowerThreshold = payloadObject.lowerThreshold;
-                Settings.UpperThreshold = payloadObject.upperThreshold;
+                input.LowerThreshold = payloadObject.lowerThreshold;
+                input.UpperThreshold = payloadObject.upperThreshold;
                 // Missing keys throw at runtime through the dynamic binder, while a JSON null
                 // becomes 0 through Convert.
-                Settings.OnThresholdCount = Convert.ToInt32(payloadObject.onThresholdCount);
-                Settings.OffThresholdCount = Convert.ToInt32(payloadObject.offThresholdCount);
-                Settings.Multiplier = Convert.ToInt32(payloadObject.multiplier);
+                input.OnThresholdCount = Convert.ToInt32(payloadObject.onThresholdCount);
+                input.OffThresholdCount = Convert.ToInt32(payloadObject.offThresholdCount);
+                input.Multiplier = Convert.ToInt32(payloadObject.multiplier);
                 // Only the powerfactor key is checked, so a payload that has it must also carry
                 // referencevoltage.
                 if (((ExpandoObject)payloadObject).HasExpandoProperty("powerfactor"))
                 {
-                    Settings.PowerFactor = Convert.ToDouble(payloadObject.powerfactor);
-                    Settings.ReferenceVoltage = Convert.ToDouble(payloadObject.referencevoltage);
+                    input.PowerFactor = Convert.ToDouble(payloadObject.powerfactor);
+                    input.ReferenceVoltage = Convert.ToDouble(payloadObject.referencevoltage);
                 }
-                Environment.Model.Save(Settings);
+                Environment.Model.Save(input);
                 disableSendAccSettings = false;
-                SetInputSettings(Settings);
+                SetInputSettings(input);
                 // A multiplier of 0 leaves energy metering untouched.
-                if (Settings.Multiplier != 0)
+                if (input.Multiplier != 0)
                 {
-                    SetEnergyMetering(Settings);
+                    SetEnergyMetering(input);
                 }
             }
         }

@@ -35,9 +35,9 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             // series and its history. Tag names and Persist are still overwritten on every call.
             if (inputEnergy.IOMetric == null)
             {
-                dynamic tsd = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
-                tsd.PhysicalUnit = Environment.Model.GetItem(new Guid("b234bc74-d06f-4ad7-8177-38f5cff85ba1"));
-                tsd.PhysicalQuantity = Environment.Model.GetItem(new Guid("9ce70e75-7ef4-4be2-8401-d8d1c167f184"));
+                dynamic energyMetric = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
+                energyMetric.PhysicalUnit = Environment.Model.GetItem(new Guid("b234bc74-d06f-4ad7-8177-38f5cff85ba1"));
+                energyMetric.PhysicalQuantity = Environment.Model.GetItem(new Guid("9ce70e75-7ef4-4be2-8401-d8d1c167f184"));
 
                 dynamic parser = Environment.Model.CreateNew(new Guid("8e6adbe8-8001-4c5f-800e-f3f51d4c2738"));
                 parser.Name = "Summary parser " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString();
@@ -45,22 +45,22 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                 // item.
                 Environment.Model.Save(parser);
 
-                tsd.ValueParser = parser;
-                tsd.Name = "Energy " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString() + " Wh";
+                energyMetric.ValueParser = parser;
+                energyMetric.Name = "Energy " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString() + " Wh";
 
-                Environment.Model.Save(tsd);
-                inputEnergy.IOMetric = tsd;
+                Environment.Model.Save(energyMetric);
+                inputEnergy.IOMetric = energyMetric;
             }
 
             if (inputPower.IOMetric == null)
             {
-                dynamic tsd_pwr = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
-                tsd_pwr.PhysicalUnit = Environment.Model.GetItem(new Guid("4a35726f-4d46-4a67-aea9-310310cd7c9c"));
-                tsd_pwr.PhysicalQuantity = Environment.Model.GetItem(new Guid("39a58bfe-1144-4d9b-b7f6-e442045da4ff"));
-                tsd_pwr.Name = "Power " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString() + " W";
+                dynamic powerMetric = Environment.Model.CreateNew(new Guid("c00d9daf-3241-40e8-b2ab-6c95dce5ce8f"));
+                powerMetric.PhysicalUnit = Environment.Model.GetItem(new Guid("4a35726f-4d46-4a67-aea9-310310cd7c9c"));
+                powerMetric.PhysicalQuantity = Environment.Model.GetItem(new Guid("39a58bfe-1144-4d9b-b7f6-e442045da4ff"));
+                powerMetric.Name = "Power " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString() + " W";
 
-                Environment.Model.Save(tsd_pwr);
-                inputPower.IOMetric = tsd_pwr;
+                Environment.Model.Save(powerMetric);
+                inputPower.IOMetric = powerMetric;
             }
 
             // Tags are saved after their metrics are set, so the tag-to-metric link is persisted.
@@ -69,16 +69,16 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 
             // The existing record is matched on the power series only. When one is found it is
             // left unchanged, so its WattHourSerie is not pointed at the current energy metric.
-            dynamic t = Environment.Model.GetItems(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"), true).FirstOrDefault(x => ((dynamic)x).WattSerie == inputPower.IOMetric);
-            if (t == null)
+            dynamic powerSource = Environment.Model.GetItems(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"), true).FirstOrDefault(x => ((dynamic)x).WattSerie == inputPower.IOMetric);
+            if (powerSource == null)
             {
-                t = Environment.Model.CreateNew(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"));
-                t.WattSerie = inputPower.IOMetric;
-                t.WattHourSerie = inputEnergy.IOMetric;
-                t.Name = "Power source " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString();
-                t.Distribution = 1;
-                t.EnergyType = Environment.Model.GetItem(new Guid("c8752320-5917-4710-be3b-2f70b551e33c"));
-                Environment.Model.Save(t);
+                powerSource = Environment.Model.CreateNew(new Guid("efdba573-8467-4a48-b94e-bd1a6bede895"));
+                powerSource.WattSerie = inputPower.IOMetric;
+                powerSource.WattHourSerie = inputEnergy.IOMetric;
+                powerSource.Name = "Power source " + currentInput.IOInterface.Name + " " + currentInput.Caption.ToString();
+                powerSource.Distribution = 1;
+                powerSource.EnergyType = Environment.Model.GetItem(new Guid("c8752320-5917-4710-be3b-2f70b551e33c"));
+                Environment.Model.Save(powerSource);
             }
 
         }

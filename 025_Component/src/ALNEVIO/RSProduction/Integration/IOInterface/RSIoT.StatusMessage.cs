@@ -65,9 +65,9 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                             {
                                 log.Warning("Missed status change detected! IOInterface " + IOInterfaceInstance.ID.ToString(), "RSIoT");
 
-                                var ex = RSDateTime.Now;
+                                var now = RSDateTime.Now;
 
-                                ExecuteInputEvent(t, inputItem.IdNumber, ex, 0, ex);
+                                ExecuteInputEvent(t, inputItem.IdNumber, now, 0, now);
                             }
                         }
 
