@@ -17,7 +17,7 @@ namespace Component.IOInterface
         /// <param name="value"></param>
         public void ReadSuccess(string value)
         {
-            double value2 = 0;
+            double previousValue = 0;
 
             var readDate = RSDateTime.Now;
             LastReadDateAttempt = readDate;
@@ -25,9 +25,9 @@ namespace Component.IOInterface
 
             bool doEvents = value.ToString() != InputEntity.CurrentValue;
 
-            // The stored value is parsed before ChangeValue runs, so value2 holds the previous
+            // The stored value is parsed before ChangeValue runs, so previousValue holds the previous
             // reading, which difference reporting subtracts below.
-            bool convertedToDouble = Double.TryParse(InputEntity.CurrentValue, NumberStyles.Any, CultureInfo.InvariantCulture, out value2);
+            bool convertedToDouble = Double.TryParse(InputEntity.CurrentValue, NumberStyles.Any, CultureInfo.InvariantCulture, out previousValue);
 
             if (doEvents)
             {
@@ -108,21 +108,21 @@ namespace Component.IOInterface
                 // Metrics are sent only for value inputs whose value changed and that have a
                 // metric assigned.
                 bool isValueInput = doEvents && ((IRSProxyItem)InputEntity).EntityTypeID == DataInterfaceTypes.ValueInput;
-                dynamic CounterInput = isValueInput && InputEntity.IOMetric != null;
-                if (CounterInput && InputEntity.SaveToMetrics)
+                dynamic canAddMeasure = isValueInput && InputEntity.IOMetric != null;
+                if (canAddMeasure && InputEntity.SaveToMetrics)
                 {
                     double currentValue;
                     if (Double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out currentValue))
                     {
                         // In difference mode a measure is added only when the previous value also
                         // parsed as a double.
-                        CounterInput = !InputEntity.ReportDiffAmount;
+                        canAddMeasure = !InputEntity.ReportDiffAmount;
 
-                        if (CounterInput || convertedToDouble)
+                        if (canAddMeasure || convertedToDouble)
                         {
                             if (InputEntity.ReportDiffAmount)
                             { //this metric is activated to work on interval differences
-                                currentValue -= value2;
+                                currentValue -= previousValue;
                             }
 
                             // A drop, such as a counter going from 100 to 5 (a difference of -95),
