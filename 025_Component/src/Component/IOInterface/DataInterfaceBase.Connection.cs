@@ -17,7 +17,7 @@ namespace Component.IOInterface
         public bool doConnection()
         {
             DateTime now;
-            dynamic eC;
+            dynamic dynamicEntity;
 
             try
             {
@@ -48,8 +48,8 @@ namespace Component.IOInterface
                 CurrentDataInterfaceEntity.CurrentStatus = "Error " + RSDateTime.Now.ToString() + "\n";
                 // The status is appended through a dynamic reference, so the member is resolved at
                 // runtime.
-                eC = CurrentDataInterfaceEntity;
-                eC.CurrentStatus += ex.Message;
+                dynamicEntity = CurrentDataInterfaceEntity;
+                dynamicEntity.CurrentStatus += ex.Message;
 
                 _environment.Log.UnhandledException("Error in DoConnection", ex, LogSection);
                 return false;

@@ -33,19 +33,19 @@ namespace Component.IOInterface
             {
                 if(item.ConnectedBlackBoxInputs.Count < 16)
                 {
-                    var itm = this.GetBlackBoxInput(item.InputNumber);
-                    if (itm != null)
+                    var blackBoxInput = this.GetBlackBoxInput(item.InputNumber);
+                    if (blackBoxInput != null)
                     {
-                        item.ConnectedBlackBoxInputs.Add(itm);
+                        item.ConnectedBlackBoxInputs.Add(blackBoxInput);
                     }
                 }
 
                 int count = 0;
                 // Sub-inputs are renamed in ascending IdNumber order, so names follow that order:
                 // with three linked, they become Name + "Bit 0", "Bit 1", "Bit 2".
-                foreach (dynamic item2 in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)item.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
+                foreach (dynamic bit in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)item.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
                 {
-                    item2.Name = item.Name + "Bit " + count++;
+                    bit.Name = item.Name + "Bit " + count++;
                 }
 
             }

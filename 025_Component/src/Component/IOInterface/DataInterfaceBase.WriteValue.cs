@@ -14,16 +14,16 @@ namespace Component.IOInterface
 		/// </summary>
 		private object GetBlackBoxInput(long inputNumber)
 		{
-			var typeInputs = ((RSReferenceCollectionBase)((dynamic)iointerfaceInstance).Inputs)
+			var blackBoxInput = ((RSReferenceCollectionBase)((dynamic)iointerfaceInstance).Inputs)
 				.FirstOrDefault<dynamic>(x => x.ConnectedInput == null && x.IdNumber == inputNumber);
 			
-			if (typeInputs == null)
+			if (blackBoxInput == null)
 			{
-				typeInputs = ((RSReferenceCollectionBase)((dynamic)iointerfaceInstance).Inputs).OrderBy(x => ((dynamic)x).IdNumber)
+				blackBoxInput = ((RSReferenceCollectionBase)((dynamic)iointerfaceInstance).Inputs).OrderBy(x => ((dynamic)x).IdNumber)
 					.FirstOrDefault<dynamic>(x => x.ConnectedInput == null);
 			}
 
-			return typeInputs;
+			return blackBoxInput;
 		}
 
 		public bool DefinedInputtypes => false;
