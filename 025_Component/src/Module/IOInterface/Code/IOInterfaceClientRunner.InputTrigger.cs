@@ -11,7 +11,7 @@ namespace Module.IOInterface.Code
             /// Handles one input change from an I/O device. It does nothing unless a configured
             /// input with a linked action matches both the input number and the interface id.
             /// </summary>
-            private void ExecuteIOInterfaceInputTrigger(object sender, IOInterfaceInputTriggerEventArgs EventArgs)
+            private void ExecuteIOInterfaceInputTrigger(object sender, IOInterfaceInputTriggerEventArgs eventArgs)
         {
             try
             {
@@ -19,21 +19,21 @@ namespace Module.IOInterface.Code
 
                 // Input numbers are matched together with the interface id, so equal numbers on
                 // different devices stay apart. Inputs without an interface are skipped.
-                dynamic IOInterfaceInputAction = _model.GetItems(RSEntityTypes.RSIOInterfaceInput, true).Cast<dynamic>().FirstOrDefault(x => (x.IOInterface != null) && (x.IdNumber == EventArgs.InputNumber) && (x.IOInterface.IdNumber == EventArgs.IOInterfaceID));
+                dynamic ioInterfaceInput = _model.GetItems(RSEntityTypes.RSIOInterfaceInput, true).Cast<dynamic>().FirstOrDefault(x => (x.IOInterface != null) && (x.IdNumber == eventArgs.InputNumber) && (x.IOInterface.IdNumber == eventArgs.IOInterfaceID));
                 string actionType = "";
-                if ((IOInterfaceInputAction != null) && (IOInterfaceInputAction.IOInterfaceInputAction != null))
+                if ((ioInterfaceInput != null) && (ioInterfaceInput.IOInterfaceInputAction != null))
                 {
-                    actionType = IOInterfaceInputAction.IOInterfaceInputAction.GetType().Name;
+                    actionType = ioInterfaceInput.IOInterfaceInputAction.GetType().Name;
                 }
-                if ((IOInterfaceInputAction != null) && (IOInterfaceInputAction.IOInterfaceInputAction != null))
+                if ((ioInterfaceInput != null) && (ioInterfaceInput.IOInterfaceInputAction != null))
                 {
                     // Cycle-signal actions and non-boolean data raise no edge event, but still
                     // reach the action below.
-                    if ((actionType != RSEntityTypes.RSCycleSignalAction.ToString()) && (EventArgs.Data is bool))
+                    if ((actionType != RSEntityTypes.RSCycleSignalAction.ToString()) && (eventArgs.Data is bool))
                     {
                         // Inverted flips polarity. For example, data true with Inverted true
                         // counts as a falling edge.
-                        if (((bool)EventArgs.Data) != IOInterfaceInputAction.Inverted)
+                        if (((bool)eventArgs.Data) != ioInterfaceInput.Inverted)
                         {
                             // Each raise has its own catch, so a dispatcher failure is logged and
                             // the linked action still runs.
@@ -42,10 +42,10 @@ namespace Module.IOInterface.Code
                                 {
                                     IEventDispatcher eventDispatcher = _eventDispatcher;
                                     IOInterfaceInputUpFlankChangeEvent obj = new IOInterfaceInputUpFlankChangeEvent();
-                                    obj.TimeStamp = EventArgs.timeStamp;
-                                    obj.IOInterfaceInput = IOInterfaceInputAction;
-                                    obj.Cycles = EventArgs.NumberOfEvents;
-                                    obj.LastTimeStamp = EventArgs.LastTimeStamp;
+                                    obj.TimeStamp = eventArgs.timeStamp;
+                                    obj.IOInterfaceInput = ioInterfaceInput;
+                                    obj.Cycles = eventArgs.NumberOfEvents;
+                                    obj.LastTimeStamp = eventArgs.LastTimeStamp;
                                     eventDispatcher.RaiseEvent(obj);
                                 }
                             }
@@ -62,10 +62,10 @@ namespace Module.IOInterface.Code
                                 {
                                     IEventDispatcher eventDispatcher = _eventDispatcher;
                                     IOInterfaceInputDownFlankChangeEvent obj = new IOInterfaceInputDownFlankChangeEvent();
-                                    obj.TimeStamp = EventArgs.timeStamp;
-                                    obj.IOInterfaceInput = IOInterfaceInputAction;
-                                    obj.Cycles = EventArgs.NumberOfEvents;
-                                    obj.LastTimeStamp = EventArgs.LastTimeStamp;
+                                    obj.TimeStamp = eventArgs.timeStamp;
+                                    obj.IOInterfaceInput = ioInterfaceInput;
+                                    obj.Cycles = eventArgs.NumberOfEvents;
+                                    obj.LastTimeStamp = eventArgs.LastTimeStamp;
                                     eventDispatcher.RaiseEvent(obj);
                                 }
                             }
@@ -76,7 +76,7 @@ namespace Module.IOInterface.Code
                         }
                     }
                     
-                    ExecuteInputAction(EventArgs, IOInterfaceInputAction);
+                    ExecuteInputAction(eventArgs, ioInterfaceInput);
                 }
             }
             catch (Exception e)

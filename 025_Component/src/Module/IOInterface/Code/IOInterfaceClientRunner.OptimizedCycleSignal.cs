@@ -34,9 +34,9 @@ namespace Module.IOInterface.Code
 
                 // The returned flag decides whether this package becomes a new cycle record or is
                 // merged into the cached one.
-                bool UseMetricAsCycleTime = RenewCachedItems(action.ProducingUnit, eventArgs);
+                bool createNewCycle = RenewCachedItems(action.ProducingUnit, eventArgs);
                 double cycleTimeInSeconds = CalculateCycleTimeFromLastPackage(action.ProducingUnit, eventArgs);
-                bool stopTimeUpdated = false;
+                bool countingSetupCycles = false;
 
                 RSStopItem lastCategorization = ongoingCategorizedStop.ContainsKey(action.ProducingUnit.ID) ? ongoingCategorizedStop.GetItem(action.ProducingUnit.ID) : null;
 
@@ -47,18 +47,18 @@ namespace Module.IOInterface.Code
                     if (lastCategorization != null && setupCyclesCache.GetItem(action.ProducingUnit.ID) > 0 &&
                         ((lastCategorization.Category != null && lastCategorization.Category == action.ProducingUnit.SetupStopReason) || action.ProducingUnit.SetupCyclesOnAllStops))
                     {
-                        stopTimeUpdated = true;
+                        countingSetupCycles = true;
                     }
                 }
 
-                if (UseMetricAsCycleTime)
+                if (createNewCycle)
                 {
                     dynamic newCycle = _model.CreateNew(RSEntityTypes.RSProducingUnitCycle);
                     newCycle.TimeStamp = eventArgs.timeStamp;
                     newCycle.LastTimeStamp = eventArgs.LastTimeStamp;
                     newCycle.ProducingUnit = action.ProducingUnit;
                     newCycle.Quantity = eventArgs.NumberOfEvents;
-                    newCycle.DisableStopHandling = stopTimeUpdated;
+                    newCycle.DisableStopHandling = countingSetupCycles;
                     _environment.Model.Save(newCycle);
                     lastCycleObjectCache.AddItem(action.ProducingUnit.ID, newCycle);
                     _environment.Log.Information("New created cycle package " + action.ProducingUnit.Caption);
@@ -71,7 +71,7 @@ namespace Module.IOInterface.Code
 
                     // Taken only when this package pushes the total past the setup cycle count,
                     // ending the setup phase.
-                    if (stopTimeUpdated && lastCycle.Quantity + eventArgs.NumberOfEvents > setupCyclesCache.GetItem(action.ProducingUnit.ID))
+                    if (countingSetupCycles && lastCycle.Quantity + eventArgs.NumberOfEvents > setupCyclesCache.GetItem(action.ProducingUnit.ID))
                     {
                         long cyclesAfterSetup = lastCycle.Quantity + eventArgs.NumberOfEvents - setupCyclesCache.GetItem(action.ProducingUnit.ID);
                         // At least one cycle always goes to the new production record.
@@ -101,7 +101,7 @@ namespace Module.IOInterface.Code
                         _environment.Model.Save(productionCycle);
                         // Clearing the flag lets the stop be closed below, because production has
                         // resumed.
-                        stopTimeUpdated = false;
+                        countingSetupCycles = false;
                         lastCycleObjectCache.AddItem(action.ProducingUnit.ID, productionCycle);
                         _environment.Log.Information("Setup stop ended " + action.ProducingUnit.Caption);
                     }
@@ -123,7 +123,7 @@ namespace Module.IOInterface.Code
                 // Read after the branches so it is the record that was just created or updated.
                 dynamic lastCycleObject = lastCycleObjectCache.GetItem(action.ProducingUnit.ID);
 
-                if (!action.ProducingUnit.DisableCycleSignalStopHandling && lastCategorization != null && !stopTimeUpdated)
+                if (!action.ProducingUnit.DisableCycleSignalStopHandling && lastCategorization != null && !countingSetupCycles)
                 {
                     // The stop is removed from tracking even when it has no categorized stop to
                     // close.
@@ -139,7 +139,7 @@ namespace Module.IOInterface.Code
 
                 if (cycleTimeInSeconds > 0)
                 {
-                    CalculateCycleTimes(eventArgs, UseMetricAsCycleTime, cycleTimeInSeconds, lastCycleObject);
+                    CalculateCycleTimes(eventArgs, createNewCycle, cycleTimeInSeconds, lastCycleObject);
                 }
             }
         }

@@ -48,9 +48,9 @@ namespace Module.IOInterface.Code
                             }
 
                             List<IIOUnit> allConnectedUnits = new List<IIOUnit>();
-                            List<IIOUnit> files = new List<IIOUnit>();
+                            List<IIOUnit> availableClients = new List<IIOUnit>();
                             List<string> serialPorts = new List<string>();
-                            files.AddRange(GetAvailableClients());
+                            availableClients.AddRange(GetAvailableClients());
                             // Ports already held by registered units are passed along with the
                             // newly found clients when the connected units are determined.
                             foreach (IOInterfaceUnit existingUnits in _interfaceList)
@@ -58,7 +58,7 @@ namespace Module.IOInterface.Code
                                 serialPorts.Add(existingUnits.CurrentIOInterface.GetPortName());
                             }
 
-                            allConnectedUnits = IOInterfaceLogic.getConnectedUnitList(files, serialPorts.ToArray());
+                            allConnectedUnits = IOInterfaceLogic.getConnectedUnitList(availableClients, serialPorts.ToArray());
 
                             // When nothing is found and nothing is registered, this message is
                             // logged on every pass, not only every 30th.
@@ -114,15 +114,15 @@ namespace Module.IOInterface.Code
 
                                         Random random = new Random();
                                         int newID = random.Next(MAX_ID);
-                                        bool exists = false;
+                                        bool idIsFree = false;
                                         // The loop ends only once newID matches no RSIOInterface
-                                        // on the server, so "exists" here means the ID is free.
+                                        // on the server, so "idIsFree" is then true.
                                         // The draw above is always replaced by at least one new
                                         // draw, and every candidate lies in 0 to MAX_ID - 1.
-                                        while (!exists)
+                                        while (!idIsFree)
                                         {
                                             newID = random.Next(MAX_ID);
-                                            exists = _environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).Where(i => ((dynamic)i).IdNumber == newID).Count() == 0;
+                                            idIsFree = _environment.Model.GetItems(RSEntityTypes.RSIOInterface, true).Where(i => ((dynamic)i).IdNumber == newID).Count() == 0;
                                         }
 
                                         newIOInterface.IdNumber = newID; // When creating new IOInterface server it has to identify the unit

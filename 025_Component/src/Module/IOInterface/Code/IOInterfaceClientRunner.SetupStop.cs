@@ -14,7 +14,7 @@ namespace Module.IOInterface.Code
         /// Returns true when the stop may end and false while setup cycles are still being counted
         /// or cycle ending is disabled.
         /// </summary>
-        private bool HandleSetupStop(dynamic Stop, dynamic ProducingUnit, IOInterfaceInputTriggerEventArgs EventArgs)
+        private bool HandleSetupStop(dynamic Stop, dynamic ProducingUnit, IOInterfaceInputTriggerEventArgs eventArgs)
         {
             //Stop if setup stop isn't enabled for Cycles
             if (ProducingUnit.DisableEndSetupStopOnCycle)
@@ -66,9 +66,9 @@ namespace Module.IOInterface.Code
                             // Example: a LastTimeStamp of 10:00:30 with a LongestCycleTime of 60
                             // gives 09:59:30. A last cycle at 10:00:00 is later than that, so it
                             // still counts.
-                            DateTime minimumCycleTime = EventArgs.LastTimeStamp.AddSeconds(-maxCycleTimeInSeconds);
+                            DateTime earliestLastCycleDate = eventArgs.LastTimeStamp.AddSeconds(-maxCycleTimeInSeconds);
                             // Count cycle if last cycle is within the longest cycle time (Cycle is active)
-                            if (minimumCycleTime < currentLastCylceDate)
+                            if (earliestLastCycleDate < currentLastCylceDate)
                             {
                                 long numberOfCycles = 0;
 
@@ -79,9 +79,9 @@ namespace Module.IOInterface.Code
                                 }
 
 
-                                numberOfCycles += EventArgs.NumberOfEvents;
+                                numberOfCycles += eventArgs.NumberOfEvents;
                                 _currentSetupCycles.AddItem(ProducingUnit.ID, numberOfCycles);
-                                _currentLastCycleDate.AddItem(ProducingUnit.ID, EventArgs.LastTimeStamp);
+                                _currentLastCycleDate.AddItem(ProducingUnit.ID, eventArgs.LastTimeStamp);
 
 
 
@@ -96,7 +96,7 @@ namespace Module.IOInterface.Code
                         // The current timestamp becomes the start of a new window, but its events
                         // are not counted. Counting only begins with the next event that arrives
                         // within LongestCycleTime.
-                        _currentLastCycleDate.AddItem(ProducingUnit.ID, EventArgs.LastTimeStamp);
+                        _currentLastCycleDate.AddItem(ProducingUnit.ID, eventArgs.LastTimeStamp);
                         return false;
                     }
                 }
