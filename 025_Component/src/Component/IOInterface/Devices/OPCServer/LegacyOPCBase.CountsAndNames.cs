@@ -16,7 +16,7 @@ namespace Component.IOInterface.Devices.OPCServer
                 if (CurrentOPCServer != null)
                 {
                     // Plain bool inputs and counter event inputs each count as one input.
-                    int sendNumInputs = ((RSReferenceCollectionBase)CurrentOPCServer.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput || x.EntityTypeID == DataInterfaceTypes.CounterEventInput).Count();
+                    int numSingleInputs = ((RSReferenceCollectionBase)CurrentOPCServer.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput || x.EntityTypeID == DataInterfaceTypes.CounterEventInput).Count();
 
                     // Each 8-bit group counts as eight inputs and each 16-bit group as sixteen.
                     // For example, 2 single inputs, one 8-bit group and one 16-bit group give 2 +
@@ -24,7 +24,7 @@ namespace Component.IOInterface.Devices.OPCServer
                     int individualNumInputs8 = ((RSReferenceCollectionBase)CurrentOPCServer.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput8Bit).Count() * 8;
                     int individualNumInputs16 = ((RSReferenceCollectionBase)CurrentOPCServer.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput16Bit).Count() * 16;
 
-                    int numIndividualInputs = sendNumInputs + individualNumInputs8 + individualNumInputs16;
+                    int numIndividualInputs = numSingleInputs + individualNumInputs8 + individualNumInputs16;
 
                     int numReceiveInputs = 0;
                     if (_iointerfaceInstance != null)

@@ -32,25 +32,25 @@ namespace Component.IOInterface.Devices.OPCServer
                     if (dataItem != null)
                     {
                         bool bValue = false;
-                        string iCurrentValue = dataItem.CurrentValue;
+                        string currentValue = dataItem.CurrentValue;
                         // A non-empty TrueValue decides alone: only an exact text match gives
                         // true, and "1" or "true" count as false.
                         if(TypeHelper.PropertyExist(dataItem, "TrueValue")
                             && dataItem.TrueValue != "")
                         {
-                            if (iCurrentValue == dataItem.TrueValue)
+                            if (currentValue == dataItem.TrueValue)
                             {
                                 bValue = true;
                             }
                         }
-                        else if (bool.TryParse(iCurrentValue, out bValue) || iCurrentValue == "0"
-                            || iCurrentValue == "1")
+                        else if (bool.TryParse(currentValue, out bValue) || currentValue == "0"
+                            || currentValue == "1")
                         {
                             // TryParse accepts "true"/"false" in any case; "0" and "1" are handled
                             // here because TryParse rejects them, leaving bValue false.
-                            if (iCurrentValue == "0" || iCurrentValue == "1")
+                            if (currentValue == "0" || currentValue == "1")
                             {
-                                bValue = (iCurrentValue == "1");
+                                bValue = (currentValue == "1");
                             }
                         }
 

@@ -19,25 +19,25 @@ namespace Component.IOInterface.Devices.OPCServer
     {
         private void UpdateWorkerThreads()
         {
-            var InputListCount = (from x in (IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)((dynamic)CurrentOPCServer).Inputs
+            var enabledInputs = (from x in (IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)((dynamic)CurrentOPCServer).Inputs
                                   where ((dynamic)x).Enabled
                                   select x).ToList<dynamic>();
             //Update ActionListWorkers
-            if (ActionListWorkers.Count < (InputListCount.Count / 10 + 5) && ActionListWorkers.Count < 50)
+            if (ActionListWorkers.Count < (enabledInputs.Count / 10 + 5) && ActionListWorkers.Count < 50)
             {
                 // The logged total is capped at 50 to match the loop, e.g. 120 enabled inputs give
                 // 120/10+5 = 17 workers, 600 inputs give 65 but only 50.
-                _environment.Log.Information("Adding actionlistworkers. Total workers will be" + (InputListCount.Count / 10 + 5 < 50 ? InputListCount.Count / 10 + 5 : 50), LogSection);
+                _environment.Log.Information("Adding actionlistworkers. Total workers will be" + (enabledInputs.Count / 10 + 5 < 50 ? enabledInputs.Count / 10 + 5 : 50), LogSection);
                 // Workers are only ever added here, never removed, so the pool keeps its largest
                 // size even if inputs are later disabled.
-                while (ActionListWorkers.Count < (InputListCount.Count / 10 + 5) && ActionListWorkers.Count < 50)
+                while (ActionListWorkers.Count < (enabledInputs.Count / 10 + 5) && ActionListWorkers.Count < 50)
                     ActionListWorkers.Add(new ActionListWorker(ActionList));
                 _environment.Log.Information("Adding actionlistworkers done", LogSection);
             }
 
 
 
-            foreach (var x in InputListCount)
+            foreach (var x in enabledInputs)
             {
 
                 if (InputThreadList.ContainsKey(x.ID))

@@ -55,13 +55,13 @@ namespace Component.IOInterface.Devices.OPCServer
                 {
                     // Snapshot of idle readers taken before the status check, so the loop below
                     // never iterates the live dictionary values.
-                    var listthatBecomesView = InputThreadList.Values.Where(x => !x.PendingRead).ToList();
+                    var idleReaders = InputThreadList.Values.Where(x => !x.PendingRead).ToList();
 
                     if (DataInterfaceStatus())
                     {
                         // PendingRead is checked again per reader because it may have been cleared
                         // or set since the snapshot was taken.
-                        foreach (var threadreader in listthatBecomesView)
+                        foreach (var threadreader in idleReaders)
                         {
                             // The interval is 10000 ms after a failed read, otherwise the input's
                             // Refreshrate clamped to at least 100 ms. Example: Refreshrate 40
