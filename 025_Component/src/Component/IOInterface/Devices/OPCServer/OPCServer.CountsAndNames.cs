@@ -25,7 +25,7 @@ namespace Component.IOInterface.Devices.OPCServer
                     // entries add 24.
                     int numberOfInputs8BitFromUnit = ((RSReferenceCollectionBase)opcServer.OPCServerInputs).Where(x => x.EntityTypeID == OPCTypes.OPCBoolInput8Bit).Count() * 8;
                     int numberOfInputs16BitFromUnit = ((RSReferenceCollectionBase)opcServer.OPCServerInputs).Where(x => x.EntityTypeID == OPCTypes.OPCBoolInput16Bit).Count() * 16;
-                    int numberOfInputs32BitFromUnit = numberOfInputsFromUnit + numberOfInputs8BitFromUnit + numberOfInputs16BitFromUnit;
+                    int totalNumberOfInputsFromUnit = numberOfInputsFromUnit + numberOfInputs8BitFromUnit + numberOfInputs16BitFromUnit;
 
                     int numberOfInputsFromIOUnit = 0;
 
@@ -36,7 +36,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
                     // The larger of the two counts wins, so an interface instance listing more
                     // inputs than the configured OPC inputs is never cut short.
-                    return numberOfInputsFromIOUnit > numberOfInputs32BitFromUnit ? numberOfInputsFromIOUnit : numberOfInputs32BitFromUnit;
+                    return numberOfInputsFromIOUnit > totalNumberOfInputsFromUnit ? numberOfInputsFromIOUnit : totalNumberOfInputsFromUnit;
                 }
 
                 return 0;

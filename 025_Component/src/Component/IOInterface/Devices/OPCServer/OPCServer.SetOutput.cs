@@ -14,27 +14,27 @@ namespace Component.IOInterface.Devices.OPCServer
         {
             // Only the first configured boolean output whose OutputNumber matches is used; an
             // unknown number leaves the method without writing or logging anything.
-            dynamic OPCOutputButton = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)CurrentOPCServer.OPCOutputs).FirstOrDefault(x => (x.EntityTypeID == OPCTypes.OPCBoolOutput) && (((dynamic)x).OutputNumber == outputNumber));
-            if ((OPCOutputButton != null))
+            dynamic opcOutput = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)CurrentOPCServer.OPCOutputs).FirstOrDefault(x => (x.EntityTypeID == OPCTypes.OPCBoolOutput) && (((dynamic)x).OutputNumber == outputNumber));
+            if ((opcOutput != null))
             {
                 //only set if the value is not the same...
-                bool isChanging = false;
-                // If CurrentValue does not parse as a bool, isChanging stays false, so a request
+                bool currentState = false;
+                // If CurrentValue does not parse as a bool, currentState stays false, so a request
                 // for true writes and a request for false is skipped.
-                bool parsed = bool.TryParse(OPCOutputButton.CurrentValue, out isChanging);
-                if (!(isChanging == newState))
+                bool parsed = bool.TryParse(opcOutput.CurrentValue, out currentState);
+                if (!(currentState == newState))
                 {
-                    _environment.Log.Information("Changing output value to " + newState.ToString() + " on output " + OPCOutputButton.Caption, LogSection);
+                    _environment.Log.Information("Changing output value to " + newState.ToString() + " on output " + opcOutput.Caption, LogSection);
                     try
                     {
                         // The stored value is replaced by what WriteValue returns, so a failed
                         // write leaves the old value and the next call tries again.
-                        OPCOutputButton.CurrentValue = WriteValue(newState, OPCOutputButton);
+                        opcOutput.CurrentValue = WriteValue(newState, opcOutput);
                     }
                     catch (Exception exp)
                     {
                         // Failures are logged and swallowed, so callers never see a write error.
-                        _environment.Log.UnhandledException("Exception when changing output value to " + newState.ToString() + " on output " + OPCOutputButton.Caption, exp, LogSection);
+                        _environment.Log.UnhandledException("Exception when changing output value to " + newState.ToString() + " on output " + opcOutput.Caption, exp, LogSection);
                     }
                 }                
             }

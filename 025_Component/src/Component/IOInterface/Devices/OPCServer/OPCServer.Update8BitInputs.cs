@@ -10,27 +10,27 @@ namespace Component.IOInterface.Devices.OPCServer
     {
         private void Update8BitInputs()
         {
-            foreach (dynamic e in ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where<IRSProxyItem>(x => x.EntityTypeID == OPCTypes.OPCBoolInput8Bit).ToList<IRSProxyItem>())
+            foreach (dynamic groupInput in ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where<IRSProxyItem>(x => x.EntityTypeID == OPCTypes.OPCBoolInput8Bit).ToList<IRSProxyItem>())
             {
                 // Each call links at most one input, so a group needing several more only reaches
                 // eight over repeated calls.
-                if ((e.ConnectedBlackBoxInputs.Count < 8))
+                if ((groupInput.ConnectedBlackBoxInputs.Count < 8))
                 {
-                    var t = GetBlackBoxInput(e.InputNumber);
+                    var blackBoxInput = GetBlackBoxInput(groupInput.InputNumber);
 
-                    if ((t != null))
+                    if ((blackBoxInput != null))
                     {
-                        e.ConnectedBlackBoxInputs.Add(t);
+                        groupInput.ConnectedBlackBoxInputs.Add(blackBoxInput);
                     }
                 }
 
                 int i = 0;
 
-                foreach (dynamic j in ((RSReferenceCollectionBase)e.ConnectedBlackBoxInputs).OrderBy<IRSProxyItem, object>(x => ((dynamic)x).IdNumber).ToList<IRSProxyItem>())
+                foreach (dynamic connectedInput in ((RSReferenceCollectionBase)groupInput.ConnectedBlackBoxInputs).OrderBy<IRSProxyItem, object>(x => ((dynamic)x).IdNumber).ToList<IRSProxyItem>())
                 {
                     // Indices follow IdNumber order, so the third-lowest ID gets the group name
                     // plus "Bit 2". No separator is added after the group name.
-                    j.Name = e.Name + "Bit " + i;
+                    connectedInput.Name = groupInput.Name + "Bit " + i;
                     i++;
                 }
             }

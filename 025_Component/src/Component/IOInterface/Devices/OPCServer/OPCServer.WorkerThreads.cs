@@ -39,16 +39,16 @@ namespace Component.IOInterface.Devices.OPCServer
         private void UpdateWorkerThreads()
         {
             // Update InputThreadWorkers
-            var x = ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where((IRSProxyItem input) => ((dynamic)input).Enabled).ToList<dynamic>();
+            var enabledInputs = ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where((IRSProxyItem input) => ((dynamic)input).Enabled).ToList<dynamic>();
             // Target is one worker per ten enabled inputs plus five, capped at 50 (e.g. 120 inputs
             // gives 17, 600 inputs gives 50). The pool only grows here and is never shrunk when
             // inputs are disabled.
-            if (ActionListWorkers.Count < x.Count / 10 + 5 && ActionListWorkers.Count < 50)
+            if (ActionListWorkers.Count < enabledInputs.Count / 10 + 5 && ActionListWorkers.Count < 50)
             {
                 // The logged total repeats the same cap as the loop condition, so both must change
                 // together.
-                _environment.Log.Information("Adding actionlistworkers. Total workers will be" + (x.Count / 10 + 5 < 50 ? x.Count / 10 + 5 : 50), LogSection);
-                while (ActionListWorkers.Count < x.Count / 10 + 5 && ActionListWorkers.Count < 50)
+                _environment.Log.Information("Adding actionlistworkers. Total workers will be" + (enabledInputs.Count / 10 + 5 < 50 ? enabledInputs.Count / 10 + 5 : 50), LogSection);
+                while (ActionListWorkers.Count < enabledInputs.Count / 10 + 5 && ActionListWorkers.Count < 50)
                 {
                     ActionListWorkers.Add(new ActionListWorker(ActionList));
                 }
@@ -56,21 +56,21 @@ namespace Component.IOInterface.Devices.OPCServer
                 _environment.Log.Information("Adding actionlistworkers done", LogSection);
             }
 
-            foreach (dynamic item in x)
+            foreach (dynamic item in enabledInputs)
             {
                 //For regular readers
                 if (InputThreadList.ContainsKey(item.ID))
                 {
-                    InputReader foo = InputThreadList[item.ID];
+                    InputReader existingReader = InputThreadList[item.ID];
                     // A cancelled reader is reused rather than replaced, which keeps one entry per
                     // input ID in InputThreadList.
-                    if (foo.CancelExecution == true)
+                    if (existingReader.CancelExecution == true)
                     {
                         _environment.Log.Information("Reactivating InputThreadWorker for " + item.Caption, LogSection);
-                        foo.CancelExecution = false;
+                        existingReader.CancelExecution = false;
                         // Clearing the flag alone is not enough; the reader is handed the action
                         // list again after it was cancelled.
-                        foo.AddNewAction(ActionList);
+                        existingReader.AddNewAction(ActionList);
                     }
                 }
                 else

@@ -14,7 +14,7 @@ namespace Component.IOInterface.Devices.OPCServer
         {
             // One timestamp for the whole pass, so every input written in this call gets the same
             // LastWrite.
-            DateTime downtimeOccured = RSDateTime.Now;
+            DateTime writeTime = RSDateTime.Now;
             List<dynamic> inputList = ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where((IRSProxyItem x) => x.EntityTypeID == OPCTypes.OPCValueInput).ToList<dynamic>();
             // Only the first item is checked for WriteValue. An empty list writes nothing.
             if (inputList.FirstOrDefault() != null && TypeHelper.PropertyExist(inputList.FirstOrDefault(), "WriteValue"))
@@ -31,7 +31,7 @@ namespace Component.IOInterface.Devices.OPCServer
                             if (WriteValue(input.WriteValue, input) == input.WriteValue)
                             {
                                 input.WriteValue = "";
-                                input.LastWrite = downtimeOccured;
+                                input.LastWrite = writeTime;
                             }
                             else
                             {
