@@ -19,41 +19,41 @@ namespace Component.IOInterface.Devices.OPCServer
             dynamic blackBoxInput = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)OPCInput.ConnectedBlackBoxInputs).FirstOrDefault();
             if (blackBoxInput != null)
             {
-                long v = new long();
-                if (Int64.TryParse(value.ToString(), out v))
+                long newValue = new long();
+                if (Int64.TryParse(value.ToString(), out newValue))
                 {
                     long currentValue = new long();
                     // If the stored value does not parse, currentValue stays 0 and the whole
                     // reading counts as new events.
                     Int64.TryParse(OPCInput.CurrentValue, out currentValue);
                     // An unchanged value raises nothing and skips the save.
-                    if (currentValue != v)
+                    if (currentValue != newValue)
                     {
-                        long num;
-                        if (currentValue > v)
+                        long eventCount;
+                        if (currentValue > newValue)
                         {
                             // A lower reading means the counter wrapped, so the count runs up to
                             // MaxValue and on from zero: MaxValue 1000, last 990, new 5 gives 15
                             // events.
-                            num = OPCInput.MaxValue - currentValue + v;
-                            opcInstance._environment.Log.Information("Event counter has been reseted" + OPCInput.Caption + " number of events " + num.ToString() + " Last value was " + currentValue.ToString() + " new value is " + v.ToString(), opcInstance.LogSection);
+                            eventCount = OPCInput.MaxValue - currentValue + newValue;
+                            opcInstance._environment.Log.Information("Event counter has been reseted" + OPCInput.Caption + " number of events " + eventCount.ToString() + " Last value was " + currentValue.ToString() + " new value is " + newValue.ToString(), opcInstance.LogSection);
                         }
                         else
                         {
-                            num = v - currentValue;
+                            eventCount = newValue - currentValue;
                         }
 
                         // After more than a day without a reading, the difference is treated as
                         // unreliable and no events are raised.
                         if ((thisTime - OPCInput.OPCServer.LastReading).TotalDays > 1)
                         {
-                            opcInstance._environment.Log.Warning("Because of old lastread date events has been rejected " + OPCInput.Caption + " number of events rejected " + num.ToString() + " last read date " + OPCInput.OPCServer.LastReading.ToString(), opcInstance.LogSection);
+                            opcInstance._environment.Log.Warning("Because of old lastread date events has been rejected " + OPCInput.Caption + " number of events rejected " + eventCount.ToString() + " last read date " + OPCInput.OPCServer.LastReading.ToString(), opcInstance.LogSection);
                         }
                         else
                         {
-                            // Splits the interval since LastChecked into num + 1 slots, so 2
+                            // Splits the interval since LastChecked into eventCount + 1 slots, so 2
                             // events over 30 s give 10 s per event.
-                            double timeperevent = (thisTime - LastChecked).TotalSeconds / (num + 1);
+                            double timeperevent = (thisTime - LastChecked).TotalSeconds / (eventCount + 1);
                             bool rejected = false;
                             if (opcInstance.HasEventCounterFilter && OPCInput.FilterActive && OPCInput.FilterPeriod > 0 && OPCInput.FilterAmount > 0)
                             {
@@ -68,12 +68,12 @@ namespace Component.IOInterface.Devices.OPCServer
                                     // elapsed time, and above one period's amount. With amount 10
                                     // per 60 s and 120 s elapsed the limit is 20, so 25 events are
                                     // rejected.
-                                    rejected = num > OPCInput.FilterAmount * periods && num > OPCInput.FilterAmount;
+                                    rejected = eventCount > OPCInput.FilterAmount * periods && eventCount > OPCInput.FilterAmount;
                                 }
                             }
                             if (!rejected)
                             {
-                                for (int n = 0; n < num; n++)
+                                for (int n = 0; n < eventCount; n++)
                                 {
                                     IOInterfaceInputTriggerEventArgs args = new IOInterfaceInputTriggerEventArgs()
                                     {
@@ -87,17 +87,17 @@ namespace Component.IOInterface.Devices.OPCServer
                                 }
                                 // The rate filter measures from this accepted batch onwards.
                                 LastEventDate = thisTime;
-                                opcInstance._environment.Log.Information("Events added on " + OPCInput.Caption + " number of events " + num.ToString(), opcInstance.LogSection);
+                                opcInstance._environment.Log.Information("Events added on " + OPCInput.Caption + " number of events " + eventCount.ToString(), opcInstance.LogSection);
                             }
                             else
                             {
-                                opcInstance._environment.Log.Warning("Events has been rejected on " + OPCInput.Caption + " number of events " + num.ToString() + " filter is set to max " + OPCInput.FilterAmount.ToString() + " on a period of " + OPCInput.FilterPeriod.ToString() + "seconds. Number of events rejected " + num.ToString() + " on a period of " + (thisTime - LastEventDate).TotalSeconds.ToString(), opcInstance.LogSection);
+                                opcInstance._environment.Log.Warning("Events has been rejected on " + OPCInput.Caption + " number of events " + eventCount.ToString() + " filter is set to max " + OPCInput.FilterAmount.ToString() + " on a period of " + OPCInput.FilterPeriod.ToString() + "seconds. Number of events rejected " + eventCount.ToString() + " on a period of " + (thisTime - LastEventDate).TotalSeconds.ToString(), opcInstance.LogSection);
                             }
                         }
 
                         // The new value is stored even when events were rejected by the outage or
                         // rate check, so those counts are dropped for good and never retried.
-                        OPCInput.CurrentValue = v.ToString();
+                        OPCInput.CurrentValue = newValue.ToString();
                         OPCInput.Model.Save(OPCInput);
                     }
                 }

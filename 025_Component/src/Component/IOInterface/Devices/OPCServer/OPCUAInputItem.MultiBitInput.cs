@@ -8,10 +8,10 @@ namespace Component.IOInterface.Devices.OPCServer
         private void HandleOPCMultiBitInput(string value)
         {
             // Every type except OPCBoolInput8Bit pads to 16 digits.
-            int Bit = OPCInput.EntityTypeID == OPCTypes.OPCBoolInput8Bit ? 8 : 16;
+            int bitCount = OPCInput.EntityTypeID == OPCTypes.OPCBoolInput8Bit ? 8 : 16;
             // "5" gives "00000101" at 8 digits; longer values are never truncated.
-            string IsBit = Convert.ToString(int.Parse(value.ToString()), 2).PadLeft(Bit, '0');
-            OPCInput.CurrentValue = IsBit;
+            string binaryValue = Convert.ToString(int.Parse(value.ToString()), 2).PadLeft(bitCount, '0');
+            OPCInput.CurrentValue = binaryValue;
         }
 
         #endregion
