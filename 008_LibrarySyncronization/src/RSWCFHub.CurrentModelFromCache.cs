@@ -28,7 +28,7 @@ namespace Library.Syncronization
             /// startup, 2 large objects), building and caching the list on first request per module
             /// and phase.
             /// </summary>
-            private List<IRSProxyItem> GutCurrentModelFromCache(int loadType, Guid loadSessionID, Guid moduleID)
+            private List<IRSProxyItem> GetCurrentModelFromCache(int loadType, Guid loadSessionID, Guid moduleID)
             {
                 ClearOldCache();
                 if (!loadSessionCache.ContainsKey(moduleID))
@@ -50,15 +50,15 @@ namespace Library.Syncronization
                     {
                         // Phase 1 first resolves phase 0 recursively, so phase 0 is cached before
                         // phase 1.
-                        priorItems.AddRange(GutCurrentModelFromCache(0, loadSessionID, moduleID));
+                        priorItems.AddRange(GetCurrentModelFromCache(0, loadSessionID, moduleID));
                         priorityType = RSEntityTypes.LoadPriority_PostInit;
                     }
                     else if (loadType == 2)
                     {
                         // Phase 2 recurses into phase 1, which recurses into phase 0, so all
                         // earlier phases are built and cached first.
-                        priorItems.AddRange(GutCurrentModelFromCache(1, loadSessionID, moduleID));
-                        priorItems.AddRange(GutCurrentModelFromCache(0, loadSessionID, moduleID));
+                        priorItems.AddRange(GetCurrentModelFromCache(1, loadSessionID, moduleID));
+                        priorItems.AddRange(GetCurrentModelFromCache(0, loadSessionID, moduleID));
                         priorityType = RSEntityTypes.LoadPriority_BigObjects;
                     }
                     var types = ((List<IRSProxyItem>)((dynamic)cs.GetDataModel()).GetAllItems()).GroupBy(e => e.EntityTypeID).Select(g => g);

@@ -88,7 +88,7 @@ namespace Library.Syncronization
         public string GetVersion(long installationID) { return GetVersion(Hub); }
         public DateTime GetServerTime() { return SendGetServerTimeMessageToHub(Hub); }
         public int GetWebInterfaceVersion() { return GetWebInterfaceVersion(Hub); }
-        public int GetModelSize(int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID) { return Limited(modelSizeRequestLimit, () => GutCurrentModelFromCache(LoadType, LoadSessionID, ModuleID).Count); }
+        public int GetModelSize(int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID) { return Limited(modelSizeRequestLimit, () => GetCurrentModelFromCache(LoadType, LoadSessionID, ModuleID).Count); }
         public List<RSProtoEntity> GetModelPackage(int PacketNumber, int PacketSize, int LoadType, long InstallationID, Guid LoadSessionID, Guid ModuleID) { return Limited(getModelPackage, () => ModelPackage(PacketNumber, PacketSize, LoadType, LoadSessionID, ModuleID)); }
 
         /// <summary>The definitions as the clients read them back: each one's xml, one after the other, zipped.</summary>
@@ -107,7 +107,7 @@ namespace Library.Syncronization
         /// <summary>One packet of the items a module gets in the load phase.</summary>
         List<RSProtoEntity> ModelPackage(int packetNumber, int packetSize, int loadType, Guid loadSessionID, Guid moduleID)
         {
-            var all = GutCurrentModelFromCache(loadType, loadSessionID, moduleID);
+            var all = GetCurrentModelFromCache(loadType, loadSessionID, moduleID);
             return ConvertToProtoEntities(all, all.Skip(packetNumber * packetSize).Take(packetSize).ToList(), false);
         }
 
