@@ -38,7 +38,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
             get
             {
-                Guid orangeTeam = DataRepositoryShared.RSInstances.RSSuperAdmin;
+                Guid superAdminID = DataRepositoryShared.RSInstances.RSSuperAdmin;
                 // The user is read dynamically, so a missing environment or current user yields
                 // null and the getter returns false.
                 dynamic user = environment != null && environment.CurrentUser != null ? environment.CurrentUser : null;
@@ -50,7 +50,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                     // Returns true only when Groups is present and either the user's ID equals
                     // RSSuperAdmin or some group exposes a StartSections property holding at least
                     // one entry. A group lacking that property is skipped rather than throwing.
-                    if (user.ID == orangeTeam || (user.Groups as IEnumerable<IRSProxyItem>).Any(x => TypeHelper.PropertyExists(x, "StartSections") && ((dynamic)x).StartSections.Count > 0))
+                    if (user.ID == superAdminID || (user.Groups as IEnumerable<IRSProxyItem>).Any(x => TypeHelper.PropertyExists(x, "StartSections") && ((dynamic)x).StartSections.Count > 0))
                     {
                         return true;
                     }
