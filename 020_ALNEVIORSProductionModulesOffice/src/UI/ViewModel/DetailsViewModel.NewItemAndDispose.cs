@@ -23,9 +23,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             public int SortNumber { get; set; }
             public bool IsPage { get; set; }
         }
-        private IRSProxyItem CreateEmptyItem(Guid entitTypeID)
+        private IRSProxyItem CreateEmptyItem(Guid entityTypeID)
         {
-            return _environment.Model.CreateNew(entitTypeID);
+            return _environment.Model.CreateNew(entityTypeID);
         }
 
         /// <summary>
