@@ -81,14 +81,14 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             this._windowController.ShowViewPopup((ViewModelBase)detailsViewModel, false, headline, null, null, (object)icon, 798, 598, true, null, false);
         }
 
-        private IRSProxyItem CreateEmptyItem(Guid entitTypeID)
+        private IRSProxyItem CreateEmptyItem(Guid entityTypeID)
         {
             if (this._createScriptID == Guid.Empty)
             {
-                return _environment.Model.CreateNew(entitTypeID);
+                return _environment.Model.CreateNew(entityTypeID);
             }
 
-            IRSProxyItem result = _environment.Model.CreateNew(entitTypeID, _createScriptID);
+            IRSProxyItem result = _environment.Model.CreateNew(entityTypeID, _createScriptID);
             // The script id is cleared after one use, so only the next new item is created with
             // it; later items fall back to the plain CreateNew overload.
             _createScriptID = Guid.Empty;
