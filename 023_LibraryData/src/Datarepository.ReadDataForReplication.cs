@@ -13,13 +13,13 @@ namespace Library.Data
         {
             public Guid? InstanceID;
             public Guid EntityDefinitionReference;
-            public Guid DestionationEntityDefinitionReference;
+            public Guid DestinationEntityDefinitionReference;
 
             public ReferencePair(Guid? instanceID, Guid entityDefinitionReference, Guid destinationEntityDefinitionReference)
             {
                 InstanceID = instanceID;
                 EntityDefinitionReference = entityDefinitionReference;
-                DestionationEntityDefinitionReference = destinationEntityDefinitionReference;
+                DestinationEntityDefinitionReference = destinationEntityDefinitionReference;
             }
         }
 
