@@ -15,27 +15,27 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 string serializedCollectionSettings = "<ReportCollectionSettings>";
                 List<Guid> resolvedCollectionIDs = new List<Guid>();
-                foreach(CollectionInstance ggPair in _resolvedModels.Keys)
+                foreach(CollectionInstance collectionInstance in _resolvedModels.Keys)
                 {
                     // Only collections that have an active report
-                    if(ggPair.Collection.Report != null )
+                    if(collectionInstance.Collection.Report != null )
                     {
                         // An ID is recorded only after a dirty instance has been written. A later
                         // instance with the same ID is skipped only then, so a clean first
                         // instance does not block a dirty one.
-                        if(!resolvedCollectionIDs.Contains(ggPair.Collection.ID))
+                        if(!resolvedCollectionIDs.Contains(collectionInstance.Collection.ID))
                         {
-                            GridReportViewModel collReportModel = _resolvedModels[ggPair];
+                            GridReportViewModel collReportModel = _resolvedModels[collectionInstance];
 
                             // A clean collection keeps whatever entry is already stored for it,
                             // and that entry is still emitted below.
                             if(collReportModel != null && collReportModel.IsDirty)
                             {
-                                if(_deviantSettings.ContainsKey( ggPair.Collection.ID ))
+                                if(_deviantSettings.ContainsKey( collectionInstance.Collection.ID ))
                                 {
-                                    _deviantSettings.Remove(ggPair.Collection.ID );
+                                    _deviantSettings.Remove(collectionInstance.Collection.ID );
                                 }
-                                string collSetting = "<Collection Guid=\"" + ggPair.Collection.ID.ToString() + "\">";
+                                string collSetting = "<Collection Guid=\"" + collectionInstance.Collection.ID.ToString() + "\">";
                                 // Add FilterSetting that are dirty and have a backend instance to the collection setting
                                 collReportModel.Filters.Where(x => x.IsDirty && x.HasBackend).ToList()
                                     .ForEach(x => 
@@ -47,8 +47,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                                                 collSetting += "</FilterSetting>";
                                             });
                                 collSetting += "</Collection>";
-                                _deviantSettings[ggPair.Collection.ID] = collSetting;
-                                resolvedCollectionIDs.Add(ggPair.Collection.ID);
+                                _deviantSettings[collectionInstance.Collection.ID] = collSetting;
+                                resolvedCollectionIDs.Add(collectionInstance.Collection.ID);
                             }
                         }
                     }
