@@ -459,7 +459,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         /// children are not visited. For example, a group whose three children are all selected is
         /// returned alone.
         /// </summary>
-        public List<AndonTree> getCommonSelectedAncestorName(AndonTree tree)
+        public List<AndonTree> GetTopmostSelectedNodes(AndonTree tree)
         {
             List<AndonTree> allAncestors = new List<AndonTree>();
             if (tree.Selected == true)
@@ -469,7 +469,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 {
                     foreach (AndonTree child in tree.Children)
                     {
-                        allAncestors.AddRange(getCommonSelectedAncestorName(child));
+                        allAncestors.AddRange(GetTopmostSelectedNodes(child));
                     }
                 }
             }
@@ -512,7 +512,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 // once. The comparer removes those repeats.
                 foreach (AndonTree child in AndonReasonSchedule)
                 {
-                    allAncestors.AddRange(getCommonSelectedAncestorName(child));
+                    allAncestors.AddRange(GetTopmostSelectedNodes(child));
                 }
                 return allAncestors.Distinct(new AndonTreeComparer()).ToList();
             }
