@@ -450,7 +450,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         /// children are not listed separately. Unchecked and indeterminate nodes are searched
         /// further down.
         /// </summary>
-        public List<ReworkTree> getCommonSelectedAncestorName(ReworkTree tree)
+        public List<ReworkTree> GetTopmostSelectedNodes(ReworkTree tree)
         {
             List<ReworkTree> result = new List<ReworkTree>();
             if (tree.Selected == true)
@@ -461,7 +461,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 foreach (var child in tree.Children)
                 {
-                    result.AddRange(getCommonSelectedAncestorName(child));
+                    result.AddRange(GetTopmostSelectedNodes(child));
                 }
             }
             return result.Distinct().ToList();
@@ -506,7 +506,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 List<ReworkTree> newCommonSelectedAncestor = new List<ReworkTree>();
                 foreach (var tree in ReworkReasonSchedule)
                 {
-                    newCommonSelectedAncestor.AddRange(getCommonSelectedAncestorName(tree));
+                    newCommonSelectedAncestor.AddRange(GetTopmostSelectedNodes(tree));
                 }
                 return newCommonSelectedAncestor.Distinct(new ReworkTreeComparer()).ToList();
             }
