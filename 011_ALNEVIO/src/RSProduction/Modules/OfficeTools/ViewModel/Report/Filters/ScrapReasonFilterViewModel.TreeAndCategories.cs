@@ -508,7 +508,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         /// A selected node is taken whole and its subtree is not visited, so only the topmost
         /// selected nodes are returned. Indeterminate (null) nodes are descended into.
         /// </summary>
-        public List<ScrapTree> getCommonSelectedAncestorName(ScrapTree tree)
+        public List<ScrapTree> GetTopmostSelectedNodes(ScrapTree tree)
         {
             List<ScrapTree> commonAncestorNames = new List<ScrapTree>();
             if (tree.Selected == true)
@@ -519,7 +519,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 foreach (ScrapTree child in tree.Children)
                 {
-                    commonAncestorNames.AddRange(getCommonSelectedAncestorName(child));
+                    commonAncestorNames.AddRange(GetTopmostSelectedNodes(child));
                 }
             }
            
@@ -530,22 +530,22 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get
             {
                 string scrapTreeString = "";
-                // Despite its name, this flag only means a first name has already been written.
+                // This flag means a first name has already been written.
                 // Names come out sorted and comma separated, for example "A, B, C".
-                bool moreThan2 = false;
+                bool firstNameWritten = false;
                 // Without a schedule the string is empty.
                 if (ScrapReasonSchedule != null)
                 {
                     foreach (var name in CommonSelectedAncestors.OrderBy((x) => x.Name))
                     {
-                        if (moreThan2)
+                        if (firstNameWritten)
                         {
                             scrapTreeString += ", " + name.Name;
                         }
                         else
                         {
                             scrapTreeString += name.Name;
-                            moreThan2 = true;
+                            firstNameWritten = true;
                         }
                     }
                 }
@@ -626,7 +626,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 List<ScrapTree> commonAncestorNames = new List<ScrapTree>();
                 foreach (ScrapTree scrapTree in ScrapReasonSchedule)
                 {
-                 commonAncestorNames.AddRange(getCommonSelectedAncestorName(scrapTree));
+                 commonAncestorNames.AddRange(GetTopmostSelectedNodes(scrapTree));
                 }
 
                 return commonAncestorNames.Distinct(new ScrapTreeComparer()).ToList();
