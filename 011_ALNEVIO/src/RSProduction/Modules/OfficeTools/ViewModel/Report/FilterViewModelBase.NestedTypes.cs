@@ -47,7 +47,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             public FilterViewModelBase Filter { get; set; }
         }
 
-        private static double time;
+        private static double totalParseSeconds;
 
     }
 }

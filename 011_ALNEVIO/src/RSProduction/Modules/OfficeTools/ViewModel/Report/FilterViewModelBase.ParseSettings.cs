@@ -190,9 +190,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                                 string[] splitter = ((string)settingNode.Value.ToString()).Split(new string[] { "~" }, StringSplitOptions.RemoveEmptyEntries);
                                 if (splitter.Count() > 1)
                                 {
-                                    bool grp = false;
-                                    bool.TryParse(splitter[0], out grp);
-                                    evt.IsLocalized = grp;
+                                    bool isLocalized = false;
+                                    bool.TryParse(splitter[0], out isLocalized);
+                                    evt.IsLocalized = isLocalized;
                                     evt.Text = splitter[1];
                                 }
                                 propertyValue = evt;
@@ -269,8 +269,8 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                     }
                 }
                 TimeSpan duration = DateTime.Now - now;
-                // Elapsed seconds add up across calls in the static time field.
-                time += duration.TotalSeconds;
+                // Elapsed seconds add up across calls in the static totalParseSeconds field.
+                totalParseSeconds += duration.TotalSeconds;
             }
             catch (Exception ex)
             {

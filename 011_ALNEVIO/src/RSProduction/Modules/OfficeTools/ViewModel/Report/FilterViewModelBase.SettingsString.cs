@@ -57,32 +57,32 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                         }
                         else if (val is System.Windows.Thickness)
                         {
-                            System.Windows.Thickness color = (System.Windows.Thickness)val;
+                            System.Windows.Thickness thickness = (System.Windows.Thickness)val;
                             // Left;Top;Right;Bottom, written in saveCulture so the numbers don't
                             // change with the user's culture.
-                            tmpString += color.Left.ToString(saveCulture) + ";" + color.Top.ToString(saveCulture) + ";" + color.Right.ToString(saveCulture) + ";" + color.Bottom.ToString(saveCulture);
+                            tmpString += thickness.Left.ToString(saveCulture) + ";" + thickness.Top.ToString(saveCulture) + ";" + thickness.Right.ToString(saveCulture) + ";" + thickness.Bottom.ToString(saveCulture);
                         }
                         else if (val is CornerRadius)
                         {
-                            CornerRadius color = (CornerRadius)val;
+                            CornerRadius cornerRadius = (CornerRadius)val;
                             // Clockwise from TopLeft: TopLeft;TopRight;BottomRight;BottomLeft.
-                            tmpString += color.TopLeft.ToString(saveCulture) + ";" + color.TopRight.ToString(saveCulture) + ";" + color.BottomRight.ToString(saveCulture) + ";" + color.BottomLeft.ToString(saveCulture);
+                            tmpString += cornerRadius.TopLeft.ToString(saveCulture) + ";" + cornerRadius.TopRight.ToString(saveCulture) + ";" + cornerRadius.BottomRight.ToString(saveCulture) + ";" + cornerRadius.BottomLeft.ToString(saveCulture);
                         }
                         else if (val is LocalizedText)
                         {
-                            LocalizedText lt = (LocalizedText)val;
+                            LocalizedText localizedText = (LocalizedText)val;
                             // The flag, then '~', then the text, e.g. "True~Title".
-                            tmpString += lt.IsLocalized.ToString(saveCulture) + "~" + HttpUtility.HtmlEncode(lt.Text);
+                            tmpString += localizedText.IsLocalized.ToString(saveCulture) + "~" + HttpUtility.HtmlEncode(localizedText.Text);
                         }
                         else if (val is System.Windows.Point)
                         {
-                            System.Windows.Point lt = (System.Windows.Point)val;
-                            tmpString += lt.ToString(saveCulture);
+                            System.Windows.Point point = (System.Windows.Point)val;
+                            tmpString += point.ToString(saveCulture);
                         }
                         else if (val is double)
                         {
-                            double lt = (double)val;
-                            tmpString += lt.ToString(saveCulture);
+                            double number = (double)val;
+                            tmpString += number.ToString(saveCulture);
                         }
                         else if (val is List<IRSProxyItem>)
                         {
