@@ -28,7 +28,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
         /// </summary>
         public static List<object> CrawlAndGetItems(IEnumerable<ReportDataItem> items, Type typeToGet)
         {
-            List<object> items2 = new List<object>();
+            List<object> matchingFilters = new List<object>();
             if (items != null)
             {
                 foreach (ReportDataItem item in items)
@@ -36,12 +36,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
 
                     if (item.AppliedFilters != null)
                     {
-                        foreach (var filter2 in item.AppliedFilters)
+                        foreach (var filter in item.AppliedFilters)
                         {
 
-                            if (filter2.GetType() == typeToGet)
+                            if (filter.GetType() == typeToGet)
                             {
-                                items2.Add(filter2);
+                                matchingFilters.Add(filter);
                             }
                         }
                     }
@@ -49,11 +49,11 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
                     // Child lists are descended only when they hold at least one item.
                     if (item.ReportDataItems != null && item.ReportDataItems.Count > 0)
                     {
-                        items2.AddRange(CrawlAndGetItems(item.ReportDataItems, typeToGet));
+                        matchingFilters.AddRange(CrawlAndGetItems(item.ReportDataItems, typeToGet));
                     }
                 }
             }
-            return items2;
+            return matchingFilters;
 
         }
 
