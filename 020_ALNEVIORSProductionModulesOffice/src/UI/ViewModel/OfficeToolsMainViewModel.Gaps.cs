@@ -1,6 +1,5 @@
-// The parts of the classic office tools main view model that its other pieces use and no piece
-// holds: the constructor with the services it works with, the state behind its menu, views and
-// labels, and the page label.
+// The classic office tools main view model's constructor with the services it works with, the
+// state behind its menu, views and labels, and the page label.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
-// View models the office tools module registers with their views and that no part holds: plain
-// view models, with only what their callers set.
+// View models the office tools module registers with their views: plain view models, with only
+// what their callers set.
 using Microsoft.Practices.Unity;
 using ViewModelBase = ALNEVIO.RSProduction.Framework.UI.ViewModel.ViewModelBase;
 

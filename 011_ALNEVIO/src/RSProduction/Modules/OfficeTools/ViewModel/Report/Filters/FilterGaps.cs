@@ -1,5 +1,5 @@
-// Filters the report module registers that no part holds: each passes its source on unchanged
-// under its name, so a report that names one still runs its chain.
+// Filters the report module registers by name: each passes its source on unchanged, so a report
+// that names one still runs its chain.
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework.Data.Model;
 using ALNEVIO.RSProduction.Framework.Infrastructure.Threading;

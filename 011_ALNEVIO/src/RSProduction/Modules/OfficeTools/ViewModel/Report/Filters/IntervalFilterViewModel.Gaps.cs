@@ -1,6 +1,6 @@
-// The part of the interval filter no part holds, written from its other pieces and its view: the
-// constructor with the menu commands, the schedule's appointments, resources, selection and
-// timeline settings, and ApplyFilter, which lays the report items' intervals out as appointments.
+// The interval filter's constructor with the menu commands, the schedule's appointments, resources,
+// selection and timeline settings, and ApplyFilter, which lays the report items' intervals out as
+// appointments.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
-// The part of the production overview filter no part holds, written from its other pieces: the
-// constructor, the colours of its bars, the time groupings, the switches that thin out large
-// spans, the shift bars, and ApplyFilter, which turns the report items into measure points.
+// The production overview filter's constructor, the colours of its bars, the time groupings, the
+// switches that thin out large spans, the shift bars, and ApplyFilter, which turns the report items
+// into measure points.
 using System;
 using System.Collections.Generic;
 using System.Linq;

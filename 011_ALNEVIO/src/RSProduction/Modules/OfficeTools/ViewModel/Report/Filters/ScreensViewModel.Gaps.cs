@@ -1,5 +1,5 @@
-// The part of the screen filter no part holds, written from its other pieces: building the filter
-// chains of the chosen screen and running one cell's chains.
+// The screen filter: building the filter chains of the chosen screen and running one cell's
+// chains.
 using System.Collections.Generic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;

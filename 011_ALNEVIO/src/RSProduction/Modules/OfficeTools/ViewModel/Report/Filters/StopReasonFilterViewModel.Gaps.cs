@@ -1,6 +1,5 @@
-// The part of the stop reason filter no part holds, written from its other pieces, the speed loss
-// calculator that reads it and the scrap reason filter beside it: the constructor, the schedule
-// tree and category nodes, the chosen reasons and stations, and ApplyFilter.
+// The stop reason filter's constructor, the schedule tree and category nodes, the chosen reasons
+// and stations, and ApplyFilter.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
-// Wizard steps the office tools module registers with their views and that no part holds: plain
-// steps with no settings of their own, all behaviour from the base class (as TempoStepViewModel).
+// Wizard steps the office tools module registers with their views: plain steps with no settings
+// of their own, all behaviour from the base class (as TempoStepViewModel).
 using ALNEVIO.RSProduction.Framework.UI.ViewModel;
 using Microsoft.Practices.Unity;
 
