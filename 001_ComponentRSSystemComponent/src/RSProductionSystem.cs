@@ -69,7 +69,7 @@ namespace Component.RSSystemComponent
         {
             // Each installation gets its own clones of the system manager, components and
             // repository, so no state is shared between installations.
-            Library.Data.ISystemManager CurrentSystemManager = SystemManager.Clone() as Library.Data.ISystemManager;
+            Library.Data.ISystemManager CurrentSystemManager = SystemManager.Clone();
             List<Library.Data.IComponent> CurrentAvailableComponents = AvailableComponents.Select(x => x.Clone()).ToList();
             Library.Data.IDataRepository CurrentDataRepository = DataRepository.Clone();
 
