@@ -331,7 +331,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.ViewModel
                 {
                     _parameters = new Dictionary<string,object>();
                 }
-                return (System.Collections.Generic.Dictionary<string, object>)_parameters;
+                return _parameters;
             }
 
             set
