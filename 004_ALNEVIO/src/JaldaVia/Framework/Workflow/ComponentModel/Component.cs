@@ -43,7 +43,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel {
             clone.ExecutionMode = this.ExecutionMode;
             clone.TraceExecutionEnabled = this.TraceExecutionEnabled;
             // The handler is cloned with the new component as its parent.
-            if (this.ExceptionHandler != null) clone.ExceptionHandler = (IExceptionHandler)((IComponent)this.ExceptionHandler).Clone(clone);
+            if (this.ExceptionHandler != null) clone.ExceptionHandler = (IExceptionHandler)this.ExceptionHandler.Clone(clone);
             clone.Presentation = new PresentationInfo(this.Presentation);
 
             // The clone's Parent is the cloned parent, so a copied subtree hangs off the copy

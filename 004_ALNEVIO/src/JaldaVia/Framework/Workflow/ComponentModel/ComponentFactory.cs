@@ -63,7 +63,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
         public IExecuteOnTrueComponent CreateExecuteOnTrueComponent(string name)
         {
             ExecuteOnTrueComponent comp = new ExecuteOnTrueComponent() { Name = name };
-            var property = comp.AddProperty("Condition", typeof(bool)) as IProperty;
+            var property = comp.AddProperty("Condition", typeof(bool));
             property.CanRead = true;
             property.CanWrite = true;
             property.Value = false;
@@ -87,7 +87,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
             comp.Components.Add(falseComp);
             
             // The Condition property starts false, so neither branch is chosen until it is set.
-            var property = comp.AddProperty("Condition", typeof(bool)) as IProperty;
+            var property = comp.AddProperty("Condition", typeof(bool));
             property.CanRead = true;
             property.CanWrite = true;
             property.Value = false;
@@ -505,7 +505,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
 
                 PythonWrapper pyComp = new PythonWrapper() { Name = name, Description = script.Name, PythonScriptID = pythonScript.ID };
 
-                var proscript = pyComp.AddProperty("Script", _defaultTypeResolver.GetCLRType(RSEntityTypes.RSPythonString)) as IProperty;
+                var proscript = pyComp.AddProperty("Script", _defaultTypeResolver.GetCLRType(RSEntityTypes.RSPythonString));
 
                 proscript.CanWrite = true;
                 proscript.CanRead = true;
@@ -513,7 +513,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
 
                 proscript.Value = script.Code;
 
-                var useLocalScript = pyComp.AddProperty("UseLocalScriptCopy", typeof(Boolean)) as IProperty;
+                var useLocalScript = pyComp.AddProperty("UseLocalScriptCopy", typeof(Boolean));
 
                 // The wrapper starts by using the stored script rather than a local copy.
                 useLocalScript.Value = false;
@@ -688,7 +688,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                 if (type == typeof(Int32))
                 {
                     if (string.IsNullOrEmpty(value))
-                        return (int)0;
+                        return 0;
 
                     return Int32.Parse(value);
 
