@@ -27,7 +27,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                 environment.PreInitPackageCount++;
                 // PacketNumber is zero-based, so the last packet reports a full bar. For example,
                 // packet 2 of 4 gives (2 + 1) / 4 = 0.75.
-                PreInitProgress.SetProgress(((double) (e.PacketNumber + 1f)) / ((double) e.NoOfPackets));
+                PreInitProgress.SetProgress(((double) (e.PacketNumber + 1f)) / e.NoOfPackets);
                 // Before startup finishes, entities are only buffered and no proxies are built.
                 // After startup, each package is built as soon as it arrives.
                 entityList.AddItems(e.RecievedEntities);
@@ -86,7 +86,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                     // Percentage shown to the user, using the zero-based package number. For
                     // example, package 0 of 3 gives round(33.3) = 33, and package 2 of 3 gives
                     // 100. When numberOfPackages is zero or negative, 100 is reported.
-                    num3 = Math.Round((double)((100.0 * (packageNumber + 1)) / ((double) numberOfPackages)));
+                    num3 = Math.Round((double)((100.0 * (packageNumber + 1)) / numberOfPackages));
                 }
                 string text = string.Format("{0}: {1}%", str, num3);
                 this.SendInformationMessage(text);
@@ -147,7 +147,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                     if (local1.ManyReference)
                                     {
                                         UniqueObservableCollection <IRSProxyItem> items =
-                                            (UniqueObservableCollection<IRSProxyItem>)info.Items;
+                                            info.Items;
 
                                         foreach (IRSProxyItem item in items)
                                         {
@@ -166,7 +166,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                                     // fails, the exception is caught and logged for that
                                                     // item only.
                                                     if (initializing)
-                                                        ((UniqueObservableCollection<IRSProxyItem>) property)
+                                                        property
                                                             .PrimitiveAdd(proxy);
                                                     else
                                                     {
@@ -183,7 +183,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                     else
                                     {
                                         UniqueObservableCollection<IRSProxyItem> items =
-                                            (UniqueObservableCollection<IRSProxyItem>)info.Items;
+                                            info.Items;
 
                                         foreach (IRSProxyItem item in items)
                                         {
@@ -194,9 +194,9 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                                 // through the property setter. Outside
                                                 // initialization, the setter is used.
                                                 if (initializing)
-                                                    item.SetField("_" + str, (object)proxy);
+                                                    item.SetField("_" + str, proxy);
                                                 else
-                                                    item.SetProperty(str, (object)proxy);
+                                                    item.SetProperty(str, proxy);
                                             }
                                             catch (Exception exception2)
                                             {
@@ -216,7 +216,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                         if (base3 != null)
                                         {
                                             if (initializing)
-                                                ((UniqueObservableCollection<IRSProxyItem>) base3).PrimitiveAdd(proxy);
+                                                base3.PrimitiveAdd(proxy);
                                             else
                                             {
                                                 base3.InternalAdd(proxy);
@@ -227,7 +227,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                     {
                                         // This branch always writes the backing field, whatever
                                         // the value of initializing.
-                                        info.Item.SetField("_" + str, (object) proxy);
+                                        info.Item.SetField("_" + str, proxy);
                                     }
                                 }
                                 catch (Exception exception3)
@@ -272,7 +272,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                             if (base5 != null)
                                             {
                                                 if (initializing)
-                                                    ((UniqueObservableCollection<IRSProxyItem>) base5).PrimitiveAdd(proxy);
+                                                    base5.PrimitiveAdd(proxy);
                                                 else
                                                 {
                                                     base5.InternalAdd(proxy);
@@ -281,7 +281,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                         }
                                         else
                                         {
-                                            info2.Item.SetField("_" + str2, (object) proxy);
+                                            info2.Item.SetField("_" + str2, proxy);
                                         }
                                     }
                                     catch (Exception exception5)

@@ -98,7 +98,7 @@ namespace ALNEVIO.RSProduction.Framework.Model
 
                 // Work times with no production time, no scheduled scrap or no booked scraps add
                 // nothing.
-                if (calculatedValue.ProductionTimeDuration_data > 0 && ((CalculatedUnitItem)calculatedValue).ScrappedUnits_Scheduled_data > 0 && calculatedValue.WorkTime.ProducingUnitWorkTimeScraps.Count > 0)
+                if (calculatedValue.ProductionTimeDuration_data > 0 && calculatedValue.ScrappedUnits_Scheduled_data > 0 && calculatedValue.WorkTime.ProducingUnitWorkTimeScraps.Count > 0)
                 {
                     foreach (var scrapItem in calculatedValue.WorkTime.ProducingUnitWorkTimeScraps)
                     {

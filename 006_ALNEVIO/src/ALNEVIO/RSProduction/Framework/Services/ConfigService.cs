@@ -91,7 +91,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
                 // value.
                 if (producingUnit != null)
                 {
-                    var overrides = ((IEnumerable)((IRSProxyItem)value).GetReferenceInfo("Overrides").Items).Cast<dynamic>();
+                    var overrides = ((IRSProxyItem)value).GetReferenceInfo("Overrides").Items.Cast<dynamic>();
                     // Overrides without a producing unit are skipped; units are matched by ID and
                     // the first match wins.
                     dynamic overrideItem = overrides.FirstOrDefault(o => o.ProducingUnit != null && o.ProducingUnit.ID == producingUnit.ID);

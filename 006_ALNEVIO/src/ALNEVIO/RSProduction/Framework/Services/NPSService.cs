@@ -34,7 +34,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
             {
                 // Only items not yet marked as sent are posted; an item that fails stays unsent
                 // and is retried on the next call.
-                foreach (dynamic npsItem in ((IEnumerable<IRSProxyItem>)model.GetItems(RSEntityTypes.RSNpsItem, true)).Where(x => !((dynamic)x).SentToServer))
+                foreach (dynamic npsItem in model.GetItems(RSEntityTypes.RSNpsItem, true).Where(x => !((dynamic)x).SentToServer))
                 {
 
                     //do POST request to create a person

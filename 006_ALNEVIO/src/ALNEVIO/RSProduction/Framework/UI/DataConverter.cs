@@ -158,7 +158,7 @@ namespace ALNEVIO.RSProduction.Framework.UI
             RSField rsfield = new RSField();
             rsfield.FieldDefinitionId = metacol.ID;
             // Reference fields start as an empty id list so callers never meet a null there.
-            rsfield.DataValue = metacol.IsReference ? (object)(new List<Guid>()) : metacol.DefaultValue;
+            rsfield.DataValue = metacol.IsReference ? new List<Guid>() : metacol.DefaultValue;
             rsfield.Source = metacol.Source;
             return rsfield;
         }

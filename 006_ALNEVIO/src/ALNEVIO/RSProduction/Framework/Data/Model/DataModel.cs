@@ -410,7 +410,7 @@ namespace ALNEVIO.RSProduction.Framework.Data.Model
                         {
                             FieldDefinitionId = f.Key,
                             IsReference = f.Value.IsReference,
-                            DataValue = ((f.Value.IsReference) && (f.Value.ManyReference)) ? (object)new List<Guid>() : "",
+                            DataValue = ((f.Value.IsReference) && (f.Value.ManyReference)) ? new List<Guid>() : "",
                         };
                     entity.FieldData.Add(f.Key, entityField);
                 }
