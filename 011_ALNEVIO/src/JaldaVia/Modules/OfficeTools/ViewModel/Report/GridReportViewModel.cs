@@ -49,7 +49,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 if (Guid.TryParse(overrideFilter.Attribute("Guid").Value.ToString(), out filterGuid))
                 {
                     // If several filters share an ID, only the first match is overridden.
-                    FilterViewModelBase filterToFind = (FilterViewModelBase)_filters.Where(x => x.BackendInstance.ID == filterGuid).FirstOrDefault();
+                    FilterViewModelBase filterToFind = _filters.Where(x => x.BackendInstance.ID == filterGuid).FirstOrDefault();
 
                     if (filterToFind != null)
                     {

@@ -258,7 +258,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                             // failed parse never clears it. An empty list still gets set, because
                             // a list's ToString gives its type name, not an empty string.
                             if (propertyValue != null && string.IsNullOrEmpty(propertyValue.ToString()) == false)
-                                instance.SetProperty(prop.Name, (object)propertyValue);
+                                instance.SetProperty(prop.Name, propertyValue);
                         }
                     }
                     catch (Exception ex)

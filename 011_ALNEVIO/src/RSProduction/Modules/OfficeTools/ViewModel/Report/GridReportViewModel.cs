@@ -71,9 +71,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
             {
                 bool returnValue = true;
 
-                if (((Dictionary<string, object>)this.Parameters).ContainsKey("IsPrintable"))
+                if (this.Parameters.ContainsKey("IsPrintable"))
                 {
-                    object value = ((Dictionary<string, object>)this.Parameters)["IsPrintable"];
+                    object value = this.Parameters["IsPrintable"];
                     if (value != null)
                     {
                         // TryParse sets returnValue to false when parsing fails, so an unparsable

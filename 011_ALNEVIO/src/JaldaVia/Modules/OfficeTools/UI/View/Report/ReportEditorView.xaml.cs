@@ -50,12 +50,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.View.Report
             {
                 // Queued on the dispatcher, so the refresh runs after this Loaded handler has
                 // returned.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     ((this.DataContext as ReportEditorViewModel).CurrentLayout as GridLayoutViewModel).RefreshLayout();
 
                     (this.DataContext as ReportEditorViewModel).PutLayoutInFront();
-                }));
+                });
             }
         }
 

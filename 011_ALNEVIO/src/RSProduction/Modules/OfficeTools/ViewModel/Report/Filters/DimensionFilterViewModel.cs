@@ -293,7 +293,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             get { return _selectedDimension; }
             set
             {
-                if ((object)_selectedDimension != value)
+                if (_selectedDimension != value)
                 {
                     // Captured before the switch. Changing dimension with nothing ticked cannot
                     // change the output, so the auto run is skipped then.

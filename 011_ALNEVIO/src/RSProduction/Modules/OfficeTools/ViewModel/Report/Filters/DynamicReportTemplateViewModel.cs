@@ -392,7 +392,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                             new ParameterOverride("reportViewItem", reportItem),
                             new ParameterOverride("useToolBar", false),
                             new ParameterOverride("overrideInitialSettingsString", overrideSettings),
-                                   new ParameterOverride("parameters", (Dictionary<string, object>)this.Parameters));
+                                   new ParameterOverride("parameters", this.Parameters));
                         CachedReportGuid = reportItem.ID;
                         NotifyPropertyChanged(() => ReportView);
                         NotifyPropertyChanged(() => PrintableObjects);

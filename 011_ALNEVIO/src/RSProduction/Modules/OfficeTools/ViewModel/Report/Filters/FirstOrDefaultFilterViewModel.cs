@@ -199,12 +199,12 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                     }
                     CustomAmount = false;
 
-                    dispatcherHelper.Invoke((System.Action)(() =>
+                    dispatcherHelper.Invoke(() =>
                     {
                         this.NotifyPropertyChanged(() => Selection);
                         this.NotifyPropertyChanged(() => CustomAmount);
                         this.NotifyPropertyChanged(() => SelectedDefaultAmount);
-                    }));
+                    });
                     ExecuteFilter();
                 }
             }

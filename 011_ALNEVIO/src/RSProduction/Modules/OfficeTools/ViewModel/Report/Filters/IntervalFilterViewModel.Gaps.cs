@@ -126,7 +126,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 newItem.IntervalStart = slot.Start;
                 newItem.IntervalEnd = slot.End;
-                reportItem = (slot.Resources.FirstOrDefault(x => x is RSReportItemResource) as RSReportItemResource)?.Item as ReportDataItem;
+                reportItem = (slot.Resources.FirstOrDefault(x => x is RSReportItemResource) as RSReportItemResource)?.Item;
             }
             if (reportItem != null && reportItem.GroupEntity != null)
             {

@@ -28,7 +28,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             // while the tab still holds it.
             item.Content = new TextBlock() { Text = "External window", VerticalAlignment = System.Windows.VerticalAlignment.Center, HorizontalAlignment = System.Windows.HorizontalAlignment.Center, FontSize = 40.0, FontFamily = new System.Windows.Media.FontFamily("Segoe UI Light") };
 
-            var report = FetchReportViewModel(item.Tag as CollectionInstance) as GridReportViewModel;
+            var report = FetchReportViewModel(item.Tag as CollectionInstance);
             // A tab that was never activated has no content yet, so the report's view is used
             // instead. If neither exists, the window opens empty.
             if (content == null && report != null)

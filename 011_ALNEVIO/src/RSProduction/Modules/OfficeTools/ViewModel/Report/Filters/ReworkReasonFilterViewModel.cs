@@ -161,7 +161,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
 				if(toggledItem.Selected != null) {
 					foreach(var station in toggledItem.Children) {
 						station.SetNonEscalatingSelectState(toggledItem.Selected.Value, null, true);
-						AddOrRemoveStationFilter(station as SelectableProxyItemTree);
+						AddOrRemoveStationFilter(station);
 					}
 				}
 			}

@@ -38,7 +38,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             if (!ignoreParents && Parent != null && Parent != excludeParent)
             {
                 var all = Parent.Children;
-                bool? state = all.All(x => x.Selected == true) ? true : all.All(x => x.Selected == false) ? (bool?)false : null;
+                bool? state = all.All(x => x.Selected == true) ? true : all.All(x => x.Selected == false) ? false : null;
                 Parent.SetNonEscalatingSelectState(state, excludeParent, false);
             }
         }

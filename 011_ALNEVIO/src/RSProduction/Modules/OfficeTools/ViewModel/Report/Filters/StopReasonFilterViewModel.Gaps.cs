@@ -146,7 +146,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             foreach (CategoryState state in InterruptReasonCategories.Where(x => _categoryIndex.ContainsKey(x)))
             {
                 int selectedCount = _categoryIndex[state].Count(x => x.Selected == true);
-                state.SetNonEscalatingState(selectedCount == _categoryIndex[state].Count ? true : selectedCount == 0 ? false : (bool?)null);
+                state.SetNonEscalatingState(selectedCount == _categoryIndex[state].Count ? true : selectedCount == 0 ? false : null);
             }
         }
 
@@ -244,7 +244,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 foreach (StopTree parent in parentItems.Where(x => x != excludeParent))
                 {
                     var all = parent.AllChildren;
-                    parent.SetNoneEscalatingSelectState(all.All(x => x.Selected == true) ? true : all.All(x => x.Selected == false) ? false : (bool?)null);
+                    parent.SetNoneEscalatingSelectState(all.All(x => x.Selected == true) ? true : all.All(x => x.Selected == false) ? false : null);
                 }
             }
         }

@@ -689,7 +689,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
         /// <param name="settingsString"></param>
         public void ParseSettings(string settingsString)
         {
-            ParseSettings((object)this, settingsString);
+            ParseSettings(this, settingsString);
         }
 
         /// <summary>

@@ -160,7 +160,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Layout
             // Order matters: $TIMESPANVISIBILITY and $FILTERVISIBILITY must be replaced before
             // $TIMESPAN and $FILTER. Otherwise those shorter tokens would match inside the longer
             // ones and leave "VISIBILITY" in the XAML.
-            return XamlService.CreateUserControl(((RSStringValueBase)_printingHeaderXAML).Value.ToString()
+            return XamlService.CreateUserControl(_printingHeaderXAML.Value.ToString()
                 .Replace("$PRINTNAME", System.Security.SecurityElement.Escape((string)TabName))
                 .Replace("$TIMESPANVISIBILITY", enabledTimespan)
                 .Replace("$TIMESPAN", System.Security.SecurityElement.Escape(viewCollapsed))
