@@ -384,7 +384,7 @@ namespace Component.RSUserManager
             if (xText.Length < 2)
                 xText = Guid.NewGuid().ToString();
 
-            string x = "PASSWORD_SALT_PLACEHOLDER" + xText + ((int)xText[0] * 2).ToString();
+            string x = "PASSWORD_SALT_PLACEHOLDER" + xText + (xText[0] * 2).ToString();
             return System.Convert.ToBase64String(
                 xSha.ComputeHash(
                 System.Text.Encoding.UTF8.GetBytes(x)
