@@ -412,7 +412,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 		/// </summary>
 		public object Item
 		{
-			get { return (object)this.GetValue(ItemProperty); }
+			get { return this.GetValue(ItemProperty); }
 			set { this.SetValue(ItemProperty, value); }
 		}
 
@@ -421,7 +421,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 		/// </summary>
 		public object Property
 		{
-			get { return (object)this.GetValue(PropertyProperty); }
+			get { return this.GetValue(PropertyProperty); }
 			set { this.SetValue(PropertyProperty, value); }
 		}
 
@@ -462,11 +462,11 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 				{
 					System.Threading.Thread.Sleep(500);
 
-					this.Dispatcher.Invoke((Action)(() =>
+					this.Dispatcher.Invoke(() =>
 					{
 						if (button.IsMouseOver)
 							popup.IsOpen = true;
-					}));
+					});
 				});
 			}
 		}
@@ -479,13 +479,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 				{
 					System.Threading.Thread.Sleep(500);
 
-					this.Dispatcher.Invoke((Action)(() =>
+					this.Dispatcher.Invoke(() =>
 					{
 						// The popup closes only when neither the button nor the document list is
 						// under the mouse after the delay.
 						if (!button.IsMouseOver && !border.IsMouseOver)
 							popup.IsOpen = false;
-					}));
+					});
 				});
 			}
 		}

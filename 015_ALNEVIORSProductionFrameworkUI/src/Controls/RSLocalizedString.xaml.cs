@@ -251,7 +251,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                             if (s != null)
                             {
                                 var splitted = s.Split('|');
-                                item = new LocalizedStringItem(splitted.Length > 1 ? splitted[1] : "", language, language == English ? DefaultLanguageChanged : (Action<LocalizedStringItem, string>)null);
+                                item = new LocalizedStringItem(splitted.Length > 1 ? splitted[1] : "", language, language == English ? DefaultLanguageChanged : null);
                             }
                             else
                             {

@@ -56,7 +56,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// </summary>
         private void btnBrowse_Click(object sender, RoutedEventArgs e)
         {
-            string path = ((DataRepositoryShared.RSStringValueBase)ParentItem.GetProperty<DataRepositoryShared.RSPathString>(PropertyName)).Value;
+            string path = ParentItem.GetProperty<DataRepositoryShared.RSPathString>(PropertyName).Value;
             var item = this.ParentItem;
             var property = this.PropertyName;
             

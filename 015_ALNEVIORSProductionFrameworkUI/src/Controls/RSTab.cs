@@ -563,7 +563,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Gets or sets whether to collapse the header when it is not needed
         /// </summary>
-        public bool CollapseHeaderIfUseless { get { return (bool)GetValue(CollapseHeaderIfUselessProperty); } set { SetValue(CollapseHeaderIfUselessProperty, (object)value); } }
+        public bool CollapseHeaderIfUseless { get { return (bool)GetValue(CollapseHeaderIfUselessProperty); } set { SetValue(CollapseHeaderIfUselessProperty, value); } }
 
         private static void UpdateTabVisibility(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -583,7 +583,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Gets or sets whether the edit mode is on
         /// </summary>
-        public bool EditMode { get { return (bool)GetValue(EditModeProperty); } set { SetValue(EditModeProperty, (object)value); } }
+        public bool EditMode { get { return (bool)GetValue(EditModeProperty); } set { SetValue(EditModeProperty, value); } }
 
         /// <summary>
         /// Backing field for the SaveButton property.
@@ -592,7 +592,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Gets or sets whether the save button is visible
         /// </summary>
-        public bool SaveButton { get { return (bool)GetValue(SaveButtonProperty); } set { SetValue(SaveButtonProperty, (object)value); } }
+        public bool SaveButton { get { return (bool)GetValue(SaveButtonProperty); } set { SetValue(SaveButtonProperty, value); } }
 
         /// <summary>
         /// Backing field for the Space property.
@@ -605,7 +605,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Backing field for the SaveButtonHeader property.
         /// </summary>
-        public static readonly DependencyProperty SaveButtonHeaderProperty = DependencyProperty.Register("SaveButtonHeader", typeof(string), typeof(RSTabControl), new PropertyMetadata("Save" as string));
+        public static readonly DependencyProperty SaveButtonHeaderProperty = DependencyProperty.Register("SaveButtonHeader", typeof(string), typeof(RSTabControl), new PropertyMetadata("Save"));
         /// <summary>
         /// Gets or sets the save button Header.
         /// </summary>
@@ -614,7 +614,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// <summary>
         /// Backing field for the NextButtonHeader property.
         /// </summary>
-        public static readonly DependencyProperty NextButtonHeaderProperty = DependencyProperty.Register("NextButtonHeader", typeof(string), typeof(RSTabControl), new PropertyMetadata("Next" as string));
+        public static readonly DependencyProperty NextButtonHeaderProperty = DependencyProperty.Register("NextButtonHeader", typeof(string), typeof(RSTabControl), new PropertyMetadata("Next"));
         /// <summary>
         /// Gets or sets the next button Header.
         /// </summary>

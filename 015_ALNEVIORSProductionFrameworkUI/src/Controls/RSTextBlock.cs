@@ -156,7 +156,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
     #region TextBlock DataBinding Helper
     public object Text {
-      get { return (object)GetValue(TextProperty); }
+      get { return GetValue(TextProperty); }
       set { SetValue(TextProperty, value); }
     }
 

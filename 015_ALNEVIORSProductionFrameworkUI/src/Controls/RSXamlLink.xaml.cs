@@ -20,7 +20,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
         public object ParentItem
         {
-            get { return (object)GetValue(ParentItemProperty); }
+            get { return GetValue(ParentItemProperty); }
             set { SetValue(ParentItemProperty, value); }
         }
 

@@ -36,7 +36,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
         /// </summary>
         private void txtContent_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            string content = ((DataRepositoryShared.RSStringValueBase) ParentItem.GetProperty<RSWorkflowXmlString>(PropertyName)).Value;
+            string content = ParentItem.GetProperty<RSWorkflowXmlString>(PropertyName).Value;
             var item = ParentItem;
             var propertyName = PropertyName;
             // Raised with this control as source, so handlers can tell which link was clicked.

@@ -20,7 +20,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             // Weighted luma on a 0–255 scale; for pure white, (255*299 + 255*587 + 255*114) / 1000
             // = 255.
-            int l = (int)(background.R * 299 + background.G * 587 + background.B * 114) / 1000;
+            int l = (background.R * 299 + background.G * 587 + background.B * 114) / 1000;
             Color res = new Color();
             // Above 136, or fully transparent, the background counts as light and gets dark gray
             // text.

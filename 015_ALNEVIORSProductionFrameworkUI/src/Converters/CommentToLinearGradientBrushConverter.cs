@@ -34,7 +34,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
             b.GradientStops.Add(new GradientStop() { Color = baseColor, Offset = 0.0 });
             // The bottom stop darkens the base for a vertical shade, e.g. green 50,230,50 becomes
             // 42,184,42; casts truncate toward zero.
-            b.GradientStops.Add(new GradientStop() { Color = new Color() { R = (byte)(baseColor.R * 0.85), G = (byte)(baseColor.G * 0.8), B = (byte)(baseColor.B * 0.85), A = (byte)255 }, Offset = 1.0 });
+            b.GradientStops.Add(new GradientStop() { Color = new Color() { R = (byte)(baseColor.R * 0.85), G = (byte)(baseColor.G * 0.8), B = (byte)(baseColor.B * 0.85), A = 255 }, Offset = 1.0 });
 
             return b;
             

@@ -49,21 +49,21 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
 			Color color = new Color() { A = 255 };
 			if (finalStatus == "saved")
 			{
-				color.R = (byte)119;
-				color.G = (byte)229;
-				color.B = (byte)119;
+				color.R = 119;
+				color.G = 229;
+				color.B = 119;
 			}
 			else if (finalStatus == "due" && due < RSDateTime.Now)
 			{
-				color.R = (byte)255;
-				color.G = (byte)54;
-				color.B = (byte)54;
+				color.R = 255;
+				color.G = 54;
+				color.B = 54;
 			}
 			else if (finalStatus == "due")
 			{
-				color.R = (byte)88;
-				color.G = (byte)140;
-				color.B = (byte)255;
+				color.R = 88;
+				color.G = 140;
+				color.B = 255;
 			}
 
 			return new SolidColorBrush(color);

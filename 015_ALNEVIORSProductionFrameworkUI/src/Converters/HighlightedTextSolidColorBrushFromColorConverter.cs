@@ -30,7 +30,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
 
         public float GetBrightness(Color color)
         {
-            return ((float)(color.R) + (float)(color.G) + (float)(color.B)) / 3 / 255;
+            return ((float)(color.R) + color.G + color.B) / 3 / 255;
         }
 
         /// <summary>
@@ -41,9 +41,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
             if (color.R == color.G && color.G == color.B)
                 return 0; // 0 makes as good an UNDEFINED value as any        
 
-            float r = (float)color.R / 255.0f;
-            float g = (float)color.G / 255.0f;
-            float b = (float)color.B / 255.0f;
+            float r = color.R / 255.0f;
+            float g = color.G / 255.0f;
+            float b = color.B / 255.0f;
 
             float hue = 0.0f;
             float max = r;
@@ -78,9 +78,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         /// </summary>
         public float GetSaturation(Color color)
         {
-            float r = (float)color.R / 255.0f;
-            float g = (float)color.G / 255.0f;
-            float b = (float)color.B / 255.0f;
+            float r = color.R / 255.0f;
+            float g = color.G / 255.0f;
+            float b = color.B / 255.0f;
 
             float s = 0;
             float max = r;

@@ -43,11 +43,11 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
             }
             // Without a proxy item and a string parameter the target gets null rather than an
             // empty list.
-            return (object)null;
+            return null;
         }
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return (object)null;
+            return null;
         }
     }
 }

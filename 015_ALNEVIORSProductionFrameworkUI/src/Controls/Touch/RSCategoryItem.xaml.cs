@@ -20,13 +20,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
         public static readonly DependencyProperty CategoryProperty = DependencyProperty.Register("Category", typeof(object), typeof(RSCategoryItem), new PropertyMetadata(null));
         public object OldDataContext
         {
-            get { return (object)GetValue(OldDataContextProperty); }
+            get { return GetValue(OldDataContextProperty); }
             set { SetValue(OldDataContextProperty, value); }
         }
         public static readonly DependencyProperty OldDataContextProperty = DependencyProperty.Register("OldDataContext", typeof(object), typeof(RSCategoryItem), new PropertyMetadata(null));
         public object Category
         {
-            get { return (object)GetValue(CategoryProperty); }
+            get { return GetValue(CategoryProperty); }
             set { SetValue(CategoryProperty, value); }
         }
     }

@@ -22,7 +22,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
             DependencyProperty.Register("ProxyItem", typeof(object), typeof(RSGenericProxyItemTextBox), new PropertyMetadata(null));
         public object ProxyItem
         {
-            get { return (object)GetValue(ParentProperty); }
+            get { return GetValue(ParentProperty); }
 
             set { SetValue(ParentProperty, value); }
         }

@@ -58,10 +58,10 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
 
 
         #region Dependency Properties
-        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
-        public static readonly DependencyProperty ParentItemProperty = DependencyProperty.Register("ParentItem", typeof(object), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata(null));
+        public static readonly DependencyProperty ParentItemProperty = DependencyProperty.Register("ParentItem", typeof(object), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata(null));
 
-        public static readonly DependencyProperty PropertyNameProperty = DependencyProperty.Register("PropertyName", typeof(string), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty PropertyNameProperty = DependencyProperty.Register("PropertyName", typeof(string), typeof(RSTouchCheckbox), new FrameworkPropertyMetadata(null));
 
         #endregion
 

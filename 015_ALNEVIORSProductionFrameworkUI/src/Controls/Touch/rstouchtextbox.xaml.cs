@@ -66,7 +66,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
         {
             if (message.Item == this.ParentItem && message.PropertyName == this.PropertyName)
             {
-                this.theBorder.Background = new SolidColorBrush(new Color() { R = (byte)228, G = (byte)0, B = (byte)0, A = (byte)255 });
+                this.theBorder.Background = new SolidColorBrush(new Color() { R = 228, G = 0, B = 0, A = 255 });
             }
         }
 
@@ -90,7 +90,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
                 Messenger.Default.Unregister(this);
                 Messenger.Default.Register<ValidationErrorMessage>(this, ValidationError);
 
-                this.theBorder.Background = new SolidColorBrush(new Color() { R = (byte)228, G = (byte)228, B = (byte)228, A = (byte)255 });
+                this.theBorder.Background = new SolidColorBrush(new Color() { R = 228, G = 228, B = 228, A = 255 });
             });
 
 
@@ -103,7 +103,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls.Touch
 
             // Light blue marks the active box, grey marks a deselected box and red marks a
             // validation error.
-            this.theBorder.Background = new SolidColorBrush(new Color() { R = (byte)105, G = (byte)201, B = (byte)224, A = (byte)255 });
+            this.theBorder.Background = new SolidColorBrush(new Color() { R = 105, G = 201, B = 224, A = 255 });
 
         }
 
