@@ -191,7 +191,7 @@ namespace Library.Logic.Translation
                         {
                             dynamic propertyToChangeObj = model.GetItem(propertyToChange);
                             var propertyToChangeName = propertyToChangeObj.Name as string;
-                            property = item.GetType().GetProperty(TypeHelper.RemoveIllegalChars(propertyToChangeName)) as PropertyInfo;
+                            property = item.GetType().GetProperty(TypeHelper.RemoveIllegalChars(propertyToChangeName));
                             propertyCache.Add(propertyToChange, property);
                         }
                         property = propertyCache[propertyToChange];
