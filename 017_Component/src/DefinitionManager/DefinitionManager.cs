@@ -108,7 +108,7 @@ namespace Component.DefinitionManager
             foreach (OperationDescription op in endPoint.Contract.Operations)
             {
                 DataContractSerializerOperationBehavior dataContractBehavior =
-                op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                 if (dataContractBehavior != null)
                 {
                     dataContractBehavior.MaxItemsInObjectGraph = int.MaxValue;
