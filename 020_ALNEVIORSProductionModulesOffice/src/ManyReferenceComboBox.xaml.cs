@@ -33,7 +33,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             // PropertyName must be set first.
             var reflist = TypeHelper.GetProperty(ParentItem, PropertyName) as RSReferenceCollectionBase;
             // Skips records already in the collection, so neither list gets duplicates.
-            if (!((IEnumerable<object>)reflist).Contains(obj))
+            if (!reflist.Contains(obj))
             {
                 // dynamic picks the Add overload for the record's runtime type.
                 reflist.Add((dynamic)obj);
@@ -57,7 +57,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
             var reflist = TypeHelper.GetProperty(ParentItem, PropertyName) as RSReferenceCollectionBase;
             // Both lists change only if the collection holds the record. The text is rebuilt
             // either way.
-            if (((IEnumerable<object>)reflist).Contains(obj))
+            if (reflist.Contains(obj))
             {
                 reflist.Remove((dynamic)obj);
                 SelectedList.Remove((dynamic)obj);

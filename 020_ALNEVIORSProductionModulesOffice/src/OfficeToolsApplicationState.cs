@@ -97,7 +97,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools
                 (
                     () =>
                     {
-                        Container.Resolve<IMessenger>().Send((object)obj);
+                        Container.Resolve<IMessenger>().Send(obj);
                     }
                 )
             );

@@ -108,7 +108,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers
                     new ParameterOverride("parentItem", args.Item), 
                     new ParameterOverride("parentReference", args.Item.GetReferenceInfo(args.PropertyName)), new ParameterOverride("parent", args.Item), new ParameterOverride("senderUserControl", args.Source));
         
-                container.Resolve<IWindowController>().ShowViewPopup((IViewModelBase)viewModel, title: newItem.Caption, documentationItem: newItem);
+                container.Resolve<IWindowController>().ShowViewPopup(viewModel, title: newItem.Caption, documentationItem: newItem);
             }
         }
 
@@ -285,7 +285,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Controllers
                     viewModel.Item = field;
                     viewModel.ExpressionPropertyName = item.Caption.RemoveIllegalChars();
                     viewModel.Field = item;
-                    container.Resolve<IWindowController>().ShowViewPopup(viewModel, title: String.Format("Python: {0} ", item.Caption), documentationItem: item as IRSProxyItem);
+                    container.Resolve<IWindowController>().ShowViewPopup(viewModel, title: String.Format("Python: {0} ", item.Caption), documentationItem: item);
                 }
             }catch(Exception e) {
                 container.Resolve<ILog>().UnhandledException(e,"OnOpenExpressionEditor");

@@ -124,7 +124,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.ViewModel
         {
             IEnvironment env = Environment.Current;
             dynamic c =
-                ((IEnumerable<IRSProxyItem>)env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true))
+                env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true)
                     .Where(i => !((dynamic)i).SuperVisor)
                     .Distinct()
                     .ToList();
@@ -142,7 +142,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.ViewModel
             else if (_filterOnLoggedIn)
             {
                 c =
-                    ((IEnumerable<IRSProxyItem>)env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true))
+                    env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true)
                         .Where(
                             i =>
                                 !((dynamic)i).SuperVisor
@@ -153,7 +153,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.CompetenceMatrix.ViewModel
             else
             {
                 c =
-                    ((IEnumerable<IRSProxyItem>)env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true))
+                    env.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSOperator, true)
                         .Where(i => !((dynamic)i).SuperVisor)
                         .Distinct()
                         .ToList();

@@ -17,7 +17,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.Converters
             object parameter, CultureInfo culture)
         {
             //List of users
-            var users = ((IEnumerable<IRSProxyItem>)ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.Model.GetItems(RSEntityTypes.RSOperator, true)).Where(i => !((dynamic)i).SuperVisor).Distinct().ToList();
+            var users = ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.Model.GetItems(RSEntityTypes.RSOperator, true).Where(i => !((dynamic)i).SuperVisor).Distinct().ToList();
 
             dynamic resourceValue = value;
             List<UserResourceLevel> targetA = new List<UserResourceLevel>();

@@ -33,10 +33,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.Converters
                 var color = "#FF001B3C";
                 return new System.Windows.Media.SolidColorBrush(
                     System.Windows.Media.Color.FromArgb(
-                        System.Convert.ToByte(((string)color).Substring(1, 2), 16),
-                        System.Convert.ToByte(((string)color).Substring(3, 2), 16),
-                        System.Convert.ToByte(((string)color).Substring(5, 2), 16),
-                        System.Convert.ToByte(((string)color).Substring(7, 2), 16)
+                        System.Convert.ToByte(color.Substring(1, 2), 16),
+                        System.Convert.ToByte(color.Substring(3, 2), 16),
+                        System.Convert.ToByte(color.Substring(5, 2), 16),
+                        System.Convert.ToByte(color.Substring(7, 2), 16)
                         )
                     );
             }

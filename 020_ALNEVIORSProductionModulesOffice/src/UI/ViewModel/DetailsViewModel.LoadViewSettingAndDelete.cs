@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             { CategorizedFields = new Dictionary<string, List<object>>(); }
             // Fields without a definition are skipped; the rest are grouped by tab in SortNumber
             // order, so each tab's list keeps that order.
-            foreach (dynamic item in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)ViewSetting.FieldSettings).Where(x => ((dynamic)x).FieldDefinition != null).OrderBy(x => ((dynamic)x).SortNumber).ToList())
+            foreach (dynamic item in ((RSReferenceCollectionBase)ViewSetting.FieldSettings).Where(x => ((dynamic)x).FieldDefinition != null).OrderBy(x => ((dynamic)x).SortNumber).ToList())
             {
                 string tab = item.Tab;
                 // Fields with an empty tab name are grouped under "1General".
@@ -43,7 +43,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             { CustomReferences = new List<object>(); }
             // References and pages are sorted by Sortnumber, spelled differently from the fields'
             // SortNumber; the dynamic lookup is resolved by that exact name at run time.
-            foreach (dynamic item in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)ViewSetting.ReferenceSettings).Where(x => ((dynamic)x).ReferenceDefinition != null).OrderBy(x => ((dynamic)x).Sortnumber).ToList())
+            foreach (dynamic item in ((RSReferenceCollectionBase)ViewSetting.ReferenceSettings).Where(x => ((dynamic)x).ReferenceDefinition != null).OrderBy(x => ((dynamic)x).Sortnumber).ToList())
             {
                 CustomReferences.Add(item);
             }
@@ -52,7 +52,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             { Pages.Clear(); }
             else
             { Pages = new List<object>(); }
-            foreach (dynamic item in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)ViewSetting.PageSettings).Where(x => ((dynamic)x).Page != null).OrderBy(x => ((dynamic)x).Sortnumber).ToList())
+            foreach (dynamic item in ((RSReferenceCollectionBase)ViewSetting.PageSettings).Where(x => ((dynamic)x).Page != null).OrderBy(x => ((dynamic)x).Sortnumber).ToList())
             {
                 Pages.Add(item);
             }

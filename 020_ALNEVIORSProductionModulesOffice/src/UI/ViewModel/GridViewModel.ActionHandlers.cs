@@ -145,7 +145,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 DataConverter converter = new DataConverter(_container.Resolve<DataManager>().EntityDefinitions, _container.Resolve<ISerializeHelper>());
                 // Root element name and the count argument must match what Paste's
                 // InsertEntitiesFromXML expects.
-                System.Windows.Clipboard.SetText(serializer.ToXml("RSEntities", converter.UnBoxItems(items), (long)1));
+                System.Windows.Clipboard.SetText(serializer.ToXml("RSEntities", converter.UnBoxItems(items), 1));
             });
 
             ToggleColumn = new RelayCommand<RSColumn>((item) =>

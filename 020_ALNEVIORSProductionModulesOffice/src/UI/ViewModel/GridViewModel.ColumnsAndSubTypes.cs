@@ -148,7 +148,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
              // Counts every item of this metadata kind whose related entity definition equals
              // Keys.AssignedEntityID; any match turns on the sub-type list even when BaseType has
              // no children.
-             bool isFolder = (((IEnumerable)_environment.Model.GetItems(new Guid("2495A4F6-AD28-45B6-B23A-AE4270AE110D"), true)).Cast<object>().Count(x =>
+             bool isFolder = (_environment.Model.GetItems(new Guid("2495A4F6-AD28-45B6-B23A-AE4270AE110D"), true).Cast<object>().Count(x =>
                 (Guid)_environment.Model.GetValue(x as IRSProxyItem, Keys.AttributeRelatedEntityDefinition, typeof(Guid)) == Keys.AssignedEntityID) > 0);
              // With no matching scripts and no child types, SubTypes stays empty and HasSubTypes
              // is left untouched.
@@ -167,7 +167,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                          // The script query does not depend on c, so the same scripts are listed
                          // once under each sub type; three types and two scripts give nine
                          // entries.
-                         var scriptList = ((IEnumerable)_environment.Model.GetItems(new Guid("2495A4F6-AD28-45B6-B23A-AE4270AE110D"), true)).Cast<object>().Where(x =>
+                         var scriptList = _environment.Model.GetItems(new Guid("2495A4F6-AD28-45B6-B23A-AE4270AE110D"), true).Cast<object>().Where(x =>
                                     (Guid)_environment.Model.GetValue(x as IRSProxyItem, Keys.AttributeRelatedEntityDefinition, typeof(Guid)) == Keys.AssignedEntityID).ToList();
                          foreach (dynamic s in scriptList)
                          {

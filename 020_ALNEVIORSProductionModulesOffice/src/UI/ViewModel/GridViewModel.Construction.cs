@@ -104,7 +104,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // Create and delete are offered when the type is writable, or for the super admin even
             // when it is read-only. If the type definition is missing, the flag keeps its default.
             if (type != null)
-                _showDeleteAndCreateButton = type.IsReadOnly == false || ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.CurrentUserID == (Guid) DataRepositoryShared.RSInstances.RSSuperAdmin;
+                _showDeleteAndCreateButton = type.IsReadOnly == false || ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.CurrentUserID == DataRepositoryShared.RSInstances.RSSuperAdmin;
 
             if (type != null && TypeHelper.PropertyExists(type, "ViewSettings"))
             {

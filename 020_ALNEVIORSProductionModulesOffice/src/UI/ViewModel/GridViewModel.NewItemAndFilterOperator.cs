@@ -78,7 +78,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 }
             }
 
-            this._windowController.ShowViewPopup((ViewModelBase)detailsViewModel, false, headline, null, null, (object)icon, 798, 598, true, null, false);
+            this._windowController.ShowViewPopup((ViewModelBase)detailsViewModel, false, headline, null, null, icon, 798, 598, true, null, false);
         }
 
         private IRSProxyItem CreateEmptyItem(Guid entityTypeID)

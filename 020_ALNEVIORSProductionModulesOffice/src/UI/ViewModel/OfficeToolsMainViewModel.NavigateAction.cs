@@ -92,7 +92,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                         }
                     }
 
-                    navigateTargetViewModel = viewModelService.GetViewModelFromPage(pageMenuItem, null, true, true, (Dictionary<string, object>)pageMenuItem.Parameters);
+                    navigateTargetViewModel = viewModelService.GetViewModelFromPage(pageMenuItem, null, true, true, pageMenuItem.Parameters);
                 }
             }
             else if (msg.Destination is IViewModelBase)

@@ -100,7 +100,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             if((System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt) {
                 Framework.Data.Model.IRSProxyItem comp = environment.Model.GetItem(Guid.Empty, page.MenuID);
 
-                IDetailsViewModel svm = container.Resolve<IViewModelLocator>().Locate<IDetailsViewModel>((comp as IRSProxyItem).EntityTypeID.ToString(), new ParameterOverride("item", comp), new ParameterOverride("newItem", false));
+                IDetailsViewModel svm = container.Resolve<IViewModelLocator>().Locate<IDetailsViewModel>(comp.EntityTypeID.ToString(), new ParameterOverride("item", comp), new ParameterOverride("newItem", false));
                 this.OpenInPopup(svm, comp.Caption, comp);
             }
             else

@@ -73,10 +73,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // Parameters is cast to a dictionary without a null check, so a null or non-dictionary
             // value throws here. An empty dictionary skips the menu and template work and leaves
             // the previous selection in place.
-            if ((Parameters as Dictionary<string, object>).Count > 0)
+            if (Parameters.Count > 0)
             {
                 List<IRSProxyItem> selectedProducingUnits = new List<IRSProxyItem>();
-                foreach (var param in (Parameters as Dictionary<string, object>))
+                foreach (var param in Parameters)
                 {
                     // Guids, and strings that parse as Guids, are looked up in the model; ids that
                     // match no item are dropped instead of added as null.

@@ -512,7 +512,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 Header = tab.Header,
                 Icon = tab.Icon,
                 IconPath = tab.IconPath,
-                Parameters = (Dictionary<string, object>)msg.Parameters,
+                Parameters = msg.Parameters,
                 URLType = msg.URLType
             };
 

@@ -173,7 +173,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
 
             // The component tree is stored as XML, so changes to the template only reach bindings
             // created afterwards.
-            currentWorkflow.Activity = new RSWorkflowXmlString {Value = ((IComponentModelItem) component).ToXml()};
+            currentWorkflow.Activity = new RSWorkflowXmlString {Value = component.ToXml()};
 
             // Assigned before _currentWorkflow so both the binding and the editor refer to the
             // same new workflow object.
@@ -281,7 +281,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             {
                 // Failures here are logged and swallowed, so a new binding still gets a workflow,
                 // just without the SetExecutedDate step in "Actions executed".
-                var setExecutedDate = componentFactory.CreatePythonComponent("SetExecutedDate", (IRSProxyItem)_model.GetItem(Guid.Empty, new Guid("8485fc00-5e34-4c2e-a92b-1107a7af55c2"), false));
+                var setExecutedDate = componentFactory.CreatePythonComponent("SetExecutedDate", _model.GetItem(Guid.Empty, new Guid("8485fc00-5e34-4c2e-a92b-1107a7af55c2"), false));
                 setExecutedDate.Presentation.Position.X = 200;
                 setExecutedDate.Presentation.Position.Y = 200;
 

@@ -60,7 +60,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 Guid relationColumnGuid = _parentItem.MetaEntity.Columns[_parentReference.FieldID].ReferenceEndpointID;
 
                 string caption = item.MetaEntity.Columns[relationColumnGuid].Caption;
-                PropertyInfo pi = ((object)item).GetType().GetProperty(caption);
+                PropertyInfo pi = item.GetType().GetProperty(caption);
                 if (pi != null)
                 {
                     // A collection-valued reference gets the parent added, while a single

@@ -268,7 +268,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Workflow.Activities
                 new ParameterOverride("parent", parent),
                 new ParameterOverride("container", _container),
                 new ParameterOverride("vmFactory", this),
-                new ParameterOverride("xamlView", (string)null));
+                new ParameterOverride("xamlView", null));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Workflow.Activities
 					_selectedEntity = value;
 					// Null is stored when nothing is selected, which the constructor reads back as
 					// Guid.Empty.
-					Component.Properties.ByName("SelectedEntityID").Value = _selectedEntity != null ? (object)_selectedEntity.ID : null;
+					Component.Properties.ByName("SelectedEntityID").Value = _selectedEntity != null ? _selectedEntity.ID : null;
 					NotifyPropertyChanged(() => SelectedEntity);
 				}
 			}
