@@ -29,7 +29,7 @@ namespace Component.IOInterface
                     int fromIOLink = 0;
                     if (iointerfaceInstance != null)
                     {
-                        fromIOLink = ((Library.DataProxy.Collections.UniqueObservableCollection<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>)((ALNEVIO.RSProduction.Framework.Data.Model.RSReferenceCollectionBase)(iointerfaceInstance.Inputs))).Count;
+                        fromIOLink = ((ALNEVIO.RSProduction.Framework.Data.Model.RSReferenceCollectionBase)(iointerfaceInstance.Inputs)).Count;
                     }
 
                     // The larger of the two counts is returned, so a connected device reporting

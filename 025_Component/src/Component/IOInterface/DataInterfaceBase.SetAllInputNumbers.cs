@@ -29,7 +29,7 @@ namespace Component.IOInterface
         /// </summary>
         private void Update16BitInputs()
         {
-            foreach (dynamic item in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)this.CurrentDataInterfaceEntity.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput16Bit).ToList())
+            foreach (dynamic item in ((RSReferenceCollectionBase)this.CurrentDataInterfaceEntity.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput16Bit).ToList())
             {
                 if(item.ConnectedBlackBoxInputs.Count < 16)
                 {
@@ -43,7 +43,7 @@ namespace Component.IOInterface
                 int count = 0;
                 // Sub-inputs are renamed in ascending IdNumber order, so names follow that order:
                 // with three linked, they become Name + "Bit 0", "Bit 1", "Bit 2".
-                foreach (dynamic bit in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)item.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
+                foreach (dynamic bit in ((RSReferenceCollectionBase)item.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
                 {
                     bit.Name = item.Name + "Bit " + count++;
                 }

@@ -23,7 +23,7 @@ namespace Component.IOInterface
         private void Update8BitInputs()
         {
             foreach (dynamic input in
-                    ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)CurrentDataInterfaceEntity.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput8Bit).ToList())
+                    ((RSReferenceCollectionBase)CurrentDataInterfaceEntity.Inputs).Where(x => x.EntityTypeID == DataInterfaceTypes.BoolInput8Bit).ToList())
             {
                 if (input.ConnectedBlackBoxInputs.Count < 8)
                 {
@@ -37,7 +37,7 @@ namespace Component.IOInterface
                 var index = 0;
                 // Sorting by IdNumber keeps names stable whatever the link order; ".ToList()"
                 // snapshots the collection before names are written.
-                foreach (dynamic bit in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)input.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
+                foreach (dynamic bit in ((RSReferenceCollectionBase)input.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
                 {
                     // No space is added after the group name, so "Door" gives "DoorBit 0".
                     bit.Name = input.Name + "Bit " + index;

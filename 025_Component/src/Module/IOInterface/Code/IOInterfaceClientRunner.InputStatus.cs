@@ -19,7 +19,7 @@ namespace Module.IOInterface.Code
 
             try
             {
-                dynamic iOInterface = (from dynamic x in (IEnumerable)_model.GetItems(RSEntityTypes.RSIOInterface, true)
+                dynamic iOInterface = (from dynamic x in _model.GetItems(RSEntityTypes.RSIOInterface, true)
                                     where x.IdNumber == e.IOInterfaceID
                                     select x).FirstOrDefault();
                 if (iOInterface != null)
@@ -40,7 +40,7 @@ namespace Module.IOInterface.Code
                     {
                         // Inputs are matched by IdNumber against the array index; indices without
                         // a matching input are skipped.
-                        dynamic input = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)iOInterface.Inputs).Where(x => ((dynamic)x).IdNumber == i).FirstOrDefault();
+                        dynamic input = ((RSReferenceCollectionBase)iOInterface.Inputs).Where(x => ((dynamic)x).IdNumber == i).FirstOrDefault();
                         if (input != null)
                         {
                             // && binds tighter than ||, so an event fires when the state changed,

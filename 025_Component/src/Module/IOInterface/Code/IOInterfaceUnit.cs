@@ -517,7 +517,7 @@ namespace Module.IOInterface.Code
             // become one event with NumberOfEvents 6. timeStamp is the earliest time in the group
             // and LastTimeStamp the latest. InputType and IOInterfaceID come from the first event
             // of the group.
-            foreach (var trigger in ((List<object>)events.GetAndClearList()).Cast<IOInterfaceInputTriggerEventArgs>().ToList().GroupBy(e => new { e.InputNumber, e.Data }).Select((groupedEvents) => new IOInterfaceInputTriggerEventArgs()
+            foreach (var trigger in events.GetAndClearList().Cast<IOInterfaceInputTriggerEventArgs>().ToList().GroupBy(e => new { e.InputNumber, e.Data }).Select((groupedEvents) => new IOInterfaceInputTriggerEventArgs()
             {
                 Data = groupedEvents.FirstOrDefault().Data,
                 InputNumber = groupedEvents.FirstOrDefault().InputNumber,

@@ -82,7 +82,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
                 // Only inputs with IdNumber 8 and above are considered, and only on hardware
                 // version 2 or later; ToList takes a snapshot before SetEnergyMetering runs for
                 // each one.
-                foreach (dynamic input in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)IOInterfaceInstance.Inputs).Where(x => ((dynamic)x).IdNumber >= 8).ToList())
+                foreach (dynamic input in ((RSReferenceCollectionBase)IOInterfaceInstance.Inputs).Where(x => ((dynamic)x).IdNumber >= 8).ToList())
                 {
                     // A multiplier of zero or less leaves metering off for that input.
                     if (input.Multiplier > 0)

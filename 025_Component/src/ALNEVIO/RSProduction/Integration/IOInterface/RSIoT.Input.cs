@@ -17,7 +17,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
 		private void SendLearnMessage()
 		{
 			// Find the first interval that has not been started yet:
-			dynamic interval = ( (IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)IOInterfaceInstance.DataSampleIntervals ).FirstOrDefault( x => ( (dynamic)x ).IntervalStart == null );
+			dynamic interval = ( (RSReferenceCollectionBase)IOInterfaceInstance.DataSampleIntervals ).FirstOrDefault( x => ( (dynamic)x ).IntervalStart == null );
 
 			// Only one interval is started per call; if every interval already has a start time,
 			// no message is sent.

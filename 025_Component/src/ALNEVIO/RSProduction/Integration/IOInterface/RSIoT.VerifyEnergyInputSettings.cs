@@ -21,7 +21,7 @@ namespace ALNEVIO.RSProduction.Integration.IOInterface
             // Ordering by IdNumber keeps the concatenation stable; a different order gives a
             // different string and a mismatched hash. With no energy inputs the string stays empty
             // and is still hashed.
-            foreach (dynamic energyInput in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)IOInterfaceInstance.Inputs).Where(x => x.EntityTypeID == RSEntityTypes.RSIOInterfaceEnergyInput).OrderBy(x => ((dynamic)x).IdNumber).ToList())
+            foreach (dynamic energyInput in ((RSReferenceCollectionBase)IOInterfaceInstance.Inputs).Where(x => x.EntityTypeID == RSEntityTypes.RSIOInterfaceEnergyInput).OrderBy(x => ((dynamic)x).IdNumber).ToList())
             {
                 results += energyInput.IdNumber.ToString();
                 // Thresholds, power factor and voltage use two decimals, e.g. 5 becomes "5.00";

@@ -28,7 +28,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
                     int numReceiveInputs = 0;
                     if (_iointerfaceInstance != null)
-                        numReceiveInputs = ((UniqueObservableCollection<IRSProxyItem>)(RSReferenceCollectionBase)_iointerfaceInstance.Inputs).Count;
+                        numReceiveInputs = ((RSReferenceCollectionBase)_iointerfaceInstance.Inputs).Count;
 
                     // Reports whichever is larger, the configured input count or the instance's
                     // own input collection count.

@@ -60,7 +60,7 @@ namespace Component.IOInterface.Devices.OPCServer
                 // the model later is not seen.
                 if(_hasEventCounterFilterIsSet) return _hasEventCounterFilter;
                 var filter=_environment.Model.GetItem(System.Guid.Parse("0f3eebdd-993c-4fdd-88ae-799aae43f305"));
-                _hasEventCounterFilter = (object)filter != null;
+                _hasEventCounterFilter = filter != null;
                 _hasEventCounterFilterIsSet = true;
                 return _hasEventCounterFilter;
             }

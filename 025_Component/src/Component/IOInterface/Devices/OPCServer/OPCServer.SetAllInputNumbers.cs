@@ -27,7 +27,7 @@ namespace Component.IOInterface.Devices.OPCServer
         }
         private void Update16BitInputs()
         {
-            foreach (dynamic currentinput in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where(x => x.EntityTypeID == OPCTypes.OPCBoolInput16Bit).ToList())
+            foreach (dynamic currentinput in ((RSReferenceCollectionBase)CurrentOPCServer.OPCServerInputs).Where(x => x.EntityTypeID == OPCTypes.OPCBoolInput16Bit).ToList())
             {
 
                 // Adds at most one black-box input per call, and only while fewer than sixteen are
@@ -43,7 +43,7 @@ namespace Component.IOInterface.Devices.OPCServer
                 int inputnr = 0;
                 // Renumbers on every call in IdNumber order starting at 0, so a parent named
                 // "Valve" gives "ValveBit 0", "ValveBit 1".
-                foreach (dynamic input in ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)currentinput.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
+                foreach (dynamic input in ((RSReferenceCollectionBase)currentinput.ConnectedBlackBoxInputs).OrderBy(x => ((dynamic)x).IdNumber).ToList())
                 {
                     input.Name = currentinput.Name + "Bit " + inputnr;
                     inputnr++;

@@ -14,7 +14,7 @@ namespace Component.IOInterface.Devices.OPCServer
         {
             // Only the first configured boolean output whose OutputNumber matches is used; an
             // unknown number leaves the method without writing or logging anything.
-            dynamic opcOutput = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)CurrentOPCServer.OPCOutputs).FirstOrDefault(x => (x.EntityTypeID == OPCTypes.OPCBoolOutput) && (((dynamic)x).OutputNumber == outputNumber));
+            dynamic opcOutput = ((RSReferenceCollectionBase)CurrentOPCServer.OPCOutputs).FirstOrDefault(x => (x.EntityTypeID == OPCTypes.OPCBoolOutput) && (((dynamic)x).OutputNumber == outputNumber));
             if ((opcOutput != null))
             {
                 //only set if the value is not the same...

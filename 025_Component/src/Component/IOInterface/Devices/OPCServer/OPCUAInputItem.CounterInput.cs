@@ -16,7 +16,7 @@ namespace Component.IOInterface.Devices.OPCServer
         private void HandleOPCCounterInput(string value)
         {
             DateTime thisTime = RSDateTime.Now;
-            dynamic blackBoxInput = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)OPCInput.ConnectedBlackBoxInputs).FirstOrDefault();
+            dynamic blackBoxInput = ((RSReferenceCollectionBase)OPCInput.ConnectedBlackBoxInputs).FirstOrDefault();
             if (blackBoxInput != null)
             {
                 long newValue = new long();
