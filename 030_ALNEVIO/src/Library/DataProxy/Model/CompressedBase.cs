@@ -869,7 +869,7 @@ namespace Library.DataProxy.Model
             {
                 // The list is copied before removal so the collection is not changed while it is
                 // being enumerated.
-                foreach (var item in ((IEnumerable<IRSProxyItem>)collection).ToList())
+                foreach (var item in collection.ToList())
                     collection.InternalRemove(item);
 
                 // A null source list leaves the bound collection empty.
@@ -877,7 +877,7 @@ namespace Library.DataProxy.Model
                     return;
 
                 foreach (var item in items)
-                    ((RSReferenceCollectionBase)collection).InternalAdd(item);
+                    collection.InternalAdd(item);
             }
             finally
             {

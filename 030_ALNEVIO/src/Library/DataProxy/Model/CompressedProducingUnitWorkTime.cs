@@ -627,7 +627,7 @@ namespace Library.DataProxy.Model
 				// Any change other than Add or Remove (reset, replace, move) rebuilds the whole
 				// backing list from the view, converting each entry and dropping those that
 				// convert to null, so the backing list ends up in the same order as the view.
-				backing = ((IEnumerable<IRSProxyItem>)view).Select(convert).Where(x => x != null).ToList();
+				backing = view.Select(convert).Where(x => x != null).ToList();
 				return;
 			}
 
@@ -661,7 +661,7 @@ namespace Library.DataProxy.Model
 			try
 			{
 				view.InternalRemove(e.Item);
-				((RSReferenceCollectionBase)view).InternalAdd(converted);
+				view.InternalAdd(converted);
 			}
 			finally
 			{

@@ -199,7 +199,7 @@ namespace Library.DataProxy.Model
             {
                 foreach (CompressedProducingUnitWorkTime cpuwt in GetLoadedCompressedWorkTimes())
                 {
-                    if ((object)cpuwt.ProductionData == this)
+                    if (cpuwt.ProductionData == this)
                     {
                         return cpuwt;
                     }

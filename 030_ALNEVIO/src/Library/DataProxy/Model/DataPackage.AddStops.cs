@@ -37,7 +37,7 @@ namespace Library.DataProxy.Model
                                 : Guid.Empty,
                         StopReasonID = dataPoint.StopReason != null
                             ? dataPoint.StopReason.ID
-                            : (Guid?)null,
+                            : null,
                     };
 
                     Stops.Add(stop);

@@ -31,7 +31,7 @@ namespace Library.DataProxy.Model
 
                 // An existing package is matched only when both interval bounds are equal exactly;
                 // an overlapping interval counts as no match and a new package is created.
-                dynamic interval = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)prodUnit.DataPackages)
+                dynamic interval = ((RSReferenceCollectionBase)prodUnit.DataPackages)
                     .FirstOrDefault(x => ((dynamic)x).IntervalStart == IntervalStart && ((dynamic)x).IntervalEnd == IntervalEnd);
 
                 if (interval == null)

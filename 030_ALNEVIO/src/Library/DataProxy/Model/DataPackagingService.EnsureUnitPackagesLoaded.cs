@@ -17,7 +17,7 @@ namespace Library.DataProxy.Model
                 // Packages overlap when they start before the requested end and end after the
                 // requested start; touching at a boundary is not an overlap. Example: a package
                 // from day 1 to day 3 and a request from day 3 to day 5 do not overlap.
-                var dataProxies = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)producingUnit.DataPackages).Where(x => ((dynamic)x).IntervalStart < intervalEnd && ((dynamic)x).IntervalEnd > intervalStart).ToList();
+                var dataProxies = ((RSReferenceCollectionBase)producingUnit.DataPackages).Where(x => ((dynamic)x).IntervalStart < intervalEnd && ((dynamic)x).IntervalEnd > intervalStart).ToList();
 
                 foreach (dynamic package in dataProxies)
                 {

@@ -134,7 +134,7 @@ namespace Library.DataProxy.Model
                 return PackedStopMatch.NotFound;
 
             // The packed side gets the same empty-to-null mapping so both sides compare alike.
-            Guid? matchStation = match.StationID != Guid.Empty ? match.StationID : (Guid?)null;
+            Guid? matchStation = match.StationID != Guid.Empty ? match.StationID : null;
             // Returning Unchanged here skips the write entirely when nothing differs.
             if (match.StopReasonID == reasonId && matchStation == stationId && (match.Comment ?? "") == comment)
                 return PackedStopMatch.Unchanged;

@@ -26,7 +26,7 @@ namespace Library.DataProxy.Model
             {
                 // Only the package unit's own collection is searched, matched by ID, so a disabled
                 // or uncached proxy resolves to the instance that unit already holds.
-                IRSProxyItem cachedExternal = ((IEnumerable<IRSProxyItem>)(RSReferenceCollectionBase)packageUnit.DataPackages)
+                IRSProxyItem cachedExternal = ((RSReferenceCollectionBase)packageUnit.DataPackages)
                     .FirstOrDefault(x => x.ID == packageProxy.ID);
                 if (cachedExternal != null)
                     return cachedExternal;

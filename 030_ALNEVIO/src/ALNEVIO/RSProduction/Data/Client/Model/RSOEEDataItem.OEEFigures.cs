@@ -204,7 +204,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
 
                 // The flag passed in is true when the average is below 60.
-                return AverageTimePerUnit_data.FormatTimeSpan(AverageTimePerUnit_data < ((double)60));
+                return AverageTimePerUnit_data.FormatTimeSpan(AverageTimePerUnit_data < 60);
             }
         }
 

@@ -383,7 +383,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
                     }
                     else
                     {
-                        dynamic language = ((IEnumerable<object>)this.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSLanguage, true)).Cast<dynamic>().FirstOrDefault<dynamic>(l => l.IsDefault);
+                        dynamic language = this.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSLanguage, true).Cast<dynamic>().FirstOrDefault<dynamic>(l => l.IsDefault);
                         if (language != null)
                         {
 
@@ -440,7 +440,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Model
             {
                 // Only messages whose To is set and points at CurrentUserID are taken; messages
                 // with no recipient are skipped.
-                List<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem> x = ((IEnumerable<object>)this.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSMessage)).Cast<dynamic>().Where<dynamic>(msg => msg.To != null && msg.To.ID.Equals(CurrentUserID)).Cast<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>().ToList<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>();
+                List<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem> x = this.Model.GetItems(DataRepositoryShared.RSEntityTypes.RSMessage).Cast<dynamic>().Where<dynamic>(msg => msg.To != null && msg.To.ID.Equals(CurrentUserID)).Cast<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>().ToList<ALNEVIO.RSProduction.Framework.Data.Model.IRSProxyItem>();
                 // Messages already in the inbox that match a fetched message by ID and entity type
                 // are removed first, then every fetched message is appended. A matched message
                 // therefore moves to the end of the list rather than being duplicated, and
