@@ -223,7 +223,7 @@ namespace PriroRia.Services
                     {
                         var prop = component.Properties.ByName((string)item.Name);
 
-                        if ((object)prop != null)
+                        if (prop != null)
                         {
                             prop.Value = item.Value.ToString();
                         }
