@@ -1058,8 +1058,7 @@ namespace Component.RSPluginManager
 			// https://msdn.microsoft.com/en-us/library/ff649490.aspx#sendlargearray
 			foreach (var operation in endPoint.Contract.Operations)
 			{
-				var dataBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>()
-				                   as DataContractSerializerOperationBehavior;
+				var dataBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
 				if (dataBehavior != null)
 				{
 					dataBehavior.MaxItemsInObjectGraph = int.MaxValue;
