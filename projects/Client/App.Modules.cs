@@ -23,7 +23,7 @@ namespace Client
             ((IModule)Container.Resolve<RSPOfficeToolsModule>()).Initialize();
             Container.Resolve<ModuleManager>().LoadModule("RSPOperatorToolsModule");
             IRSModule module = Container.Resolve<ILocalDataStore>().StartupModule == "RSPOperatorToolsModule"
-                ? (IRSModule)Container.Resolve<IOperatorToolsModule>() : Container.Resolve<IOfficeToolsModule>();
+                ? Container.Resolve<IOperatorToolsModule>() : Container.Resolve<IOfficeToolsModule>();
             Container.Resolve<RSPClientStartupModule>().Show((ViewModelBase)module.MainViewModel);
         }
     }

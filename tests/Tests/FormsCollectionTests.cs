@@ -29,7 +29,7 @@ namespace Tests
         private static FormData Form(Unit unit, int daysAgo, bool completed = false)
         {
             var fields = "{\"FormID\":\"" + Guid.NewGuid() + "\",\"Fields\":[{\"FieldID\":\"bc72487f-6310-462c-9095-f63eca76ce99\",\"Data\":\"" + unit.ID + "\"}]}";
-            return new FormData { ID = Guid.NewGuid(), Value = fields, LastCreateDate = DateTime.Now.AddDays(-daysAgo), LastCompletedDate = completed ? DateTime.Now : (DateTime?)null };
+            return new FormData { ID = Guid.NewGuid(), Value = fields, LastCreateDate = DateTime.Now.AddDays(-daysAgo), LastCompletedDate = completed ? DateTime.Now : null };
         }
 
         [Fact]
