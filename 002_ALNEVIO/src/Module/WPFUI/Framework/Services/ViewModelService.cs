@@ -369,12 +369,10 @@ namespace Module.WPFUI.Framework.Services
                         item = dialogItem;
                     }                    
 
-                    var viewmodel = container.Resolve<IViewModelLocator>().Locate<IDetailsViewModel>(
+                    return container.Resolve<IViewModelLocator>().Locate<IDetailsViewModel>(
                         item.EntityTypeID.ToString(),
                         new ParameterOverride("item", item),
                         new ParameterOverride("newItem", false));
-
-                    return viewmodel;
                 }
                 else if (page.ViewType == PageType.PdfAttachementView)
                 {
