@@ -849,8 +849,7 @@ namespace SyncClientWCF
 
         public RSProductionSystemServiceClient ConnectToMetaServer(string url, long InstallationID)
         {
-            RSProductionSystemServiceClient client = new RSProductionSystemServiceClient(ServiceHelper.CreateDefaultBinding(RSClientSyncSettings.WebServiceTimeout), ServiceHelper.CreateEndpoint(url + "/" + InstallationID + "/RSProductionServer/"));
-            return client;
+            return new RSProductionSystemServiceClient(ServiceHelper.CreateDefaultBinding(RSClientSyncSettings.WebServiceTimeout), ServiceHelper.CreateEndpoint(url + "/" + InstallationID + "/RSProductionServer/"));
 
         }
 
