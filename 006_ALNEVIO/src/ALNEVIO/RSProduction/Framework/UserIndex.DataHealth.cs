@@ -117,8 +117,7 @@ namespace ALNEVIO.RSProduction.Framework
 			pdi.ProducingUnit = producingUnit;
 			intervals.Add(pdi);
 
-			var oeeDataItem = RSOEEDataItem.GetRSOEEDataItem(intervals, false);
-			return oeeDataItem;
+			return RSOEEDataItem.GetRSOEEDataItem(intervals, false);
 		}
 
 
