@@ -156,8 +156,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
                 // InvalidCastException.
                 MemberExpression memberExpression = (unaryExpression == null) ? (MemberExpression)propertyExpression.Body : (MemberExpression)unaryExpression.Operand;
 
-                string propertyName = memberExpression.Member.Name;
-                return propertyName;
+                return memberExpression.Member.Name;
             }
             #endregion
 

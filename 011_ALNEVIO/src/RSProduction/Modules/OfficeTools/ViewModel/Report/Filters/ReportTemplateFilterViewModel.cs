@@ -315,9 +315,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
             {
                 if (_report == null)
                     return Enumerable.Empty<GridReportViewModel>();
-                IEnumerable<GridReportViewModel> reports = new[] { _report };
-
-                return reports;
+                return new[] { _report };
             }
         }
 
