@@ -486,8 +486,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Data
             {
                 // If the encrypted read throws, the file is read as plain XML instead. This also
                 // covers files written before encryption was in place.
-                T obj = encryptionHelper.ReadEncryptedXml(path, typeof(T)) as T;
-                return obj;
+                return encryptionHelper.ReadEncryptedXml(path, typeof(T)) as T;
             }
             catch
             {
@@ -640,15 +639,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Data
             var localDir = GetCurrentDataDirectory();
             // The file name repeats the installation ID of its folder. For ID 42 the path is
             // <app>\42\Local-Settings-42.config.
-            String filterXMLFilename = Path.Combine(localDir, "Local-Settings-" + GetInstallationID() + ".config");
-            return filterXMLFilename;
+            return Path.Combine(localDir, "Local-Settings-" + GetInstallationID() + ".config");
         }
 
 		private String GetLocalVariablesFileName()
 		{
 			var localDir = GetCurrentDataDirectory();
-			String filterXMLFilename = Path.Combine(localDir, "Local-Variables-" + GetInstallationID() + ".config");
-			return filterXMLFilename;
+			return Path.Combine(localDir, "Local-Variables-" + GetInstallationID() + ".config");
 		}
 
         /// <summary>
@@ -668,8 +665,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Data
         private string CreateGlobalSettingsFilename()
         {
             var localDir = GetApplicationDirectory();
-            String filterXMLFilename = Path.Combine(localDir, "Global-Settings.config");
-            return filterXMLFilename;
+            return Path.Combine(localDir, "Global-Settings.config");
         }
 
         private Settings localSettings;
