@@ -12,9 +12,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             if (value == null) return null;
             double convSec = System.Convert.ToDouble(value);
-            TimeSpan res = TimeSpan.FromHours(convSec);
-            
-            return res;
+            return TimeSpan.FromHours(convSec);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
@@ -22,8 +20,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             TimeSpan ts = (TimeSpan)value;
             // The cast drops the fraction, so 2 h 45 min (2.75 hours) binds back as 2.
-            int hours = (int)ts.TotalHours;
-            return hours;
+            return (int)ts.TotalHours;
         }
     }
 }

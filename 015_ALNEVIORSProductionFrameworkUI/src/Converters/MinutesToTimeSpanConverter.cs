@@ -12,9 +12,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             if (value == null) return null;
             double convSec = System.Convert.ToDouble(value);
-            TimeSpan res = TimeSpan.FromMinutes(convSec);
-            
-            return res;
+            return TimeSpan.FromMinutes(convSec);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
@@ -22,8 +20,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             TimeSpan ts = (TimeSpan)value;
             // The cast drops the fraction, so 1 min 59 s (1.98 minutes) binds back as 1.
-            int min = (int)ts.TotalMinutes;
-            return min;
+            return (int)ts.TotalMinutes;
         }
     }
 }

@@ -21,9 +21,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
             }
             else convSec = System.Convert.ToDouble(value);            
 
-            TimeSpan res = TimeSpan.FromSeconds(convSec);
-            
-            return res;
+            return TimeSpan.FromSeconds(convSec);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
@@ -31,8 +29,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Converters
         {
             TimeSpan ts = (TimeSpan)value;
             // The cast truncates toward zero, so 90.9 seconds binds back as 90.
-            int secres = (int)ts.TotalSeconds;
-            return secres;
+            return (int)ts.TotalSeconds;
         }
     }
 }

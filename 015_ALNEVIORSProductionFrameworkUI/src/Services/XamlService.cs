@@ -248,8 +248,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Services
 
             // This is a direct cast. When loading fails, Load returns an error UserControl, and
             // the cast then throws InvalidCastException instead of returning that control.
-            var dataTemplateControl = (DataTemplate)Load(_sb.ToString(), true, source);
-            return dataTemplateControl;
+            return (DataTemplate)Load(_sb.ToString(), true, source);
         }
 
         /// <summary>

@@ -202,8 +202,7 @@ namespace Library.GUIControls.Model
             // () => Start yields Convert(Start), and the member sits in its Operand.
             var memberExpression = unaryExpression == null ? (MemberExpression)propertyExpression.Body : (MemberExpression)unaryExpression.Operand;
 
-            string propertyName = memberExpression.Member.Name;
-            return propertyName;
+            return memberExpression.Member.Name;
         }
     }
 }

@@ -55,8 +55,7 @@ namespace ALNEVIO.RSProduction.Modules.OperatorTools.Model
             get
             {
                 var converter = new ColorContrastConverter();
-                Color color = (Color)converter.Convert(this.Color, null, null, null);
-                return color;
+                return (Color)converter.Convert(this.Color, null, null, null);
             }
         }
     }
