@@ -253,12 +253,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
             // handle null.
             if (report.ReportTemplate != null)
             {
-                var reportViewModel = (_container.Resolve<GridReportViewModel>(new ParameterOverride("reportViewItem", report),
+                return (_container.Resolve<GridReportViewModel>(new ParameterOverride("reportViewItem", report),
                     new ParameterOverride("useToolBar", true),
                     new ParameterOverride("overrideInitialSettingsString", ""),
                     new ParameterOverride("parameters", parameters)));
-
-                return reportViewModel;
             }
             return null;
         }
