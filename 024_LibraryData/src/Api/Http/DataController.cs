@@ -233,9 +233,7 @@ namespace Library.Data.Api.Http
                 try
                 {
                     var id = lambdaExpression.Split("'".ToCharArray())[1].Trim();
-                    var returnValue = new[] { _model.GetItem(new Guid(id)) };
-
-                    return returnValue;
+                    return new[] { _model.GetItem(new Guid(id)) };
                 }
                 catch (Exception ex)
                 {

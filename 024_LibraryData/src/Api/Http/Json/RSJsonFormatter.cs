@@ -69,9 +69,8 @@ namespace Library.Data.Api.Http.Json
         {
             // Matches declared types exactly. Concrete item classes or List<IRSProxyItem> do not
             // match, so other formatters handle those.
-            bool canWriteType = (type.Equals(typeof(IRSProxyItem)) || type.Equals(typeof(IEnumerable<>).MakeGenericType(typeof(IRSProxyItem)))
+            return (type.Equals(typeof(IRSProxyItem)) || type.Equals(typeof(IEnumerable<>).MakeGenericType(typeof(IRSProxyItem)))
                 || type.Equals(typeof(WebhookController.WebhookResult)));
-            return canWriteType;
         }
     }
 }

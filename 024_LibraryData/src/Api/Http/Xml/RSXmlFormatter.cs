@@ -186,12 +186,10 @@ namespace Library.Data.Api.Http.Xml
         public override bool CanWriteType(Type type)
         {
             // Unlike the JSON formatter, webhook results are not accepted here.
-            bool canWriteType = (
+            return (
                 type.Equals(typeof(IRSProxyItem)) || 
           
                 type.Equals(typeof(IEnumerable<>).MakeGenericType(typeof(IRSProxyItem))));
-            
-            return canWriteType;
         }
     }
 }

@@ -90,8 +90,7 @@ namespace Library.Data.Api.Http.v1
             [FromBody] string parameters
         )
         {
-            var result = await ProcessWebhookAsync(null, parameters);
-            return result;
+            return await ProcessWebhookAsync(null, parameters);
         }
 
         [Route("{webhookId}")]
@@ -103,8 +102,7 @@ namespace Library.Data.Api.Http.v1
             [FromBody] string parameters
         )
         {
-            var result = await ProcessWebhookAsync(webhookId, parameters);
-            return result;
+            return await ProcessWebhookAsync(webhookId, parameters);
         }
 
         public class WebhookResult
