@@ -138,10 +138,8 @@ namespace Component.IOInterface.Devices.FileRowCounter
         {
             get
             {
-                string[] names = new string[]
+                return new string[]
                 {};
-
-                return names;
             }
         }
 

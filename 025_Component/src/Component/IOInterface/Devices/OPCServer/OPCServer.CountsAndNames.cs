@@ -65,8 +65,7 @@ namespace Component.IOInterface.Devices.OPCServer
 
                 // Input names are never filled in, so every entry stays null while the array
                 // length still matches NumberOfInputs.
-                var inputNames = new string[numberOfInputs];
-                return inputNames;
+                return new string[numberOfInputs];
             }
         }
 
