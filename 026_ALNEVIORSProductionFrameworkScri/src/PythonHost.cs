@@ -424,8 +424,7 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
         {
             // This is a dummy scope and can be used for ProcessPython in Execute
             // Currently, there is no need for real Scope.
-            var scope = new RSScriptScope();
-            return scope;
+            return new RSScriptScope();
         }
 
         public IScriptScope CreateEmptyScopeWithEnvironment()

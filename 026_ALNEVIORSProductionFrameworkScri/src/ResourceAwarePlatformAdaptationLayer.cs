@@ -66,8 +66,7 @@ namespace ALNEVIO.RSProduction.Framework.Scripting
                 var scriptName = GetScriptName(path);
                 var scriptLibrary = GetScriptLibrary(scriptName);
                 // A stored script takes priority, and a real file on disk still counts.
-                var value = scriptLibrary != null || base.FileExists(path);
-                return value;
+                return scriptLibrary != null || base.FileExists(path);
             }
             catch (Exception ex)
             {
