@@ -484,9 +484,7 @@ namespace Library.Data
 
         public Library.Data.Classes.Data.InitialLoadItem Load(int skipNumber)
         {
-            InitialLoadItem retItem = new InitialLoadItem();
-
-            return retItem;
+            return new InitialLoadItem();
         }
 
         IUserManager UserManager;
@@ -522,8 +520,7 @@ namespace Library.Data
             try
             {
 
-                SyncDataItem retItem = new SyncDataItem();
-                return retItem;
+                return new SyncDataItem();
             }
             catch (Exception ex)
             {
