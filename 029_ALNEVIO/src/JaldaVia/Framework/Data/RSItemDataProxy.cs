@@ -722,8 +722,7 @@ namespace ALNEVIO.RSProduction.Framework.Data
 
         private FieldBuilder BuildProtectedField(TypeBuilder typeBuilder, RSMetaField col, Type type)
         {
-            var fb = typeBuilder.DefineField(CreateFieldName(col.Caption), type, FieldAttributes.Family);
-            return fb;
+            return typeBuilder.DefineField(CreateFieldName(col.Caption), type, FieldAttributes.Family);
         }
         // Builds the init method specific for each generated type. This will only run once with the fetched data from the database
         private MethodBuilder BuildFieldInitializeMethod(TypeBuilder typeBuilder, RSMetaEntity entity, Dictionary<string, FieldInfo> fields)
