@@ -285,10 +285,7 @@ namespace Library.Syncronization.WCF
 
 
             Guid ID = Guid.NewGuid();
-            var checkIn = Client.ClientCheckIn(base.ID, LastChangeUpdate, InstallationID, SeenChanges.ToArray());
-
-
-            return checkIn;
+            return Client.ClientCheckIn(base.ID, LastChangeUpdate, InstallationID, SeenChanges.ToArray());
 
 
         }
@@ -340,8 +337,7 @@ namespace Library.Syncronization.WCF
             {
                 Guid localID = Guid.NewGuid();
 
-                var retval = Client.GetWebInterfaceVersion();
-                return retval;
+                return Client.GetWebInterfaceVersion();
             }
             catch (Exception ex)
             {
@@ -760,8 +756,7 @@ namespace Library.Syncronization.WCF
             public static EndpointAddress CreateEndpoint(string url)
             {
                 Uri uri = new Uri(url);
-                EndpointAddress endPoint = new EndpointAddress(uri);
-                return endPoint;
+                return new EndpointAddress(uri);
             }
         }
     }
