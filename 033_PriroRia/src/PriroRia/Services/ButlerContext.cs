@@ -12,8 +12,7 @@ namespace PriroRia.Services
         static RegistryKey GetGSRegistryKey(bool writable = false)
         {            
             // Throws if the Software key or vendor key is missing, since OpenSubKey returns null.
-            var gsFolder = Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("Good Solutions AB", writable);
-            return gsFolder;
+            return Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("Good Solutions AB", writable);
         }
 
         static RegistryKey GetButlerRegistryKey()

@@ -69,9 +69,7 @@ namespace PriroRia.Services
             //// check a response
             response.EnsureSuccessStatusCode();
 
-            var jsonToObject = JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
-
-            return jsonToObject;
+            return JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync());
         }
 
         public IEnumerable<dynamic> GetItems(Guid datatype, string lambdaExpression = "")
@@ -110,9 +108,7 @@ namespace PriroRia.Services
 
             if (result.IsSuccessStatusCode)
             {
-                var jsonToObject = JsonConvert.DeserializeObject(await result.Content.ReadAsStringAsync());
-
-                return jsonToObject;
+                return JsonConvert.DeserializeObject(await result.Content.ReadAsStringAsync());
             }
                
                 // A non-success status returns null rather than throwing, unlike ExecuteWebhook.
@@ -211,9 +207,7 @@ namespace PriroRia.Services
 
                 var clientHandler = new ClientCompressionHandler(handler, compressions);
 
-                var client = new HttpClient(clientHandler);
-
-                return client;
+                return new HttpClient(clientHandler);
                 
             }
             else
@@ -222,9 +216,7 @@ namespace PriroRia.Services
 
                 var clientHandler = new ClientCompressionHandler(new HttpClientHandler { AllowAutoRedirect = false }, compressions);
 
-                var client = new HttpClient(clientHandler);
-
-                return client;
+                return new HttpClient(clientHandler);
             }
           
         }
