@@ -128,15 +128,13 @@ namespace Component.ButlerService
                 string enteredUrl = settings.Where(x => x.Id == new Guid("df112001-cfef-4bab-84e6-9072b1320294")).Select(x => x.Value).FirstOrDefault();
                 string enteredInstallationNumber = settings.Where(x => x.Id == new Guid("8e9ecf88-5fec-4b5a-bc2e-053ffa7c22dc")).Select(x => x.Value).FirstOrDefault();
 
-                PriroRia.Data.IButlerSettings newSettings = SetButlerSettings(settings, InstallationID, enteredUrl, enteredInstallationNumber, InstallationID.ToString(), "RSProductionServer");
-                return newSettings;
+                return SetButlerSettings(settings, InstallationID, enteredUrl, enteredInstallationNumber, InstallationID.ToString(), "RSProductionServer");
             }
             else // Post control scenario with online machines reporting to a cloud service or another URL
             {
                 string enteredUrl = settings.Where(x => x.Id == SERVICE_ADDRESS_GUID).Select(x => x.Value).FirstOrDefault();
 
-                PriroRia.Data.IButlerSettings newSettings = SetButlerSettings(settings, InstallationID, enteredUrl, InstallationID.ToString(), System.Environment.MachineName, "RSIntegrationServer");
-                return newSettings;
+                return SetButlerSettings(settings, InstallationID, enteredUrl, InstallationID.ToString(), System.Environment.MachineName, "RSIntegrationServer");
             }
 
 
@@ -210,9 +208,7 @@ namespace Component.ButlerService
 
         public IComponent Clone()
         {
-            var ret = new ButlerService();
-
-            return ret;
+            return new ButlerService();
         }
 
         public string ServiceAddress { get; set; }
