@@ -1039,8 +1039,7 @@ namespace Component.RSPluginManager
 			// Service endpoint
 			public static EndpointAddress CreateEndpoint(string url)
 			{
-				EndpointAddress result = new EndpointAddress(new Uri(url), new AddressHeader[0]);
-				return result;
+				return new EndpointAddress(new Uri(url), new AddressHeader[0]);
 			}
 		}
 
