@@ -26,7 +26,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                         {
                             Series<DateTime, double> kilowattHourPortionSerie = this.CreateTimeSerie(producingUnitData.KiloWattHourValues);
 
-                            List<ArticleData> articleIntervalsToDebug = new List<ArticleData>();
+                            List<ArticleData> articleIntervals = new List<ArticleData>();
 
                             foreach (PreparedIntervalDataItem intervalData in producingUnitData.OEEIntervals)
                             {
@@ -80,7 +80,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                                         RSOEEDataItem dataOEE = RSOEEDataItem.GetRSOEEDataItem(producingUnitData.ProducingUnit,intervalData.IntervalStart, new DateTime?(intervalData.IntervalEnd), false, false);
 
-                                        articleIntervalsToDebug.Add(new ArticleData()
+                                        articleIntervals.Add(new ArticleData()
                                         {
                                             ID = article.ID,
                                             Start = intervalData.IntervalStart,
@@ -103,8 +103,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                                 }
                             }
 
-                            producingUnitData.ArticleIntervals = articleIntervalsToDebug;
-                            producingUnitData.ArticleData = (from x in articleIntervalsToDebug
+                            producingUnitData.ArticleIntervals = articleIntervals;
+                            producingUnitData.ArticleData = (from x in articleIntervals
                                                              group x by x.ID into g
                                                              let articles = g.Select(x => x).ToList()
                                                              select new ArticleData
@@ -182,7 +182,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         }
 
 
-        private Series<DateTime, double> ResampleToTimePeriod2(Series<DateTime, double> series, TimeSpan period, Lookup lookup)
+        private Series<DateTime, double> SumPerTimePeriod(Series<DateTime, double> series, TimeSpan period, Lookup lookup)
         {
             if (series == null)
                 return null;

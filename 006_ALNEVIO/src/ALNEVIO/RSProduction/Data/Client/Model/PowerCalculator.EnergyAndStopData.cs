@@ -93,7 +93,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 var newPowerData = new ProducingUnitPowerData
                 {
                     ProducingUnit = producingUnitData.First().ProducingUnit,
-                    KiloWattHourValuesPerHour = ConvertToDataLogList(ResampleToTimePeriod2(summedPower, TimeSpan.FromHours(1), Lookup.Exact)),
+                    KiloWattHourValuesPerHour = ConvertToDataLogList(SumPerTimePeriod(summedPower, TimeSpan.FromHours(1), Lookup.Exact)),
                     WattHourThreshold = maxKiloWattHourValue,
                     WattThreshold = maxWattValue,
                     MaxWatt = Math.Round(summedWattPower.Max(), 2),
@@ -225,7 +225,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             }else
             {
                 data.TotalWattHourValues = ConvertToDataLogList(totalPowerSerie);
-                data.TotalWattHourValuesPerHour = ConvertToDataLogList(ResampleToTimePeriod2(totalPowerSerie, TimeSpan.FromHours(1), Lookup.Exact));
+                data.TotalWattHourValuesPerHour = ConvertToDataLogList(SumPerTimePeriod(totalPowerSerie, TimeSpan.FromHours(1), Lookup.Exact));
                 data.TotalWattValues = ConvertToDataLogList(totalWattSerie);
                 data.TotalCO2e = totalC02e;
                 data.TotalCost = totalCost;
@@ -269,7 +269,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                 foreach (RSStopItem rsStopItem in stops)
                 {
-                    StopDataItem emission = new StopDataItem
+                    StopDataItem stopDataItem = new StopDataItem
                     {
                         Start = rsStopItem.IntervalStart,
                         End = rsStopItem.IntervalEnd,
@@ -292,15 +292,15 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                     // An empty or unmatched interval can sum to NaN, which is stored as 0 so it
                     // does not poison the running totals.
-                    emission.kWh = double.IsNaN(kWhW) ? 0.0 : kWhW;
-                    emission.Emisson = double.IsNaN(CO2eW) ? 0.0 : CO2eW;
-                    emission.Cost = double.IsNaN(costW) ? 0.0 : costW;
+                    stopDataItem.kWh = double.IsNaN(kWhW) ? 0.0 : kWhW;
+                    stopDataItem.Emisson = double.IsNaN(CO2eW) ? 0.0 : CO2eW;
+                    stopDataItem.Cost = double.IsNaN(costW) ? 0.0 : costW;
 
-                    stopkwh += emission.kWh;
-                    stopCO2 += emission.Emisson;
-                    stopCost += emission.Cost;
+                    stopkwh += stopDataItem.kWh;
+                    stopCO2 += stopDataItem.Emisson;
+                    stopCost += stopDataItem.Cost;
 
-                    stopData.Add(emission);
+                    stopData.Add(stopDataItem);
                 }
 
                 producingUnitPowerSourceData[i].WasteTotalkWh = stopkwh;

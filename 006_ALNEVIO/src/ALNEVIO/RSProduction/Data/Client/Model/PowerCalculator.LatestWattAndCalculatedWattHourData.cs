@@ -47,7 +47,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     {
                         // Distribution is divided by 1000 here but used as is for energy totals,
                         // so latest power and energy values are scaled differently.
-                        double threshold = ps.Distribution / 1000;
+                        double distributionFactor = ps.Distribution / 1000;
 
                         var data = new ProducingUnitPowerData
                         {
@@ -56,7 +56,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                         };
                         foreach (DataLogValue d in serres.Values)
                         {
-                            data.WattValues.Add(new DataLogValue(d.Time, d.Value * threshold));
+                            data.WattValues.Add(new DataLogValue(d.Time, d.Value * distributionFactor));
                         }
                         data.WattThreshold = ps.WattThreshold;
                         data.EnergyType = ps.EnergyType?.ID;
@@ -90,14 +90,14 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // Builds one OR-ed measurement condition per source. Together with the filter
                 // requiring _measurement == "Power", rows pass only where a WattSerie equals
                 // "Power".
-                var fqeueryies = string.Join(" or ", powerSources.Cast<dynamic>().Select(_ => "r._measurement == \"" + _.WattSerie + "\""));
+                var measurementFilter = string.Join(" or ", powerSources.Cast<dynamic>().Select(_ => "r._measurement == \"" + _.WattSerie + "\""));
 
                 var historicalWatt =
                     string.Format("from(bucket: \"{0}\")\n", (object)environment.Installation.InstallationID) +
                     "|> range(start: " + GetUTCString(startDate) + ", stop: " + GetUTCString(endDate) + ")\n" +
                     "|> filter(fn: (r) => r._measurement == \"Power\")\n" +
                     "|> filter(fn: (r) => r._field == \"Data\")\n" +
-                    "|> filter(fn: (r) => " + fqeueryies + ")\n" +
+                    "|> filter(fn: (r) => " + measurementFilter + ")\n" +
                     $"|> aggregateWindow(every: {(int)groupByTime.TotalMinutes}m, fn: (tables=<-, column) =>\n" +
                     $"tables\n" +
                     $"|> integral(unit: {(int)groupByTime.TotalMinutes}m)\n";
@@ -121,7 +121,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     {
                         if (serres != null)
                         {
-                            double threshold = ps.Distribution;
+                            double distributionFactor = ps.Distribution;
 
                             var data = new ProducingUnitPowerData
                             {
@@ -130,7 +130,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                             };
                             foreach (DataLogValue d in serres.Values)
                             {
-                                data.KiloWattHourValues.Add(new DataLogValue(d.Time, d.Value * threshold));
+                                data.KiloWattHourValues.Add(new DataLogValue(d.Time, d.Value * distributionFactor));
                             }
 
                             data.WattHourThreshold = ps.WattHourThreshold;

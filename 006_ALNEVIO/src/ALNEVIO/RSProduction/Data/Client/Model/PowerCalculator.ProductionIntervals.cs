@@ -129,17 +129,17 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 							statusBrush = scheduleStatusBrush;
 						}
 
-						var productionInterval2 = new ProductionStatusInterval();
-						productionInterval2.StatusColor = statusBrush;
-						productionInterval2.Start = interval.IntervalStart;
+						var statusInterval = new ProductionStatusInterval();
+						statusInterval.StatusColor = statusBrush;
+						statusInterval.Start = interval.IntervalStart;
 						// The end is drawn 1 ms early so adjacent timeline intervals do not share
 						// an end point.
-						productionInterval2.End = interval.IntervalEnd.AddMilliseconds(-1);
+						statusInterval.End = interval.IntervalEnd.AddMilliseconds(-1);
 						// NaN sums are shown as zero on the timeline, as they are in stop items.
-						productionInterval2.kWh = double.IsNaN(sum) ? 0 : sum;
-						productionInterval2.Emisson = double.IsNaN(co2esum) ? 0 : co2esum;
-						productionInterval2.Cost = double.IsNaN(pricesum) ? 0 : pricesum;
-						productionStatusIntervals.Add(productionInterval2);
+						statusInterval.kWh = double.IsNaN(sum) ? 0 : sum;
+						statusInterval.Emisson = double.IsNaN(co2esum) ? 0 : co2esum;
+						statusInterval.Cost = double.IsNaN(pricesum) ? 0 : pricesum;
+						productionStatusIntervals.Add(statusInterval);
 
 					}
 

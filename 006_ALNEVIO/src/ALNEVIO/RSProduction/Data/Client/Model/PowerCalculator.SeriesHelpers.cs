@@ -29,7 +29,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             var timeSeries = CreateTimeSerie(values);
             var before = timeSeries.Before(start);
             var between = timeSeries.Between(start, end);
-            var after = timeSeries.Before(end);
+            var beforeEnd = timeSeries.Before(end);
 
             var list = ConvertToDataLogList(between);
 
@@ -47,8 +47,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             // Same for the end edge, so the result always begins at start and finishes at end.
             if (between.IsEmpty || between.LastKey() != end)
             {
-                if (!after.IsEmpty)
-                    list.Add(new DataLogValue(end, after.LastValue()));
+                if (!beforeEnd.IsEmpty)
+                    list.Add(new DataLogValue(end, beforeEnd.LastValue()));
                 else
                     list.Add(new DataLogValue(end, 0));
             }
