@@ -23,8 +23,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                 // The statistics item is dynamic, so the counter name is resolved at runtime. It
                 // is counted per session, separately for packages received before and after
                 // startup.
-                dynamic environment = _container.Resolve<IEnvironment>(new ResolverOverride[0]).Statistics.CurrentItem;
-                environment.PreInitPackageCount++;
+                dynamic statistics = _container.Resolve<IEnvironment>(new ResolverOverride[0]).Statistics.CurrentItem;
+                statistics.PreInitPackageCount++;
                 // PacketNumber is zero-based, so the last packet reports a full bar. For example,
                 // packet 2 of 4 gives (2 + 1) / 4 = 0.75.
                 PreInitProgress.SetProgress(((double) (e.PacketNumber + 1f)) / e.NoOfPackets);
@@ -34,8 +34,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             }
             else
             {
-                dynamic environment2 = _container.Resolve<IEnvironment>(new ResolverOverride[0]).Statistics.CurrentItem;
-                environment2.PostInitPackageCount++;
+                dynamic statistics = _container.Resolve<IEnvironment>(new ResolverOverride[0]).Statistics.CurrentItem;
+                statistics.PostInitPackageCount++;
                 InitializeInstancePackageAsync(e.RecievedEntities, e.PacketNumber, e.NoOfPackets);
             }
         }
@@ -79,19 +79,19 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             try
             {
                 // The key carries its own Swedish and English texts inline after the identifier.
-                string str = ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.GetLanguageString("SYSTEM_POSTINIT_LOAD:sv-SE|Laddar in datapaket|en-EN|Loading datapackage", false);
-                double num3 = 100.0;
+                string loadingText = ALNEVIO.RSProduction.Framework.UI.Model.Environment.Current.GetLanguageString("SYSTEM_POSTINIT_LOAD:sv-SE|Laddar in datapaket|en-EN|Loading datapackage", false);
+                double progressPercent = 100.0;
                 if (numberOfPackages > 0L)
                 {
                     // Percentage shown to the user, using the zero-based package number. For
                     // example, package 0 of 3 gives round(33.3) = 33, and package 2 of 3 gives
                     // 100. When numberOfPackages is zero or negative, 100 is reported.
-                    num3 = Math.Round((double)((100.0 * (packageNumber + 1)) / numberOfPackages));
+                    progressPercent = Math.Round((double)((100.0 * (packageNumber + 1)) / numberOfPackages));
                 }
-                string text = string.Format("{0}: {1}%", str, num3);
+                string text = string.Format("{0}: {1}%", loadingText, progressPercent);
                 this.SendInformationMessage(text);
                 // The log line uses a fixed English word, independent of the UI language.
-                text = string.Format("{0}: {1}%", "Progress", num3);
+                text = string.Format("{0}: {1}%", "Progress", progressPercent);
                 this._log.Information(text, "InitializeInstancePackage");
             }
             catch (Exception exception2)
@@ -138,13 +138,13 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                             // The endpoint column on the referenced entity type determines the
                             // name of the member to write on the other item. That name is its
                             // caption with illegal characters removed.
-                            RSMetaField local1 = proxy.MetaEntities[info.ReferenceDataType].Columns[proxy.MetaEntity.Columns[info.FieldID].ReferenceEndpointID];
-                            string str = TypeHelper.RemoveIllegalChars(local1.Caption);
+                            RSMetaField endpointField = proxy.MetaEntities[info.ReferenceDataType].Columns[proxy.MetaEntity.Columns[info.FieldID].ReferenceEndpointID];
+                            string memberName = TypeHelper.RemoveIllegalChars(endpointField.Caption);
                             if (info.IsManyReference)
                             {
                                 if (info.Items != null)
                                 {
-                                    if (local1.ManyReference)
+                                    if (endpointField.ManyReference)
                                     {
                                         UniqueObservableCollection <IRSProxyItem> items =
                                             info.Items;
@@ -156,7 +156,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                             try
                                             {
                                                 RSReferenceCollectionBase property =
-                                                    item.GetProperty<RSReferenceCollectionBase>(str);
+                                                    item.GetProperty<RSReferenceCollectionBase>(memberName);
 
                                                 if (property != null)
                                                 {
@@ -194,9 +194,9 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                                 // through the property setter. Outside
                                                 // initialization, the setter is used.
                                                 if (initializing)
-                                                    item.SetField("_" + str, proxy);
+                                                    item.SetField("_" + memberName, proxy);
                                                 else
-                                                    item.SetProperty(str, proxy);
+                                                    item.SetProperty(memberName, proxy);
                                             }
                                             catch (Exception exception2)
                                             {
@@ -210,16 +210,16 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                             {
                                 try
                                 {
-                                    if (local1.ManyReference)
+                                    if (endpointField.ManyReference)
                                     {
-                                        RSReferenceCollectionBase base3 = info.Item.GetProperty<RSReferenceCollectionBase>(str);
-                                        if (base3 != null)
+                                        RSReferenceCollectionBase referenceCollection = info.Item.GetProperty<RSReferenceCollectionBase>(memberName);
+                                        if (referenceCollection != null)
                                         {
                                             if (initializing)
-                                                base3.PrimitiveAdd(proxy);
+                                                referenceCollection.PrimitiveAdd(proxy);
                                             else
                                             {
-                                                base3.InternalAdd(proxy);
+                                                referenceCollection.InternalAdd(proxy);
                                             }
                                         }
                                     }
@@ -227,7 +227,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                     {
                                         // This branch always writes the backing field, whatever
                                         // the value of initializing.
-                                        info.Item.SetField("_" + str, proxy);
+                                        info.Item.SetField("_" + memberName, proxy);
                                     }
                                 }
                                 catch (Exception exception3)
@@ -260,28 +260,28 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                             }
                             else
                             {
-                                RSMetaField local2 = proxy.MetaEntities[info2.ReferenceDataType].Columns[proxy.MetaEntity.Columns[info2.FieldID].ReferenceEndpointID];
-                                string str2 = TypeHelper.RemoveIllegalChars(local2.Caption);
+                                RSMetaField endpointField = proxy.MetaEntities[info2.ReferenceDataType].Columns[proxy.MetaEntity.Columns[info2.FieldID].ReferenceEndpointID];
+                                string memberName = TypeHelper.RemoveIllegalChars(endpointField.Caption);
                                 if (info2.Item != null && !info2.IsCalculated)
                                 {
                                     try
                                     {
-                                        if (local2.ManyReference)
+                                        if (endpointField.ManyReference)
                                         {
-                                            RSReferenceCollectionBase base5 = info2.Item.GetProperty<RSReferenceCollectionBase>(str2);
-                                            if (base5 != null)
+                                            RSReferenceCollectionBase referenceCollection = info2.Item.GetProperty<RSReferenceCollectionBase>(memberName);
+                                            if (referenceCollection != null)
                                             {
                                                 if (initializing)
-                                                    base5.PrimitiveAdd(proxy);
+                                                    referenceCollection.PrimitiveAdd(proxy);
                                                 else
                                                 {
-                                                    base5.InternalAdd(proxy);
+                                                    referenceCollection.InternalAdd(proxy);
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            info2.Item.SetField("_" + str2, proxy);
+                                            info2.Item.SetField("_" + memberName, proxy);
                                         }
                                     }
                                     catch (Exception exception5)

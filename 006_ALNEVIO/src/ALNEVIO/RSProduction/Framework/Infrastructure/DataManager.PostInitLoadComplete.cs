@@ -33,10 +33,10 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure {
 					var latestStatisticsUserItems = _environment.Model.GetItems(data_StartupStatisticsDataType, true).Where(x => ((dynamic)x).User == _environment.CurrentUser);
 					// These are the user's 50 newest records by LoginStarted. Everything outside
 					// them is disabled below.
-					var itemsToDelete = latestStatisticsUserItems.OrderByDescending(x => ((dynamic)x).LoginStarted).Take(50);
+					var itemsToKeep = latestStatisticsUserItems.OrderByDescending(x => ((dynamic)x).LoginStarted).Take(50);
                     // The query is lazy, so both sequences are re-enumerated here. Except relies
                     // on the items' equality.
-                    foreach (var item in latestStatisticsUserItems.Except(itemsToDelete))
+                    foreach (var item in latestStatisticsUserItems.Except(itemsToKeep))
 					{
 						item.Disabled = true;
 						_environment.Model.Save(item);

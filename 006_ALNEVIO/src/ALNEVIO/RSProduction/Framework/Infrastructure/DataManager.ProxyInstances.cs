@@ -86,7 +86,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
                                   select new { proxy = p, entity = e, metaEntity = m }).ToList();
 
             _log.Debug("Starting init each proxy item", System.Reflection.MethodBase.GetCurrentMethod().Name);
-            ProgressMessenger m_messenger = new ProgressMessenger(convertedItems.Count, "Initializing entities", _messenger);
+            ProgressMessenger progressMessenger = new ProgressMessenger(convertedItems.Count, "Initializing entities", _messenger);
             try
             {
                 var counter = 0;
@@ -97,7 +97,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 
                     counter++;
 
-                    m_messenger.IncreaseProgress();
+                    progressMessenger.IncreaseProgress();
                 }
             }
             catch (Exception ex)

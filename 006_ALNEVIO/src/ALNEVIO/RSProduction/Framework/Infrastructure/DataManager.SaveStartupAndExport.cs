@@ -622,7 +622,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             Library.DataRepositoryShared.Xml.XmlSerializer ser = new Library.DataRepositoryShared.Xml.XmlSerializer();
             int increment = 5000;
             var part = boxed.Take(increment).ToList();
-            var usersHandled = 0;
+            var itemsWritten = 0;
             
             // The writer is only flushed, not disposed, so the stream stays open for the caller's
             // using block to close.
@@ -632,8 +632,8 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
             {
                 var xml = ser.ToXml(part, version);
                 w.Write(xml);
-                usersHandled += increment;
-                part = boxed.Skip(usersHandled).Take(increment).ToList();
+                itemsWritten += increment;
+                part = boxed.Skip(itemsWritten).Take(increment).ToList();
             }
             w.Write(string.Format("</{0}>", rootElement));
             

@@ -31,7 +31,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
         public int MergeChangeAmount { get; set; } = 10000;
         private Library.DataRepositoryShared.Syncronization.ThreadsafeChangeBaseList PendingChanges = new Library.DataRepositoryShared.Syncronization.ThreadsafeChangeBaseList();
         private Dictionary<Guid, List<LostReference>> LostReferenceList = new Dictionary<Guid, List<LostReference>>();
-        private ManualResetEvent bed = new ManualResetEvent(false);
+        private ManualResetEvent mergeWait = new ManualResetEvent(false);
         public Library.DataRepositoryShared.Syncronization.ThreadsafeGenericGuidDictionary<List<ChangeBase>> ChangesOnHold = new Library.DataRepositoryShared.Syncronization.ThreadsafeGenericGuidDictionary<List<ChangeBase>>();
 
         private IUnityContainer _container;
@@ -487,7 +487,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 
                 // This waits up to MergeChangeSleeptime milliseconds between passes, or less if
                 // the event is signalled.
-                bed.WaitOne(MergeChangeSleeptime);
+                mergeWait.WaitOne(MergeChangeSleeptime);
                 _numberOfExecutions++;
             }
         }
