@@ -27,10 +27,10 @@ namespace ALNEVIO.RSProduction.Framework
 			try
 			{
 				// One flag per unit and day, one list per ratio, all filled in the same order.
-				List<bool> shfIntervalsProdCell = new List<bool>();
-				List<bool> shfIntervalsProdCell1 = new List<bool>();
-				List<bool> shfIntervalsProdCell2 = new List<bool>();
-				List<bool> shfIntervalsProdCell3 = new List<bool>();
+				List<bool> producedWithoutWorktimeRedCells = new List<bool>();
+				List<bool> noWorkTimeStopDurationRedCells = new List<bool>();
+				List<bool> producedOutsideScheduleRedCells = new List<bool>();
+				List<bool> uncategorizedStopTimeRedCells = new List<bool>();
 				
 
 				// Every producing unit contributes seven cells to each ratio.
@@ -42,21 +42,21 @@ namespace ALNEVIO.RSProduction.Framework
 					for (int i = 0; i < 7; i++)
 					{
 						DateTime from = DateTime.Today.AddDays(-(i+1));
-						DateTime too = DateTime.Today.AddDays(-i);
-						var intervals = GetProductionDayIntervals(from, too, p);
-						var oeeValue = CalculateDataHealthItem(GetOEEForDataHealth(from, too, p), intervals);
+						DateTime to = DateTime.Today.AddDays(-i);
+						var intervals = GetProductionDayIntervals(from, to, p);
+						var oeeValue = CalculateDataHealthItem(GetOEEForDataHealth(from, to, p), intervals);
 
 						// Produktion utan driftstid
-						shfIntervalsProdCell.Add(CalculateRedCell(oeeValue.ProducedWithoutWorktime, oeeValue.ProducedTotal));
+						producedWithoutWorktimeRedCells.Add(CalculateRedCell(oeeValue.ProducedWithoutWorktime, oeeValue.ProducedTotal));
 
 						// Stopptid utan driftstid
-						shfIntervalsProdCell1.Add(CalculateRedCell(oeeValue.NoWorkTimeStopDuration, oeeValue.TotalScheduledTime));
+						noWorkTimeStopDurationRedCells.Add(CalculateRedCell(oeeValue.NoWorkTimeStopDuration, oeeValue.TotalScheduledTime));
 
 						// Producerat utanför schemat
-						shfIntervalsProdCell2.Add(CalculateRedCell(oeeValue.ProducedOutsideSchedule, oeeValue.ProducedTotal));
+						producedOutsideScheduleRedCells.Add(CalculateRedCell(oeeValue.ProducedOutsideSchedule, oeeValue.ProducedTotal));
 
 						// Okategoriserad driftstopptid.
-						shfIntervalsProdCell3.Add(CalculateRedCell(oeeValue.UncategorizedStopTime, oeeValue.TotalStopTime));
+						uncategorizedStopTimeRedCells.Add(CalculateRedCell(oeeValue.UncategorizedStopTime, oeeValue.TotalStopTime));
 					}
 				}
 
@@ -64,10 +64,10 @@ namespace ALNEVIO.RSProduction.Framework
 				// healthier data.
 				return new Dictionary<string, double>
 				{
-					{ "ProducedWithoutWorktime", DivisionToPercent((from x in shfIntervalsProdCell where x == false select x).Count(), shfIntervalsProdCell.Count) },
-					{ "NoWorktimeStopDuration", DivisionToPercent((from x in shfIntervalsProdCell1 where x == false select x).Count(), shfIntervalsProdCell1.Count) },
-					{ "ProducedOutsideSchedule", DivisionToPercent((from x in shfIntervalsProdCell2 where x == false select x).Count(), shfIntervalsProdCell2.Count) },
-					{ "UncategorizedStopTime", DivisionToPercent((from x in shfIntervalsProdCell3 where x == false select x).Count(), shfIntervalsProdCell3.Count) }
+					{ "ProducedWithoutWorktime", DivisionToPercent((from x in producedWithoutWorktimeRedCells where x == false select x).Count(), producedWithoutWorktimeRedCells.Count) },
+					{ "NoWorktimeStopDuration", DivisionToPercent((from x in noWorkTimeStopDurationRedCells where x == false select x).Count(), noWorkTimeStopDurationRedCells.Count) },
+					{ "ProducedOutsideSchedule", DivisionToPercent((from x in producedOutsideScheduleRedCells where x == false select x).Count(), producedOutsideScheduleRedCells.Count) },
+					{ "UncategorizedStopTime", DivisionToPercent((from x in uncategorizedStopTimeRedCells where x == false select x).Count(), uncategorizedStopTimeRedCells.Count) }
 				};
 			}
 			catch (Exception)
@@ -106,14 +106,14 @@ namespace ALNEVIO.RSProduction.Framework
 
 
 
-		public object GetOEE(DateTime from, DateTime too, object producingUnit)
+		public object GetOEE(DateTime from, DateTime to, object producingUnit)
 		{
 			// Returns the OEE for the given interval and producing unit
 			List<ProductionDataInterval> intervals = new List<ProductionDataInterval>();
 			// A single interval covering the whole period for one unit.
 			ProductionDataInterval pdi = new ProductionDataInterval();
 			pdi.IntervalStart = from;
-			pdi.IntervalEnd = too;
+			pdi.IntervalEnd = to;
 			pdi.ProducingUnit = producingUnit;
 			intervals.Add(pdi);
 

@@ -19,7 +19,7 @@ namespace ALNEVIO.RSProduction.Framework
 				var intervalStart = interval.IntervalStart;
 				// Keeps only valid shifts that overlap the period, sorted by start so the cursor
 				// only moves forward.
-				var orderingInterval =
+				var overlappingShifts =
 					(interval.ProducingUnit.Shifts as IEnumerable<dynamic>)
 						.Where(
 							x =>
@@ -29,16 +29,16 @@ namespace ALNEVIO.RSProduction.Framework
 								.OrderBy(x => x.IntervalStart)
 						.ToList();
 				// A period with no overlapping shift lands in neither list.
-				if (orderingInterval.Count > 0)
+				if (overlappingShifts.Count > 0)
 				{
-					foreach (var previousInterval in orderingInterval)
+					foreach (var shift in overlappingShifts)
 					{
 						var newInterval = new ProductionDataInterval
 						{
 							ProducingUnit = interval.ProducingUnit
 						};
 
-						if (previousInterval.IntervalStart > intervalStart)
+						if (shift.IntervalStart > intervalStart)
 						{
 
 							var excessInterval = new ProductionDataInterval
@@ -46,7 +46,7 @@ namespace ALNEVIO.RSProduction.Framework
 								ProducingUnit = interval.ProducingUnit,
 								IntervalStart = intervalStart
 							};
-							excessInterval.IntervalEnd = previousInterval.IntervalStart;
+							excessInterval.IntervalEnd = shift.IntervalStart;
 
 							excessintervals.Add(excessInterval);
 
@@ -56,15 +56,15 @@ namespace ALNEVIO.RSProduction.Framework
 						newInterval.IntervalStart = intervalStart;
 						// A shift ending at or before the cursor, as when shifts overlap, adds
 						// nothing.
-						if (previousInterval.IntervalEnd > intervalStart)
+						if (shift.IntervalEnd > intervalStart)
 						{
-							if (previousInterval.IntervalEnd > interval.IntervalEnd)
+							if (shift.IntervalEnd > interval.IntervalEnd)
 							{
 								newInterval.IntervalEnd = interval.IntervalEnd;
 							}
 							else
 							{
-								newInterval.IntervalEnd = previousInterval.IntervalEnd;
+								newInterval.IntervalEnd = shift.IntervalEnd;
 							}
 
 							newIntervals.Add(newInterval);
@@ -93,20 +93,20 @@ namespace ALNEVIO.RSProduction.Framework
 				}
 			}
 
-			var ordering = RSOEEDataItem.GetRSOEEDataItem(newIntervals, false);
+			var insideScheduleOEE = RSOEEDataItem.GetRSOEEDataItem(newIntervals, false);
 			var produced = 0.0;
 
-			foreach (var x in ordering.CalculatedWorkTimes)
+			foreach (var x in insideScheduleOEE.CalculatedWorkTimes)
 			{
 				produced += x.ProducedUnits_Total_data;
 			}
 
-			var orderOutside = RSOEEDataItem.GetRSOEEDataItem(excessintervals, false);
+			var outsideScheduleOEE = RSOEEDataItem.GetRSOEEDataItem(excessintervals, false);
 
 			dynamic result = new System.Dynamic.ExpandoObject();
 			// Units inside shifts minus those covered by work times.
-			result.ProducedWithoutWorktime = ordering.ProducedUnits_Total_data - produced;
-			result.ProducedOutsideSchedule = orderOutside.ProducedUnits_Total_data;
+			result.ProducedWithoutWorktime = insideScheduleOEE.ProducedUnits_Total_data - produced;
+			result.ProducedOutsideSchedule = outsideScheduleOEE.ProducedUnits_Total_data;
 
 			return result;
 		}

@@ -19,16 +19,16 @@ namespace ALNEVIO.RSProduction.Framework
       {
          try
          {
-            int Results = 0;
+            int count = 0;
 
             // Dynamic dispatch means a missing History, Menu or TimeStamp member fails at runtime;
             // the catch then returns zero and discards the partial count.
-            foreach (dynamic U in environment.Model.GetItems(RSEntityTypes.RSUser, true).Where(x => !excludedUsers.Contains(x.ID)))
-               foreach (dynamic I in U.History)
-                    if ((I.TimeStamp > RSDateTime.Now.AddDays(-7)) && I.Menu != null && I.Menu.Page != null && I.Menu.OperatorToolsEnabled == false)
-                    Results++;
+            foreach (dynamic user in environment.Model.GetItems(RSEntityTypes.RSUser, true).Where(x => !excludedUsers.Contains(x.ID)))
+               foreach (dynamic historyEntry in user.History)
+                    if ((historyEntry.TimeStamp > RSDateTime.Now.AddDays(-7)) && historyEntry.Menu != null && historyEntry.Menu.Page != null && historyEntry.Menu.OperatorToolsEnabled == false)
+                    count++;
 
-            return Results;
+            return count;
          }
          catch (Exception)
          {
@@ -40,14 +40,14 @@ namespace ALNEVIO.RSProduction.Framework
       {
          try
          {
-            double Results = 0;
+            double clicks = 0;
 
             // Sums clicks across every page diagnostic; any failure, including a non-numeric
             // OperatorToolsClicks, yields zero.
-            foreach (dynamic D in environment.Model.GetItems(RSEntityTypes.PageDiagnostic, true)) 
-               Results += D.OperatorToolsClicks;
+            foreach (dynamic pageDiagnostic in environment.Model.GetItems(RSEntityTypes.PageDiagnostic, true)) 
+               clicks += pageDiagnostic.OperatorToolsClicks;
 
-            return Results;
+            return clicks;
          }
          catch (Exception)
          {
