@@ -17,10 +17,10 @@ namespace ALNEVIO.RSProduction.Framework.Model
         {
             // Only the first current order is used. With no orders the result is null, and so is
             // the returned article.
-            dynamic temp = GetCurrentOrders(producingUnit, model).FirstOrDefault();
+            dynamic currentOrder = GetCurrentOrders(producingUnit, model).FirstOrDefault();
 
-            if (temp != null)
-                return temp.Article;
+            if (currentOrder != null)
+                return currentOrder.Article;
             else
                 return null;
         }

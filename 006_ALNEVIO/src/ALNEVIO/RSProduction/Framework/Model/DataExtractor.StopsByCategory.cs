@@ -56,16 +56,16 @@ namespace ALNEVIO.RSProduction.Framework.Model
                 // yields at most one group; with no uncategorized microstops nothing is added.
                 lResult.AddRange(items.Where(x => x.Category == null).Where(x => x.IsMicroStop).GroupBy(stop => stop.IsMicroStop).Select((g) =>
                 {
-                    ReportDataItem item2 = new ReportDataItem();
-                    item2.GroupCaption = g.FirstOrDefault().StopReasonCaption;
-                    item2.Color = "#CDCDCD";
-                    item2.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
-                    item2.Field1 = g.Count(); // cnt
-                    item2.Field2 = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds); // sum
-                    item2.Field3 = g.FirstOrDefault().Category; // category
-                        item2.Field4 = g.FirstOrDefault().IsMicroStop; // ismicrostop flag
-                item2.Payload = g.ToList();
-                    return item2;
+                    ReportDataItem item = new ReportDataItem();
+                    item.GroupCaption = g.FirstOrDefault().StopReasonCaption;
+                    item.Color = "#CDCDCD";
+                    item.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
+                    item.Field1 = g.Count(); // cnt
+                    item.Field2 = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds); // sum
+                    item.Field3 = g.FirstOrDefault().Category; // category
+                        item.Field4 = g.FirstOrDefault().IsMicroStop; // ismicrostop flag
+                item.Payload = g.ToList();
+                    return item;
                 }).ToList());
             }
 
@@ -76,16 +76,16 @@ namespace ALNEVIO.RSProduction.Framework.Model
                 // non-microstops form at most one group, and none is added when there are none.
                 lResult.AddRange(items.Where(x => x.Category == null).Where(x => !x.IsMicroStop).GroupBy(stop => stop.IsMicroStop).Select((g) =>
                 {
-                    ReportDataItem item2 = new ReportDataItem();
-                    item2.GroupCaption = g.FirstOrDefault().StopReasonCaption;
-                    item2.Color = "#FF0000";
-                    item2.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
-                    item2.Field1 = g.Count(); // cnt
-                    item2.Field2 = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds); // sum
-                    item2.Field3 = g.FirstOrDefault().Category; // category
-                        item2.Field4 = g.FirstOrDefault().IsMicroStop; // ismicrostop flag
-                item2.Payload = g.ToList();
-                    return item2;
+                    ReportDataItem item = new ReportDataItem();
+                    item.GroupCaption = g.FirstOrDefault().StopReasonCaption;
+                    item.Color = "#FF0000";
+                    item.DisplayPoint = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds).FormatTimeSpan();
+                    item.Field1 = g.Count(); // cnt
+                    item.Field2 = g.Sum(x => (x.IntervalEnd - x.IntervalStart).TotalSeconds); // sum
+                    item.Field3 = g.FirstOrDefault().Category; // category
+                        item.Field4 = g.FirstOrDefault().IsMicroStop; // ismicrostop flag
+                item.Payload = g.ToList();
+                    return item;
                 }).ToList());
             }
 
