@@ -45,10 +45,10 @@ namespace Library.DataProxy.Model
 
                 // worktime found - overlapping - adjust end time
                 Log("Found stop overlapping with worktime - adjusting end time");
-                var stop2 = currentEvent.Item;
-                ChangeEndTime(stop2, nextEventStart);
+                var stop = currentEvent.Item;
+                ChangeEndTime(stop, nextEventStart);
 
-                dataModel.Save(stop2);
+                dataModel.Save(stop);
                 changesRemaining--;
 
                 return;
@@ -60,10 +60,10 @@ namespace Library.DataProxy.Model
             if (nextStop != null && nextStop.IntervalStart < currentEvent.EndTime)
             {
                 Log("Found stop overlapping with next stop - adjusting end time");
-                var stop3 = currentEvent.Item;
-                ChangeEndTime(stop3, nextStop.IntervalStart);
+                var stop = currentEvent.Item;
+                ChangeEndTime(stop, nextStop.IntervalStart);
 
-                dataModel.Save(stop3);
+                dataModel.Save(stop);
                 changesRemaining--;
             }
         }

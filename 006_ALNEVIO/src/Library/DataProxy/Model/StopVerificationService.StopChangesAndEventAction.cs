@@ -63,20 +63,20 @@ namespace Library.DataProxy.Model
                 {
                     // The item is handled dynamically; member access is resolved at run time, so a
                     // missing member throws and lands in the catch below.
-                    dynamic ce = ((ModelEvent)obj).Item;
+                    dynamic categorizedStop = ((ModelEvent)obj).Item;
 
                     // The invalid-stop check runs first; only a stop it leaves enabled is tested
                     // for a far-future end, so a stop is never both disabled and re-timed by one
                     // event.
-                    if (TryDisableInvalidStopFromEvent((ModelEvent)obj, ce, obj))
+                    if (TryDisableInvalidStopFromEvent((ModelEvent)obj, categorizedStop, obj))
                     {
-                        dataModel.Save(ce);
+                        dataModel.Save(categorizedStop);
                     }
-                    else if (ShouldCorrectIntervalEndToNow(ce))
+                    else if (ShouldCorrectIntervalEndToNow(categorizedStop))
                     {
-                        Log(string.Format("Stop has IntervalEnd unreasonably in the future, correcting to RSDateTime.Now {0}", ce.ID));
-                        ChangeEndTime(ce, RSDateTime.Now);
-                        dataModel.Save(ce);
+                        Log(string.Format("Stop has IntervalEnd unreasonably in the future, correcting to RSDateTime.Now {0}", categorizedStop.ID));
+                        ChangeEndTime(categorizedStop, RSDateTime.Now);
+                        dataModel.Save(categorizedStop);
                     }
 
 
