@@ -27,7 +27,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // Articles from article work times and from the articles of order work times, each
                 // counted once, so one article does not select its factors twice.
                 var ProductionUnitFactors = ArticleWorkTimes.Select(x => x.Article).ToList().Union(OrderWorkTimes.Select(x => x.Order.Article)).Distinct().ToList();
-                var ProductionUnitFactorsWithoutWorktimes = new List<dynamic>();
+                var SelectedFactors = new List<dynamic>();
                 foreach (var Article in ProductionUnitFactors)
                 {
                     // A factor applies when its Articles collection holds an article worked on in
@@ -36,9 +36,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     {
                         // The first matching factor for a production unit wins; later factors for
                         // the same unit are skipped, so factor order decides which Factor is used.
-                        if (!ProductionUnitFactorsWithoutWorktimes.Any(x => x.ProductionUnit == factor.ProductionUnit))
+                        if (!SelectedFactors.Any(x => x.ProductionUnit == factor.ProductionUnit))
                         {
-                            ProductionUnitFactorsWithoutWorktimes.Add(factor);
+                            SelectedFactors.Add(factor);
 
                         }
                     }
@@ -48,13 +48,13 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // factor has already claimed.
                 foreach (var factor in ProductionDataFactors.Where(x => ((RSReferenceCollectionBase)x.Articles).Count == 0).ToList())
                 {
-                    if (!ProductionUnitFactorsWithoutWorktimes.Any(x => x.ProductionUnit == factor.ProductionUnit))
+                    if (!SelectedFactors.Any(x => x.ProductionUnit == factor.ProductionUnit))
                     {
-                        ProductionUnitFactorsWithoutWorktimes.Add(factor);
+                        SelectedFactors.Add(factor);
 
                     }
                 }
-                foreach (dynamic productionFactor in ProductionUnitFactorsWithoutWorktimes)
+                foreach (dynamic productionFactor in SelectedFactors)
                 {
                     // Production units are matched by ProductionUnit, so repeated intervals
                     // accumulate into one entry per unit.
@@ -82,36 +82,36 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     else
                     {
                         // Later intervals add their scaled values to the existing entry. Example:
-                        // 100 so far plus 80 at Factor 0.5 gives 140. p and ps always refer to
-                        // this same entry.
-                        var ps = factorProductionUnit;
+                        // 100 so far plus 80 at Factor 0.5 gives 140. unit and existingUnit
+                        // always refer to this same entry.
+                        var existingUnit = factorProductionUnit;
                         {
-                            var p = ps;
+                            var unit = existingUnit;
                             {
-                                p.OptimalProducedUnits_data += data.OptimalProducedUnits_data * productionFactor.Factor;
-                                p = ps;
+                                unit.OptimalProducedUnits_data += data.OptimalProducedUnits_data * productionFactor.Factor;
+                                unit = existingUnit;
                                 {
-                                    p.ProducedUnits_Scheduled_data += data.ProducedUnits_Scheduled_data * productionFactor.Factor;
-                                    p = ps;
+                                    unit.ProducedUnits_Scheduled_data += data.ProducedUnits_Scheduled_data * productionFactor.Factor;
+                                    unit = existingUnit;
                                     {
-                                        p.ProducedUnits_Total_data += data.ProducedUnits_Total_data * productionFactor.Factor;
-                                        p = ps;
+                                        unit.ProducedUnits_Total_data += data.ProducedUnits_Total_data * productionFactor.Factor;
+                                        unit = existingUnit;
                                         {
-                                            p.ProducedUnitsGoalValue_data += data.ProducedUnitsGoalValue_data * productionFactor.Factor;
-                                            p = ps;
+                                            unit.ProducedUnitsGoalValue_data += data.ProducedUnitsGoalValue_data * productionFactor.Factor;
+                                            unit = existingUnit;
                                             {
-                                                p.ProducedUnitsMaxValue_data += data.ProducedUnitsMaxValue_data * productionFactor.Factor;
-                                                p = ps;
+                                                unit.ProducedUnitsMaxValue_data += data.ProducedUnitsMaxValue_data * productionFactor.Factor;
+                                                unit = existingUnit;
                                                 {
-                                                    p.ReworkedUnits_Scheduled_data += data.ReworkedUnits_Scheduled_data * productionFactor.Factor;
-                                                    p = ps;
+                                                    unit.ReworkedUnits_Scheduled_data += data.ReworkedUnits_Scheduled_data * productionFactor.Factor;
+                                                    unit = existingUnit;
                                                     {
-                                                        p.ReworkedUnits_Total_data += data.ReworkedUnits_Total_data * productionFactor.Factor;
-                                                        p = ps;
+                                                        unit.ReworkedUnits_Total_data += data.ReworkedUnits_Total_data * productionFactor.Factor;
+                                                        unit = existingUnit;
                                                         {
-                                                            p.ScrappedUnits_Scheduled_data += data.ScrappedUnits_Scheduled_data * productionFactor.Factor;
-                                                            p = ps;
-                                                            p.ScrappedUnits_Total_data += data.ScrappedUnits_Total_data * productionFactor.Factor;
+                                                            unit.ScrappedUnits_Scheduled_data += data.ScrappedUnits_Scheduled_data * productionFactor.Factor;
+                                                            unit = existingUnit;
+                                                            unit.ScrappedUnits_Total_data += data.ScrappedUnits_Total_data * productionFactor.Factor;
                                                         }
                                                     }
                                                 }

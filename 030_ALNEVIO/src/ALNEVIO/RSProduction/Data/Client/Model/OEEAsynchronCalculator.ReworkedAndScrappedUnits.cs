@@ -31,22 +31,22 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 if (instance.FirstOrDefault().ProductionUnit != null)
                     pu = (Guid)instance.FirstOrDefault().ProductionUnit.ID;
 
-                Dictionary<Guid, Double> partnrs = new Dictionary<Guid, Double>();
-                List<IGrouping<Object, PreparedReworkDataItem>> partnumbers = (from PreparedReworkDataItem c in instance
-                                                                               group c by c.Station into g
-                                                                               select g).ToList();
-                foreach (IGrouping<Object, PreparedReworkDataItem> partnumber in partnumbers)
+                Dictionary<Guid, Double> stationAmounts = new Dictionary<Guid, Double>();
+                List<IGrouping<Object, PreparedReworkDataItem>> stationGroups = (from PreparedReworkDataItem c in instance
+                                                                                 group c by c.Station into g
+                                                                                 select g).ToList();
+                foreach (IGrouping<Object, PreparedReworkDataItem> stationGroup in stationGroups)
                 {
                     Guid station = new Guid();
-                    if (partnumber.FirstOrDefault().Station != null)
-                        station = (Guid)partnumber.FirstOrDefault().Station.ID;
+                    if (stationGroup.FirstOrDefault().Station != null)
+                        station = (Guid)stationGroup.FirstOrDefault().Station.ID;
                     // Amounts of all entries for one station in this unit are summed; no rounding
                     // is applied.
-                    Double amount = partnumber.Sum(x => x.Amount);
+                    Double amount = stationGroup.Sum(x => x.Amount);
 
-                    partnrs.Add(station, amount);
+                    stationAmounts.Add(station, amount);
                 }
-                output.Add(pu, partnrs);
+                output.Add(pu, stationAmounts);
             }
             return output;
         }
@@ -70,24 +70,24 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 if (instance.FirstOrDefault().ProductionUnit != null)
                     pu = (Guid)instance.FirstOrDefault().ProductionUnit.ID;
 
-                Dictionary<Guid, Double> partnrs = new Dictionary<Guid, Double>();
-                List<IGrouping<Object, PreparedScrapDataItem>> partnumbers = (from PreparedScrapDataItem c in instance
-                                                                              group c by c.Station into g
-                                                                              select g).ToList();
-                foreach (IGrouping<Object, PreparedScrapDataItem> partnumber in partnumbers)
+                Dictionary<Guid, Double> stationAmounts = new Dictionary<Guid, Double>();
+                List<IGrouping<Object, PreparedScrapDataItem>> stationGroups = (from PreparedScrapDataItem c in instance
+                                                                                group c by c.Station into g
+                                                                                select g).ToList();
+                foreach (IGrouping<Object, PreparedScrapDataItem> stationGroup in stationGroups)
                 {
                     // Scrap without a station is collected under Guid.Empty within its production
                     // unit.
                     Guid station = new Guid();
-                    if (partnumber.FirstOrDefault().Station != null)
-                        station = (Guid)partnumber.FirstOrDefault().Station.ID;
+                    if (stationGroup.FirstOrDefault().Station != null)
+                        station = (Guid)stationGroup.FirstOrDefault().Station.ID;
                     // An entry of 3 with UseUnitsPerCycle set and UnitsPerCycle 4 counts as 12
                     // units; entries without the flag count as recorded.
-                    Double amount = partnumber.Sum(x => (x.UseUnitsPerCycle) ? x.Amount * OEEInterval.UnitsPerCycle : x.Amount);
+                    Double amount = stationGroup.Sum(x => (x.UseUnitsPerCycle) ? x.Amount * OEEInterval.UnitsPerCycle : x.Amount);
 
-                    partnrs.Add(station, amount);
+                    stationAmounts.Add(station, amount);
                 }
-                output.Add(pu, partnrs);
+                output.Add(pu, stationAmounts);
             }
             return output;
         }
