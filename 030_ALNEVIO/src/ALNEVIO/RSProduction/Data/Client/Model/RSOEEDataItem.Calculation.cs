@@ -59,8 +59,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         /// </summary>
         private RSOEEDataItem(List<ProductionDataInterval> Intervals, bool GetPropertyChanged,bool DisableCache=false)
         {
-            var s = StitchIntervals(Intervals);
-            ProductionIntervals.AddRange(s);
+            ProductionIntervals.AddRange(StitchIntervals(Intervals));
             Calculate(false,DisableCache);
         }
 
@@ -182,20 +181,20 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
             foreach (var producingUnit in allProducefromAllIntervalsGrouped)
             {
-                PreparedProductionDataItem ee = PreparedProductionDataItem.PrepareDataUsingReportModel(
+                PreparedProductionDataItem preparedData = PreparedProductionDataItem.PrepareDataUsingReportModel(
                     producingUnit.unit,
                     producingUnit.Intervals.ToList(),
                     producingUnit.unit.Model,
                     producingUnit.unit.Model.ReportModel,
                     calculateManualProduction: !CalculateManualScrapInTime, disableCache: DisableCache);
 
-                var a = new OEEAsynchronCalculator(ee).Calculate(producingUnit.Intervals.Select(x =>
+                var calculatedData = new OEEAsynchronCalculator(preparedData).Calculate(producingUnit.Intervals.Select(x =>
                     new PreparedIntervalDataItem()
                     {
                         IntervalStart = x.IntervalStart,
                         IntervalEnd = x.IntervalEnd ?? now
                     }).ToList());
-                PopulateItemWithCalculatedData(a);
+                PopulateItemWithCalculatedData(calculatedData);
             }
 
             // If an override named "OEEDataItem" exists, it is applied after all units have been

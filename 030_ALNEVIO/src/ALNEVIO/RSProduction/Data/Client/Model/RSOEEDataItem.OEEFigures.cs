@@ -400,30 +400,30 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     MS_Duration = MicroStopDuration_data;
                 }
 
-                double doutMalOEE;
+                double percentage;
                 // If scheduled time is not greater than excluded time, availability is 0. This
                 // guards against division by zero and negative bases.
                 if ((ScheduledDuration_data - ExcludedDuration_data) > 0)
                 {
                     // Both numerator and denominator exclude the excluded time. Example:
                     // (480 - 30 - 40 - 20 - 10) / (480 - 30) * 100 ≈ 84.4%.
-                    doutMalOEE = ((ScheduledDuration_data - ExcludedDuration_data - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data + MS_Duration) / (ScheduledDuration_data - ExcludedDuration_data)) * 100;
+                    percentage = ((ScheduledDuration_data - ExcludedDuration_data - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data + MS_Duration) / (ScheduledDuration_data - ExcludedDuration_data)) * 100;
                 }
                 else
                 {
-                    doutMalOEE = 0.0;
+                    percentage = 0.0;
                 }
                 // Clamped to 0..100, because overlapping or inconsistent durations can push the
                 // ratio outside that range.
-                if (doutMalOEE > 100)
+                if (percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if (doutMalOEE < 0)
+                if (percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
-                return doutMalOEE;
+                return percentage;
             }
         }
 
@@ -437,7 +437,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     return CalculateOverrideValue("Performance_data");
                 }
 
-                double doutMalOEE;
+                double percentage;
 
                 // Four variants, one per combination of the two switches. Each falls back to 100
                 // when its divisor is not positive, so missing data never lowers performance.
@@ -445,36 +445,36 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 {
                     // Time-weighted variant. Effective time used, less rework time unless rework
                     // is a quality loss, over production time plus micro stops.
-                    doutMalOEE = (ProductionTimeDuration_data + MicroStopDuration_data) > 0 ? ((UsedEffectiveTime_data - (ReworkAsQualityLoss ? 0.0 : ReworkedEffectiveTime_data)) / (ProductionTimeDuration_data + MicroStopDuration_data)) * 100 : 100;
+                    percentage = (ProductionTimeDuration_data + MicroStopDuration_data) > 0 ? ((UsedEffectiveTime_data - (ReworkAsQualityLoss ? 0.0 : ReworkedEffectiveTime_data)) / (ProductionTimeDuration_data + MicroStopDuration_data)) * 100 : 100;
                 }
                 else if (MicrostopAsPerformanceLoss)
                 {
                     // Reaching or exceeding the optimal count short-circuits to 100. Below it,
                     // rework is removed unless it belongs to quality. Example: (80 - 5) / 100 *
                     // 100 = 75.
-                    doutMalOEE = OptimalProducedUnitsNoMicroStop_data > 0 ? (OptimalProducedUnitsNoMicroStop_data > ProducedUnits_Scheduled_data ? (ProducedUnits_Scheduled_data - (ReworkAsQualityLoss ? 0.0 : ReworkedUnits_Scheduled_data)) / OptimalProducedUnitsNoMicroStop_data * 100 : 100) : 100;
+                    percentage = OptimalProducedUnitsNoMicroStop_data > 0 ? (OptimalProducedUnitsNoMicroStop_data > ProducedUnits_Scheduled_data ? (ProducedUnits_Scheduled_data - (ReworkAsQualityLoss ? 0.0 : ReworkedUnits_Scheduled_data)) / OptimalProducedUnitsNoMicroStop_data * 100 : 100) : 100;
                 }
                 else if (CalculatePerformanceFromWeightedProducedUnits)
                 {
-                    doutMalOEE = ProductionTimeDuration_data > 0 ? ((UsedEffectiveTime_data - (ReworkAsQualityLoss ? 0.0 : ReworkedEffectiveTime_data)) / ProductionTimeDuration_data) * 100 : 100;
+                    percentage = ProductionTimeDuration_data > 0 ? ((UsedEffectiveTime_data - (ReworkAsQualityLoss ? 0.0 : ReworkedEffectiveTime_data)) / ProductionTimeDuration_data) * 100 : 100;
                 }
                 else
                 {
                     // Same as above, using the optimum that allows for micro stops. Example:
                     // optimum 100, produced 80, rework 5, so 75%.
-                    doutMalOEE = OptimalProducedUnits_data > 0 ? (OptimalProducedUnits_data > ProducedUnits_Scheduled_data ? (ProducedUnits_Scheduled_data - (ReworkAsQualityLoss ? 0.0 : ReworkedUnits_Scheduled_data)) / OptimalProducedUnits_data * 100 : 100) : 100;
+                    percentage = OptimalProducedUnits_data > 0 ? (OptimalProducedUnits_data > ProducedUnits_Scheduled_data ? (ProducedUnits_Scheduled_data - (ReworkAsQualityLoss ? 0.0 : ReworkedUnits_Scheduled_data)) / OptimalProducedUnits_data * 100 : 100) : 100;
                 }
 
-                if (doutMalOEE > 100)
+                if (percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if (doutMalOEE < 0)
+                if (percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
 
-                return doutMalOEE;
+                return percentage;
             }
         }
         
@@ -488,31 +488,31 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     return CalculateOverrideValue("Quality_data");
                 }
 
-                double doutMalOEE;
+                double percentage;
 
                 if (CalculatePerformanceFromWeightedProducedUnits)
                 {
                     // Good effective time share. A negative good share gives 0, and zero used time
                     // gives 100. Example: (1000 - 50) / 1000 * 100 = 95.
-                    doutMalOEE = ((UsedEffectiveTime_data - ScrappedEffectiveTime_data - (ReworkAsQualityLoss ? ReworkedEffectiveTime_data : 0.0)) >= 0 ? ((UsedEffectiveTime_data > 0) ? (UsedEffectiveTime_data - ScrappedEffectiveTime_data - (ReworkAsQualityLoss ? ReworkedEffectiveTime_data : 0.0)) / UsedEffectiveTime_data * 100 : 100) : 0);
+                    percentage = ((UsedEffectiveTime_data - ScrappedEffectiveTime_data - (ReworkAsQualityLoss ? ReworkedEffectiveTime_data : 0.0)) >= 0 ? ((UsedEffectiveTime_data > 0) ? (UsedEffectiveTime_data - ScrappedEffectiveTime_data - (ReworkAsQualityLoss ? ReworkedEffectiveTime_data : 0.0)) / UsedEffectiveTime_data * 100 : 100) : 0);
                 }
                 else
                 {
                     // Unit based. Example: produced 200, scrapped 10, so (200 - 10) / 200 * 100 =
                     // 95. No production gives 100. More scrap than production gives 0.
-                    doutMalOEE = ((ProducedUnits_Scheduled_data - ScrappedUnits_Scheduled_data - (ReworkAsQualityLoss ? ReworkedUnits_Scheduled_data : 0.0)) >= 0 ? ((ProducedUnits_Scheduled_data) > 0 ? (ProducedUnits_Scheduled_data - ScrappedUnits_Scheduled_data - (ReworkAsQualityLoss ? ReworkedUnits_Scheduled_data : 0.0)) / ProducedUnits_Scheduled_data * 100 : 100) : 0);
+                    percentage = ((ProducedUnits_Scheduled_data - ScrappedUnits_Scheduled_data - (ReworkAsQualityLoss ? ReworkedUnits_Scheduled_data : 0.0)) >= 0 ? ((ProducedUnits_Scheduled_data) > 0 ? (ProducedUnits_Scheduled_data - ScrappedUnits_Scheduled_data - (ReworkAsQualityLoss ? ReworkedUnits_Scheduled_data : 0.0)) / ProducedUnits_Scheduled_data * 100 : 100) : 0);
                 }
 
-                if (doutMalOEE > 100)
+                if (percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if (doutMalOEE < 0)
+                if (percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
 
-                return doutMalOEE;
+                return percentage;
             }
         }
         
@@ -608,11 +608,11 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // Quality loss is whatever remains after OEE, availability loss and performance
                 // loss are taken from 100. Example: 100 - 5 - 10 - 80 = 5. A negative remainder is
                 // reported as 0.
-                var Test = (100 - PerformanceLoss_data - AvailabilityLoss_data - OEE_data);
+                var remainingLoss = (100 - PerformanceLoss_data - AvailabilityLoss_data - OEE_data);
 
-                if (Test > 0)
+                if (remainingLoss > 0)
                 {
-                    return Test;
+                    return remainingLoss;
                 }
 
                 return 0;
@@ -647,18 +647,18 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // TotalDuration - (TotalDuration - Scheduled) reduces to Scheduled, so unscheduled
                 // time counts as unavailable. Example: (480 - 70) / 600 * 100 ≈ 68.3. Excluded
                 // time is not subtracted here.
-                double doutMalOEE = (TotalDuration_data > 0) ? ((TotalDuration_data - (TotalDuration_data - ScheduledDuration_data) - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data) / TotalDuration_data) * 100 : 0;
+                double percentage = (TotalDuration_data > 0) ? ((TotalDuration_data - (TotalDuration_data - ScheduledDuration_data) - StopDuration_data - SetupStopDuration_data - NoWorkTimeStopDuration_data) / TotalDuration_data) * 100 : 0;
 
-                if (doutMalOEE > 100)
+                if (percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if (doutMalOEE < 0)
+                if (percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
 
-                return doutMalOEE;
+                return percentage;
             }
         }
         
@@ -675,18 +675,18 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                 // Unlike Performance_data, this always uses unit counts and ignores the rework and
                 // micro stop switches. It uses scheduled units, not total units.
-                double doutMalOEE = OptimalProducedUnits_data > 0 ? (OptimalProducedUnits_data > ProducedUnits_Scheduled_data ? ProducedUnits_Scheduled_data / OptimalProducedUnits_data * 100 : 100) : 100;
+                double percentage = OptimalProducedUnits_data > 0 ? (OptimalProducedUnits_data > ProducedUnits_Scheduled_data ? ProducedUnits_Scheduled_data / OptimalProducedUnits_data * 100 : 100) : 100;
 
-                if(doutMalOEE > 100)
+                if(percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if(doutMalOEE < 0)
+                if(percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
 
-                return doutMalOEE;
+                return percentage;
             }
         }
         
@@ -703,18 +703,18 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 
                 // Uses total-time unit counts, and rework never counts. Example: (220 - 11) / 220
                 // * 100 = 95.
-                double doutMalOEE = ((ProducedUnits_Total_data - ScrappedUnits_Total_data) >= 0 ? ((ProducedUnits_Total_data) > 0 ? (ProducedUnits_Total_data - ScrappedUnits_Total_data) / ProducedUnits_Total_data * 100 : 100) : 0);
+                double percentage = ((ProducedUnits_Total_data - ScrappedUnits_Total_data) >= 0 ? ((ProducedUnits_Total_data) > 0 ? (ProducedUnits_Total_data - ScrappedUnits_Total_data) / ProducedUnits_Total_data * 100 : 100) : 0);
 
-                if (doutMalOEE > 100)
+                if (percentage > 100)
                 {
-                    doutMalOEE = 100;
+                    percentage = 100;
                 }
-                if (doutMalOEE < 0)
+                if (percentage < 0)
                 {
-                    doutMalOEE = 0;
+                    percentage = 0;
                 }
 
-                return doutMalOEE;
+                return percentage;
             }
         }
         

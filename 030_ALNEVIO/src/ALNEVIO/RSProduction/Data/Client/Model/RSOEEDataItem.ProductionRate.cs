@@ -25,33 +25,32 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
 					// instead, which also skips the costly Calculate call.
 					if (((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeScraps).Count<IRSProxyItem>() + ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeReworks).Count<IRSProxyItem>() + ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeProducedUnits).Count<IRSProxyItem>() > 0)
 					{
-						RSOEEDataItem.WorkTimeManualProductionRate WTMPR = new RSOEEDataItem.WorkTimeManualProductionRate();
+						RSOEEDataItem.WorkTimeManualProductionRate rate = new RSOEEDataItem.WorkTimeManualProductionRate();
 						// A throwaway item holding just this interval gives its scheduled, stop
 						// and setup-stop durations.
-						RSOEEDataItem RSOEEDataItem = new RSOEEDataItem()
+						RSOEEDataItem intervalItem = new RSOEEDataItem()
 						{
 							ProductionIntervals = new List<ProductionDataInterval>()
 							{
 								new ProductionDataInterval() { ProducingUnit = iRSProxyItem.ProducingUnit, IntervalStart = iRSProxyItem.IntervalStart, IntervalEnd = iRSProxyItem.IntervalEnd }
 							}
 						};
-						RSOEEDataItem.Calculate(true, false);
+						intervalItem.Calculate(true, false);
 						// Net running time; if it is not positive, a zero rate is kept for this
 						// item. Example: 3600 scheduled, 600 stopped and 0 setup
 						// leave 3000, so 1500 units give 0.5 per second.
-						double Time = RSOEEDataItem.ScheduledDuration_data - RSOEEDataItem.StopDuration_data - RSOEEDataItem.SetupStopDuration_data;
+						double Time = intervalItem.ScheduledDuration_data - intervalItem.StopDuration_data - intervalItem.SetupStopDuration_data;
 						if (Time > 0)
 						{
-							WTMPR.ProducedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeProducedUnits).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
-							WTMPR.ReworkedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeReworks).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
-							WTMPR.ScrappedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeScraps).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+							rate.ProducedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeProducedUnits).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+							rate.ReworkedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeReworks).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
+							rate.ScrappedUnitsPerSecond = ((RSReferenceCollectionBase)iRSProxyItem.ProducingUnitWorkTimeScraps).Sum((IRSProxyItem x) => (double)((dynamic)x).Quantity) / Time;
 						}
-						ProductionRates.Add(iRSProxyItem.ID, WTMPR);
+						ProductionRates.Add(iRSProxyItem.ID, rate);
 					}
 					else
 					{
-						RSOEEDataItem.WorkTimeManualProductionRate d = new RSOEEDataItem.WorkTimeManualProductionRate();
-						ProductionRates.Add(iRSProxyItem.ID, d);
+						ProductionRates.Add(iRSProxyItem.ID, new RSOEEDataItem.WorkTimeManualProductionRate());
 					}
 				}
 				WorkTimeManualProductionRates.Add(ProductionRates[iRSProxyItem.ID]);
