@@ -45,30 +45,30 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     // Parameters are built as a JSON-like object; only the comment is escaped, so
                     // the optional entries must each add their own leading separator.
                     newPythonScript.Parameters = "{ ";
-                    string param = "\"shiftInstanceID\" : \"" + shift.ID.ToString() + "\" , ";
-                    newPythonScript.Parameters += param;
+                    string shiftInstanceIdParam = "\"shiftInstanceID\" : \"" + shift.ID.ToString() + "\" , ";
+                    newPythonScript.Parameters += shiftInstanceIdParam;
                     // Add start offset param
-                    string param1 = "\"startOffset\" : \"" + Math.Round((((CompressedStop)_CategorizedStop).IntervalStart - shift.IntervalStart).TotalSeconds, 0).ToString() + "\" , ";
-                    newPythonScript.Parameters += param1;
+                    string startOffsetParam = "\"startOffset\" : \"" + Math.Round((((CompressedStop)_CategorizedStop).IntervalStart - shift.IntervalStart).TotalSeconds, 0).ToString() + "\" , ";
+                    newPythonScript.Parameters += startOffsetParam;
                     // Add length param
-                    string param2 = "\"length\" : \"" + Duration.ToString() + "\" , ";
-                    newPythonScript.Parameters += param2;
+                    string lengthParam = "\"length\" : \"" + Duration.ToString() + "\" , ";
+                    newPythonScript.Parameters += lengthParam;
                     // Add comment param
-                    string param3 = "\"comment\" : \"" + EscapeParameterValue(((CompressedStop)_CategorizedStop).Comment) + "\"";
-                    newPythonScript.Parameters += param3;
+                    string commentParam = "\"comment\" : \"" + EscapeParameterValue(((CompressedStop)_CategorizedStop).Comment) + "\"";
+                    newPythonScript.Parameters += commentParam;
                     if (((CompressedStop)_CategorizedStop).StopReason != null)
                     {
                         // Add stopReasonId param
                         newPythonScript.Parameters += " , ";
-                        string param4 = "\"stopReasonID\" : \"" + ((CompressedStop)_CategorizedStop).StopReason.ID.ToString() + "\"";
-                        newPythonScript.Parameters += param4;
+                        string stopReasonIdParam = "\"stopReasonID\" : \"" + ((CompressedStop)_CategorizedStop).StopReason.ID.ToString() + "\"";
+                        newPythonScript.Parameters += stopReasonIdParam;
                     }
                     if (((CompressedStop)_CategorizedStop).Station != null)
                     {
                         // Add station param
                         newPythonScript.Parameters += " , ";
-                        string param5 = "\"station\" : \"" + ((CompressedStop)_CategorizedStop).Station.ID.ToString() + "\"";
-                        newPythonScript.Parameters += param5;
+                        string stationParam = "\"station\" : \"" + ((CompressedStop)_CategorizedStop).Station.ID.ToString() + "\"";
+                        newPythonScript.Parameters += stationParam;
                     }
                     newPythonScript.Parameters += " }";
                     Model.Save(newPythonScript);

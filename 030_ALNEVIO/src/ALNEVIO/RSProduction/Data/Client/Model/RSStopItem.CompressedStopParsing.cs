@@ -82,23 +82,23 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             {
               // A reason or station id of 0, or one not found in the cache, leaves the property
               // unset.
-              int s = int.Parse(stopParams[2]);
+              int stopReasonId = int.Parse(stopParams[2]);
               lock (stopReasonCache)
               {
-                if (s != 0 && stopReasonCache.ContainsKey(s))
+                if (stopReasonId != 0 && stopReasonCache.ContainsKey(stopReasonId))
                 {
-                  this.StopReason = stopReasonCache[s];
+                  this.StopReason = stopReasonCache[stopReasonId];
                 }
               }
             }
             if (stopParams.Length > 3)
             {
-              int c = int.Parse(stopParams[3]);
+              int stationId = int.Parse(stopParams[3]);
               lock (stopReasonCache)
               {
-                if (c != 0 && stationCache.ContainsKey(c))
+                if (stationId != 0 && stationCache.ContainsKey(stationId))
                 {
-                  this.Station = stationCache[c];
+                  this.Station = stationCache[stationId];
                 }
               }
             }

@@ -64,25 +64,25 @@ namespace ALNEVIO.RSProduction.Data.Client.Model {
 										string comment = stopStat[2];
 
 										// calculate the stop ID
-										dynamic stopID = null;
+										dynamic stopReason = null;
 										// The reason id is optional; a missing or empty fourth
 										// field leaves the stop without a reason.
 										if (stopStat.Length >= 4 && !String.IsNullOrEmpty(stopStat[3])) {
-											stopID = producingUnit.Model.GetItem(new Guid(stopStat[3]));
+											stopReason = producingUnit.Model.GetItem(new Guid(stopStat[3]));
 										}
 
 										// When only uncategorised stops are wanted, entries that
 										// already resolve to a reason are dropped here.
-										if (stopID == null || !onlyNoCategory) {
-											dynamic cs = new CompressedStop();
-											cs.IntervalStart = start;
-											cs.IntervalEnd = end;
-											cs.StopReason = stopID;
-											cs.Comment = comment;
+										if (stopReason == null || !onlyNoCategory) {
+											dynamic compressedStop = new CompressedStop();
+											compressedStop.IntervalStart = start;
+											compressedStop.IntervalEnd = end;
+											compressedStop.StopReason = stopReason;
+											compressedStop.Comment = comment;
 
 											// add stops to the return list
 											// check if we need to continue
-											if (AddStopToList(returnList, CreateStop(producingUnit, interval, start, end, true, false, interval.LongestCycleTime, interval.ShortestStopToDisplay, interval.ProductionStopThreshold, cs, null, interval.ScheduleInstances), amount, onlyNoCategory, onlyProductionStop, onlyScheduled, onlyVisibleStops)) {
+											if (AddStopToList(returnList, CreateStop(producingUnit, interval, start, end, true, false, interval.LongestCycleTime, interval.ShortestStopToDisplay, interval.ProductionStopThreshold, compressedStop, null, interval.ScheduleInstances), amount, onlyNoCategory, onlyProductionStop, onlyScheduled, onlyVisibleStops)) {
 												// A true result from AddStopToList ends the parsing
 												// of the remaining entries.
 												break;
@@ -115,11 +115,11 @@ namespace ALNEVIO.RSProduction.Data.Client.Model {
 						#region Is Configured linked to a schedule with compressed stops
 
 						// Add Schedules to meassured changover/pause stops					
-						foreach (dynamic op in interval.ScheduleInstances) {
+						foreach (dynamic scheduleInstance in interval.ScheduleInstances) {
 							// A failure on one schedule instance is logged, and the remaining
 							// instances are still processed.
 							try {
-								foreach (CompressedStop stop in RSStopItem.GetCompressedStopsFromShift(producingUnit, op)) {
+								foreach (CompressedStop stop in RSStopItem.GetCompressedStopsFromShift(producingUnit, scheduleInstance)) {
 									// Only stops that overlap the interval are used.
 									if (stop.IntervalStart < interval.IntervalEnd && stop.IntervalEnd > interval.IntervalStart) {
 										if (stop.IntervalEnd > stop.IntervalStart) {
@@ -162,7 +162,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model {
 									}
 								}
 							} catch (Exception exp) {
-								Environment.Current.Log.UnhandledException("Error while parsing stops on schedule ID " + op.ID.ToString() + " ProductionStopData=" + op.ProductionStopData + " CycleData=" + op.CycleData, exp, "RSStopItem extract compressed stops");
+								Environment.Current.Log.UnhandledException("Error while parsing stops on schedule ID " + scheduleInstance.ID.ToString() + " ProductionStopData=" + scheduleInstance.ProductionStopData + " CycleData=" + scheduleInstance.CycleData, exp, "RSStopItem extract compressed stops");
 							}
 						}
 						#endregion
@@ -304,9 +304,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model {
 									start = start >= interval.IntervalStart ? start : interval.IntervalStart;
 									double length = (end - start).TotalSeconds;
 
-									bool longerThanProductionStopThreshold = length >= interval.ShortestStopToDisplay || !onlyVisibleStops;
-									bool longerThanVisibleStopThreshold = length >= interval.ProductionStopThreshold || !onlyProductionStop;
-									if (longerThanProductionStopThreshold && longerThanVisibleStopThreshold) {
+									bool longerThanVisibleStopThreshold = length >= interval.ShortestStopToDisplay || !onlyVisibleStops;
+									bool longerThanProductionStopThreshold = length >= interval.ProductionStopThreshold || !onlyProductionStop;
+									if (longerThanVisibleStopThreshold && longerThanProductionStopThreshold) {
 										// add a stop
 										var newStop = CreateStop(producingUnit, interval, start, end, interval.HasSchedule, interval.IsOngoing && previousStopStart == shiftElapsedTime, interval.LongestCycleTime, interval.ShortestStopToDisplay, interval.ProductionStopThreshold, interval.Category, interval.IsSetup ? setupStopReason : null, interval.ScheduleInstances);
 										if (AddStopToList(returnList, newStop, amount, onlyNoCategory, onlyProductionStop, onlyScheduled, onlyVisibleStops)) {

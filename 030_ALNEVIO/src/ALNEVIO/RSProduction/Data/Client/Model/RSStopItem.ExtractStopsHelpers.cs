@@ -66,10 +66,10 @@ namespace ALNEVIO.RSProduction.Data.Client.Model {
             if (!compressedStopCache.ContainsKey(schedule.ID)) {
                 // One compressed stop is made per ';'-separated entry, so an empty string still
                 // gives one entry.
-                var serializedPalletTimes = schedule.ProductionStopData.Split(';');
-                CompressedStop[] stops = new CompressedStop[serializedPalletTimes.Length];
+                var serializedStops = schedule.ProductionStopData.Split(';');
+                CompressedStop[] stops = new CompressedStop[serializedStops.Length];
                 for (int i = 0; i < stops.Length; i++) {
-                    stops[i] = new CompressedStop(producingUnit, serializedPalletTimes[i], schedule.IntervalStart);
+                    stops[i] = new CompressedStop(producingUnit, serializedStops[i], schedule.IntervalStart);
                 }
                 compressedStopCache.AddItem(schedule.ID, stops);
             }

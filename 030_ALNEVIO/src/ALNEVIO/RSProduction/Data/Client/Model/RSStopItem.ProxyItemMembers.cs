@@ -26,13 +26,13 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         /// <summary>
         /// Copies the interval bounds, thresholds, categories and shifts onto a new stop; only
         /// HasBreak and HasScheduleRaw are read from the interval itself, while the span comes from
-        /// last and currentDate.
+        /// intervalStart and intervalEnd.
         /// </summary>
         private static RSStopItem CreateStop(
             dynamic producingUnit,
             PreparedIntervalDataItem interval,
-            DateTime last,
-            DateTime currentDate,
+            DateTime intervalStart,
+            DateTime intervalEnd,
             bool hasSchedule,
             bool isOngoing,
             double longestCycleTime,
@@ -42,26 +42,26 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
             object miscCategory,
             List<object> currentShifts)
         {
-            var s = new RSStopItem();
+            var stop = new RSStopItem();
 
             // The model is read off the dynamic producing unit, so a unit without a Model member
             // fails here at run time rather than at compile time.
-            s.Model = producingUnit.Model;
-            s.IntervalStart = last;
-            s.IntervalEnd = currentDate;
-            s.HasSchedule = hasSchedule;
-            s.LongestCycleTime = longestCycleTime;
-            s.ProductionStopThreshold = productionStopThreshold;
-            s.ShortestStopToDisplay = shortestStopToDisplay;
-            s._CategorizedStop = category;
-            s.IsOngoing = isOngoing;
-            s.ProducingUnit = producingUnit;
-            s.shiftInstances = currentShifts;
-            s.HasBreak = interval.HasBreak;
-            s.HasScheduleRaw = interval.HasScheduleRaw;
-            s._MiscCategory = miscCategory;
+            stop.Model = producingUnit.Model;
+            stop.IntervalStart = intervalStart;
+            stop.IntervalEnd = intervalEnd;
+            stop.HasSchedule = hasSchedule;
+            stop.LongestCycleTime = longestCycleTime;
+            stop.ProductionStopThreshold = productionStopThreshold;
+            stop.ShortestStopToDisplay = shortestStopToDisplay;
+            stop._CategorizedStop = category;
+            stop.IsOngoing = isOngoing;
+            stop.ProducingUnit = producingUnit;
+            stop.shiftInstances = currentShifts;
+            stop.HasBreak = interval.HasBreak;
+            stop.HasScheduleRaw = interval.HasScheduleRaw;
+            stop._MiscCategory = miscCategory;
 
-            return s;
+            return stop;
         }
 
         [Display(AutoGenerateField = false)]
