@@ -31,24 +31,24 @@ namespace Library.DataProxy.Model
 
                 // An existing package is matched only when both interval bounds are equal exactly;
                 // an overlapping interval counts as no match and a new package is created.
-                dynamic interval = ((RSReferenceCollectionBase)prodUnit.DataPackages)
+                dynamic packageEntity = ((RSReferenceCollectionBase)prodUnit.DataPackages)
                     .FirstOrDefault(x => ((dynamic)x).IntervalStart == IntervalStart && ((dynamic)x).IntervalEnd == IntervalEnd);
 
-                if (interval == null)
+                if (packageEntity == null)
                 {
-                    interval = dataModel.CreateNew(global::DataRepositoryShared.RSEntityTypes.RSDataPackage);
-                    interval.IntervalStart = IntervalStart;
-                    interval.IntervalEnd = IntervalEnd;
-                    interval.ProducingUnit = prodUnit;
+                    packageEntity = dataModel.CreateNew(global::DataRepositoryShared.RSEntityTypes.RSDataPackage);
+                    packageEntity.IntervalStart = IntervalStart;
+                    packageEntity.IntervalEnd = IntervalEnd;
+                    packageEntity.ProducingUnit = prodUnit;
                 }
 
                 // Set on both paths, so a reused package that was flagged for recalculation is
                 // cleared once fresh data is written.
-                interval.Recalculate = false;
-                interval.Data = Serialize();
-                interval.CalculatedDate = RSDateTime.Now;
+                packageEntity.Recalculate = false;
+                packageEntity.Data = Serialize();
+                packageEntity.CalculatedDate = RSDateTime.Now;
 
-                dataModel.Save(interval);
+                dataModel.Save(packageEntity);
             }
             else
             {

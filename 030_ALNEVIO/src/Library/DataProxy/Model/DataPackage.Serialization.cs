@@ -15,20 +15,20 @@ namespace Library.DataProxy.Model
         /// saved again.
         /// </summary>
         private void VerifyIntervalInPreviousPackages(IRSProxyItem item, bool isWorkTime) {
-            foreach (dynamic f in item.Model.GetItems(RSEntityTypes.RSDataPackage, true).Where(s => !s.Disabled).ToList()) {
-                DataPackage d = DataPackage.Deserialize(f.Data);
-                dynamic e;
+            foreach (dynamic packageEntity in item.Model.GetItems(RSEntityTypes.RSDataPackage, true).Where(s => !s.Disabled).ToList()) {
+                DataPackage package = DataPackage.Deserialize(packageEntity.Data);
+                dynamic matchingItem;
 
                 if (isWorkTime) {
-                    e = d.WorkTimes.FirstOrDefault(wt => wt.ID == item.ID);
+                    matchingItem = package.WorkTimes.FirstOrDefault(wt => wt.ID == item.ID);
                 } else {
-                    e = d.Stops.FirstOrDefault(wt => wt.ID == item.ID);
+                    matchingItem = package.Stops.FirstOrDefault(stop => stop.ID == item.ID);
                 }
 
-                if (e != null && e.IntervalEnd != ((dynamic)item).IntervalEnd) {
-                    e.IntervalEnd = ((dynamic)item).IntervalEnd;
-                    f.Data = d.Serialize();
-                    item.Model.Save(f);
+                if (matchingItem != null && matchingItem.IntervalEnd != ((dynamic)item).IntervalEnd) {
+                    matchingItem.IntervalEnd = ((dynamic)item).IntervalEnd;
+                    packageEntity.Data = package.Serialize();
+                    item.Model.Save(packageEntity);
                 }
             }
         }
