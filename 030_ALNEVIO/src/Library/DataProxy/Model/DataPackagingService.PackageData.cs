@@ -20,16 +20,16 @@ namespace Library.DataProxy.Model
         {
             try
             {
-                dynamic binaryOrder = dataModel.GetItem(new Guid("27489916-159b-48b6-b1f3-2be4be124d82"));
+                dynamic packagingSettings = dataModel.GetItem(new Guid("27489916-159b-48b6-b1f3-2be4be124d82"));
                 // The whole run is skipped unless the stored setting turns on the updated
                 // compression.
-                if (binaryOrder.UseUpdatedDataCompression)
+                if (packagingSettings.UseUpdatedDataCompression)
                 {
                     foreach (IRSProxyItem producingUnit in dataModel.GetItems(global::DataRepositoryShared.RSEntityTypes.RSPulseProducingUnit, true))
                     {
                         try
                         {
-                            PackageDataOnProducingUnit(producingUnit, binaryOrder.WeeksPerCalculation);
+                            PackageDataOnProducingUnit(producingUnit, packagingSettings.WeeksPerCalculation);
                         }
                         catch (Exception ex)
                         {
@@ -53,13 +53,13 @@ namespace Library.DataProxy.Model
             var intervalsNeedingCalc = GetIntervalsToCalculate(producingUnit);
 
             int weeks = 0;
-            foreach (var intervalTuple in intervalsNeedingCalc)
+            foreach (var package in intervalsNeedingCalc)
             {
                 try
                 {
-                    intervalTuple.CalculateAndSave(dataModel, reportModel);
+                    package.CalculateAndSave(dataModel, reportModel);
 
-                    log.Information("DataPackage calculated for ProducingUnit: " + producingUnit.ID.ToString() + " IntervalStart: " + intervalTuple.IntervalStart.ToString() + " IntervalEnd: " + intervalTuple.IntervalEnd.ToString(), System.Reflection.MethodBase.GetCurrentMethod().Name);
+                    log.Information("DataPackage calculated for ProducingUnit: " + producingUnit.ID.ToString() + " IntervalStart: " + package.IntervalStart.ToString() + " IntervalEnd: " + package.IntervalEnd.ToString(), System.Reflection.MethodBase.GetCurrentMethod().Name);
 
                     weeks++;
                     // The cap counts only intervals that calculated and saved without error, so a
@@ -75,7 +75,7 @@ namespace Library.DataProxy.Model
                 {
                     // Logging and continuing means one bad interval does not block the later
                     // intervals for this unit in the same run.
-                    log.Error("Error in DataPackagingService.PackageDataOnProducingUnit on producingunit " + producingUnit.ID.ToString() + " dates " + intervalTuple.IntervalStart.ToString() + " - " + intervalTuple.IntervalEnd.ToString() + ": " + ex.Message, MethodBase.GetCurrentMethod().Name);
+                    log.Error("Error in DataPackagingService.PackageDataOnProducingUnit on producingunit " + producingUnit.ID.ToString() + " dates " + package.IntervalStart.ToString() + " - " + package.IntervalEnd.ToString() + ": " + ex.Message, MethodBase.GetCurrentMethod().Name);
                 }
             }
         }

@@ -13,25 +13,25 @@ namespace Library.DataProxy.Model
 		/// </summary>
 		private void SavePackageEntity(dynamic packageProxy, DataPackage package)
 		{
-			dynamic val = ResolvePackageProxyForSave(packageProxy);
-			string text = package.Serialize();
-			dynamic wasDisabled = val.Disabled;
+			dynamic resolvedProxy = ResolvePackageProxyForSave(packageProxy);
+			string serializedPackage = package.Serialize();
+			dynamic wasDisabled = resolvedProxy.Disabled;
 			if (wasDisabled)
 			{
-				val.Disabled = false;
+				resolvedProxy.Disabled = false;
 			}
 			try
 			{
-				val.Data = text;
-				RegisterCachedPackage(val.ID, val, package);
+				resolvedProxy.Data = serializedPackage;
+				RegisterCachedPackage(resolvedProxy.ID, resolvedProxy, package);
 				// The package is cached before the save, so a failing save leaves it registered in
 				// the cache.
-				dataModel.Save((IRSProxyItem)val);
-				log.Information("[DataPackagingService] Saved package " + val.ID + " DataLength=" + ((text == null) ? 0 : text.Length));
+				dataModel.Save((IRSProxyItem)resolvedProxy);
+				log.Information("[DataPackagingService] Saved package " + resolvedProxy.ID + " DataLength=" + ((serializedPackage == null) ? 0 : serializedPackage.Length));
 			}
 			catch (Exception ex)
 			{
-				log.Error("[DataPackagingService] Failed to save package " + val.ID, ex);
+				log.Error("[DataPackagingService] Failed to save package " + resolvedProxy.ID, ex);
 				// Rethrows after logging.
 				throw;
 			}
@@ -39,7 +39,7 @@ namespace Library.DataProxy.Model
 			{
 				if (wasDisabled)
 				{
-					val.Disabled = true;
+					resolvedProxy.Disabled = true;
 				}
 			}
 		}
