@@ -131,6 +131,17 @@ namespace Tests
 
         public HttpApiFixture()
         {
+            component = StartApi(true);
+            Address = component.ServiceAddress;
+        }
+
+        /// <summary>
+        /// Mono's self-host now and then fails to open (a NullReferenceException in
+        /// HttpSelfHostServer.BeginAcceptChannel); the half-open service, and with it the container
+        /// it was given, is then disposed and the API set up once more.
+        /// </summary>
+        static HTTPAPIComponent StartApi(bool again)
+        {
             var system = new RSSystemManager.SystemManager();
             system.Initialize(ServerStartTests.LayOutServer(true), 1);
             var model = new Mock<IDataModel>();
@@ -151,9 +162,19 @@ namespace Tests
             container.RegisterInstance<IDataStore>(store);
             container.RegisterInstance<IEnvironment>(new ALNEVIO.RSProduction.Framework.UI.Model.Environment(container) { FrameworkInitialized = true });
 
-            component = system.InitializeComponents(new List<IComponent> { new HTTPAPIComponent() }).OfType<HTTPAPIComponent>().Single();
-            Address = component.ServiceAddress;
+            var api = new HTTPAPIComponent();
+            try
+            {
+                return system.InitializeComponents(new List<IComponent> { api }).OfType<HTTPAPIComponent>().Single();
+            }
+            catch (Exception) when (again)
+            {
+                try { Service(api).Dispose(); } catch (Exception) { }
+                return StartApi(false);
+            }
         }
+
+        static HttpApiService Service(HTTPAPIComponent api) => (HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(api);
 
         /// <summary>
         /// The self-host keeps a hundred receive calls a core waiting, which under Mono hold as
@@ -162,7 +183,7 @@ namespace Tests
         /// </summary>
         public void Dispose()
         {
-            ((HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component)).Stop();
+            Service(component).Stop();
         }
 
         static IRSProxyItem Setting(string value)
