@@ -174,7 +174,7 @@ namespace Tests
             }
         }
 
-        static HttpApiService Service(HTTPAPIComponent api) => (HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(api);
+        internal static HttpApiService Service(HTTPAPIComponent api) => (HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(api);
 
         /// <summary>
         /// The self-host keeps a hundred receive calls a core waiting, which under Mono hold as
@@ -264,7 +264,7 @@ namespace Tests
             }
             finally
             {
-                ((HttpApiService)typeof(HTTPAPIComponent).GetField("_httpService", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(component)).Stop();
+                HttpApiFixture.Service(component).Stop();
             }
         }
 
