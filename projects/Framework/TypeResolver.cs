@@ -329,8 +329,8 @@ namespace ALNEVIO.RSProduction.Framework
                 else
                     TypeName = assemblyQualifiedName;
                 // The assembly part starts two characters past the comma, skipping the ", "
-                // separator.
-                AssemblyDescriptionString = assemblyQualifiedName.Substring(iLastComma + 2);
+                // separator; a name without a comma has none.
+                AssemblyDescriptionString = iLastComma >= 0 ? assemblyQualifiedName.Substring(iLastComma + 2) : String.Empty;
                 List<String> assemblyDescriptionParts = AssemblyDescriptionString.Split(',').Select(x => x.Trim()).ToList();
                 Version = LookForPairThenRemove(assemblyDescriptionParts, "Version");
                 Culture = LookForPairThenRemove(assemblyDescriptionParts, "Culture");
@@ -347,8 +347,8 @@ namespace ALNEVIO.RSProduction.Framework
                 if (GenericParameters.Count > 0)
                 {
                     // With generic arguments, the type name is cut at its first '[' and the
-                    // arguments are rebuilt as "[name,shortAssembly]" between prefix and suffix,
-                    // dropping versions.
+                    // arguments are rebuilt as "[name,shortAssembly]" (the bare name when it has no
+                    // assembly) between prefix and suffix, dropping versions.
                     StringBuilder sb = new StringBuilder(TypeName.Substring(0, TypeName.IndexOf('[')));
                     sb.Append(prefix);
                     bool commaNeeded = false;
@@ -363,7 +363,7 @@ namespace ALNEVIO.RSProduction.Framework
                 }
                 else
                 {
-                    if (includeAssembly)
+                    if (includeAssembly && !String.IsNullOrEmpty(ShortAssemblyName))
                         return String.Format("[{0},{1}]", TypeName, ShortAssemblyName);
                     else return TypeName;
                 }

@@ -253,6 +253,13 @@ namespace Tests
         }
 
         [Fact]
+        public void GenericNameWhoseArgumentHasNoAssemblyIsResolved()
+        {
+            // LinkedList<T> is neither in the framework nor in mscorlib, so only the stripped name finds it
+            Assert.Equal(typeof(LinkedList<Uri>), new TypeResolver().Resolve("System.Collections.Generic.LinkedList`1[[System.Uri]]"));
+        }
+
+        [Fact]
         public void ProxyTypeWithACalculatedFieldIsBuiltAndReadsItsQuery()
         {
             Guid pressID = Guid.NewGuid(), fieldID = Guid.NewGuid();

@@ -366,8 +366,8 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                 }
 
                 // The +2 skips the comma and its following space. "A.B, Asm, Culture=neutral" has
-                // its comma at 3, giving "Asm, Culture=neutral".
-                AssemblyDescriptionString = assemblyQualifiedName.Substring(iAssemblyStart + 2);
+                // its comma at 3, giving "Asm, Culture=neutral". A name without a comma has none.
+                AssemblyDescriptionString = iAssemblyStart >= 0 ? assemblyQualifiedName.Substring(iAssemblyStart + 2) : String.Empty;
                 List<String> assemblyElements = AssemblyDescriptionString.Split(',').Select(x => x.Trim()).ToList();
                 // Keyed pairs are removed first, so the element left at index 0 below is the short
                 // assembly name.
@@ -400,7 +400,8 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                             s.Append(", ");
                         }
 
-                        // Each argument is written as "[Name,Asm]". The example above becomes
+                        // Each argument is written as "[Name,Asm]", or as its bare name when it
+                        // has no assembly. The example above becomes
                         // "System.Collections.Generic.List`1[[System.Int32,mscorlib]]", with the
                         // outer assembly dropped.
                         s.Append(generic.LanguageStyle(prefix, suffix, true));
@@ -412,7 +413,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                     return s.ToString();
                 }
 
-                if (includeAssembly)
+                if (includeAssembly && !String.IsNullOrEmpty(ShortAssemblyName))
                 {
                     return String.Format("[{0},{1}]", TypeName, ShortAssemblyName);
                 }
