@@ -81,7 +81,7 @@ namespace ALNEVIO.RSProduction.Butler.Services
 
                     switch (status)
                     {
-                        // Only a healthy check resets the counter; NotLoggedOn and restarts leave
+                        // A healthy check or a fresh start resets the counter; NotLoggedOn leaves
                         // it unchanged.
                         case CurrentStatusEnum.ProcessOK:
                             _timesNotResponded = 0;
@@ -89,6 +89,7 @@ namespace ALNEVIO.RSProduction.Butler.Services
 
                         case CurrentStatusEnum.NoActiveProcess:
                             _log.Information("No active process", "DoWork");
+                            _timesNotResponded = 0;
                             StartProcess();
                             break;
 
