@@ -34,7 +34,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 foreach (dynamic powerSource in powerSources)
                 {
                     var wattHourSerie = powerSource.WattHourSerie;
-                    foreach (var series in dataLogResults.Where(d => d != null))
+                    foreach (var series in dataLogResults.Where(d => d != null && d.Tags.ContainsKey("Metric") && d.Tags["Metric"] == wattHourSerie.ID.ToString()))
                     {
                         if (series == null)
                             continue;
