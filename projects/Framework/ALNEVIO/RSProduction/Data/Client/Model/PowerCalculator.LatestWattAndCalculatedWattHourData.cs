@@ -87,10 +87,9 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                     return;
                 }
 
-                // Builds one OR-ed measurement condition per source. Together with the filter
-                // requiring _measurement == "Power", rows pass only where a WattSerie equals
-                // "Power".
-                var measurementFilter = string.Join(" or ", powerSources.Cast<dynamic>().Select(_ => "r._measurement == \"" + _.WattSerie + "\""));
+                // Builds one OR-ed metric condition per source, on the Metric tag that every
+                // measure carries.
+                var measurementFilter = string.Join(" or ", powerSources.Cast<dynamic>().Select(_ => "r.Metric == \"" + _.WattSerie.ID + "\""));
 
                 var historicalWatt =
                     string.Format("from(bucket: \"{0}\")\n", (object)environment.Installation.InstallationID) +
