@@ -41,9 +41,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 foreach (dynamic ps in powerSources)
                 {
                     var wattSerie = ps.WattSerie;
-                    // Every returned series is added for every power source, so n sources and m
-                    // series produce n×m entries. WattSerie is read but never used to match them.
-                    foreach (var serres in wattData.Where(_ => _ != null))
+                    // Only the series tagged with the source's watt metric belong to it.
+                    foreach (var serres in wattData.Where(_ => _ != null && _.Tags.ContainsKey("Metric") && _.Tags["Metric"] == wattSerie.ID.ToString()))
                     {
                         // Distribution is divided by 1000 here but used as is for energy totals,
                         // so latest power and energy values are scaled differently.
@@ -116,7 +115,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 foreach (dynamic ps in powerSources)
                 {
                     var wattSerie = ps.WattSerie;
-                    foreach (var serres in wattData.Where(_ => _ != null))
+                    foreach (var serres in wattData.Where(_ => _ != null && _.Tags.ContainsKey("Metric") && _.Tags["Metric"] == wattSerie.ID.ToString()))
                     {
                         if (serres != null)
                         {
