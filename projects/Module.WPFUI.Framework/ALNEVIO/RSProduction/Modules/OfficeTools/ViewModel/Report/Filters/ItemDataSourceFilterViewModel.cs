@@ -135,7 +135,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report.Filters
         {
           try
           {
-            python.ExecuteExpression(_filterExpression.Value, FilteredSource);
+            python.ExecuteExpression(_filterExpression.Value, items);
           }
           catch(Exception ex)
           {
