@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Practices.Unity;
 using ALNEVIO.RSProduction.Framework;
 using ALNEVIO.RSProduction.Framework.Data.Model;
@@ -18,7 +19,7 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.ViewModel.Report
                 bool filterIsDirty = filter.IsDirty;
                 // A filter is kept if it changed or is already stored in the report's filter
                 // settings. With no report item, only changed filters are kept.
-                if (!(filterIsDirty || (_reportItem != null && _reportItem.FilterSettings.Contains(filter.BackendInstance)))) {
+                if (!(filterIsDirty || (_reportItem != null && ((IEnumerable<dynamic>)_reportItem.FilterSettings).Any(s => filter.BackendInstance == s.ReportFilter)))) {
                     continue;
                 }
 
