@@ -181,9 +181,13 @@ namespace Module.WPFUI.Framework.Services
                     // Load a setting if the parameter "SelectedViewSetting" is defined
                     if (page.Parameters != null && page.Parameters.ContainsKey("SelectedViewSetting"))
                     {
-                        // The parameter value must be a boxed Guid; any other type throws an
-                        // invalid cast and no view model is returned.
-                        vmr.SelectedView = (Guid)page.Parameters["SelectedViewSetting"];
+                        // A stored page parameter is read through its value, as
+                        // GetParameterValue does. The value must be a boxed Guid; any other type
+                        // throws an invalid cast and no view model is returned.
+                        object selectedView = page.Parameters["SelectedViewSetting"];
+                        if (selectedView is IRSProxyItem && ((IRSProxyItem)selectedView).BaseTypeID == RSEntityTypes.RSPageParameter)
+                            selectedView = ((dynamic)selectedView).GetValue();
+                        vmr.SelectedView = (Guid)selectedView;
                     }
                     return vmr;
                 }
