@@ -21,6 +21,8 @@ namespace Component.IOInterface
 
             var readDate = RSDateTime.Now;
             LastReadDateAttempt = readDate;
+            // Taken before UpdateStatusMessage below stamps LastChecked with the current time.
+            var previousCheck = LastChecked;
 
 
             bool doEvents = value.ToString() != InputEntity.CurrentValue;
@@ -77,9 +79,9 @@ namespace Component.IOInterface
                     if (firstRead == false)
                     {
                         //this was a manual check, count time in read
-                        LastReadTime = (readDate - LastChecked).TotalSeconds;
+                        LastReadTime = (readDate - previousCheck).TotalMilliseconds;
                         // A read counts as late past 1.5 times the refresh rate. With Refreshrate
-                        // 10, anything over 15 seconds is logged.
+                        // 1000, anything over 1500 milliseconds is logged.
                         if (LastReadTime > Refreshrate * 1.5)
                         {
                             dataInterfaceInstance.LogMessage("Late read detected on " + this.InputEntity.Caption + " ID: " + this.InputEntity.ID.ToString() + " number of reads " + NumberOfReads.ToString() + " RefreshTime " + this.Refreshrate.ToString() + " MeanReadTime " + this.MeanReadTime.ToString() + " LastReadTime " + this.LastReadTime);

@@ -183,5 +183,37 @@ namespace Tests
             Assert.Equal(30, saved[1].MinCycleTime);
             Assert.Equal(30, saved[1].MaxCycleTime);
         }
+
+        public class PolledInput : RSProxyItem
+        {
+            public string Name { get; set; } = "input";
+            public string Caption { get; set; } = "input";
+            public string CurrentValue { get; set; } = "1";
+            public string Quality { get; set; }
+            public string Errormessage { get; set; }
+            public IRSProxyItem InputMode { get; set; }
+            public DateTime? LastChecked { get; set; }
+            public DateTime? LastUpdated { get; set; }
+            public DateTime? LastStatusChange { get; set; }
+        }
+
+        [Fact]
+        public void PolledReadAMinuteAfterTheLastIsReportedLate()
+        {
+            // An OPC UA unit polling an input every 1000 ms, whose input items are read once and
+            // then again a minute after the previous read.
+            var log = new Mock<ILog>();
+            var unit = new Component.IOInterface.Devices.OPCServer.OPCUA { CurrentDataInterfaceEntity = new PolledInput { Name = "unit" }, _environment = Mock.Of<IEnvironment>(x => x.Log == log.Object) };
+            var item = new Component.IOInterface.DataInterfaceInputItem(unit) { InputEntity = new PolledInput(), Refreshrate = 1000 };
+            var uaItem = new Component.IOInterface.Devices.OPCServer.OPCUAInputItem(unit) { OPCInput = new PolledInput(), Refreshrate = 1000 };
+            item.ReadSuccess("1");
+            uaItem.ReadSuccess("1");
+            item.LastChecked = uaItem.LastChecked = ALNEVIO.RSProduction.Data.Client.Model.RSDateTime.Now.AddMinutes(-1);
+
+            item.ReadSuccess("1");
+            uaItem.ReadSuccess("1");
+
+            log.Verify(x => x.Information(It.Is<string>(m => m.StartsWith("Late read detected")), It.IsAny<string>()), Times.Exactly(2));
+        }
     }
 }

@@ -23,6 +23,8 @@ namespace Component.IOInterface.Devices.OPCServer
     {
       DateTime now = RSDateTime.Now;
       LastReadDateAttempt = now;
+      // Taken before UpdateStatusMessage below stamps LastChecked with the current time.
+      DateTime previousCheck = LastChecked;
 
       // Compared before ChangeValue runs, so the test uses the value held before this read.
       bool valueChanged = value.ToString() != OPCInput.CurrentValue;
@@ -70,8 +72,8 @@ namespace Component.IOInterface.Devices.OPCServer
         {
           //Ingen subscription i detta fallet. Reader bara varje refreshrate..
           //Kollar om vi är sega
-          LastReadTime = (now - LastChecked).TotalSeconds;
-          // With Refreshrate 10, a read counts as late when more than 15 seconds have passed.
+          LastReadTime = (now - previousCheck).TotalMilliseconds;
+          // With Refreshrate 1000, a read counts as late when more than 1500 milliseconds have passed.
           if (LastReadTime > Refreshrate * 1.5)
           {
 
