@@ -459,7 +459,8 @@ namespace Component.IOInterface.Devices.OPCServer
 							session = new Session(ApplicationInstanceBase.Default);
 							session.ConnectionStatusUpdate += Session_ServerConnectionStatusUpdate;
 							session.UseDnsNameAndPortFromDiscoveryUrl = true;
-							session.AllowInsecureCredentials = true;
+							// User credentials are sent only encrypted, by a secure connection or the server's user token policy.
+							session.AllowInsecureCredentials = false;
 
 							SecuritySelection securitySelection = SecuritySelection.None;
 
