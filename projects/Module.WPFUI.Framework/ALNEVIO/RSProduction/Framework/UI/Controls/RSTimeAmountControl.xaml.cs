@@ -186,8 +186,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                     {
                         if (LowestTimeFormat == TimeFormat.Minute)
                             ValueInMinutes = Convert.ToInt32(Math.Floor(tmp));
-
-                        if (LowestTimeFormat == TimeFormat.Second)
+                        else
                             ValueInMinutes = tmp;
                     }
                 } else
