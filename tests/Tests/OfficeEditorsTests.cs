@@ -61,6 +61,26 @@ namespace Tests
         }
 
         [Fact]
+        public void References_AfterTheSourceIsClearedAddChangesNoComponent()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance(new Mock<IDispatcherHelper>().Object);
+            container.RegisterInstance(new Mock<ILog>().Object);
+            var factory = new Mock<ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IComponentFactory>();
+            var component = new Mock<ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IComponent>();
+            component.Setup(c => c.References).Returns(new List<ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IReference>());
+            var editor = new ReferenceEditorViewModel(container, factory.Object, new Mock<IMessenger>().Object);
+
+            editor.Source = component.Object;
+            editor.Source = null;
+            editor.Name = "Tools";
+            editor.Add.Execute(null);
+
+            component.Verify(c => c.AddReference(It.IsAny<ALNEVIO.RSProduction.Framework.Workflow.ComponentModel.IReference>()), Times.Never());
+            Assert.Null(editor.Source);
+        }
+
+        [Fact]
         public void Shift_ReadFromItsStoredIntervalIsNeitherChangedNorMoved()
         {
             var stored = new StoredShift { IntervalStart = new DateTime(2024, 3, 4, 6, 0, 0), IntervalEnd = new DateTime(2024, 3, 4, 14, 0, 0) };

@@ -92,9 +92,9 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.UI.ViewModel
                 // references of the component just set. A null value leaves it empty.
                 _references.Clear();
                 IComponent tmp = value;
+                this._source = value;
                 if (tmp != null)
                 {
-                    this._source = value;
                     foreach (var reference in _source.References)
                     {
                         _references.Add(reference);
