@@ -163,5 +163,34 @@ namespace Tests
             Assert.Equal(new[] { nested, lap }, saved.Where(s => s.Lap != null).Select(s => s.Lap));
             Assert.All(saved.Where(s => s.Lap != null), s => Assert.False(s.Successful));
         }
+
+        [Fact]
+        public void IODataAnalyzer_ClearingTheSessionDuringAReloadLetsBothReloadsFinish()
+        {
+            var session = new LapTime { IntervalStart = new DateTime(2024, 1, 1, 8, 0, 0), IntervalEnd = new DateTime(2024, 1, 1, 9, 0, 0) };
+            // The session's first query waits until the session has been cleared.
+            var fetching = new System.Threading.ManualResetEventSlim();
+            var release = new System.Threading.ManualResetEventSlim();
+            int calls = 0;
+            var series = new Mock<Library.DataProxy.Model.ITimeSeriesService>();
+            series.Setup(t => t.GetValues(It.IsAny<DateTime>(), It.IsAny<DateTime>(), It.IsAny<string[]>())).Returns(() =>
+            {
+                if (System.Threading.Interlocked.Increment(ref calls) == 1) { fetching.Set(); release.Wait(5000); }
+                return new ALNEVIO.RSProduction.Framework.Collections.DataLogValue[0];
+            });
+            var log = new Mock<ILog>();
+            var analyzer = new Module.WPFUI.Framework.UI.ViewModel.IODataAnalyzerViewModel(Container(), Mock.Of<IEnvironment>(e => e.TimeSeriesService == series.Object && e.Log == log.Object));
+            int reloads = 0;
+            analyzer.PropertyChanged += (sender, e) => { if (e.PropertyName == "PreviousSessionAvailable") System.Threading.Interlocked.Increment(ref reloads); };
+
+            analyzer.CurrentSession = session;
+            Assert.True(fetching.Wait(5000));
+            analyzer.CurrentSession = null;
+            release.Set();
+
+            System.Threading.SpinWait.SpinUntil(() => reloads == 2 || log.Invocations.Count > 0, 10000);
+            Assert.Empty(log.Invocations);
+            Assert.Equal(2, reloads);
+        }
     }
 }

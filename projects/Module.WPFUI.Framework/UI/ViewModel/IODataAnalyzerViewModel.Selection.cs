@@ -43,7 +43,8 @@ namespace Module.WPFUI.Framework.UI.ViewModel
 
                 // Recalculates synchronously on the caller's thread, unlike a session change. It
                 // writes the field directly and raises the notification by hand.
-                sessionData = UpdateCalculations(SessionData);
+                lock (sessionLock)
+                    sessionData = UpdateCalculations(SessionData);
 
                 NotifyPropertyChangedGUI("SessionData");
             }
@@ -55,7 +56,8 @@ namespace Module.WPFUI.Framework.UI.ViewModel
         /// </summary>
         private void IODataAnalyzerViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            sessionData = UpdateCalculations(SessionData);
+            lock (sessionLock)
+                sessionData = UpdateCalculations(SessionData);
 
             NotifyPropertyChangedGUI("SessionData");
         }
@@ -82,8 +84,8 @@ namespace Module.WPFUI.Framework.UI.ViewModel
                 }
 
                 // Runs off the UI thread, so the setter returns before the session data is
-                // reloaded. Two quick changes can each start a reload, and nothing orders or
-                // cancels them.
+                // reloaded. Two quick changes each start a reload; the reloads run one at a time,
+                // so the last one shows the session selected last.
                 Task.Run(() => { ReloadSessionData(); });
 
                 NotifyPropertyChanged("CurrentSession");
@@ -95,11 +97,15 @@ namespace Module.WPFUI.Framework.UI.ViewModel
             Task.Run(() => { ReloadSessionData(); });
         }
 
+        private object reloadLock = new object();
+        private object sessionLock = new object();
+
         private void ReloadSessionData()
         {
             try
             {
-                UpdateSessionData();
+                lock (reloadLock)
+                    UpdateSessionData();
             }
             catch (System.Exception ex)
             {

@@ -16,12 +16,15 @@ namespace Module.WPFUI.Framework.UI.ViewModel
         //Updates the session data to match the selected interval
         private void UpdateSessionData()
         {
+            // The session is read once, so one selected while the queries run cannot mix with it.
+            dynamic currentSession = this.currentSession;
             if (currentSession == null)
             {
                 // With no session selected, the existing data is emptied in place. The
                 // notifications at the end still run, so the screen and navigation refresh either
                 // way.
-                SessionData.Clear();
+                lock (sessionLock)
+                    SessionData.Clear();
             }
             else
             {
@@ -115,7 +118,8 @@ namespace Module.WPFUI.Framework.UI.ViewModel
                 // The calculated result goes to the backing field rather than the property. The
                 // notifications at the end of the method are what make the screen pick up the new
                 // data.
-                sessionData = UpdateCalculations(samples);
+                lock (sessionLock)
+                    sessionData = UpdateCalculations(samples);
             }
 
             //Updates shown data
