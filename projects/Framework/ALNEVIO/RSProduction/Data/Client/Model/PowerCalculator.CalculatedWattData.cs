@@ -16,7 +16,7 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                 // nothing is added.
                 if (powerSources.Count() == 0)
                     return;
-                var energyIds = string.Join(" or ", powerSources.Cast<dynamic>().Select(ps => $"r[\"EnergyID\"] == \"{ ps.WattHourSerie }\""));
+                var energyIds = string.Join(" or ", powerSources.Cast<dynamic>().Select(ps => $"r.Metric == \"{ ps.WattHourSerie.ID }\""));
                 // Fractional minutes are dropped, so 90 seconds gives a one-minute window.
                 int groupByMinutes = (int)groupByTime.TotalMinutes;
 
