@@ -20,8 +20,8 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
         private ConcurrentBag<ProducingUnitPowerData> powerSourceData;
         private List<ProducingUnitPowerData> producingUnitPowerSourceData;
         private PowerResults data;
-        private Dictionary<Guid, Series<DateTime, double>> priceSerie;
-        private Dictionary<Guid, Series<DateTime, double>> co2efactorsSerie;
+        private IDictionary<Guid, Series<DateTime, double>> priceSerie;
+        private IDictionary<Guid, Series<DateTime, double>> co2efactorsSerie;
         private Series<DateTime, double> fixedCO2eSerie;
         private readonly IIOMetricServiceClient ioMetricClient;
         private readonly ILog log;
