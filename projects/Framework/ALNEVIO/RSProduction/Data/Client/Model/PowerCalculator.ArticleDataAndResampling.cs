@@ -93,10 +93,10 @@ namespace ALNEVIO.RSProduction.Data.Client.Model
                                             WasteTotalkWh = wastekWhTotal,
                                             WasteTotalCostkWh = wastepriceTotal,
                                             WasteTotalEmissionkWh = wasteco2eTotal,
-                                            Approved = dataOEE.ApprovedUnits_Total_data,
-                                            Produced = dataOEE.ProducedUnits_Total_data,
-                                            Scrapped = dataOEE.ScrappedUnits_Total_data,
-                                            Reworked = dataOEE.ReworkedUnits_Total_data
+                                            Approved = dataOEE.ApprovedUnits_Total_data * workTimePortion,
+                                            Produced = dataOEE.ProducedUnits_Total_data * workTimePortion,
+                                            Scrapped = dataOEE.ScrappedUnits_Total_data * workTimePortion,
+                                            Reworked = dataOEE.ReworkedUnits_Total_data * workTimePortion
                                         });
 
                                     }
