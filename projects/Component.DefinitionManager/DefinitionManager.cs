@@ -216,8 +216,11 @@ namespace Component.DefinitionManager
                 else
                 {
                     Log("Using local data instead", LogItemType.Info);
+                    GetDefinitions();
                 }
             }
+            else
+                PluginManagerError = true;
         }
 
         private void ReadDefinitionData()
