@@ -9,7 +9,7 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 {
     /// <summary>
     /// Helpers for running work on the WPF UI thread. When there is no Application or Dispatcher,
-    /// the action is dropped without running.
+    /// the action runs at once on the calling thread.
     /// </summary>
     public class DispatcherHelper : IDispatcherHelper
     {
@@ -27,6 +27,10 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 			        // without waiting for it to run.
 			        Application.Current.Dispatcher.BeginInvoke(action);
 		        }
+	        }
+	        else
+	        {
+		        action.Invoke();
 	        }
         }
 
@@ -50,6 +54,10 @@ namespace ALNEVIO.RSProduction.Framework.Infrastructure
 				{
 					Application.Current.Dispatcher.BeginInvoke(action, priority);
 				}
+			}
+			else
+			{
+				action.Invoke();
 			}
 		}
 
