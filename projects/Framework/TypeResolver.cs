@@ -348,7 +348,8 @@ namespace ALNEVIO.RSProduction.Framework
                 {
                     // With generic arguments, the type name is cut at its first '[' and the
                     // arguments are rebuilt as "[name,shortAssembly]" (the bare name when it has no
-                    // assembly) between prefix and suffix, dropping versions.
+                    // assembly) between prefix and suffix, dropping versions; an array suffix after
+                    // the argument list ("]][]") is kept.
                     StringBuilder sb = new StringBuilder(TypeName.Substring(0, TypeName.IndexOf('[')));
                     sb.Append(prefix);
                     bool commaNeeded = false;
@@ -359,6 +360,7 @@ namespace ALNEVIO.RSProduction.Framework
                         commaNeeded = true;
                     }
                     sb.Append(suffix);
+                    sb.Append(TypeName.Substring(TypeName.LastIndexOf("]]") + 2));
                     return sb.ToString();
                 }
                 else

@@ -260,6 +260,12 @@ namespace Tests
         }
 
         [Fact]
+        public void ArrayOfAGenericNameFoundOnlyByItsStrippedNameStaysAnArray()
+        {
+            Assert.Equal(typeof(LinkedList<Uri>[]), new TypeResolver().Resolve("System.Collections.Generic.LinkedList`1[[System.Uri]][]"));
+        }
+
+        [Fact]
         public void ProxyTypeWithACalculatedFieldIsBuiltAndReadsItsQuery()
         {
             Guid pressID = Guid.NewGuid(), fieldID = Guid.NewGuid();

@@ -386,7 +386,8 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                 if (GenericParameters.Count > 0)
                 {
                     // Keeps the text before the first '[' ("...List`1") and rebuilds the arguments
-                    // between prefix and suffix.
+                    // between prefix and suffix; an array suffix after the argument list ("]][]")
+                    // is kept too.
                     StringBuilder s = new StringBuilder(TypeName.Substring(0, TypeName.IndexOf('[')));
                     s.Append(prefix);
 
@@ -410,6 +411,7 @@ namespace ALNEVIO.RSProduction.Framework.Workflow.ComponentModel
                     }
 
                     s.Append(suffix);
+                    s.Append(TypeName.Substring(TypeName.LastIndexOf("]]") + 2));
                     return s.ToString();
                 }
 
