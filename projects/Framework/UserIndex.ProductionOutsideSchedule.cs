@@ -28,7 +28,7 @@ namespace ALNEVIO.RSProduction.Framework
 								&& x.IntervalStart < interval.IntervalEnd && x.IntervalEnd > interval.IntervalStart)
 								.OrderBy(x => x.IntervalStart)
 						.ToList();
-				// A period with no overlapping shift lands in neither list.
+				// A period with no overlapping shift skips this loop and lies wholly outside schedule.
 				if (overlappingShifts.Count > 0)
 				{
 					foreach (var shift in overlappingShifts)
@@ -78,18 +78,19 @@ namespace ALNEVIO.RSProduction.Framework
 							break;
 						}
 					}
+				}
 
-					// Whatever remains after the last shift counts as outside schedule.
-					if (intervalStart < interval.IntervalEnd)
+				// Whatever remains after the last shift, or the whole period when no shift
+				// overlaps it, counts as outside schedule.
+				if (intervalStart < interval.IntervalEnd)
+				{
+					var excessInterval = new ProductionDataInterval
 					{
-						var excessInterval = new ProductionDataInterval
-						{
-							ProducingUnit = interval.ProducingUnit,
-							IntervalStart = intervalStart,
-							IntervalEnd = interval.IntervalEnd
-						};
-						excessintervals.Add(excessInterval);
-					}
+						ProducingUnit = interval.ProducingUnit,
+						IntervalStart = intervalStart,
+						IntervalEnd = interval.IntervalEnd
+					};
+					excessintervals.Add(excessInterval);
 				}
 			}
 
