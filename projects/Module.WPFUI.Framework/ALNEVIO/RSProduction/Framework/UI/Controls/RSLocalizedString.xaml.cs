@@ -255,11 +255,11 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                             }
                             else
                             {
-                                // With no entry for this language, a value containing '|' or '$'
+                                // With no entry for this language, a value containing '|' or '§'
                                 // is taken as packed and the en-EN text is used, or "" without
                                 // one. Any other value is a plain string and is shown for every
                                 // language.
-                                if (value.Contains('|') || value.Contains('$'))
+                                if (value.Contains('|') || value.Contains('§'))
                                     item = new LocalizedStringItem(GetEnglishTranslation(arrValues), language);
                                 else
                                     item = new LocalizedStringItem(value, language);
