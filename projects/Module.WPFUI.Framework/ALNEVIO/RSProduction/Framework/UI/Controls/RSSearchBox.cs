@@ -189,10 +189,10 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
               {
                 // An item matches when any listed property's text contains Text, ignoring case.
                 // For example, SearchProperty "Name,Code" and Text "ab" keep an item whose Code is
-                // "XAB1". Any exception, such as a null property value or an item of another type,
-                // leaves tryText false, so the ToString match below runs instead.
+                // "XAB1". A null property value does not match. Any exception, such as an item of
+                // another type, leaves tryText false, so the ToString match below runs instead.
                 SearchResult = new ObservableCollection<object>(
-                  SearchableItems.Where(x => props.Any(y => y.GetValue(x).ToString().ToLower().Contains(Text.ToLower()))).ToList());
+                  SearchableItems.Where(x => props.Any(y => y.GetValue(x)?.ToString().ToLower().Contains(Text.ToLower()) == true)).ToList());
                 tryText = true;
               }
               catch
