@@ -116,12 +116,14 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
         /// <summary>
         /// With presets and a format set, SelectedValue is scaled to seconds. Otherwise InputString
-        /// is parsed.
+        /// is parsed. A SelectedValue that is no preset is not written.
         /// </summary>
         private void UpdateValues()
         {
             if (this.SelectedTimeFormat != null && AvailableValues.Count > 0)
             {
+                if (!AvailableValues.Contains(SelectedValue))
+                    return;
                 switch (SelectedTimeFormat)
                 {
                     case TimeFormat.Hour:
@@ -209,8 +211,7 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
 
         /// <summary>
         /// Selects the preset that equals the stored value exactly. If none matches, FirstOrDefault
-        /// yields 0, which the SelectedValue setter feeds back through UpdateValues when it
-        /// differs.
+        /// yields 0, which UpdateValues does not write back unless 0 is a preset.
         /// </summary>
         private void UpdateSelectedValue()
         {
