@@ -61,9 +61,9 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                 
                 string result = "";
                 double secondsLeft = 0;
-                // An Hour, Millisecond or null SelectedTimeFormat leaves secondsLeft at 0, so the
-                // text falls back to the zero string below.
-                if (SelectedTimeFormat == TimeFormat.Second)
+                // A Millisecond or null SelectedTimeFormat leaves secondsLeft at 0, so the text
+                // falls back to the zero string below.
+                if (SelectedTimeFormat == TimeFormat.Second || SelectedTimeFormat == TimeFormat.Hour)
                     secondsLeft = this.ValueInSeconds;
                 else if (SelectedTimeFormat == TimeFormat.Minute)
                     secondsLeft = this.ValueInMinutes * 60;
@@ -191,11 +191,13 @@ namespace ALNEVIO.RSProduction.Framework.UI.Controls
                         else
                             ValueInMinutes = tmp;
                     }
+                    else if (SelectedTimeFormat == TimeFormat.Hour)
+                        ValueInSeconds = tmp * 3600;
                 } else
                 {
                     double resultSeconds = (hour * 3600) + (minute * 60) + second + (millisecond / 1000.0);
 
-                    if (SelectedTimeFormat == TimeFormat.Second)
+                    if (SelectedTimeFormat == TimeFormat.Second || SelectedTimeFormat == TimeFormat.Hour)
                         ValueInSeconds = resultSeconds;
                     else if (SelectedTimeFormat == TimeFormat.Minute)
                     {
