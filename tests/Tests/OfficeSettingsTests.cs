@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using ALNEVIO.RSProduction.Framework.Data.Model;
+using ALNEVIO.RSProduction.Framework.UI.Model;
 using ALNEVIO.RSProduction.Modules.OfficeTools.Settings;
 using DataRepositoryShared;
 using DataRepositoryShared.Syncronization;
 using Moq;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Tests
@@ -86,6 +88,28 @@ namespace Tests
             var item = Create(a1, a2, a3, a4, c);
 
             Assert.Equal(new object[] { a1, a2 }, item.Overrides.Select(x => (object)x.DimensionItem));
+        }
+
+        public class PinnedCard
+        {
+            public IRSProxyItem Item { get; set; }
+            public IRSProxyItem Removed { get; set; }
+        }
+
+        [Fact]
+        public void SavedCardSettingsResolveKnownIdsAndLeaveAnIdTheModelNoLongerHoldsEmpty()
+        {
+            var unit = new Unit { ID = Guid.NewGuid() };
+            var model = new Mock<IDataModel>();
+            model.Setup(x => x.GetItem(unit.ID)).Returns(unit);
+            var environment = new Mock<IEnvironment>();
+            environment.Setup(x => x.Model).Returns(model.Object);
+            var converter = (JsonConverter)Activator.CreateInstance(typeof(SettingItem).Assembly.GetType("ALNEVIO.RSProduction.Modules.OfficeTools.Helpers.ProxyItemJsonConverter"), environment.Object);
+
+            var card = JsonConvert.DeserializeObject<PinnedCard>("{\"Item\":\"" + unit.ID + "\",\"Removed\":\"" + Guid.NewGuid() + "\"}", converter);
+
+            Assert.Same(unit, card.Item);
+            Assert.Null(card.Removed);
         }
     }
 }

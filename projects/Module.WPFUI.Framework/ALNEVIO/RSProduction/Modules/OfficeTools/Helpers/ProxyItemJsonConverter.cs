@@ -44,8 +44,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Helpers
             }
 
 
-            // Fallback reads the current token as plain JSON of the requested type.
-            return JToken.Load(reader).ToObject(objectType);
+            // Fallback reads the current token as plain JSON of the requested type; an interface
+            // type cannot be created, so it is left null.
+            JToken token = JToken.Load(reader);
+            return objectType.IsInterface ? null : token.ToObject(objectType);
         }
 
         public override bool CanWrite
