@@ -94,7 +94,10 @@ namespace ALNEVIO.RSProduction.Modules.OfficeTools.Services
                 {
                     // The last argument marks entity icons, recognised by "EntityIcons" in the
                     // icon path.
-                    mainViewModel.AddTab(tabHeader, iconPath, viewModel, true, null ,iconPath.Contains("EntityIcons"));
+                    var tab = mainViewModel.AddTab(tabHeader, iconPath, viewModel, true, null ,iconPath.Contains("EntityIcons"));
+                    // Added to what the view model set when it got the tab, so both run when it
+                    // closes its tab.
+                    tab.AfterCloseWindow += afterCloseWindowCallback;
                 }
                 else
                 {
