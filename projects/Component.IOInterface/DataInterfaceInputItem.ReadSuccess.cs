@@ -25,7 +25,10 @@ namespace Component.IOInterface
             var previousCheck = LastChecked;
 
 
-            bool doEvents = value.ToString() != InputEntity.CurrentValue;
+            // 8-bit and 16-bit inputs hold the reading as padded binary text, so it is compared in that form.
+            int bits;
+            bool multiBit = InputEntity.EntityTypeID == DataInterfaceTypes.BoolInput8Bit || InputEntity.EntityTypeID == DataInterfaceTypes.BoolInput16Bit;
+            bool doEvents = (multiBit && int.TryParse(value, out bits) ? Convert.ToString(bits, 2).PadLeft(InputEntity.EntityTypeID == DataInterfaceTypes.BoolInput8Bit ? 8 : 16, '0') : value.ToString()) != InputEntity.CurrentValue;
 
             // The stored value is parsed before ChangeValue runs, so previousValue holds the previous
             // reading, which difference reporting subtracts below.

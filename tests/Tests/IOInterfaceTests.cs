@@ -195,6 +195,7 @@ namespace Tests
             public DateTime? LastChecked { get; set; }
             public DateTime? LastUpdated { get; set; }
             public DateTime? LastStatusChange { get; set; }
+            public RSReferenceCollectionBase TriggerReadOnInputs { get; } = new RSReferenceCollectionBase();
         }
 
         [Fact]
@@ -214,6 +215,25 @@ namespace Tests
             uaItem.ReadSuccess("1");
 
             log.Verify(x => x.Information(It.Is<string>(m => m.StartsWith("Late read detected")), It.IsAny<string>()), Times.Exactly(2));
+        }
+
+        [Fact]
+        public void MultiBitInputReadAgainWithTheSameValueIsNotUpdated()
+        {
+            // An 8-bit input and a 16-bit OPC UA input, both read as 5, last updated a minute ago
+            // and then read as 5 again.
+            var unit = new Component.IOInterface.Devices.OPCServer.OPCUA { CurrentDataInterfaceEntity = new PolledInput { Name = "unit" }, _environment = Mock.Of<IEnvironment>(x => x.Log == new Mock<ILog>().Object) };
+            var item = new Component.IOInterface.DataInterfaceInputItem(unit) { InputEntity = new PolledInput { EntityTypeID = Component.IOInterface.DataInterfaceTypes.BoolInput8Bit }, Refreshrate = 1000 };
+            var uaItem = new Component.IOInterface.Devices.OPCServer.OPCUAInputItem(unit) { OPCInput = new PolledInput { EntityTypeID = Component.IOInterface.Devices.OPCServer.OPCTypes.OPCBoolInput16Bit }, Refreshrate = 1000 };
+            item.ReadSuccess("5");
+            uaItem.ReadSuccess("5");
+            var earlier = item.LastUpdated = uaItem.LastUpdated = ALNEVIO.RSProduction.Data.Client.Model.RSDateTime.Now.AddMinutes(-1);
+
+            item.ReadSuccess("5");
+            uaItem.ReadSuccess("5");
+
+            Assert.Equal(earlier, item.LastUpdated);
+            Assert.Equal(earlier, uaItem.LastUpdated);
         }
     }
 }

@@ -27,7 +27,10 @@ namespace Component.IOInterface.Devices.OPCServer
       DateTime previousCheck = LastChecked;
 
       // Compared before ChangeValue runs, so the test uses the value held before this read.
-      bool valueChanged = value.ToString() != OPCInput.CurrentValue;
+      // 8-bit and 16-bit inputs hold the reading as padded binary text, so it is compared in that form.
+      int bits;
+      bool multiBit = OPCInput.EntityTypeID == OPCTypes.OPCBoolInput8Bit || OPCInput.EntityTypeID == OPCTypes.OPCBoolInput16Bit;
+      bool valueChanged = (multiBit && int.TryParse(value, out bits) ? Convert.ToString(bits, 2).PadLeft(OPCInput.EntityTypeID == OPCTypes.OPCBoolInput8Bit ? 8 : 16, '0') : value.ToString()) != OPCInput.CurrentValue;
 
       if (valueChanged)
       {
