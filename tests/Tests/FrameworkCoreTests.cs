@@ -309,5 +309,14 @@ namespace Tests
 
             Assert.Equal("Machine name", (string)localization.GetFieldTranslation(new Definition { Name = "Name", EntityType = new Definition { Name = "Machine" } }));
         }
+
+        // A time series server that cannot be reached fails the write instead of passing it as done.
+        [Fact]
+        public void InfluxWriteToAnUnreachableServerFails()
+        {
+            var influx = new InfluxDBTimeSeriesService("http://127.0.0.1:1", "token", "bucket", "org");
+
+            Assert.ThrowsAny<Exception>(() => influx.AddValues(new[] { new ALNEVIO.RSProduction.Framework.Collections.DataLogValue(DateTime.Now, 1) }, "cpu"));
+        }
     }
 }

@@ -115,8 +115,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
 		}
 
 		/// <summary>
-		/// Failures, including a non-success status, are caught and discarded, so callers get no
-		/// signal.
+		/// Failures, including a non-success status, are thrown to the caller.
 		/// </summary>
 		public void AddValues(IEnumerable<DataLogValue> dataPoints, params string[] dimensions)
 		{
@@ -130,6 +129,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
@@ -146,6 +146,7 @@ namespace ALNEVIO.RSProduction.Framework.Services
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
