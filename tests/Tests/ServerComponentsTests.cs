@@ -82,19 +82,27 @@ namespace Tests
             plugins.GetChangedDataItems(new List<RSEntity>());
         }
 
+        // A kept data file: the installation, its part and an entity definition with this caption
+        // linked to the part.
+        private static (Guid installation, Guid definition) WriteKeptData(string path, string caption)
+        {
+            Guid installation = Guid.NewGuid(), definition = Guid.NewGuid();
+            File.WriteAllText(path, "<RSEntity FormatVersion=\"1\">" +
+                Entity(installation, "d5b1cad4-42b9-4e4a-8bf4-57a57cb601b3", Field("4476249b-a0e4-4eaa-a8d5-433c498622f0", "1")) +
+                Entity(PartId, "821e8776-afde-42f2-be73-dd35ea465230", Reference("ef33cc94-c256-4602-b39c-c0337ac16acf", installation)) +
+                Entity(definition, "71071d70-ab27-40a9-8690-f32ce6a6bc6b", Field("a97e7739-0841-4373-85af-9a9b0972d581", caption), Field("3a79a7b2-7583-41d8-964b-53e1d1d2a4a2", "True"),
+                    Field("8a226685-59ce-496f-a213-c4fe59bc89be", "False"), Field("cebf364d-a260-4bcb-b819-94e9a5b386f5", "False"),
+                    Reference("80401be1" + PartId.ToString().Substring(8), PartId)) + "</RSEntity>");
+            return (installation, definition);
+        }
+
         [Fact]
         public void PluginManagerWithTheMasterFileDisabledServesTheMasterDataWhenTheMasterServerCannotBeReached()
         {
             // The master data the server kept: the installation, its part and the entity
             // definition linked to the part.
             var program = ServerStartTests.LayOutServer(true);
-            Guid installation = Guid.NewGuid(), definition = Guid.NewGuid();
-            File.WriteAllText(Path.Combine(program, "MasterData.xml"), "<RSEntity FormatVersion=\"1\">" +
-                Entity(installation, "d5b1cad4-42b9-4e4a-8bf4-57a57cb601b3", Field("4476249b-a0e4-4eaa-a8d5-433c498622f0", "1")) +
-                Entity(PartId, "821e8776-afde-42f2-be73-dd35ea465230", Reference("ef33cc94-c256-4602-b39c-c0337ac16acf", installation)) +
-                Entity(definition, "71071d70-ab27-40a9-8690-f32ce6a6bc6b", Field("a97e7739-0841-4373-85af-9a9b0972d581", "Machine"), Field("3a79a7b2-7583-41d8-964b-53e1d1d2a4a2", "True"),
-                    Field("8a226685-59ce-496f-a213-c4fe59bc89be", "False"), Field("cebf364d-a260-4bcb-b819-94e9a5b386f5", "False"),
-                    Reference("80401be1" + PartId.ToString().Substring(8), PartId)) + "</RSEntity>");
+            var (installation, definition) = WriteKeptData(Path.Combine(program, "MasterData.xml"), "Machine");
             var system = new RSSystemManager.SystemManager();
             system.Initialize(program, 1);
             system.GetSystemConfiguration().ComponentSettings.Add(new ComponentSetting { ComponentID = new PluginManager().ComponentId, Id = new Guid("2ce69869-4b08-46e8-b284-56a411d2ed38"), SettingName = "DisableMasterFile", Value = "True" });
@@ -141,13 +149,7 @@ namespace Tests
         public void DefinitionManagerWithLocalDataServesItsDataBeforeItsDefinitionsAreAsked()
         {
             var program = ServerStartTests.LayOutServer(true);
-            Guid installation = Guid.NewGuid(), definition = Guid.NewGuid();
-            File.WriteAllText(Path.Combine(program, "DefinitionData.xml"), "<RSEntity FormatVersion=\"1\">" +
-                Entity(installation, "d5b1cad4-42b9-4e4a-8bf4-57a57cb601b3", Field("4476249b-a0e4-4eaa-a8d5-433c498622f0", "1")) +
-                Entity(PartId, "821e8776-afde-42f2-be73-dd35ea465230", Reference("ef33cc94-c256-4602-b39c-c0337ac16acf", installation)) +
-                Entity(definition, "71071d70-ab27-40a9-8690-f32ce6a6bc6b", Field("a97e7739-0841-4373-85af-9a9b0972d581", "Order"), Field("3a79a7b2-7583-41d8-964b-53e1d1d2a4a2", "True"),
-                    Field("8a226685-59ce-496f-a213-c4fe59bc89be", "False"), Field("cebf364d-a260-4bcb-b819-94e9a5b386f5", "False"),
-                    Reference("80401be1" + PartId.ToString().Substring(8), PartId)) + "</RSEntity>");
+            var (installation, definition) = WriteKeptData(Path.Combine(program, "DefinitionData.xml"), "Order");
             var system = new RSSystemManager.SystemManager();
             system.Initialize(program, 1);
             system.GetSystemConfiguration().ComponentSettings.Add(new ComponentSetting { ComponentID = RSEntityTypes.RSDefinitonManager, Id = new Guid("F611B5F1-742A-4B4B-BDCA-067874D080E0"), SettingName = "UseLocalData", Value = "True" });
